@@ -1,0 +1,23 @@
+using System.Windows.Input;
+
+namespace Miverio.IA.Client.Controls
+{
+    /// <summary>
+    /// Static routed commands are shared by every window, so bindings and handlers refer to these
+    /// instances rather than creating their own.
+    /// </summary>
+    public static class GlobalCommands
+    {
+        public static RoutedUICommand OpenPurchaseInfoCommand { get; } = new RoutedUICommand("试用模式按钮", "OpenPurchaseInfoCommand", typeof(GlobalCommands));
+        public static RoutedUICommand FreeToUpdateVIPCommand { get; } = new RoutedUICommand("免费使用模式按钮", "FreeToUpdateVIPCommand", typeof(GlobalCommands));
+        public static RoutedUICommand GetNewestVersionCommand { get; } = new RoutedUICommand("获取最新版本按钮", "GetNewestVersionCommand", typeof(GlobalCommands));
+        /// <summary>
+        /// Clear and Close are plain routed commands with no UI text, unlike the others, whose
+        /// first argument supplies the display text.
+        /// </summary>
+        public static RoutedCommand Clear { get; } = new RoutedCommand("Clear", typeof(GlobalCommands));
+        public static RoutedCommand Close { get; } = new RoutedCommand("Close", typeof(GlobalCommands));
+        public static RoutedUICommand ShowPersonInfoCommand { get; } = new RoutedUICommand("显示人员详情按钮", "ShowPersonInfoCommand", typeof(GlobalCommands));
+        public static RoutedUICommand ShowOpenAccountCommand { get; } = new RoutedUICommand("显示开户详情按钮", "ShowOpenAccountCommand", typeof(GlobalCommands));
+    }
+}

@@ -1,0 +1,7 @@
+namespace Miverio.IA.Client.Windows.Proxy
+{
+    public interface IProxyFactory
+    {
+        IProxyEntity CreateProxy<IProxyEntity>();
+    }
+}

@@ -1,0 +1,6 @@
+namespace RelationshipDepict.Import
+{
+    public class FileAndFolderConstants
+    {
+    }
+}

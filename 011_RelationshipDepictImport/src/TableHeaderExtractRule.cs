@@ -1,0 +1,11 @@
+using System;
+
+namespace RelationshipDepict.Import
+{
+    [Serializable]
+    public class TableHeaderExtractRule
+    {
+        public string Rule { get; set; }
+        public int MatchCount { get; set; }
+    }
+}

@@ -1,0 +1,21 @@
+using RelationshipDepict.Dto;
+
+namespace RelationshipDepict.ThinkingMap
+{
+    /// <summary>
+    /// Adds no members; constructors pass through to the base attachment model.
+    /// </summary>
+    public class FileInfoModel : EvroNix.AttachFileManage.AttachFileInfoModel
+    {
+        public FileInfoModel()
+        {
+
+        }
+
+        public FileInfoModel(FileInfoDTO dto):base(dto)
+        {
+
+        }
+
+    }
+}

@@ -97,11 +97,8 @@ namespace Miverio.IA.LogService.LogLocal.Implementation
             Exception handleEx = ex;
             while (handleEx != null)
             {
-                // The test is on ex, not handleEx. Once the top-level exception is an
-                // AggregateException, every pass of the loop prints the same aggregate summary
-                // again, once for each level of the InnerException chain.
-                if (ex is AggregateException)
-                    reStr.AppendLine(GetBrifeFromAggregateException(ex as AggregateException));
+                if (handleEx is AggregateException)
+                    reStr.AppendLine(GetBrifeFromAggregateException(handleEx as AggregateException));
                 else
                     reStr.AppendLine(handleEx.GetType() + ": " + handleEx.Message);
                 handleEx = handleEx.InnerException;

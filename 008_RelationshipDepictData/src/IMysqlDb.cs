@@ -67,5 +67,10 @@ namespace RelationshipDepict.Data
         /// <returns></returns>
         int BulkInsert<T>(List<T> entity,string tableName) where T : BaseInfo;
 
+        /// <summary>
+        /// 生成批量写入的SQL：一条多行 insert，列为 T 的公开属性，值写在语句里（调用方直接执行，不带参数）
+        /// </summary>
+        string BulkInsertSql<T>(List<T> entity, string tableName) where T : BaseInfo;
+
     }
 }

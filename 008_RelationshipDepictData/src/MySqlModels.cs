@@ -1163,6 +1163,11 @@ namespace RelationshipDepict.Data
 		/// </summary>
 		public string Owner { get; set; }
 		/// <summary>
+		/// 拥有者ID2、ID3：DiagramNode 时为图Id与节点Id
+		/// </summary>
+		public string OWNER2 { get; set; }
+		public string OWNER3 { get; set; }
+		/// <summary>
 		/// 文件路径
 		/// </summary>
 		public string File_id { get; set; }

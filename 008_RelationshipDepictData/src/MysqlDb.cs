@@ -7,9 +7,11 @@ using MySql.Data.MySqlClient;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 
 namespace RelationshipDepict.Data
 {
@@ -163,6 +165,52 @@ namespace RelationshipDepict.Data
             }
 
             return result;
+        }
+
+        public string BulkInsertSql<T>(List<T> entity, string tabName) where T : BaseInfo
+        {
+            // Callers run the result without checking the count, so an empty list gives a
+            // statement that writes nothing.
+            if (entity == null || entity.Count == 0)
+            {
+                return "do 0";
+            }
+            // Same columns, in the same order, as BulkInsert: T's public properties.
+            var props = typeof(T).GetProperties();
+            var sql = new StringBuilder();
+            sql.AppendFormat("insert into `{0}` ({1}) values ", tabName, string.Join(",", props.Select(p => "`" + p.Name + "`")));
+            sql.Append(string.Join(",", entity.Select(e => "(" + string.Join(",", props.Select(p => SqlLiteral(p.GetValue(e)))) + ")")));
+            return sql.ToString();
+        }
+
+        /// <summary>
+        /// A value written as a MySQL literal; strings go through MySqlHelper.EscapeString.
+        /// </summary>
+        private static string SqlLiteral(object value)
+        {
+            switch (value)
+            {
+                case null:
+                    return "NULL";
+                case string s:
+                    return "'" + MySqlHelper.EscapeString(s) + "'";
+                case DateTime d:
+                    return "'" + d.ToString("yyyy-MM-dd HH:mm:ss.ffffff", CultureInfo.InvariantCulture) + "'";
+                case bool b:
+                    return b ? "1" : "0";
+                case byte[] bytes:
+                    return bytes.Length == 0 ? "''" : "0x" + BitConverter.ToString(bytes).Replace("-", "");
+                case Enum e:
+                    return Convert.ToInt64(e).ToString(CultureInfo.InvariantCulture);
+                case double dbl:
+                    return dbl.ToString("R", CultureInfo.InvariantCulture);
+                case float f:
+                    return f.ToString("R", CultureInfo.InvariantCulture);
+                case IFormattable n:
+                    return n.ToString(null, CultureInfo.InvariantCulture);
+                default:
+                    return "'" + MySqlHelper.EscapeString(value.ToString()) + "'";
+            }
         }
 
         public bool ExistByID<T>(string id) where T : BaseInfo

@@ -29,5 +29,10 @@ namespace RelationshipDepict.Data
 		///	上传时间
 		///</summary>
 		public DateTime Uploadtime {get; set;}
+		/// <summary>
+		///	创建时间、创建人
+		///</summary>
+		public DateTime CreateTime {get; set;}
+		public string CreateUserId {get; set;}
 	}
 }

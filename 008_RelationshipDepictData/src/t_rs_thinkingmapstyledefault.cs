@@ -3,9 +3,9 @@ using Dapper.Contrib.Extensions;
 namespace RelationshipDepict.Data
 {
     /// <summary>
-    /// 不要手动添加或更改主键 t_rs_thinkingmapstyledefault 表的实体类
+    /// 不要手动添加或更改主键 t_rs_thinkingchartauthcache 表的实体类
     /// </summary>
-    [Table("t_rs_thinkingmapstyledefault")]
+    [Table("t_rs_thinkingchartauthcache")]
     public class t_rs_thinkingchartauthcache : BaseInfo
     {
         /// <summary>

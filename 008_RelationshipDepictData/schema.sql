@@ -1351,3 +1351,31 @@ BEGIN
 END$$
 
 DELIMITER ;
+
+DELIMITER $$
+-- ImportMobileDataHandler.Commit: moves one import's call records from t_rs_phonedetails_temp into
+-- t_rs_phonedetails, leaving out those whose EqualHash the case (or the batch) already holds;
+-- gives back how many were left out and how many went in.
+CREATE OR REPLACE PROCEDURE `CommitPhoneBill`(IN inImportNo VARCHAR(64), OUT outRepaceCount INT, OUT outInsertCount INT)
+  MODIFIES SQL DATA
+BEGIN
+  DECLARE total INT DEFAULT 0;
+  SELECT COUNT(1) INTO total FROM `t_rs_phonedetails_temp` WHERE `Importno` = inImportNo;
+  INSERT INTO `t_rs_phonedetails` (`Id`,`Taskid`,`Listname`,`Phoneno`,`Phonenolocation`,`Otherphoneno`,`Otherphonenolocation`,`Calldirection`,`Calldate`,`Talktime`,`Calllocation`,`Position`,`Lac`,`Cid`,`Operators`,`Imei`,`Imsi`,`Informationtype`,`Lng`,`Lat`,`Flag`,`Remark`,`Equalhash`,`Notimeequalhash`,`Importno`,`Isrepeat`,`Extend1`,`Extend2`,`Extend3`,`Extend4`,`Extend5`,`Createtime`,`Creator`,`Modifytime`,`Modifier`)
+  SELECT tt.`Id`,tt.`Taskid`,tt.`Listname`,tt.`Phoneno`,tt.`Phonenolocation`,tt.`Otherphoneno`,tt.`Otherphonenolocation`,tt.`Calldirection`,tt.`Calldate`,tt.`Talktime`,tt.`Calllocation`,tt.`Position`,tt.`Lac`,tt.`Cid`,tt.`Operators`,tt.`Imei`,tt.`Imsi`,tt.`Informationtype`,tt.`Lng`,tt.`Lat`,tt.`Flag`,tt.`Remark`,tt.`Equalhash`,tt.`Notimeequalhash`,tt.`Importno`,tt.`Isrepeat`,tt.`Extend1`,tt.`Extend2`,tt.`Extend3`,tt.`Extend4`,tt.`Extend5`,tt.`Createtime`,tt.`Creator`,tt.`Modifytime`,tt.`Modifier` FROM `t_rs_phonedetails_temp` tt
+  LEFT JOIN `t_rs_phonedetails` t ON t.`Equalhash` = tt.`Equalhash` AND t.`Taskid` = tt.`Taskid`
+  WHERE tt.`Importno` = inImportNo AND t.`Id` IS NULL
+  GROUP BY tt.`Equalhash`;
+  SET outInsertCount = ROW_COUNT();
+  SET outRepaceCount = total - outInsertCount;
+  DELETE FROM `t_rs_phonedetails_temp` WHERE `Importno` = inImportNo;
+END$$
+DELIMITER ;
+
+-- Person element types the business layer writes by fixed id (ImportPersonDataHandler, PersonExtractionStartable)
+-- and names by Meaning (ElementManager.GetTaskAllElements): base data the schema must ship.
+INSERT IGNORE INTO `t_rs_person_elementtype` (`Id`, `Paretn_id`, `Depth`, `Name`, `Meaning`, `Isarchives`, `Icon_file_name`) VALUES
+('795e40e0-30a7-11eb-bb11-309c236fc0be', NULL, 1, '手机号码', 'PHONE', 1, NULL),
+('7e1a06c3-30a7-11eb-bb11-309c236fc0be', NULL, 1, '银行账户', 'ACCOUNT', 1, NULL),
+('827e8a98-30a7-11eb-bb11-309c236fc0be', NULL, 1, '邮箱号', 'EMAIL', 0, NULL),
+('85449cfb-30a7-11eb-bb11-309c236fc0be', NULL, 1, '护照号', 'PASSPORT', 0, NULL);

@@ -28,6 +28,9 @@ namespace RelationshipDepict.WCF
         private Business.IPersonManager personManager;
         private Business.IImportFileRecordManager importFileRecordManager;
         private Business.ICompanyManager companyManager;
+        private Business.IThinkingStyleManager thinkingStyleManager;
+        private Business.ISynergyManager synergyManager;
+        private Business.IAttachFileManager attachFileManager;
 
         /// <summary>
         /// 构造函数
@@ -48,7 +51,10 @@ namespace RelationshipDepict.WCF
              Business.IBusinessTagManager businessTagManager,
              Business.IPersonManager personManager,
               Business.IImportFileRecordManager importFileRecordManager,
-              Business.ICompanyManager companyManager
+              Business.ICompanyManager companyManager,
+              Business.IThinkingStyleManager thinkingStyleManager,
+              Business.ISynergyManager synergyManager,
+              Business.IAttachFileManager attachFileManager
          )
         {
             this.importManager = importManager;
@@ -67,6 +73,9 @@ namespace RelationshipDepict.WCF
             this.personManager = personManager;
             this.importFileRecordManager = importFileRecordManager;
             this.companyManager = companyManager;
+            this.thinkingStyleManager = thinkingStyleManager;
+            this.synergyManager = synergyManager;
+            this.attachFileManager = attachFileManager;
         }
 
         public int Import(string importNo, byte[] data)
@@ -441,14 +450,14 @@ namespace RelationshipDepict.WCF
 
         public List<Dto.PhoneDetailsDto> GetPhoneDetailsListByPersonPhoneMapping(string taskId, string personId, string phone, DateTime? beingDate, DateTime? endDate)
         {
-            List<string> phones = GetPerson(personId).ElementList.Where(p => p.EType == Dto.Enum.ElementTypeEnum.TelPhone.ToString()).Select(p => p.EValue).ToList();
+            List<string> phones = GetPerson(personId).ElementList.Where(p => p.EType == Dto.Enum.ElementTypeEnum.PHONE.ToString()).Select(p => p.EValue).ToList();
             return analysisManager.GetPhoneDetailsListByPhoneMapping(taskId, string.Join("','",phones), phone, beingDate, endDate);
         }
 
         public List<Dto.PhoneDetailsDto> GetPhoneDetailsListByPersonMapping(string taskId, string personId_0, string personId_1, DateTime? beingDate, DateTime? endDate)
         {
-            List<string> phones_left = GetPerson(personId_0).ElementList.Where(p => p.EType == Dto.Enum.ElementTypeEnum.TelPhone.ToString()).Select(p => p.EValue).ToList();
-            List<string> phones_right = GetPerson(personId_1).ElementList.Where(p => p.EType == Dto.Enum.ElementTypeEnum.TelPhone.ToString()).Select(p => p.EValue).ToList();
+            List<string> phones_left = GetPerson(personId_0).ElementList.Where(p => p.EType == Dto.Enum.ElementTypeEnum.PHONE.ToString()).Select(p => p.EValue).ToList();
+            List<string> phones_right = GetPerson(personId_1).ElementList.Where(p => p.EType == Dto.Enum.ElementTypeEnum.PHONE.ToString()).Select(p => p.EValue).ToList();
             return analysisManager.GetPhoneDetailsListByPhoneMapping(taskId, string.Join("','", phones_left), string.Join("','", phones_right), beingDate, endDate);
         }
         public List<Dto.BankCardDetailsDto> GetBankCardDetailsListByPersonBankCardRelation(string taskID, List<string> bankCardListOne, List<string> bankCardListTwo, DateTime? beginDate, DateTime? endDate, decimal? startMoney, decimal? endMoney)
@@ -1036,6 +1045,101 @@ namespace RelationshipDepict.WCF
         public Dto.BankAttributionDto GetBankAttributionById(string key)
         {
            return bankDataManager.GetBankAttributionById(key);
+        }
+
+        public List<Dto.PhoneDto> GetPhoneListByPersonRelation(string TaskId, string personId)
+        {
+            return targetManager.GetPhoneListByPersonRelation(TaskId, personId);
+        }
+
+        public List<Dto.PhoneDto> GetPhoneListByPersonRelationWithFilter(string TaskId, string personId, DateTime beingDate, DateTime endDate, int startCount, int endCount, DateTime? beginTime = null, DateTime? endTime = null)
+        {
+            return targetManager.GetPhoneListByPersonRelationWithFilter(TaskId, personId, beingDate, endDate, startCount, endCount, beginTime, endTime);
+        }
+
+        public List<Dto.BankCardDto> GetBankCardListByPersonRelation(string taskId, string personId)
+        {
+            return targetManager.GetBankCardListByPersonRelation(taskId, personId);
+        }
+
+        public List<Dto.BankCardDto> GetBankCardListByPersonRelationWithFilter(string taskId, string personId, DateTime beingDate, DateTime endDate, decimal startCount, decimal endCount)
+        {
+            return targetManager.GetBankCardListByPersonRelationWithFilter(taskId, personId, beingDate, endDate, startCount, endCount);
+        }
+
+        public List<Dto.BankCardDto> GetBankCardListByPersonRelationWithFilter2(string taskId, string personId, DateTime beingDate, DateTime endDate, decimal startCount, decimal endCount, int direction)
+        {
+            return targetManager.GetBankCardListByPersonRelationWithFilter2(taskId, personId, beingDate, endDate, startCount, endCount, direction);
+        }
+
+        public Dto.PhoneDetailsBasicDto GetPhoneDetailsBasic(string taskId, string phone)
+        {
+            return analysisManager.GetPhoneDetailsBasic(taskId, phone);
+        }
+
+        public int GetOtherNoTotalByPhone(string taskId, string phone)
+        {
+            return analysisManager.GetOtherNoTotalByPhone(taskId, phone);
+        }
+
+        public int GetOtherNumberTotalByAccountNumber(string taskId, string accountNumber)
+        {
+            return analysisManager.GetOtherNumberTotalByAccountNumber(taskId, accountNumber);
+        }
+
+        public Dto.ThinkingMapStyleDto AddStyle(Dto.ThinkingMapStyleDto styleDto)
+        {
+            return thinkingStyleManager.AddStyle(styleDto);
+        }
+
+        public void DeleteStyle(string styleId)
+        {
+            thinkingStyleManager.DeleteStyle(styleId);
+        }
+
+        public Dto.ThinkingMapStyleDto ModifyStyleName(string styleId, string styleName)
+        {
+            return thinkingStyleManager.ModifyStyleName(styleId, styleName);
+        }
+
+        public Dto.ThinkingMapStyleDto ApplyStyle(string styleId)
+        {
+            return thinkingStyleManager.ApplyStyle(styleId);
+        }
+
+        public List<Dto.ThinkingMapStyleDto> GetAllStyleData()
+        {
+            return thinkingStyleManager.GetAllStyleData();
+        }
+
+        public string GetDiagramDefaultStyle(string diagramId, byte styleType)
+        {
+            return thinkingStyleManager.GetDiagramDefaultStyle(diagramId, styleType);
+        }
+
+        public void SetDiagramDefaultStyle(string diagramId, string styleId)
+        {
+            thinkingStyleManager.SetDiagramDefaultStyle(diagramId, styleId);
+        }
+
+        public void AddSynergyRole(Dto.SynergyRoleDto dto)
+        {
+            synergyManager.AddSynergyRole(dto);
+        }
+
+        public List<Dto.SynergyRoleDto> GetSynergyRole(string masterDiagramId)
+        {
+            return synergyManager.GetSynergyRole(masterDiagramId);
+        }
+
+        public string AddAttachFile(Dto.FileInfoDTO fileinfo)
+        {
+            return attachFileManager.AddAttachFile(fileinfo);
+        }
+
+        public bool DeleteAttachFile(string fileId)
+        {
+            return attachFileManager.DeleteAttachFile(fileId);
         }
     }
 }

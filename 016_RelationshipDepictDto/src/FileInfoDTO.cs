@@ -6,7 +6,7 @@ namespace RelationshipDepict.Dto
     /// This type describes an uploaded file. Md5 can be compared to find repeated uploads.
     /// </summary>
     [DataContract]
-    public class FileInfoDTO
+    public partial class FileInfoDTO
     {     
         /// <summary>
         /// 上传文件路径

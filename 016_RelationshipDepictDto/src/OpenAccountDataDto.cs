@@ -169,5 +169,17 @@ namespace RelationshipDepict.Dto
         /// </summary>
         [DataMember, ProtoMember(27)]
         public string BankCardNumber { get; set; }
+
+        /// <summary>
+        /// 归属地
+        /// </summary>
+        [DataMember, ProtoMember(28)]
+        public string Attribution { get; set; }
+
+        /// <summary>
+        /// 卡种
+        /// </summary>
+        [DataMember, ProtoMember(29)]
+        public string BankCardType { get; set; }
     }
 }

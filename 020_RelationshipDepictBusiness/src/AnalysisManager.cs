@@ -1,11 +1,7 @@
 using Dapper;
 using Dapper.Contrib.Extensions;
-using Miverio.IA.Client.Cache.CacheManager.Redis.KeyStrategy;
-using Miverio.IA.Client.Cache.CacheProvider;
-using Miverio.IA.Client.Cache.Startable;
 using Miverio.IA.Infrastructure.Core;
 using Miverio.IA.Infrastructure.Core.Exceptions;
-using Miverio.IA.Infrastructure.Core.Extensions;
 using Miverio.IA.Infrastructure.Core.Ioc;
 using Miverio.IA.LogService.LogLocal;
 using Newtonsoft.Json;
@@ -1328,6 +1324,39 @@ namespace RelationshipDepict.Business
         {
             var list = this.GetPhoneDetailsList(taskID, new List<string>() { phone });
             return list.Count;
+        }
+
+        /// <summary>
+        /// Count and total talk time of the phone's call records, taken from the same list as
+        /// GetPhoneDetailsCount.
+        /// </summary>
+        public PhoneDetailsBasicDto GetPhoneDetailsBasic(string taskId, string phone)
+        {
+            var list = this.GetPhoneDetailsList(taskId, new List<string>() { phone });
+            return new PhoneDetailsBasicDto { Count = list.Count, CallsTime = list.Sum(t => t.TalkTime) };
+        }
+
+        /// <summary>
+        /// Distinct numbers on the other side of the phone's call records.
+        /// </summary>
+        public int GetOtherNoTotalByPhone(string taskId, string phone)
+        {
+            var list = this.GetPhoneDetailsList(taskId, new List<string>() { phone });
+            return list.Select(t => t.PhoneNO == phone ? t.OtherPhoneNO : t.PhoneNO)
+                .Where(t => !string.IsNullOrEmpty(t)).Distinct().Count();
+        }
+
+        /// <summary>
+        /// Distinct accounts on the other side of the account's bills; like
+        /// GetBankCardDetailsCount, duplicate rows are left out.
+        /// </summary>
+        public int GetOtherNumberTotalByAccountNumber(string taskId, string accountNumber)
+        {
+            string countsql = @"select count(distinct case when d.MasterAccount = @accountNumber then d.OTHERACCOUNTNUMBER else d.MasterAccount end)
+                        from T_RS_BANKCARDDETAILS d
+                        where d.taskid = @taskId and (d.MasterAccount = @accountNumber or d.OTHERACCOUNTNUMBER = @accountNumber) and d.IsRepeat = 0
+                        and ifnull(case when d.MasterAccount = @accountNumber then d.OTHERACCOUNTNUMBER else d.MasterAccount end, '') <> ''";
+            return this.DBContext.SqlDapper.GetValue<int>(countsql, new { taskId, accountNumber });
         }
 
         /// <summary>

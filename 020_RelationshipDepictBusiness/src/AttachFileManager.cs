@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Miverio.IA.Infrastructure.Core.Attributes;
 using Miverio.IA.Infrastructure.Core;
 using RelationshipDepict.Data;
 using Miverio.IA.Infrastructure.Core.Ioc;

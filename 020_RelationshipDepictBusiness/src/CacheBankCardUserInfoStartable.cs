@@ -10,7 +10,7 @@ using System.Linq;
 
 namespace RelationshipDepict.Business
 {
-    [IocRegister(typeof(IStartable), IocComponentType.Normal, Ioc.LifeStyle.Singleton)]
+    [IocRegister(typeof(IStartable), IocComponentType.Normal, Miverio.IA.Infrastructure.Core.Ioc.LifeStyle.Singleton)]
     public class CacheBankCardUserInfoStartable : IStartable
     {
 
@@ -164,7 +164,7 @@ namespace RelationshipDepict.Business
             // Nothing to resolve or write when no records were produced.
             if (allData == null || allData.Count() == 0) return;
             
-            var dataManager = Ioc.Container.Resolve<IBankDataManager>();
+            var dataManager = Miverio.IA.Infrastructure.Core.Ioc.Container.Resolve<IBankDataManager>();
             List<string> accountList = allData.Where(t => !t.Account.IsNullOrEmptyOrWhiteSpace()).Select(t => t.Account)
                 .ToList();
             List<string> bankCardNumberList = allData.Where(t => !t.BankCardNumber.IsNullOrEmptyOrWhiteSpace())

@@ -375,7 +375,7 @@ namespace RelationshipDepict.Business
                             Parallel.ForEach(bank, item =>
                             {
                             });
-                            commonManager.SetBankAccountInfo(taskId, bank);
+                            commonManager.SetBankAccountInfo(taskId, bank, null);
                             UpdateBankBills(taskId, bank);
                             // The pending-additions file is removed only when some record matched;
                             // with no match it stays and is tried again on the next call.
@@ -411,7 +411,7 @@ namespace RelationshipDepict.Business
                             // same Id would make ToDictionary throw, and the catch below would
                             // skip the rest.
                             var orgDic = mlist.Distinct().ToDictionary(T => T.Id, V => V);
-                            commonManager.SetBankAccountInfo(taskId, bank);
+                            commonManager.SetBankAccountInfo(taskId, bank, null);
 
                             Parallel.ForEach(bank, (item) =>
                             {

@@ -5,7 +5,6 @@ using System.Text;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Data;
 using Miverio.IA.Infrastructure.Core;
-using Miverio.IA.Infrastructure.Core.Attributes;
 
 namespace RelationshipDepict.Business
 {

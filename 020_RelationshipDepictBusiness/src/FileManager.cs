@@ -87,6 +87,17 @@ namespace RelationshipDepict.Business
             return ms;
         }
 
+        /// <summary>
+        /// The whole stored content of the file, decrypted as DownloadFile gives it.
+        /// </summary>
+        public byte[] GetFileContent(Guid guid)
+        {
+            using (var ms = (MemoryStream)DownloadFile(guid))
+            {
+                return ms.ToArray();
+            }
+        }
+
         public FileInfoDTO GetFileInfo(Guid guid)
         {
             // When no row matches the id, whatever MapTo returns for null is passed straight back.

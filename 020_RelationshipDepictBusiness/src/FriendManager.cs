@@ -1,5 +1,4 @@
 using Miverio.IA.Infrastructure.Core;
-using Miverio.IA.Infrastructure.Core.Attributes;
 using Miverio.IA.Infrastructure.Core.Ioc;
 using RelationshipDepict.Data;
 using RelationshipDepict.Dto;

@@ -162,6 +162,21 @@ namespace RelationshipDepict.Business
         int GetPhoneDetailsCount(string taskID, string phone);
 
         /// <summary>
+        /// 获取手机话单的条数与通话总时长
+        /// </summary>
+        PhoneDetailsBasicDto GetPhoneDetailsBasic(string taskId, string phone);
+
+        /// <summary>
+        /// 获取手机的对方号码个数
+        /// </summary>
+        int GetOtherNoTotalByPhone(string taskId, string phone);
+
+        /// <summary>
+        /// 获取银行账号的对方账号个数
+        /// </summary>
+        int GetOtherNumberTotalByAccountNumber(string taskId, string accountNumber);
+
+        /// <summary>
         /// Removes the call records of one phone number within the task.
         /// </summary>
         void DeletePhoneCallList(string taskId, string phone);

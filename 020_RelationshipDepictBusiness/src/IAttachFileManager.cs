@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using RelationshipDepict.Dto;
-using Miverio.IA.Infrastructure.Core.Attributes;
 using RelationshipDepict.Data;
 using Miverio.IA.Infrastructure.Core;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Data;
-using Miverio.IA.Infrastructure.Core.Attributes;
 using Miverio.IA.Infrastructure.Core;
 
 namespace RelationshipDepict.Business

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using RelationshipDepict.Dto;
-using Miverio.IA.Infrastructure.Core.Attributes;
 using RelationshipDepict.Data;
 using Miverio.IA.Infrastructure.Core;
 

@@ -1,4 +1,3 @@
-using Miverio.IA.Infrastructure.Core.Attributes;
 using ICSharpCode.SharpZipLib.Zip;
 using Newtonsoft.Json;
 using RelationshipDepict.Data;

@@ -1,5 +1,4 @@
 using Miverio.IA.Infrastructure.Core;
-using Miverio.IA.Infrastructure.Core.Attributes;
 using RelationshipDepict.Data;
 using RelationshipDepict.Dto;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using Miverio.IA.Infrastructure.Core.Ioc;
 using Miverio.IA.Infrastructure.Core.Security;
 using RelationshipDepict.Data;
 using RelationshipDepict.Dto;
-using RelationshipDepict.Indentity;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

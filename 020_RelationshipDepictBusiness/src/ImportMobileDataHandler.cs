@@ -1,13 +1,11 @@
 using Castle.Core;
 using Dapper;
-using Miverio.IA.Client.Cache.Local;
 using Miverio.IA.Infrastructure.Core;
 using Miverio.IA.Infrastructure.Core.Ioc;
 using Miverio.IA.LogService.LogLocal;
 using Newtonsoft.Json;
 using RelationshipDepict.Data;
 using RelationshipDepict.Dto;
-using RelationshipDepict.Indentity;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

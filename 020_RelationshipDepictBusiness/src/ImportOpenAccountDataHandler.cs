@@ -1,12 +1,10 @@
 using Castle.MicroKernel.Registration;
 using Dapper;
 using Miverio.IA.Infrastructure.Core;
-using Miverio.IA.Infrastructure.Core.Collections;
 using Miverio.IA.Infrastructure.Core.Ioc;
 using Miverio.IA.Infrastructure.Core.Security;
 using Newtonsoft.Json;
 using RelationshipDepict.Data;
-using RelationshipDepict.Data.Enums;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Dto.Enums;
 using System;

@@ -158,9 +158,9 @@ namespace RelationshipDepict.Business
                 item.ElementList.AddRange(elements.Where(t => t.PersonID == item.Id));
                 // A passport is added only when non-empty and not already stored as a passport
                 // element for this person.
-                if (item.ElementList.FirstOrDefault(t => t.EType == ElementTypeEnum.Passport.ToString() && t.EValue == item.Passport) == null && !string.IsNullOrEmpty(item.Passport))
+                if (item.ElementList.FirstOrDefault(t => t.EType == ElementTypeEnum.PASSPORT.ToString() && t.EValue == item.Passport) == null && !string.IsNullOrEmpty(item.Passport))
                 {
-                    var element = new ElementDto { IsArchives = 0, Id = Guid.NewGuid().ToString(), EName = "护照号", EType = ElementTypeEnum.Passport.ToString(), ETypeID = "85449cfb-30a7-11eb-bb11-309c236fc0be", EValue = item.Passport };
+                    var element = new ElementDto { IsArchives = 0, Id = Guid.NewGuid().ToString(), EName = "护照号", EType = ElementTypeEnum.PASSPORT.ToString(), ETypeID = "85449cfb-30a7-11eb-bb11-309c236fc0be", EValue = item.Passport };
                     item.ElementList.Add(element);
                 }
                 // Splitting produces empty strings between adjacent separators, for example ",,";
@@ -170,27 +170,27 @@ namespace RelationshipDepict.Business
                 {
                     // A value repeated within the same cell is added once, because each new
                     // element is appended before the next value is checked.
-                    if (item.ElementList.FirstOrDefault(t => t.EType == ElementTypeEnum.Email.ToString() && t.EValue == mail) == null && !string.IsNullOrEmpty(mail))
+                    if (item.ElementList.FirstOrDefault(t => t.EType == ElementTypeEnum.EMAIL.ToString() && t.EValue == mail) == null && !string.IsNullOrEmpty(mail))
                     {
-                        var element = new ElementDto { IsArchives = 0, Id = Guid.NewGuid().ToString(), EName = "邮箱号", EType = ElementTypeEnum.Email.ToString(), ETypeID = "827e8a98-30a7-11eb-bb11-309c236fc0be", EValue = mail };
+                        var element = new ElementDto { IsArchives = 0, Id = Guid.NewGuid().ToString(), EName = "邮箱号", EType = ElementTypeEnum.EMAIL.ToString(), ETypeID = "827e8a98-30a7-11eb-bb11-309c236fc0be", EValue = mail };
                         item.ElementList.Add(element);
                     }
                 }
                 foreach (var account in item.Extend2.Split(charArray))//银行
                 {
-                    if (item.ElementList.FirstOrDefault(t => t.EType == ElementTypeEnum.BankAccount.ToString() && t.EValue == account) == null && !string.IsNullOrEmpty(account))
+                    if (item.ElementList.FirstOrDefault(t => t.EType == ElementTypeEnum.ACCOUNT.ToString() && t.EValue == account) == null && !string.IsNullOrEmpty(account))
                     {
                         // Bank accounts and phones are created with IsArchives 1, while passports
                         // and e-mails use 0.
-                        var element = new ElementDto { Id = Guid.NewGuid().ToString(), EType = ElementTypeEnum.BankAccount.ToString(), IsArchives = 1, EName = "银行账户", ETypeID = "7e1a06c3-30a7-11eb-bb11-309c236fc0be", EValue = account };
+                        var element = new ElementDto { Id = Guid.NewGuid().ToString(), EType = ElementTypeEnum.ACCOUNT.ToString(), IsArchives = 1, EName = "银行账户", ETypeID = "7e1a06c3-30a7-11eb-bb11-309c236fc0be", EValue = account };
                         item.ElementList.Add(element);
                     }
                 }
                 foreach (var phone in item.Extend3.Split(charArray))//手机
                 {
-                    if (item.ElementList.FirstOrDefault(t => t.EType == ElementTypeEnum.Phone.ToString() && t.EValue == phone) == null && !string.IsNullOrEmpty(phone))
+                    if (item.ElementList.FirstOrDefault(t => t.EType == ElementTypeEnum.PHONE.ToString() && t.EValue == phone) == null && !string.IsNullOrEmpty(phone))
                     {
-                        var element = new ElementDto { Id = Guid.NewGuid().ToString(), EType = ElementTypeEnum.Phone.ToString(), IsArchives = 1, EName = "手机号码", ETypeID = "795e40e0-30a7-11eb-bb11-309c236fc0be", EValue = phone };
+                        var element = new ElementDto { Id = Guid.NewGuid().ToString(), EType = ElementTypeEnum.PHONE.ToString(), IsArchives = 1, EName = "手机号码", ETypeID = "795e40e0-30a7-11eb-bb11-309c236fc0be", EValue = phone };
                         item.ElementList.Add(element);
                     }
                 }

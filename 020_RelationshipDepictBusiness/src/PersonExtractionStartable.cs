@@ -339,7 +339,7 @@ namespace RelationshipDepict.Business
                                         Id = Guid.NewGuid().ToString(),
                                         TaskId = TaskId,
                                         PersonId = personId,
-                                        ElementType = ElementTypeEnum.BankCard.ToString(),
+                                        ElementType = ElementTypeEnum.ACCOUNT.ToString(),
                                         IsArchives = 1,
                                         ElementTypeId = "7e1a06c3-30a7-11eb-bb11-309c236fc0be",
                                         ElementId = bcdto.Id,
@@ -384,7 +384,7 @@ namespace RelationshipDepict.Business
                     dto.FollowTime = DateTime.Now;
                     dto.Gender = (int)GenderEnum.NotKnown;
                     dto.Name = checkname;
-                    dto.Source = (int)PersonSourceEnum.BankCard;
+                    dto.Source = (int)EnExtractionSourceTypes.BankData;
                     dto.Pkey = dto.Name;
                     dto.IDCard = model.CardNo;
                     dto.Createtime = DateTime.Now;
@@ -494,7 +494,7 @@ namespace RelationshipDepict.Business
                                 dto.TaskId = taskId;
                                 dto.Gender = (int)GenderEnum.NotKnown;
                                 dto.Name = rddto.Name;
-                                dto.Source = (int)PersonSourceEnum.Phone;
+                                dto.Source = (int)EnExtractionSourceTypes.PhoneData;
                                 dto.Pkey = dto.Name;
                                 dto.Createtime = DateTime.Now;
                                 dto.Modifytime = DateTime.Now;
@@ -713,7 +713,7 @@ namespace RelationshipDepict.Business
                             Id = Guid.NewGuid().ToString(),
                             TaskId = TaskId,
                             PersonId = personId,
-                            ElementType = ElementTypeEnum.Phone.ToString(),
+                            ElementType = ElementTypeEnum.PHONE.ToString(),
                             IsArchives = 1,
                             ElementTypeId = "795e40e0-30a7-11eb-bb11-309c236fc0be",
                             ElementId = editphone.Id,

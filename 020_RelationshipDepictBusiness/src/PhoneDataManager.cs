@@ -1156,7 +1156,7 @@ namespace RelationshipDepict.Business
                         Name = o.Name,
                         Id = o.Id,
                         IDCard = o.Cardno,
-                        Source = Enum.GetName(typeof(PhoneSourceEnum), Convert.ToInt32(PhoneSourceEnum.OFFLINE))
+                        Source = Enum.GetName(typeof(PhoneSourceEnum), Convert.ToInt32(PhoneSourceEnum.手机用户资料))
                     });
                 });
             }

@@ -4,7 +4,6 @@ using System.Linq;
 using Miverio.IA.Infrastructure.Core;
 using RelationshipDepict.Data;
 using RelationshipDepict.Dto;
-using Miverio.IA.Infrastructure.Core.Attributes;
 using Miverio.IA.Infrastructure.Core.Ioc;
 
 namespace RelationshipDepict.Business

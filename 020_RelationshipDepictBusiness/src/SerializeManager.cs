@@ -1,13 +1,12 @@
 using System;
 using System.IO;
 using Miverio.IA.Infrastructure.Core;
-using Miverio.IA.Infrastructure.Core.Attributes;
-using Miverio.IA.Infrastructure.Core.Linq;
 using Miverio.IA.Infrastructure.Core.Security;
 using ICSharpCode.SharpZipLib.Zip;
 using Newtonsoft.Json.Linq;
 using RelationshipDepict.Data;
 using RelationshipDepict.Dto;
+using RelationshipDepict.Import;
 using Miverio.IA.Infrastructure.Core.Serializer;
 
 namespace RelationshipDepict.Business

@@ -4,7 +4,6 @@ using System.Linq;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Data;
 using Miverio.IA.Infrastructure.Core;
-using Miverio.IA.Infrastructure.Core.Attributes;
 
 namespace RelationshipDepict.Business
 {

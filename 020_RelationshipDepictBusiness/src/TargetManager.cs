@@ -1094,7 +1094,7 @@ from t_rs_phoneuserinfo a where name <>''group by name,phone) t4 on
         /// <returns></returns>
         public List<TargetDto> GetTargetList(string taskId, int targetTypeNumber)
         {
-            // Only TargetSearchTypes.TargetPerson is handled; any other value returns an empty
+            // Only TargetSearchTypes.Person is handled; any other value returns an empty
             // list, never null.
             List<TargetDto> result = new List<TargetDto>();
 
@@ -1102,7 +1102,7 @@ from t_rs_phoneuserinfo a where name <>''group by name,phone) t4 on
 
             switch (targetType)
             {
-                case TargetSearchTypes.TargetPerson:
+                case TargetSearchTypes.Person:
                     // Followed persons of the task; TargetType is fixed at 0, and the person's
                     // PKEY is used as both TargetName and ElementNO.
                     result = DBContext.SqlDapper.GetModelList<TargetDto>($@"
@@ -1213,7 +1213,7 @@ from t_rs_phoneuserinfo a where name <>''group by name,phone) t4 on
             FollowTypes targetType = (FollowTypes)followType;
             switch (targetType)
             {
-                case FollowTypes.Person:
+                case FollowTypes.person:
                     DBContext.SqlDapper.ExecuteCommand(@"update t_rs_person t set t.ISFOLLOW=0 where t.TASKID=@TASKID and t.id=@Id", new
                     {
                         TASKID = taskId,
@@ -1221,7 +1221,7 @@ from t_rs_phoneuserinfo a where name <>''group by name,phone) t4 on
                     });
                     break;
 
-                case FollowTypes.Company:
+                case FollowTypes.company:
                     DBContext.SqlDapper.ExecuteCommand(@"update t_rs_company t set t.ISFOLLOW=0 where t.TASKID=@TASKID and t.id=@Id", new
                     {
                         TASKID = taskId,
@@ -1229,7 +1229,7 @@ from t_rs_phoneuserinfo a where name <>''group by name,phone) t4 on
                     });
                     break;
 
-                case FollowTypes.Phone:
+                case FollowTypes.phone:
                     DBContext.SqlDapper.ExecuteCommand(@"update t_rs_phone t set t.ISFOLLOW=0 where t.TASKID=@TASKID and t.id=@Id", new
                     {
                         TASKID = taskId,
@@ -1237,7 +1237,7 @@ from t_rs_phoneuserinfo a where name <>''group by name,phone) t4 on
                     });
                     break;
 
-                case FollowTypes.BankCard:
+                case FollowTypes.bankcard:
                     // Unlike AddFollwTarget, this matches the card by its row id, not by account
                     // number.
                     DBContext.SqlDapper.ExecuteCommand($@"update t_rs_bankcard t set t.ISFOLLOW=0 where t.TASKID=@TASKID and t.id=@Id", new { TASKID = taskId, Id = targetId });
@@ -1263,7 +1263,7 @@ from t_rs_phoneuserinfo a where name <>''group by name,phone) t4 on
             FollowTypes targetType = (FollowTypes)followType;
             switch (targetType)
             {
-                case FollowTypes.Person:
+                case FollowTypes.person:
                     DBContext.SqlDapper.ExecuteCommand(@"update t_rs_person t set t.ISFOLLOW=1 where t.TASKID=@TASKID and t.id=@Id", new
                     {
                         TASKID = taskId,
@@ -1271,7 +1271,7 @@ from t_rs_phoneuserinfo a where name <>''group by name,phone) t4 on
                     });
                     break;
 
-                case FollowTypes.Company:
+                case FollowTypes.company:
                     DBContext.SqlDapper.ExecuteCommand(@"update t_rs_company t set t.ISFOLLOW=1 where t.TASKID=@TASKID and t.id=@Id", new
                     {
                         TASKID = taskId,
@@ -1279,11 +1279,11 @@ from t_rs_phoneuserinfo a where name <>''group by name,phone) t4 on
                     });
                     break;
 
-                case FollowTypes.Phone:
+                case FollowTypes.phone:
                     SetToTargetPhone(taskId, targetId);
                     break;
 
-                case FollowTypes.BankCard:
+                case FollowTypes.bankcard:
                     SetToTargetBankAccount(taskId, targetId);
                     break;
 

@@ -113,40 +113,40 @@ namespace RelationshipDepict.Business
 
             switch (templateType)
             {
-                case TemplateTypes.handset:
+                case TemplateTypes.银行流水模板:
                     filePath = Path.Combine(currentPath, "flowtemplate.xml");
                     break;
-                case TemplateTypes.openaccount:
+                case TemplateTypes.开户信息模板:
                     filePath = Path.Combine(currentPath, "openaccounttemplate.xml");
                     break;
-                case TemplateTypes.wxetc:
+                case TemplateTypes.微信流水模板:
                     filePath = Path.Combine(currentPath, "wxtemplate.xml");
                     break;
-                case TemplateTypes.alipayetc:
+                case TemplateTypes.支付宝流水模板:
                     filePath = Path.Combine(currentPath, "zfbtemplate.xml");
                     break;
-                case TemplateTypes.wxregister:
+                case TemplateTypes.微信财付通注册模板:
                     filePath = Path.Combine(currentPath, "wxregistertemplate.xml");
                     break;
-                case TemplateTypes.alipayregister:
+                case TemplateTypes.支付宝注册模板:
                     filePath = Path.Combine(currentPath, "zfbregistertemplate.xml");
                     break;
-                case TemplateTypes.express:
+                case TemplateTypes.邮政查询结果模板:
                     filePath = Path.Combine(currentPath, "logisticstemplate.xml");
                     break;
-                case TemplateTypes.telephoneArchive:
+                case TemplateTypes.话单清单模板:
                     filePath = Path.Combine(currentPath, "mobiletemplate.xml");
                     break;
-                case TemplateTypes.idArchive:
+                case TemplateTypes.人员模板:
                     filePath = Path.Combine(currentPath, "persontemplate.xml");
                     break;
-                case TemplateTypes.baseStation:
+                case TemplateTypes.基站码模板:
                     filePath = Path.Combine(currentPath, "basestationcodetemplate.xml");
                     break;
-                case TemplateTypes.wireless:
+                case TemplateTypes.特服号模板:
                     filePath = Path.Combine(currentPath, "tefuhaotemplate.xml");
                     break;
-                case TemplateTypes.PhoneUserInfoTemp:
+                case TemplateTypes.手机资料模板:
                     filePath = Path.Combine(currentPath, "phoneuserinfotemplate.xml");
                     break;
             }
@@ -409,7 +409,7 @@ namespace RelationshipDepict.Business
                 {
                     // Incoming statuses are ignored. Every new record starts as InitData with a
                     // local creation time.
-                    t.Download_statue = (byte)DownloadStatue.InitData;
+                    t.Download_statue = (byte)TemplateImport.未下载;
                     t.Createtime = DateTime.Now;
                 });
 
@@ -462,7 +462,7 @@ namespace RelationshipDepict.Business
             foreach (t_rs_template_download t in oldDatas)
             {
                 TemplateDownloadDto templateDownloadDto = downloadDtos.First();
-                t.Download_statue = (byte)DownloadStatue.FinishData;
+                t.Download_statue = (byte)TemplateImport.下载完成;
                 t.Content = templateDownloadDto.Content;
                 t.Remark = templateDownloadDto.Remark;
                 t.Templatename = templateDownloadDto.TemplateName;
@@ -608,7 +608,7 @@ namespace RelationshipDepict.Business
                 {
                     // Only the status changes. The rest of the failed row is kept for
                     // GetDefeatedDatas and later retries.
-                    t.Download_statue = (byte)DownloadStatue.DefeatedData;
+                    t.Download_statue = (byte)TemplateImport.下载失败;
                     dbContext.Update(t);
                 }
                 return true;
@@ -636,7 +636,7 @@ namespace RelationshipDepict.Business
                             t_rs_template_download t
                         WHERE t.Templatetype = @Templatetype and Download_statue = @Download_statue";
 
-            return this.DownloaedInfosToDtos(dbContext.SqlDapper.GetModelList<t_rs_template_download>(sql, new { Templatetype = templateType, Download_statue = (int)DownloadStatue.DefeatedData }));
+            return this.DownloaedInfosToDtos(dbContext.SqlDapper.GetModelList<t_rs_template_download>(sql, new { Templatetype = templateType, Download_statue = (int)TemplateImport.下载失败 }));
         }
 
         public void UpdateOrInsertDirectTemplateDownloadUrl(List<TemplateDownloadDto> downloadInfos)
@@ -742,7 +742,7 @@ namespace RelationshipDepict.Business
             {
                 // Every record that has not finished is dropped before the new batch is inserted.
                 // Finished records stay, so HandleDirectionData can still merge them.
-                dbContext.SqlDapper.ExecuteCommand($"DELETE FROM t_rs_template_direction_download  where DOWNLOAD_STATUE <> @DownloadStatue", new { DownloadStatue = (int)DownloadStatue.FinishData });
+                dbContext.SqlDapper.ExecuteCommand($"DELETE FROM t_rs_template_direction_download  where DOWNLOAD_STATUE <> @DownloadStatue", new { DownloadStatue = (int)TemplateImport.下载完成 });
 
                 List<t_rs_template_direction_download> tempDatas = this.DirectionDownloadDtosToInfos(downloadDtos);
 
@@ -750,7 +750,7 @@ namespace RelationshipDepict.Business
                 {
                     // A blank id gets a fresh GUID, so every inserted row has a key.
                     t.Id = string.IsNullOrEmpty(t.Id) ? Guid.NewGuid().ToString() : t.Id;
-                    t.Download_statue = (byte)DownloadStatue.InitData;
+                    t.Download_statue = (byte)TemplateImport.未下载;
                     t.Createtime = DateTime.Now;
                 });
 
@@ -805,7 +805,7 @@ namespace RelationshipDepict.Business
                     // As with shared downloads, all matched rows take their content from the first
                     // DTO in the list.
                     TemplateDownloadDto templateDownloadDto = downloadDtos.First();
-                    t.Download_statue = (byte)DownloadStatue.FinishData;
+                    t.Download_statue = (byte)TemplateImport.下载完成;
                     t.Content = templateDownloadDto.Content;
                     t.Client_sample_id = templateDownloadDto.ClientSampleId;
                     t.Remark = templateDownloadDto.Remark;
@@ -858,7 +858,7 @@ namespace RelationshipDepict.Business
             {
                 foreach (t_rs_template_direction_download t in oldDatas)
                 {
-                    t.Download_statue = (byte)DownloadStatue.DefeatedData;
+                    t.Download_statue = (byte)TemplateImport.下载失败;
                     dbContext.Update(t);
                 }
                 return true;
@@ -869,7 +869,7 @@ namespace RelationshipDepict.Business
         {
             // Pushed templates are merged only once no direction download is still pending. While
             // any row has a status other than FinishData, nothing changes.
-            if (dbContext.SqlDapper.GetValue<int>("select COUNT(1) from t_rs_template_direction_download t where t.DOWNLOAD_STATUE <> @DownloadStatue;", new { DownloadStatue = (int)DownloadStatue.FinishData }) != 0)
+            if (dbContext.SqlDapper.GetValue<int>("select COUNT(1) from t_rs_template_direction_download t where t.DOWNLOAD_STATUE <> @DownloadStatue;", new { DownloadStatue = (int)TemplateImport.下载完成 }) != 0)
             {//有正在下载的方向模板则不处理
                 return new List<TemplateDownloadDto>();
             }

@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Miverio.IA.Infrastructure.Core;
-using Miverio.IA.Infrastructure.Core.Attributes;
-using Miverio.IA.Infrastructure.Core.Dapper;
 using Miverio.IA.Infrastructure.Core.Ioc;
 using Miverio.IA.Infrastructure.Core.Security;
 using RelationshipDepict.Data;
 using RelationshipDepict.Dto;
-using RelationshipDepict.Dto.Common;
 using RelationshipDepict.Dto.Enum;
 
 namespace RelationshipDepict.Business
@@ -480,7 +477,7 @@ namespace RelationshipDepict.Business
             if (chart != null && string.IsNullOrEmpty(chart.Creatorid))
             {
                 data.HasChangedToRelease = true;
-                data.DiagramType = DiagramTypes.Draft;
+                data.DiagramType = DiagramTypes.草稿;
                 if (data.HasSynergy)
                 {
                     string sql = @"SELECT SourceDiagramId from t_rs_thinking_draft d where d.DraftDiagramId=@DraftDiagramId";
@@ -506,7 +503,7 @@ namespace RelationshipDepict.Business
                 if (sourceDiagramId == null)
                 {
                     //草稿图 协同中 为空
-                    data.DiagramType = DiagramTypes.Draft;
+                    data.DiagramType = DiagramTypes.草稿;
                     return data;
                 }
                 var release = releaseManager.GetMapRelease(sourceDiagramId);
@@ -515,13 +512,13 @@ namespace RelationshipDepict.Business
                     if (!release.IsMaster)
                     {
                         //正常图
-                        data.DiagramType = DiagramTypes.XiaJi;
+                        data.DiagramType = DiagramTypes.协作版本;
                     }
                     else
                     {
                         sql = @" SELECT DiagramId from t_rs_thinkingmaprelease t where t.IsMaster = 1 and MasterDiagramId=@MasterDiagramId order by t.CreateTime desc";//“主”中最大createtime的id
                         var MaxDiagramid = DBContext.SqlDapper.GetValue<string>(sql, new { MasterDiagramId = release.MasterDiagramId });
-                        data.DiagramType = MaxDiagramid == data.Id ? DiagramTypes.Var : DiagramTypes.History;
+                        data.DiagramType = MaxDiagramid == data.Id ? DiagramTypes.最新主版本 : DiagramTypes.更新主版本;
                     }
                 }
             }
@@ -603,10 +600,10 @@ namespace RelationshipDepict.Business
             DBContext.SqlDapper.ExecuteCommand("update t_rs_thinkingchart set md5=@md5 where id=@ID", new { ID = chartId, md5 = fmd5 });
 
             systemPath = path + @"\thumbnail.jpg";
-            var image = BitmapHelper.Byte2BitmapImage(chartlist.FirstOrDefault().Thumbnail);
+            var image = Miverio.IA.Client.Windows.BitmapImageHelper.Byte2BitmapImage(chartlist.FirstOrDefault().Thumbnail);
             if (image != null)
             {
-                BitmapHelper.BitmapSourceToImageFile(image, systemPath);
+                Miverio.IA.Client.Windows.BitmapImageHelper.BitmapSourceToImageFile(image, systemPath);
             }
 
             systemPath = path + @"\t_rs_file.csv";

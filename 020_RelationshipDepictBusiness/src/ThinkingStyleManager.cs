@@ -5,7 +5,6 @@ using RelationshipDepict.Data;
 using RelationshipDepict.Dto;
 using Miverio.IA.Infrastructure.Core;
 using Miverio.IA.Infrastructure.Core.Ioc;
-using Miverio.IA.Infrastructure.Core.Attributes;
 using Miverio.IA.Infrastructure.Core.Exceptions;
 
 namespace RelationshipDepict.Business

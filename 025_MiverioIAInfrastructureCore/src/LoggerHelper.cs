@@ -37,7 +37,7 @@ namespace Miverio.IA.Infrastructure.Core
         /// <summary>
         /// 记录错误到本地日志；isShow 时再显示 message（为空时显示异常的消息）。
         /// </summary>
-        public static void ShowLocalError(Exception ex, string message = "", bool isShow = true)
+        public static void ShowLocalError(this Exception ex, string message = "", bool isShow = true)
         {
             LogLocalFactory.LogError(string.IsNullOrEmpty(message) ? ex?.Message : message, ex);
             if (isShow)
@@ -60,24 +60,6 @@ namespace Miverio.IA.Infrastructure.Core
             {
                 ShowLocalError(ex, message);
             }
-        }
-    }
-
-    /// <summary>
-    /// 异常的记录与显示。
-    /// </summary>
-    public static class ExceptionHelper
-    {
-        /// <summary>只记录到本地日志，不显示</summary>
-        public static void CatchAndLog(Exception ex, string message = null)
-        {
-            LogLocalFactory.LogError(string.IsNullOrEmpty(message) ? ex?.Message : message, ex);
-        }
-
-        /// <summary>记录并显示异常</summary>
-        public static void Show(Exception ex, string message = null)
-        {
-            LoggerHelper.ShowCommunicationError(ex, message ?? "");
         }
     }
 }

@@ -53,7 +53,79 @@ namespace RelationshipDepict.Dto.Enum
         自定义模板 = 13,
 
         [EnumMember]
-        手机资料模板 = 14
+        手机资料模板 = 14,
+
+        // The names below are the other names the import screens (011, 014, 019) use for the
+        // same template types; each stands for the value of the type it follows.
+        BankLiuShui = 银行流水模板,
+        银行模板 = 银行流水模板,
+        银行流水 = 银行流水模板,
+        流水 = 银行流水模板,
+        Bank = 银行流水模板,
+        BankKaiHu = 开户信息模板,
+        开户_交易 = 开户信息模板,
+        开户信息 = 开户信息模板,
+        OpenAccount = 开户信息模板,
+        WXLiuShui = 微信流水模板,
+        WXBill = 微信流水模板,
+        ZFBLiuShui = 支付宝流水模板,
+        支付宝 = 支付宝流水模板,
+        Alipay = 支付宝流水模板,
+        WXReg = 微信财付通注册模板,
+        WXRegisterInfo = 微信财付通注册模板,
+        ZFBReg = 支付宝注册模板,
+        Logistics = 邮政查询结果模板,
+        MobileData = 话单清单模板,
+        手机_通讯记录 = 话单清单模板,
+        AutoIdentification = 话单清单模板,
+        PersonData = 人员模板,
+        人员 = 人员模板,
+        Jizhanma = 基站码模板,
+        基站模板 = 基站码模板,
+        JZMTemplate = 基站码模板,
+        TeFuHaoData = 特服号模板,
+        特服号 = 特服号模板,
+        TefuHaoTemplate = 特服号模板,
+        CustomImport = 自定义模板,
+        Payroll = 手机资料模板,
+        手机用户 = 手机资料模板,
+        PhoneUserInfoTemplate = 手机资料模板,
+
+        // Template types of their own, numbered after the ones above.
+        [EnumMember]
+        PersonForThink = 15,
+        [EnumMember]
+        TxnMsg = 16,
+        [EnumMember]
+        Sex = 17,
+        [EnumMember]
+        Text_noAccountInFlow = 18,
+        [EnumMember]
+        Text_noNumberInFlow = 19,
+        [EnumMember]
+        中国银行表格模板 = 20,
+        [EnumMember]
+        移动表格模板 = 21,
+        [EnumMember]
+        SummaryTemplate = 22,
+        [EnumMember]
+        PhoneOpenAccountTemplate = 23,
+        [EnumMember]
+        默认模板 = 24,
+        [EnumMember]
+        其他图谱 = 25,
+        [EnumMember]
+        短信 = 26,
+        [EnumMember]
+        话单 = 27,
+        [EnumMember]
+        微信 = 28,
+        [EnumMember]
+        qq = 29,
+        [EnumMember]
+        开房信息 = 30,
+        [EnumMember]
+        淘宝 = 31
     }
 
     /// <summary>
@@ -102,7 +174,19 @@ namespace RelationshipDepict.Dto.Enum
         下载完成,
 
         [EnumMember]
-        下载失败
+        下载失败,
+
+        // The import screen (011) names the same states in English; the last three are states of
+        // their own.
+        Idle = 1,
+        Downloading = 4,
+        DownLoadFail = 下载失败,
+        [EnumMember]
+        CheckForUpdateComplete = 7,
+        [EnumMember]
+        NeedDownload = 8,
+        [EnumMember]
+        NotNeedDownload = 9
     }
 
     /// <summary>
@@ -133,7 +217,19 @@ namespace RelationshipDepict.Dto.Enum
         下载完成,
 
         [EnumMember]
-        下载失败
+        下载失败,
+
+        // The import screen (011) names the same states in English; the last three are states of
+        // their own.
+        Idle = 1,
+        Downloading = 4,
+        DownLoadFail = 下载失败,
+        [EnumMember]
+        CheckForUpdateComplete = 7,
+        [EnumMember]
+        NeedDownload = 8,
+        [EnumMember]
+        NotNeedDownload = 9
     }
 
     /// <summary>
@@ -151,6 +247,12 @@ namespace RelationshipDepict.Dto.Enum
         /// 个人推送
         /// </summary>
         [EnumMember]
-        个人推送 = 1
+        个人推送 = 1,
+
+        /// <summary>
+        /// 精简版本（014 的用户界面用它创建下载管理）
+        /// </summary>
+        [EnumMember]
+        ReduceVersion = 2
     }
 }

@@ -1,4 +1,5 @@
 using Miverio.IA.Client.Navigation;
+using Miverio.IA.Client.Windows;
 using System;
 
 using System.Windows.Input;
@@ -54,7 +55,7 @@ namespace Miverio.IA.Client.Common
             {
                 // Published before the action runs, so the record is sent even if the action then
                 // fails.
-                MessageEventBus.Instance.Publish(MessageTokens.ByryingPoint, executedLog);
+                MessageEventBus.Instance.Publish(MessageTokens.ByryingPoint, this, new MessageEventArgs() { Argument = executedLog });
             }
             ExecuteAction(parameter);
             executind = false;

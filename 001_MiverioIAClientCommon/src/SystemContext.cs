@@ -1,4 +1,6 @@
 using Miverio.IA.Client.Navigation;
+using Miverio.IA.Client.Windows;
+using Miverio.IA.Client.Windows.Proxy;
 using System;
 using System.Windows;
 

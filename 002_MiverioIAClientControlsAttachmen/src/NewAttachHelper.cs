@@ -1,5 +1,4 @@
 using Miverio.IA.Client.Common;
-using Miverio.IA.Infrastructure.Core.Runtime.Serialization;
 using Miverio.IA.LogService.LogLocal;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Interface;

@@ -14,8 +14,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using Telerik.Windows.Controls; 
-using Miverio.IA.Client.Infrastructure;
-using Miverio.IA.Client.Controls.PersonSelect;
 using Miverio.IA.Client.Windows;
 using Miverio.IA.LogService.LogLocal;
 namespace Miverio.IA.Client.Controls.Attachment

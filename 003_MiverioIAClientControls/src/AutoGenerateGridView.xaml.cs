@@ -1,5 +1,4 @@
 using Miverio.IA.Client.Common;
-using Miverio.IA.Client.Common.Parameters;
 using Miverio.IA.Client.Navigation;
 using System.Windows;
 using System.Windows.Controls;

@@ -15,6 +15,7 @@ using Miverio.IA.Infrastructure.Core;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 using Telerik.Windows.Documents.Spreadsheet.Model;
+using GridViewColumnCollection = Telerik.Windows.Controls.GridViewColumnCollection;
 
 namespace Miverio.IA.Client.Controls
 {

@@ -5,8 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using ControlzEx.Behaviors;
-using Microsoft.Xaml.Behaviors;
 using Telerik.Windows.Controls;
 
 namespace Miverio.IA.Client.Controls

@@ -23,7 +23,7 @@ namespace Miverio.IA.Client.Controls
         static MetroWindow()
         {
             ResourceDictionary resource = new ResourceDictionary();
-            resource.Source = new Uri("/Miverio.IA.Client.Controls;component/Windows/MetroWindow.xaml", UriKind.RelativeOrAbsolute);
+            resource.Source = new Uri("/RelationshipDepict;component/003_MiverioIAClientControls/src/Windows/MetroWindow.xaml", UriKind.RelativeOrAbsolute);
             Application.Current.Resources.MergedDictionaries.Add(resource);
             Style windowStyle = Application.Current.TryFindResource("MetroCanResizeWindowStyle") as Style;
             if (windowStyle != null)

@@ -48,7 +48,7 @@ namespace Miverio.IA.Client.Controls
         public static readonly DependencyProperty ActiveIconProperty = DependencyProperty.Register(
                 "ActiveIcon", typeof(KeyValuePair<object, ImageSource>),
                 typeof(TortavioIconBox),
-                new PropertyMetadata(null));
+                new PropertyMetadata(default(KeyValuePair<object, ImageSource>)));
 
         public KeyValuePair<object, ImageSource> ActiveIcon
         {

@@ -510,6 +510,11 @@ namespace RelationshipDepict.WCF
             return surveyArchiveManager.UpdatePassword(taskId, password);
         }
 
+        public bool CommunityExportSurveyArchive(string chartId, string path)
+        {
+            return surveyArchiveManager.CommunityExportSurveyArchive(chartId, path);
+        }
+
         /// <summary>
         /// 添加关系图
         /// </summary>
@@ -554,6 +559,11 @@ namespace RelationshipDepict.WCF
         public List<Dto.RelationshipChartDto> GetRSChartList(string taskId)
         {
             return chartManager.GetRSChartList(taskId);
+        }
+
+        public List<Dto.RelationshipChartDto> GetRSChartList(string taskId, bool withDiagramData)
+        {
+            return chartManager.GetRSChartList(taskId, withDiagramData);
         }
         /// <summary>
         /// 排序
@@ -959,6 +969,36 @@ namespace RelationshipDepict.WCF
             customTagManager.DelTagTitle(id);
         }
 
+        public List<Dto.TagTitleDto> GetTagTitleList(int pageType, List<string> tagIds)
+        {
+            return customTagManager.GetTagTitleList(pageType, tagIds);
+        }
+
+        public void ClearUselessRelation(string taskId)
+        {
+            customTagManager.ClearUselessRelation(taskId);
+        }
+
+        public List<Dto.DeleteTagAndApplyDto> DelTagAndGetApply(List<string> tagIds)
+        {
+            return customTagManager.DelTagAndGetApply(tagIds);
+        }
+
+        public List<Dto.TagApplyDto> GetArchiveTagApply()
+        {
+            return customTagManager.GetArchiveTagApply();
+        }
+
+        public List<Dto.TagApplyDto> GetAllApplyDtosByTaskId(string taskId, string busType)
+        {
+            return customTagManager.GetAllApplyDtosByTaskId(taskId, busType);
+        }
+
+        public List<Dto.TagApplyDto> GetTitleApliesByTagValue(string taskId, List<string> tagValues)
+        {
+            return customTagManager.GetTitleApliesByTagValue(taskId, tagValues);
+        }
+
         public List<string> GetBusTagValues(string taskId,int titleType,int objectType)
         {
             return businessTagManager.GetBusTagValues(taskId, titleType, objectType);
@@ -1002,6 +1042,16 @@ namespace RelationshipDepict.WCF
             if (result == null)
                 return null;
             return AutoMapperHelper.MapTo<Dto.FileInfoDTO>(result);
+        }
+
+        public List<Dto.FileInfoDTO> GetFilesByIds(List<string> ids)
+        {
+            return fileManager.GetFilesByIds(ids);
+        }
+
+        public List<Dto.FileInfoDTO> GetFilesByTaskId(string taskId, int chartType)
+        {
+            return fileManager.GetFilesByTaskId(taskId, chartType);
         }
 
         public Dto.FileInfoWithoutMD5Dto GetFileInfoWithoutMD5(Guid guid)

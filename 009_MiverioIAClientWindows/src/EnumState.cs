@@ -19,6 +19,15 @@ namespace Miverio.IA.Client.Windows
         LoginExpiration,//（注销），会话失效
         PhotoChange,//用户头像修改
         Bundle,//绑定用户
-        UnBundle//解绑用户
+        UnBundle,//解绑用户
+        NeedReLogin,
+        ChangeUserInfo,//用户信息（头像、昵称）变更
+        AccessTokenChanged,//访问令牌变更
+        UserNameChanged,//用户名变更
+        ProductChanged,//产品信息变更
+        LimitsChanged,//权限变更
+        LimitTypeChange,//权限类型变更
+        VmValidity,//授权有效
+        VmStop//授权失效
     }
 }

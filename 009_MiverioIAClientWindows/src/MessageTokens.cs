@@ -49,5 +49,24 @@ namespace Miverio.IA.Client.Windows
         /// 删除人员信息
         /// </summary>
         public static readonly MessageToken DeletePersonObjectEvent = new MessageToken(Guid.Parse("63e0aa8b-1f8a-4588-bfc0-8d864e5c3ad8"));
+
+        /// <summary>
+        /// 操作埋点（使用记录）
+        /// </summary>
+        public static readonly MessageToken ByryingPoint = new MessageToken(Guid.NewGuid());
+
+        //地图数据
+        public static readonly MessageToken DataToMap = new MessageToken(Guid.NewGuid());
+        //社区关系图导出PDF开始、结束
+        public static readonly MessageToken CommunityDiagramPDFExportStart = new MessageToken(Guid.NewGuid());
+        public static readonly MessageToken CommunityDiagramPDFExportFinish = new MessageToken(Guid.NewGuid());
+        //数据模型变更
+        public static readonly MessageToken ModelDataChangeEvent = new MessageToken(Guid.NewGuid());
+        //数据变更刷新
+        public static readonly MessageToken RefreshurFromDataChanged = new MessageToken(Guid.NewGuid());
+        //标签变更、标签筛选变更、标签撤销重做
+        public static readonly MessageToken TagChangeEvent = new MessageToken(Guid.NewGuid());
+        public static readonly MessageToken TagFilterChangeEvent = new MessageToken(Guid.NewGuid());
+        public static readonly MessageToken TagRedoUndoEvent = new MessageToken(Guid.NewGuid());
     }
 }

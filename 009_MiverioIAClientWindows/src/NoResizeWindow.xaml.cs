@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Controls;
 using Miverio.IA.LogService.LogLocal;
 using Telerik.Windows.Controls;

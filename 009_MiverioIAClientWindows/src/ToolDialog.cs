@@ -13,14 +13,14 @@ namespace Miverio.IA.Client.Windows
         /// <summary>
         /// 设置信息对话框的布局方向为内容垂直居中
         /// </summary>
-        private const EnLayoutDirectionTypes _dialogLayoutDirction = EnLayoutDirectionTypes.Vertical;
+        private const EnLayoutDirectionTypes _dialogLayoutDirction = EnLayoutDirectionTypes.TopToBottom;
 
         /// <summary>
         /// 显示信息对话框
         /// </summary>
         /// <param name="message"></param>
         /// <param name="dialogInfoType"></param>
-        public static void ShowInfo(string message, BitmapImage messageImage = null, DialogInfoTypes dialogInfoType = DialogInfoTypes.InformationDialog, Exception exception = null, string messageDescription = null, ControlTemplate customUI = null, bool isAutoCloseExistMessageBox = false)
+        public static void ShowInfo(string message, BitmapImage messageImage = null, DialogInfoTypes dialogInfoType = DialogInfoTypes.Notify, Exception exception = null, string messageDescription = null, ControlTemplate customUI = null, bool isAutoCloseExistMessageBox = false)
         {
             ViewModelBase.InvokeOnUIThread(() =>
             {
@@ -28,19 +28,19 @@ namespace Miverio.IA.Client.Windows
                 {
                     return;
                 }
-                if (dialogInfoType == DialogInfoTypes.InformationDialog)
+                if (dialogInfoType == DialogInfoTypes.Notify)
                 {
                     //提示
-                    TORTAVIOMessageBox.Alert("提示", message, messageDescription, messageImage, EnLayoutDirectionTypes.Vertical, customUI, isAutoCloseExistMessageBox);
+                    TORTAVIOMessageBox.Alert("提示", message, messageDescription, messageImage, EnLayoutDirectionTypes.TopToBottom, customUI, isAutoCloseExistMessageBox);
                     return;
                 }
-                if (dialogInfoType == DialogInfoTypes.WarningDialog)
+                if (dialogInfoType == DialogInfoTypes.Warning)
                 {
                     //警告
-                    TORTAVIOMessageBox.Alert("警告", message, messageDescription, messageImage, EnLayoutDirectionTypes.Vertical, customUI, isAutoCloseExistMessageBox);
+                    TORTAVIOMessageBox.Alert("警告", message, messageDescription, messageImage, EnLayoutDirectionTypes.TopToBottom, customUI, isAutoCloseExistMessageBox);
                     return;
                 }
-                if (dialogInfoType == DialogInfoTypes.ErrorDialog)
+                if (dialogInfoType == DialogInfoTypes.Error)
                 {
                     if (exception == null)
                     {
@@ -51,7 +51,7 @@ namespace Miverio.IA.Client.Windows
                         LogLocalFactory.LogError(message, exception);
                     }
                     //错误
-                    TORTAVIOMessageBox.Alert("错误", message, messageDescription, messageImage, EnLayoutDirectionTypes.Vertical, customUI, isAutoCloseExistMessageBox);
+                    TORTAVIOMessageBox.Alert("错误", message, messageDescription, messageImage, EnLayoutDirectionTypes.TopToBottom, customUI, isAutoCloseExistMessageBox);
                     return;
                 }
             });
@@ -63,7 +63,7 @@ namespace Miverio.IA.Client.Windows
         /// <param name="ex"></param>
         public static void ShowException(Exception ex)
         {
-            ShowInfo(ex.Message, null, DialogInfoTypes.ErrorDialog, ex);
+            ShowInfo(ex.Message, null, DialogInfoTypes.Error, ex);
         }
         /// <summary>
         /// 显示异常
@@ -74,7 +74,7 @@ namespace Miverio.IA.Client.Windows
         {
             if (!string.IsNullOrWhiteSpace(message))
             {
-                ShowInfo(message, null, DialogInfoTypes.ErrorDialog, ex);
+                ShowInfo(message, null, DialogInfoTypes.Error, ex);
                 return;
             }
             ShowException(ex);
@@ -85,7 +85,7 @@ namespace Miverio.IA.Client.Windows
         /// <param name="message"></param>
         /// <param name="dialogInfoType"></param>
         public static bool ShowConfirm(string message
-                                        , DialogInfoTypes dialogInfoType = DialogInfoTypes.InformationDialog
+                                        , DialogInfoTypes dialogInfoType = DialogInfoTypes.Notify
                                         , Exception exception = null
                                         , BitmapImage messageImage = null
                                         , string confirmButtonText = null
@@ -95,15 +95,15 @@ namespace Miverio.IA.Client.Windows
                                         , ControlTemplate customUI = null)
         {
             bool res = false;
-            if (dialogInfoType == DialogInfoTypes.InformationDialog)
+            if (dialogInfoType == DialogInfoTypes.Notify)
             {
-                res = TORTAVIOMessageBox.Confirm("提示", message, messageImage, EnLayoutDirectionTypes.Vertical, confirmButtonText, cancelButtonText, isShowCloseButton, messageDescription, customUI);
+                res = TORTAVIOMessageBox.Confirm("提示", message, messageImage, EnLayoutDirectionTypes.TopToBottom, confirmButtonText, cancelButtonText, isShowCloseButton, messageDescription, customUI);
             }
-            else if (dialogInfoType == DialogInfoTypes.WarningDialog)
+            else if (dialogInfoType == DialogInfoTypes.Warning)
             {
-                res = TORTAVIOMessageBox.Confirm("警告", message, messageImage, EnLayoutDirectionTypes.Vertical, confirmButtonText, cancelButtonText, isShowCloseButton, messageDescription, customUI);
+                res = TORTAVIOMessageBox.Confirm("警告", message, messageImage, EnLayoutDirectionTypes.TopToBottom, confirmButtonText, cancelButtonText, isShowCloseButton, messageDescription, customUI);
             }
-            else if (dialogInfoType == DialogInfoTypes.ErrorDialog)
+            else if (dialogInfoType == DialogInfoTypes.Error)
             {
                 //错误
                 if (exception == null)
@@ -114,7 +114,7 @@ namespace Miverio.IA.Client.Windows
                 {
                     LogLocalFactory.LogError(message, exception);
                 }
-                res = TORTAVIOMessageBox.Confirm("错误", message, messageImage, EnLayoutDirectionTypes.Vertical, confirmButtonText, cancelButtonText, isShowCloseButton, messageDescription, customUI);
+                res = TORTAVIOMessageBox.Confirm("错误", message, messageImage, EnLayoutDirectionTypes.TopToBottom, confirmButtonText, cancelButtonText, isShowCloseButton, messageDescription, customUI);
             }
             return res;
         }
@@ -125,7 +125,7 @@ namespace Miverio.IA.Client.Windows
         /// <param name="message"></param>
         /// <param name="dialogInfoType"></param>
         public static bool? ShowConfirmMessage(string message
-                                        , DialogInfoTypes dialogInfoType = DialogInfoTypes.InformationDialog
+                                        , DialogInfoTypes dialogInfoType = DialogInfoTypes.Notify
                                         , Exception exception = null
                                         , BitmapImage messageImage = null
                                         , string confirmButtonText = null
@@ -135,15 +135,15 @@ namespace Miverio.IA.Client.Windows
                                         , ControlTemplate customUI = null)
         {
             bool? res = null;
-            if (dialogInfoType == DialogInfoTypes.InformationDialog)
+            if (dialogInfoType == DialogInfoTypes.Notify)
             {
-                res = TORTAVIOMessageBox.Confirm("提示", message, messageImage, EnLayoutDirectionTypes.Vertical, confirmButtonText, cancelButtonText, isShowCloseButton, messageDescription, customUI);
+                res = TORTAVIOMessageBox.Confirm("提示", message, messageImage, EnLayoutDirectionTypes.TopToBottom, confirmButtonText, cancelButtonText, isShowCloseButton, messageDescription, customUI);
             }
-            else if (dialogInfoType == DialogInfoTypes.WarningDialog)
+            else if (dialogInfoType == DialogInfoTypes.Warning)
             {
-                res = TORTAVIOMessageBox.Confirm("警告", message, messageImage, EnLayoutDirectionTypes.Vertical, confirmButtonText, cancelButtonText, isShowCloseButton, messageDescription, customUI);
+                res = TORTAVIOMessageBox.Confirm("警告", message, messageImage, EnLayoutDirectionTypes.TopToBottom, confirmButtonText, cancelButtonText, isShowCloseButton, messageDescription, customUI);
             }
-            else if (dialogInfoType == DialogInfoTypes.ErrorDialog)
+            else if (dialogInfoType == DialogInfoTypes.Error)
             {
                 //错误
                 if (exception == null)
@@ -154,7 +154,7 @@ namespace Miverio.IA.Client.Windows
                 {
                     LogLocalFactory.LogError(message, exception);
                 }
-                res = TORTAVIOMessageBox.Confirm("错误", message, messageImage, EnLayoutDirectionTypes.Vertical, confirmButtonText, cancelButtonText, isShowCloseButton, messageDescription, customUI);
+                res = TORTAVIOMessageBox.Confirm("错误", message, messageImage, EnLayoutDirectionTypes.TopToBottom, confirmButtonText, cancelButtonText, isShowCloseButton, messageDescription, customUI);
             }
             return res;
         }

@@ -9,7 +9,7 @@ namespace Miverio.IA.Client.Navigation
     /// </summary>
     internal class DynamicModelManager : ModelManager
     {
-        public DynamicModelManager(Dictionary<string, Type> modelTypes)
+        public DynamicModelManager(Dictionary<string, Type> modelTypes) : base(modelTypes)
         {
             this._BaseModelTypes = modelTypes;
         }

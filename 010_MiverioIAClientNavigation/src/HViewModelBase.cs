@@ -220,6 +220,15 @@ namespace Miverio.IA.Client.Navigation
 
         }
 
+        /// <summary>
+        /// 初始化非静态（每次新建）的ViewModel
+        /// </summary>
+        internal void InitTransientModel(HViewModelBase parentmodel)
+        {
+            this.IsStationary = false;
+            this.MailWindowModel = parentmodel;
+        }
+
         private bool _isBusy;
 
         public bool IsBusy

@@ -32,14 +32,14 @@ namespace Miverio.IA.Client.Navigation
             else
             {
                 // An unknown path still gets a transient manager, whose RealUri then throws
-                // "cannot open".
+                // "no permission for this module".
                 return new TransientModelManager(registerModelTypes);
             }
         }
-        protected Dictionary<string, Type> registerModelTypes;
+        protected Dictionary<string, Type> _BaseModelTypes;
         public ModelManager(Dictionary<string, Type> registerModels)
         {
-            this.registerModelTypes = registerModels;
+            this._BaseModelTypes = registerModels;
         }
         public virtual HViewModelBase RealUri(Uri uri, object data, out Uri newuri, out Action initializedAction, HViewModelBase parentmodel = null)
         {
@@ -48,9 +48,9 @@ namespace Miverio.IA.Client.Navigation
             // gets lower-case text.
             var pathparames = Uri.UnescapeDataString(uri.Query).Split('?', '&').Skip(1).ToDictionary(T => T.Substring(0, T.IndexOf('=')).ToLower(), T => (object)T.Substring(T.IndexOf('=') + 1).ToLower());
 
-            if (registerModelTypes.ContainsKey(relativepath))
+            if (_BaseModelTypes.ContainsKey(relativepath))
             {
-                var model = Activator.CreateInstance(registerModelTypes[relativepath]) as HViewModelBase;
+                var model = Activator.CreateInstance(_BaseModelTypes[relativepath]) as HViewModelBase;
 
                 initializedAction = null;
                 newuri = null;

@@ -27,7 +27,7 @@ namespace Miverio.IA.Client.Navigation
         /// <summary>
         /// 导航目录树
         /// </summary>
-        static MLTree<NavigaterButtonModel> _NavigateTree = new MLTree<NavigaterButtonModel>();
+        static MLTree<Miverio.IA.Client.Common.ButtonModel> _NavigateTree = new MLTree<Miverio.IA.Client.Common.ButtonModel>();
 
         /// <summary>
         /// 注册界面Type

@@ -5,7 +5,7 @@ namespace Miverio.IA.Client.Navigation
 {
     internal class StationaryModelManager : ModelManager
     {
-        public StationaryModelManager(Dictionary<string, Type> modelTypes)
+        public StationaryModelManager(Dictionary<string, Type> modelTypes) : base(modelTypes)
         {
             this._BaseModelTypes = modelTypes;
         }

@@ -5,7 +5,7 @@ using System.Windows;
 
 namespace Miverio.IA.Client.Navigation
 {
-    public class TransientModelManager : ModelManager
+    internal class TransientModelManager : DynamicModelManager
     {
         public TransientModelManager(Dictionary<string, Type> registerModels) : base(registerModels) { }
         public override HViewModelBase RealUri(Uri uri, object data, out Uri newuri, out Action initializedAction, HViewModelBase parentmodel = null)

@@ -351,17 +351,15 @@ namespace Miverio.IA.Client.Controls
                 List<TagTitleAplyDto> applys = new List<TagTitleAplyDto>();
                 foreach (var tagApply in model.Item2)
                 {
-                    // ApplyTime and UpdateTime are always set when the model is built above, so
-                    // .Value cannot throw here; int.Parse throws if TitleType is not numeric.
+                    // UpdateTime is always set when the model is built above, so .Value cannot
+                    // throw here; int.Parse throws if TitleType is not numeric.
                     applys.Add(new TagTitleAplyDto()
                     {
-                        ApplyTime = model.Item1.ApplyTime.Value,
                         Id = model.Item1.Id,
                         BusType = model.Item1.BusType,
                         Color = model.Item1.Color,
                         Title = model.Item1.Title,
                         TitleType = int.Parse(model.Item1.TitleType),
-                        Foreground = model.Item1.Foreground,
                         UpdateTime = model.Item1.UpdateTime.Value,
                         Creater = model.Item1.Creater,
                         TaskId = taskId,

@@ -1,6 +1,5 @@
 using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Windows;
-using Miverio.IA.Infrastructure.Core.LogCore;
 using System.Windows;
 
 namespace Miverio.IA.Client.Controls

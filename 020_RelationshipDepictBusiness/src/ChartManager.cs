@@ -121,6 +121,19 @@ namespace RelationshipDepict.Business
             return DBContext.SqlDapper.GetModelList<RelationshipChartDto>(strSql, new { TaskId = taskId });
         }
 
+        /// <summary>
+        /// 获取任务下的关系图列表，withDiagramData 为真时带图数据
+        /// </summary>
+        public List<RelationshipChartDto> GetRSChartList(string taskId, bool withDiagramData)
+        {
+            if (!withDiagramData)
+            {
+                return GetRSChartList(taskId);
+            }
+            var strSql = @" select id,Sort,taskid,name,diagramdata from t_rs_relationshipchart where taskid=@TaskId order by Sort,CreateTime ";
+            return DBContext.SqlDapper.GetModelList<RelationshipChartDto>(strSql, new { TaskId = taskId });
+        }
+
         public void SortChart(List<RelationshipChartDto> dtos)
         {
             // A null or empty list leaves every chart unchanged.

@@ -104,6 +104,7 @@ namespace RelationshipDepict.Business
                 {
                     titleId = models.First().Id;
                 }
+                models.ForEach(m => m.Id = titleId);
                 List<t_rs_tag_aply> entitys = AutoMapperHelper.MapToList<t_rs_tag_aply>(models);
                 entitys.ForEach(p => { p.Id = Guid.NewGuid().ToString(); p.Titleid = titleId; });
                 DBContext.BulkInsert(entitys, "t_rs_tag_aply");
@@ -145,6 +146,31 @@ namespace RelationshipDepict.Business
         {
             string sqlStr = string.Format(@"select * from t_rs_tag_tile where BUSTYPE={0}", titleType);
             return AutoMapperHelper.MapToList<TagTitleDto>(DBContext.SqlDapper.GetModelList<t_rs_tag_tile>(sqlStr));
+        }
+
+        /// <summary>取标签列表</summary>
+        /// <param name="pageType">页面类型，0(All)为全部标签</param>
+        /// <param name="tagIds">标签编号列表，为空时取全部</param>
+        /// <returns>标签列表</returns>
+        public List<TagTitleDto> GetTagTitleList(int pageType, List<string> tagIds)
+        {
+            var list = tagIds == null
+                ? DBContext.SqlDapper.GetModelList<t_rs_tag_tile>("select * from t_rs_tag_tile")
+                : DBContext.SqlDapper.GetModelList<t_rs_tag_tile>("select * from t_rs_tag_tile where id in @Ids", new { Ids = tagIds });
+            return AutoMapperHelper.MapToList<TagTitleDto>(list);
+        }
+
+        /// <summary>删除标签，返回删除前这些标签的应用</summary>
+        /// <param name="tagIds">标签编号列表</param>
+        /// <returns>被删除标签的应用(标签、任务、标签值)</returns>
+        public List<DeleteTagAndApplyDto> DelTagAndGetApply(List<string> tagIds)
+        {
+            return DBContext.SqlDapper.BeginTransaction<List<DeleteTagAndApplyDto>>((conn) =>
+            {
+                var applies = DBContext.SqlDapper.GetModelList<DeleteTagAndApplyDto>("select TITLEID as TagId, TASKID as TaskId, TAGVALUE as TagValue from t_rs_tag_aply where TITLEID in @Ids", new { Ids = tagIds });
+                DBContext.SqlDapper.ExecuteCommand("delete from t_rs_tag_aply where TITLEID in @Ids;delete from t_rs_tag_tile where id in @Ids", new { Ids = tagIds });
+                return applies;
+            });
         }
 
         #endregion
@@ -199,6 +225,41 @@ namespace RelationshipDepict.Business
             string sqlStr = "delete from t_rs_tag_aply where taskId=@TaskId";
             DBContext.SqlDapper.ExecuteCommand(sqlStr, new { TaskId = taskId });
             return true;
+        }
+
+        /// <summary>清除任务下标签已不存在的标签应用</summary>
+        /// <param name="taskId">任务编号</param>
+        public void ClearUselessRelation(string taskId)
+        {
+            string sqlStr = "delete a from t_rs_tag_aply a left join t_rs_tag_tile b on a.TITLEID=b.id where a.TASKID=@TaskId and b.id is null";
+            DBContext.SqlDapper.ExecuteCommand(sqlStr, new { TaskId = taskId });
+        }
+
+        /// <summary>取所有档案的标签应用</summary>
+        /// <returns>标签应用列表</returns>
+        public List<TagApplyDto> GetArchiveTagApply()
+        {
+            return AutoMapperHelper.MapToList<TagApplyDto>(DBContext.SqlDapper.GetModelList<t_rs_tag_aply>("select * from t_rs_tag_aply"));
+        }
+
+        /// <summary>取任务下指定业务类型标签的应用</summary>
+        /// <param name="taskId">任务编号</param>
+        /// <param name="busType">标签业务类型</param>
+        /// <returns>标签应用列表</returns>
+        public List<TagApplyDto> GetAllApplyDtosByTaskId(string taskId, string busType)
+        {
+            string sqlStr = "select a.* from t_rs_tag_aply a inner join t_rs_tag_tile b on a.TITLEID=b.id where a.TASKID=@TaskId and b.BUSTYPE=@BusType";
+            return AutoMapperHelper.MapToList<TagApplyDto>(DBContext.SqlDapper.GetModelList<t_rs_tag_aply>(sqlStr, new { TaskId = taskId, BusType = busType }));
+        }
+
+        /// <summary>取任务下指定标签值的标签应用</summary>
+        /// <param name="taskId">任务编号</param>
+        /// <param name="tagValues">标签值列表</param>
+        /// <returns>标签应用列表</returns>
+        public List<TagApplyDto> GetTitleApliesByTagValue(string taskId, List<string> tagValues)
+        {
+            string sqlStr = "select * from t_rs_tag_aply where TASKID=@TaskId and TAGVALUE in @TagValues";
+            return AutoMapperHelper.MapToList<TagApplyDto>(DBContext.SqlDapper.GetModelList<t_rs_tag_aply>(sqlStr, new { TaskId = taskId, TagValues = tagValues }));
         }
         #endregion
     }

@@ -143,6 +143,27 @@ namespace RelationshipDepict.Business
             return true;
         }
 
+        /// <summary>
+        /// 按编号取文件信息
+        /// </summary>
+        public List<FileInfoDTO> GetFilesByIds(List<string> ids)
+        {
+            return AutoMapperHelper.MapToList<FileInfoDTO>(DBContext.SqlDapper.GetModelList<t_rs_file>("select * from t_rs_file where id in @Ids", new { Ids = ids }));
+        }
+
+        /// <summary>
+        /// 取任务下图表(0关系图，其他组织架构图)节点上附加的文件
+        /// </summary>
+        public List<FileInfoDTO> GetFilesByTaskId(string taskId, int chartType)
+        {
+            var chartTable = chartType == 0 ? "t_rs_relationshipchart" : "t_rs_organizationchart";
+            var sql = @"select distinct f.* from t_rs_file f
+                        inner join t_rs_system_attach a on a.FILE_ID=f.id
+                        inner join " + chartTable + @" c on (a.`OWNER`=c.id or a.OWNER2=c.id)
+                        where c.taskid=@TaskId";
+            return AutoMapperHelper.MapToList<FileInfoDTO>(DBContext.SqlDapper.GetModelList<t_rs_file>(sql, new { TaskId = taskId }));
+        }
+
         public List<AttachDto> GetAttachs(List<string> owner)
         {
             var sql = @"  SELECT t.id,t.FILE_ID as FileID,t.FILE_NAME as FileName,t.EXTENSION, t.FILE_SIZE as FileSize,

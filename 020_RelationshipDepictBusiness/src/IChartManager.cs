@@ -25,6 +25,11 @@ namespace RelationshipDepict.Business
         List<RelationshipChartDto> GetRSChartList(string taskId);
 
         /// <summary>
+        /// The task's charts; with withDiagramData their diagram data too.
+        /// </summary>
+        List<RelationshipChartDto> GetRSChartList(string taskId, bool withDiagramData);
+
+        /// <summary>
         /// Saves the display order given by the order of the list.
         /// </summary>
         void SortChart(List<RelationshipChartDto> dtos);

@@ -34,6 +34,26 @@ namespace RelationshipDepict.Business
         /// </summary>
         bool DeleteTaskTagAply(string taskId);
 
+        /// <summary>
+        /// Removes the task's applications whose tag no longer exists.
+        /// </summary>
+        void ClearUselessRelation(string taskId);
+
+        /// <summary>
+        /// Every application of every task.
+        /// </summary>
+        List<TagApplyDto> GetArchiveTagApply();
+
+        /// <summary>
+        /// The task's applications of tags with the given busType.
+        /// </summary>
+        List<TagApplyDto> GetAllApplyDtosByTaskId(string taskId, string busType);
+
+        /// <summary>
+        /// The task's applications on the given tag values.
+        /// </summary>
+        List<TagApplyDto> GetTitleApliesByTagValue(string taskId, List<string> tagValues);
+
         #region 标签名称配置
 
         /// <summary>
@@ -42,6 +62,16 @@ namespace RelationshipDepict.Business
         /// </summary>
         string AddOrUpdateTagTitle(TagTitleDto model);
         List<TagTitleDto> GetTagTitleList(int titleType);
+
+        /// <summary>
+        /// Tags by id (every tag when tagIds is null); pageType 0 is every page.
+        /// </summary>
+        List<TagTitleDto> GetTagTitleList(int pageType, List<string> tagIds);
+
+        /// <summary>
+        /// Deletes the tags and their applications and returns the applications as they were.
+        /// </summary>
+        List<DeleteTagAndApplyDto> DelTagAndGetApply(List<string> tagIds);
 
         /// <summary>
         /// Reorders titles by moving one title next to another.

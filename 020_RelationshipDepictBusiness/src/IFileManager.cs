@@ -61,5 +61,9 @@ namespace RelationshipDepict.Business
         /// Updates the attachments of one owner to match the new list.
         /// </summary>
         void UpdateAttachs(string owner, string ownerType, List<AttachDto> newDatas);
+
+        List<FileInfoDTO> GetFilesByIds(List<string> ids);
+
+        List<FileInfoDTO> GetFilesByTaskId(string taskId, int chartType);
     }
 }

@@ -71,6 +71,12 @@ namespace RelationshipDepict.Business
         /// Sets a new password for the task's archive.
         /// </summary>
         bool UpdatePassword(string taskId, string password);
+
+        /// <summary>
+        /// Writes the archive of the chart (relation or organization chart) and the case's data as
+        /// CSV files into path.
+        /// </summary>
+        bool CommunityExportSurveyArchive(string chartId, string path);
        
     }
 }

@@ -13,6 +13,7 @@ namespace RelationshipDepict.Interface
         void RSChartRemane(string chartId, string name);
         Dto.RelationshipChartDto GetRSChart(string id);
         List<Dto.RelationshipChartDto> GetRSChartList(string taskId);
+        List<Dto.RelationshipChartDto> GetRSChartList(string taskId, bool withDiagramData);
         void SortChart(List<Dto.RelationshipChartDto> dtos);
         bool ExistArchive(string taskId, string currentchartId, string archiveId);
         bool ExistRelation(string taskId, string currentchartId, string id);

@@ -18,5 +18,11 @@ namespace RelationshipDepict.Interface
         List<Dto.TagTitleDto> GetTagTitleList(int titleType);
         void MoveTitle(string id, string nextid);
         void DelTagTitle(string id);
+        List<Dto.TagTitleDto> GetTagTitleList(int pageType, List<string> tagIds);
+        void ClearUselessRelation(string taskId);
+        List<Dto.DeleteTagAndApplyDto> DelTagAndGetApply(List<string> tagIds);
+        List<Dto.TagApplyDto> GetArchiveTagApply();
+        List<Dto.TagApplyDto> GetAllApplyDtosByTaskId(string taskId, string busType);
+        List<Dto.TagApplyDto> GetTitleApliesByTagValue(string taskId, List<string> tagValues);
     }
 }

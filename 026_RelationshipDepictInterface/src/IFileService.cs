@@ -13,6 +13,8 @@ namespace RelationshipDepict.Interface
         byte[] GetFileContent(Guid guid);
         Dto.FileInfoDTO GetFileInfo(Guid guid);
         Dto.FileInfoWithoutMD5Dto GetFileInfoWithoutMD5(Guid guid);
+        List<Dto.FileInfoDTO> GetFilesByIds(List<string> ids);
+        List<Dto.FileInfoDTO> GetFilesByTaskId(string taskId, int chartType);
         bool UploadFileTrunk(Guid guid, byte[] content, long position = 0, int contentLength = 0);
     }
 }

@@ -17,5 +17,6 @@ namespace RelationshipDepict.Interface
         bool UpdateIsTopState(string taskId, bool isTop);
         bool CheckPassword(string taskId, string password);
         bool UpdatePassword(string taskId, string password);
+        bool CommunityExportSurveyArchive(string chartId, string path);
     }
 }

@@ -8,7 +8,7 @@ namespace Miverio.IA.Client.Windows.Proxy
 
         public delegate T AsyncTask();
 
-        public IAsyncResult BeginInvoke(AsyncTask fun, AsyncTaskCallback asyncCallback, object state)
+        public IAsyncResult BeginInvoke(AsyncTask fun, AsyncTaskCallback asyncCallback = null, object state = null)
         {
             IAsyncResult ar = fun.BeginInvoke(null, state);
             return asyncCallback == null ? null : asyncCallback.BeginInvoke(ar, fun, (al) =>

@@ -62,6 +62,8 @@ namespace RelationshipDepict.Dto.Enum
         银行流水 = 银行流水模板,
         流水 = 银行流水模板,
         Bank = 银行流水模板,
+        中国银行表格模板 = 银行流水模板,
+        Text_noAccountInFlow = 银行流水模板,
         BankKaiHu = 开户信息模板,
         开户_交易 = 开户信息模板,
         开户信息 = 开户信息模板,
@@ -78,6 +80,9 @@ namespace RelationshipDepict.Dto.Enum
         MobileData = 话单清单模板,
         手机_通讯记录 = 话单清单模板,
         AutoIdentification = 话单清单模板,
+        移动表格模板 = 话单清单模板,
+        Text_noNumberInFlow = 话单清单模板,
+        SummaryTemplate = 话单清单模板,
         PersonData = 人员模板,
         人员 = 人员模板,
         Jizhanma = 基站码模板,
@@ -90,6 +95,7 @@ namespace RelationshipDepict.Dto.Enum
         Payroll = 手机资料模板,
         手机用户 = 手机资料模板,
         PhoneUserInfoTemplate = 手机资料模板,
+        PhoneOpenAccountTemplate = 手机资料模板,
 
         // Template types of their own, numbered after the ones above.
         [EnumMember]
@@ -99,33 +105,21 @@ namespace RelationshipDepict.Dto.Enum
         [EnumMember]
         Sex = 17,
         [EnumMember]
-        Text_noAccountInFlow = 18,
+        默认模板 = 18,
         [EnumMember]
-        Text_noNumberInFlow = 19,
+        其他图谱 = 19,
         [EnumMember]
-        中国银行表格模板 = 20,
+        短信 = 20,
         [EnumMember]
-        移动表格模板 = 21,
+        话单 = 21,
         [EnumMember]
-        SummaryTemplate = 22,
+        微信 = 22,
         [EnumMember]
-        PhoneOpenAccountTemplate = 23,
+        qq = 23,
         [EnumMember]
-        默认模板 = 24,
+        开房信息 = 24,
         [EnumMember]
-        其他图谱 = 25,
-        [EnumMember]
-        短信 = 26,
-        [EnumMember]
-        话单 = 27,
-        [EnumMember]
-        微信 = 28,
-        [EnumMember]
-        qq = 29,
-        [EnumMember]
-        开房信息 = 30,
-        [EnumMember]
-        淘宝 = 31
+        淘宝 = 25
     }
 
     /// <summary>

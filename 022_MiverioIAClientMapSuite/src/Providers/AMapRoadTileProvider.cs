@@ -1,7 +1,6 @@
 using System;
 using Telerik.Windows.Controls.Map;
 
-using Miverio.IA.Client.MapSuite.Exceptions;
 
 namespace Miverio.IA.Client.MapSuite.Providers
 {

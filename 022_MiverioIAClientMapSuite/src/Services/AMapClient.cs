@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
@@ -7,6 +8,7 @@ using Miverio.IA.Client.MapSuite.Models.AMapResponses;
 using Telerik.Windows.Controls.Map;
 using Miverio.IA.Client.MapSuite.Models;
 using Miverio.IA.Client.Windows;
+using Miverio.IA.Infrastructure.Core;
 using Miverio.IA.Client.MapSuite.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -23,6 +25,11 @@ namespace Miverio.IA.Client.MapSuite.Services
         /// 高德KEY
         /// </summary>
         readonly private string KEY = "YOUR_AMAP_KEY";
+
+        /// <summary>
+        /// 高德服务地址（设置 amapservice）
+        /// </summary>
+        static readonly string ServiceAddress = ConfigurationManager.AppSettings["amapservice"];
 
         /// <summary>
         /// The static constructor builds the single shared instance and loads the region tables
@@ -65,7 +72,7 @@ namespace Miverio.IA.Client.MapSuite.Services
         {
             // Coordinates go as longitude first, then latitude, each with six decimals, e.g.
             // 116.397428,39.909230.
-            string url = $"http://restapi.amap.com/v3/geocode/regeo?output=json&location={location.Longitude:F6},{location.Latitude:F6}&key={KEY}";
+            string url = $"{ServiceAddress}/v3/geocode/regeo?output=json&location={location.Longitude:F6},{location.Latitude:F6}&key={KEY}";
             string jsonStr = await HttpHelper.GetDataAsync(url, "UTF-8");
 
             // JObject.Parse throws on a body that is not a JSON object, so this method has no
@@ -102,7 +109,7 @@ namespace Miverio.IA.Client.MapSuite.Services
         {
             // Same request as the single-string overload; this one also splits the address into a
             // description and a detail part.
-            string url = $"http://restapi.amap.com/v3/geocode/regeo?output=json&location={location.Longitude:F6},{location.Latitude:F6}&key={KEY}";
+            string url = $"{ServiceAddress}/v3/geocode/regeo?output=json&location={location.Longitude:F6},{location.Latitude:F6}&key={KEY}";
             string jsonStr = await HttpHelper.GetDataAsync(url, "UTF-8");
 
             JObject jObject = JObject.Parse(jsonStr);
@@ -223,7 +230,7 @@ namespace Miverio.IA.Client.MapSuite.Services
         /// <returns></returns>
         public async Task<AMapLocationResponse> ParseLocationToAddressAsync(Location location, int? radius = 5000)
         {
-            string url = $"http://restapi.amap.com/v3/geocode/regeo?output=json&location={location.Longitude:F6},{location.Latitude:F6}&key={KEY}";
+            string url = $"{ServiceAddress}/v3/geocode/regeo?output=json&location={location.Longitude:F6},{location.Latitude:F6}&key={KEY}";
             // Passing null omits the radius parameter so the service default applies; the default
             // here is 5000.
             if (radius.HasValue)
@@ -252,7 +259,7 @@ namespace Miverio.IA.Client.MapSuite.Services
         /// <returns></returns>
         public AMapLocationResponse ParseLocationToAddress(Location location, int? radius = 5000)
         {
-            string url = $"http://restapi.amap.com/v3/geocode/regeo?output=json&location={location.Longitude:F6},{location.Latitude:F6}&key={KEY}";
+            string url = $"{ServiceAddress}/v3/geocode/regeo?output=json&location={location.Longitude:F6},{location.Latitude:F6}&key={KEY}";
             if (radius.HasValue)
                 url += $"&radius={radius}";
 
@@ -281,7 +288,7 @@ namespace Miverio.IA.Client.MapSuite.Services
         public async Task<AMapDistrictResponse> GetDistrictResponse(string keywords)
         {
             // subdistrict=0 asks for the matched district alone, without its child districts.
-            string url = string.Format("https://restapi.amap.com/v3/config/district?keywords={0}&key={1}&subdistrict=0", keywords, KEY);
+            string url = string.Format(ServiceAddress + "/v3/config/district?keywords={0}&key={1}&subdistrict=0", keywords, KEY);
             string responseStr = await HttpHelper.GetDataAsync(url, "UTF-8");
 
             AMapDistrictResponse response = JsonConvert.DeserializeObject<AMapDistrictResponse>(responseStr);
@@ -300,7 +307,7 @@ namespace Miverio.IA.Client.MapSuite.Services
         public async Task<AMapPoisPlaceResponse> SearchPlaceByKeywordsAsync(string keywords, bool showphoto = false)
         {
             // Only the first page of up to 25 results is requested; later pages are never fetched.
-            string url = string.Format("https://restapi.amap.com/v5/place/text?keywords={0}&key={1}&page_size=25&page_num=1", keywords, KEY);
+            string url = string.Format(ServiceAddress + "/v5/place/text?keywords={0}&key={1}&page_size=25&page_num=1", keywords, KEY);
             if (showphoto)
             {
                 url += "&show_fields=photos";
@@ -333,7 +340,7 @@ namespace Miverio.IA.Client.MapSuite.Services
             // Codes are joined with "|" and the trailing separator is trimmed, e.g. [50000, 60100]
             // gives "50000|60100".
             string typesStr = types.ToString().TrimEnd(new char[] { '|' });
-            string url = string.Format("https://restapi.amap.com/v5/place/text?keywords={0}&key={1}", keywords, KEY);
+            string url = string.Format(ServiceAddress + "/v5/place/text?keywords={0}&key={1}", keywords, KEY);
             if (!string.IsNullOrEmpty(typesStr))
             {
                 url += "&types=" + typesStr;
@@ -368,7 +375,7 @@ namespace Miverio.IA.Client.MapSuite.Services
                 types.Append(categories[i]).Append("|");
             }
             string typesStr = types.ToString().TrimEnd(new char[] { '|' });
-            string url = string.Format("https://restapi.amap.com/v5/place/text?keywords={0}&key={1}", keywords, KEY);
+            string url = string.Format(ServiceAddress + "/v5/place/text?keywords={0}&key={1}", keywords, KEY);
             if (!string.IsNullOrEmpty(typesStr))
             {
                 url += "&types=" + typesStr;
@@ -402,7 +409,7 @@ namespace Miverio.IA.Client.MapSuite.Services
         /// <returns></returns>
         public async Task<AMapPoisPlaceResponse> SearchPlaceByKeywordsAsync(string keywords, string region, bool showphoto = false)
         {
-            string url = string.Format("https://restapi.amap.com/v5/place/text?keywords={0}&key={1}&page_size=25&page_num=1", keywords, KEY);
+            string url = string.Format(ServiceAddress + "/v5/place/text?keywords={0}&key={1}&page_size=25&page_num=1", keywords, KEY);
             if (!string.IsNullOrEmpty(region))
             {
                 url += region;
@@ -426,7 +433,7 @@ namespace Miverio.IA.Client.MapSuite.Services
         /// <returns></returns>
         public async Task<AMapInputTipsResponse> GetInputTipsAsync(string keywords, string city = null)
         {
-            string url = $"https://restapi.amap.com/v3/assistant/inputtips?keywords={keywords}&key={KEY}";
+            string url = $"{ServiceAddress}/v3/assistant/inputtips?keywords={keywords}&key={KEY}";
             if (!string.IsNullOrEmpty(city))
             {
                 // The city restriction is added only for codes found in CityCodeList; names and
@@ -468,7 +475,7 @@ namespace Miverio.IA.Client.MapSuite.Services
 
             // show_fields=polyline is needed so the route steps carry the geometry used to draw
             // the path.
-            string url = $"https://restapi.amap.com/v5/direction/driving?origin={origin}&destination={destination}&output=json&key={KEY}&show_fields=polyline";
+            string url = $"{ServiceAddress}/v5/direction/driving?origin={origin}&destination={destination}&output=json&key={KEY}&show_fields=polyline";
             string responseStr = await HttpHelper.GetDataAsync(url, "UTF-8");
 
             return JsonConvert.DeserializeObject<
@@ -487,7 +494,7 @@ namespace Miverio.IA.Client.MapSuite.Services
             string origin = $"{start.Longitude:F6},{start.Latitude:F6}";
             string destination = $"{end.Longitude:F6},{end.Latitude:F6}";
 
-            string url = $"https://restapi.amap.com/v5/direction/walking?origin={origin}&destination={destination}&output=json&key={KEY}&show_fields=polyline";
+            string url = $"{ServiceAddress}/v5/direction/walking?origin={origin}&destination={destination}&output=json&key={KEY}&show_fields=polyline";
             string responseStr = await HttpHelper.GetDataAsync(url, "UTF-8");
 
             return JsonConvert.DeserializeObject<
@@ -506,7 +513,7 @@ namespace Miverio.IA.Client.MapSuite.Services
             string origin = $"{start.Longitude:F6},{start.Latitude:F6}";
             string destination = $"{end.Longitude:F6},{end.Latitude:F6}";
 
-            string url = $"https://restapi.amap.com/v5/direction/bicycling?origin={origin}&destination={destination}&output=json&key={KEY}&show_fields=polyline";
+            string url = $"{ServiceAddress}/v5/direction/bicycling?origin={origin}&destination={destination}&output=json&key={KEY}&show_fields=polyline";
             string responseStr = await HttpHelper.GetDataAsync(url, "UTF-8");
 
             return JsonConvert.DeserializeObject<
@@ -528,7 +535,7 @@ namespace Miverio.IA.Client.MapSuite.Services
             string destination = $"{end.Longitude:F6},{end.Latitude:F6}";
             // city1 and city2 are inserted unchecked; null values become empty parameters in the
             // URL.
-            string url = string.Format("https://restapi.amap.com/v5/direction/transit/integrated?origin={0}&destination={1}&output=json&key={2}&show_fields=polyline&city1={3}&city2={4}",
+            string url = string.Format(ServiceAddress + "/v5/direction/transit/integrated?origin={0}&destination={1}&output=json&key={2}&show_fields=polyline&city1={3}&city2={4}",
                 origin, destination, KEY, city1, city2);
             string responseStr = await HttpHelper.GetDataAsync(url, "UTF-8");
 
@@ -548,7 +555,7 @@ namespace Miverio.IA.Client.MapSuite.Services
             string origin = $"{start.Longitude:F6},{start.Latitude:F6}";
             string destination = $"{end.Longitude:F6},{end.Latitude:F6}";
 
-            string url = $"https://restapi.amap.com/v5/direction/driving?origin={origin}&destination={destination}&output=json&key={KEY}&show_fields=polyline";
+            string url = $"{ServiceAddress}/v5/direction/driving?origin={origin}&destination={destination}&output=json&key={KEY}&show_fields=polyline";
             string responseStr = HttpHelper.GetData(url);
 
             return JsonConvert.DeserializeObject<
@@ -568,7 +575,7 @@ namespace Miverio.IA.Client.MapSuite.Services
             string origin = $"{start.Longitude:F6},{start.Latitude:F6}";
             string destination = $"{end.Longitude:F6},{end.Latitude:F6}";
 
-            string url = $"https://restapi.amap.com/v5/direction/walking?origin={origin}&destination={destination}&output=json&key={KEY}&show_fields=polyline";
+            string url = $"{ServiceAddress}/v5/direction/walking?origin={origin}&destination={destination}&output=json&key={KEY}&show_fields=polyline";
             string responseStr = HttpHelper.GetData(url);
 
             return JsonConvert.DeserializeObject<
@@ -587,7 +594,7 @@ namespace Miverio.IA.Client.MapSuite.Services
             string origin = $"{start.Longitude:F6},{start.Latitude:F6}";
             string destination = $"{end.Longitude:F6},{end.Latitude:F6}";
 
-            string url = $"https://restapi.amap.com/v5/direction/bicycling?origin={origin}&destination={destination}&output=json&key={KEY}&show_fields=polyline";
+            string url = $"{ServiceAddress}/v5/direction/bicycling?origin={origin}&destination={destination}&output=json&key={KEY}&show_fields=polyline";
             string responseStr = HttpHelper.GetData(url);
 
             return JsonConvert.DeserializeObject<
@@ -607,7 +614,7 @@ namespace Miverio.IA.Client.MapSuite.Services
         {
             string origin = $"{start.Longitude:F6},{start.Latitude:F6}";
             string destination = $"{end.Longitude:F6},{end.Latitude:F6}";
-            string url = string.Format("https://restapi.amap.com/v5/direction/transit/integrated?origin={0}&destination={1}&output=json&key={2}&show_fields=polyline&city1={3}&city2={4}",
+            string url = string.Format(ServiceAddress + "/v5/direction/transit/integrated?origin={0}&destination={1}&output=json&key={2}&show_fields=polyline&city1={3}&city2={4}",
                 origin, destination, KEY, city1, city2);
             string responseStr = HttpHelper.GetData(url);
 
@@ -622,7 +629,7 @@ namespace Miverio.IA.Client.MapSuite.Services
         public async Task<AMapIPAddressResponse> GetIpAddress()
         {
             // With no ip parameter the service locates the address the request comes from.
-            string url = $"https://restapi.amap.com/v3/ip?key={KEY}";
+            string url = $"{ServiceAddress}/v3/ip?key={KEY}";
             string responseStr = await HttpHelper.GetDataAsync(url, "UTF-8");
 
             return JsonConvert.DeserializeObject<

@@ -1,3 +1,4 @@
+using System.IO;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -50,7 +51,7 @@ namespace Miverio.IA.Infrastructure.Core.Ioc
                 var registrations = assemblies.Distinct().Where(registered.Add).ToList()
                     .SelectMany(GetTypes)
                     .Where(t => t.IsClass && !t.IsAbstract)
-                    .Select(t => new { Type = t, Attr = t.GetCustomAttribute<IocRegisterAttribute>(false) })
+                    .Select(t => new { Type = t, Attr = GetRegister(t) })
                     .Where(t => t.Attr != null)
                     .Select(t => (IRegistration)CreateRegistration(t.Type, t.Attr))
                     .ToArray();
@@ -88,6 +89,19 @@ namespace Miverio.IA.Infrastructure.Core.Ioc
                     return registration.LifestyleSingleton();
                 default:
                     return registration.LifestyleTransient();
+            }
+        }
+
+        private static IocRegisterAttribute GetRegister(Type type)
+        {
+            try
+            {
+                return type.GetCustomAttribute<IocRegisterAttribute>(false);
+            }
+            catch (FileNotFoundException)
+            {
+                // A type whose other attributes come from an assembly that is not there (WPF under Mono) is no registered class.
+                return null;
             }
         }
 

@@ -2,7 +2,6 @@ using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows;
 using Miverio.IA.Infrastructure.Core;
 using Miverio.IA.Infrastructure.Core.Exceptions;
-using Miverio.IA.Infrastructure.Core.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;

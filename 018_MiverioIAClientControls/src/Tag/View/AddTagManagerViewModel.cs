@@ -1,7 +1,6 @@
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows;
 using Miverio.IA.Infrastructure.Core;
-using Miverio.IA.Infrastructure.Core.Model;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -255,7 +254,7 @@ namespace Miverio.IA.Client.Controls.Tag.View
                 return;
             }
             CustomTagForManageModel viewModel = obj as CustomTagForManageModel;
-            var result = TORTAVIOMessageBox.ConfirmMessage(TORTAVIOMessageBox.GetCurrentWindow(), "确认", "删除“" + viewModel.Title + "”标签，无法恢复，请谨慎操作！！", "确认", "取消", null, EnLayoutDirectionTypes.Right);
+            var result = TORTAVIOMessageBox.ConfirmMessage(TORTAVIOMessageBox.GetCurrentWindow(), "确认", "删除“" + viewModel.Title + "”标签，无法恢复，请谨慎操作！！", "确认", "取消", null, EnLayoutDirectionTypes.LeftToRight);
             if (result == true)
             {
                 // Removal only hides it and queues it; nothing is deleted until confirm.
@@ -277,7 +276,7 @@ namespace Miverio.IA.Client.Controls.Tag.View
                 return;
             }
             CustomTagForManageModel viewModel = obj as CustomTagForManageModel;
-            var result = TORTAVIOMessageBox.ConfirmMessage(TORTAVIOMessageBox.GetCurrentWindow(), "确认", "删除“" + viewModel.Title + "”标签，无法恢复，请谨慎操作！！", "确认", "取消", null, EnLayoutDirectionTypes.Right);
+            var result = TORTAVIOMessageBox.ConfirmMessage(TORTAVIOMessageBox.GetCurrentWindow(), "确认", "删除“" + viewModel.Title + "”标签，无法恢复，请谨慎操作！！", "确认", "取消", null, EnLayoutDirectionTypes.LeftToRight);
             if (result == true)
             {
                 RecordRowItemSource.Remove(viewModel);
@@ -297,7 +296,7 @@ namespace Miverio.IA.Client.Controls.Tag.View
                 return;
             }
             CustomTagForManageModel viewModel = obj as CustomTagForManageModel;
-            var result = TORTAVIOMessageBox.ConfirmMessage(TORTAVIOMessageBox.GetCurrentWindow(), "确认", "删除“" + viewModel.Title + "”标签，无法恢复，请谨慎操作！！", "确认", "取消", null, EnLayoutDirectionTypes.Right);
+            var result = TORTAVIOMessageBox.ConfirmMessage(TORTAVIOMessageBox.GetCurrentWindow(), "确认", "删除“" + viewModel.Title + "”标签，无法恢复，请谨慎操作！！", "确认", "取消", null, EnLayoutDirectionTypes.LeftToRight);
             if (result == true)
             {
                 ObjectItemSource.Remove(viewModel);

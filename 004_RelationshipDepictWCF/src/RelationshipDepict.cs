@@ -1077,6 +1077,61 @@ namespace RelationshipDepict.WCF
             return analysisManager.GetBankBillFastInOutAnalysis(taskId, cardNos, inOutblance, inOutTimeSpan, lowFilterMoney);
         }
 
+        public List<Dto.BankCardSimpleDto> GetBankCardArchives(string taskId, List<string> cards)
+        {
+            return analysisManager.GetBankCardArchives(taskId, cards);
+        }
+
+        public List<Dto.PersonSimpleDto> GetPersonArchives(string taskId, List<string> personNames)
+        {
+            return analysisManager.GetPersonArchives(taskId, personNames);
+        }
+
+        public List<Dto.BankCardDetailsDto> GetBankCardDetailsByFilter(Dto.BankCardDetailsSearchDto search)
+        {
+            return analysisManager.GetBankCardDetailsByFilter(search);
+        }
+
+        public List<Dto.PhoneStaticDto> GetPhoneStatistics(Dto.PhoneRelationSearchDto searchDto)
+        {
+            return analysisManager.GetPhoneStatistics(searchDto);
+        }
+
+        public List<Dto.BankCardStaticDto> GetBankCardStatistics(Dto.BankRelationSearchDto searchDto)
+        {
+            return analysisManager.GetBankCardStatistics(searchDto);
+        }
+
+        public List<Dto.BankCardStaticDto> GetOtherStaticsByAccount(Dto.OtherStaticsByAccountSearchDto searchDto)
+        {
+            return analysisManager.GetOtherStaticsByAccount(searchDto);
+        }
+
+        public List<Dto.BankCardStaticDto> GetAccountNumberInAndOutStatics(Dto.OtherStaticsByAccountSearchDto searchDto)
+        {
+            return analysisManager.GetAccountNumberInAndOutStatics(searchDto);
+        }
+
+        public List<Dto.PhoneJzmAnalysisDto> GetJzAnalysis(Dto.JzAnalysisSearchDto search)
+        {
+            return analysisManager.GetJzAnalysis(search);
+        }
+
+        public List<Dto.PersonStaticDto> GetPersonStatic(string taskId, List<string> personNames)
+        {
+            return analysisManager.GetPersonStatic(taskId, personNames);
+        }
+
+        public List<Dto.BillTrendStaticDto> GetBillTrendStatistics(Dto.BillTrendSearchDto search)
+        {
+            return analysisManager.GetBillTrendStatistics(search);
+        }
+
+        public Dto.FastInOutTacticsDto GetBankBillFastInOutAnalysisForTactics(Dto.FastInOutSearcherDto search)
+        {
+            return analysisManager.GetBankBillFastInOutAnalysisForTactics(search);
+        }
+
         public string SaveBankAttribution(Dto.BankAttributionDto bankAttributionDto)
         {
             return bankDataManager.SaveBankAttribution(bankAttributionDto);

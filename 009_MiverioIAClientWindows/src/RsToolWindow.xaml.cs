@@ -33,6 +33,10 @@ namespace Miverio.IA.Client.Windows
                 {
                     this.ResizeMode = ResizeMode.CanMinimize;
                 }
+                if (_window.ResizeMode != ResizeMode.CanResize)
+                {
+                    this.ResizeMode = _window.ResizeMode;
+                }
             }
         }
     }

@@ -1,4 +1,5 @@
 using Miverio.IA.Client.Navigation;
+using System.Windows;
 
 namespace Miverio.IA.Client.Windows
 {
@@ -44,6 +45,10 @@ namespace Miverio.IA.Client.Windows
         /// 是否能最小化
         /// </summary>
         public bool CanMinBox { get; set; }
+        /// <summary>
+        /// 窗口的缩放方式（不设置时按 CanMaxBox、CanMinBox）
+        /// </summary>
+        public ResizeMode ResizeMode { get; set; } = ResizeMode.CanResize;
 
         private bool _allowCloseWindow = true;
         /// <summary>

@@ -1,4 +1,3 @@
-using RelationshipDepict.Models.Enum;
 using System;
 using System.Collections.Generic;
 using System.Data;

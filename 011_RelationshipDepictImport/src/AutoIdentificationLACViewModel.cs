@@ -50,7 +50,7 @@ namespace RelationshipDepict.Import
             // state.
             AutoText = string.Empty;
             IsHex = false;
-            if (NumericType == NumericType.Auto && fvm.Template != null)
+            if (NumericType == NumericType.AUTO && fvm.Template != null)
             {
                 var lac = fvm.Template.Maps.FirstOrDefault(T => T.Header.key == "LAC");
                 var cid = fvm.Template.Maps.FirstOrDefault(T => T.Header.key == "CID");
@@ -124,7 +124,7 @@ namespace RelationshipDepict.Import
                 _numericType = value;
                 OnPropertyChanged(nameof(NumericType));
                 // Choosing Auto immediately re-runs detection against the current table.
-                if (value == NumericType.Auto)
+                if (value == NumericType.AUTO)
                 {
                     AutoIdentification();
                 }

@@ -1,4 +1,3 @@
-using RelationshipDefine;
 using System.Collections.Generic;
 using System.Linq;
 using iTextSharp.text.pdf;
@@ -6,7 +5,6 @@ using iTextSharp.text.pdf.parser;
 using System;
 using System.Text;
 using Miverio.IA.Client.Windows;
-using PdfProcessing.Extractor;
 using System.util;
 
 namespace RelationshipDepict.Import

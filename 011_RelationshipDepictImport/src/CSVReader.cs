@@ -28,7 +28,7 @@ namespace RelationshipDepict.Import
         /// </summary>
         static CSVReader()
         {
-            var ruleTypes = Assembly.LoadFile(Path.Combine(AppContext.BaseDirectory, "RelationshipDepict.Import.dll")).GetTypes()
+            var ruleTypes = typeof(CSVReader).Assembly.GetTypes()
                 .Where(p => typeof(ICsvRule).IsAssignableFrom(p)).ToList();
             foreach (var type in ruleTypes)
             {

@@ -24,7 +24,7 @@ namespace RelationshipDepict.Import
         /// </summary>
         static ExcelReader()
         {
-            var ruleTypes = Assembly.LoadFile(Path.Combine(AppContext.BaseDirectory, "RelationshipDepict.Import.dll")).GetTypes()
+            var ruleTypes = typeof(ExcelReader).Assembly.GetTypes()
                 .Where(p => typeof(IExcelRule).IsAssignableFrom(p)).ToList();
             foreach (var type in ruleTypes)
             {

@@ -1,11 +1,7 @@
 using RelationshipDepict.Dto;
-using RelationshipDepict.Dto.Requests;
 using RelationshipDepict.Import;
 using RelationshipDepict.Import.ServiceProxy;
 using RelationshipDepict.Import.View;
-using RelationshipDepict.Models;
-using RelationshipDepict.Models.Enum;
-using RelationshipDepict.ServiceProxy;
 using System;
 using System.Collections.Generic;
 using System.Data;

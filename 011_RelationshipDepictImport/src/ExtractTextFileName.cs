@@ -1,5 +1,3 @@
-using RelationshipDepict.Dto.Models;
-using RelationshipDepict.Dto.Requests;
 using System;
 using System.Collections.Generic;
 using System.Data;

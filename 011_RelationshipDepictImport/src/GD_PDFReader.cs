@@ -1,4 +1,3 @@
-using RelationshipDefine;
 using System.Collections.Generic;
 using System.Linq;
 using iTextSharp.text.pdf;
@@ -7,7 +6,6 @@ using System;
 using System.Text;
 using System.Text.RegularExpressions;
 using Miverio.IA.Client.Windows;
-using PdfProcessing.Extractor;
 using System.util;
 using Miverio.IA.Infrastructure.Core;
 

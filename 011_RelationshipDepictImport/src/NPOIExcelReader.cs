@@ -38,7 +38,7 @@ namespace RelationshipDepict.Import
         /// </summary>
         static NPOIExcelReader()
         {
-            var types = System.Reflection.Assembly.LoadFile(System.IO.Path.Combine(AppContext.BaseDirectory, "RelationshipDepict.Import.dll"))
+            var types = typeof(NPOIExcelReader).Assembly
                 .GetTypes().Where(p => typeof(IExcelRule).IsAssignableFrom(p)).ToList();
             foreach (var type in types)
             {
@@ -48,6 +48,60 @@ namespace RelationshipDepict.Import
                     var rule = Activator.CreateInstance(type) as IExcelRule;
                     rules.Add(rule);
                 }
+            }
+        }
+        /// <summary>
+        /// 打开工作簿，把每个工作表读成一张表（单元格为显示的文本），图片留在工作簿中按需读取
+        /// </summary>
+        public NPOIExcelReader(string fileName)
+        {
+            FileName = fileName;
+            using (var stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            {
+                reader = WorkbookFactory.Create(stream);
+            }
+            contents = new DataSet();
+            var formatter = new DataFormatter();
+            for (int sheetIndex = 0; sheetIndex < reader.NumberOfSheets; sheetIndex++)
+            {
+                var sheet = reader.GetSheetAt(sheetIndex);
+                var table = new DataTable(sheet.SheetName);
+                for (int r = 0; r <= sheet.LastRowNum; r++)
+                {
+                    var row = sheet.GetRow(r);
+                    int cells = row == null ? 0 : Math.Max((int)row.LastCellNum, 0);
+                    while (table.Columns.Count < cells)
+                    {
+                        table.Columns.Add("Column" + table.Columns.Count, typeof(object));
+                    }
+                    var values = new object[table.Columns.Count];
+                    for (int c = 0; c < cells; c++)
+                    {
+                        var cell = row.GetCell(c);
+                        if (cell == null)
+                        {
+                            values[c] = string.Empty;
+                        }
+                        else if (cell.CellType == CellType.Numeric && DateUtil.IsCellDateFormatted(cell))
+                        {
+                            values[c] = cell.DateCellValue?.ToString("yyyy-MM-dd HH:mm:ss");
+                        }
+                        else if (cell.CellType == CellType.Formula)
+                        {
+                            values[c] = cell.CachedFormulaResultType == CellType.Numeric ? cell.NumericCellValue.ToString() : cell.ToString();
+                        }
+                        else
+                        {
+                            values[c] = formatter.FormatCellValue(cell);
+                        }
+                    }
+                    for (int c = cells; c < values.Length; c++)
+                    {
+                        values[c] = string.Empty;
+                    }
+                    table.Rows.Add(values);
+                }
+                contents.Tables.Add(table);
             }
         }
         /// <summary>

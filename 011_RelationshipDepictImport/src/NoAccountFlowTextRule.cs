@@ -1,8 +1,6 @@
-using Miverio.IA.Client.Controls.Controls;
 using RelationshipDepict.Import.View;
 using RelationshipDepict.Dto.Enum;
 using RelationshipDepict.Dto;
-using RelationshipDepict.Dto.Requests;
 
 namespace RelationshipDepict.Import
 {

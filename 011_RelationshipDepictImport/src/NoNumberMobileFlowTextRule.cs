@@ -1,7 +1,6 @@
 using RelationshipDepict.Import.View;
 using RelationshipDepict.Dto.Enum;
 using RelationshipDepict.Dto;
-using RelationshipDepict.Dto.Requests;
 
 namespace RelationshipDepict.Import
 {

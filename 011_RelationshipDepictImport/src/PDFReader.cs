@@ -24,7 +24,7 @@ namespace RelationshipDepict.Import
         static PDFReader()
         {
             rules = new List<IPDFRule>();
-            foreach (var item in Assembly.LoadFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RelationshipDepict.Import.dll")).GetTypes().Where(p => typeof(IPDFRule).IsAssignableFrom(p)).ToList())
+            foreach (var item in typeof(PDFReader).Assembly.GetTypes().Where(p => typeof(IPDFRule).IsAssignableFrom(p)).ToList())
             {
                 if (item.IsClass)
                 {

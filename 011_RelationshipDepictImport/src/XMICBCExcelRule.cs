@@ -1,5 +1,3 @@
-using RelationshipDepict.Dto.OtherListFlow;
-using RelationshipDepict.Dto.SubmitObject.AccountObject;
 using System;
 using System.Collections.Generic;
 using System.Data;

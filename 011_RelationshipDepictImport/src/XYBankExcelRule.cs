@@ -1,4 +1,3 @@
-using RelationshipDepict.Dto.SubmitObject.AccountObject;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;

@@ -1,4 +1,5 @@
 using System;
+using Miverio.IA.Client.Common;
 using System.IO;
 using System.Text;
 using AltaRa.Admin.Security;
@@ -17,7 +18,7 @@ namespace RelationshipDepict
 {
 	public class ActivateManage
 	{
-		private static readonly string AppDataDir = Path.Combine(Miverio.IA.Client.Windows.AppContext.UserAppDataPath, @"ThinkTool\");
+		private static readonly string AppDataDir = Path.Combine(Miverio.IA.Client.Common.AppContext.UserAppDataPath, @"ThinkTool\");
 		private static readonly string FilePath = Path.Combine(AppDataDir, "grant.key");
 
 		private ActivateInfoDto ActivateInfo { get; set; }

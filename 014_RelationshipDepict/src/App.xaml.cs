@@ -1,7 +1,10 @@
+using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Controls;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Themes;
 using Miverio.IA.Client.Windows;
+using Miverio.IA.Client.Windows.Proxy;
+using Miverio.IA.Infrastructure.Core.Ioc;
 using System;
 using System.Windows;
 
@@ -39,6 +42,17 @@ namespace RelationshipDepict
             ThemeController.LoadTheme(this, ThemeTypes.DefaultGray);
             VerificationHelper.Start(e);
             ApplicationHelper.CheckAppIsMultiStart(SystemContext.Product.ProductName);
+            // 服务（容器注册本程序集的组件并启动后台组件）与界面注册
+            Container.Init(typeof(App).Assembly);
+            SystemContext.ProxyFactory = new ProxyFactory();
+            RegisterNavigation.RegisterPage(typeof(App).Assembly);
+            // 登录：登录窗口关闭时未登录则退出
+            new NavigationService(null).OpenWindow<RsMessageWindow>(new Uri("tortavio://UserLoginViewModel"));
+            if (string.IsNullOrEmpty(SystemContext.User?.AccessToken))
+            {
+                ExitApplication();
+                return;
+            }
             NavigationService.OpenRootWindow<NoResizeWindow>(new Uri($"tortavio://analysis/home?name=探踪"), OpenCallback);
         }
 

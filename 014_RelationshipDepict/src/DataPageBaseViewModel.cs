@@ -162,7 +162,7 @@ namespace RelationshipDepict
                     // success message is shown.
                     grid.Export(stream, gridViewExportOptions);
                 }
-                ToolDialog.ShowInfo("导出完成！", null, Miverio.IA.Client.Controls.DialogInfoTypes.Success, null, null, null, false);
+                ToolDialog.ShowInfo("导出完成！", null, Miverio.IA.Client.Controls.DialogInfoTypes.Notify, null, null, null, false);
             }
         }
     }

@@ -30,7 +30,7 @@ namespace RelationshipDepict
         {
             ResourceDictionary dictionary = new ResourceDictionary();
             dictionary.Source = new Uri($"/RelationshipDepict.IconResource;component/Resources/IconResource.xaml", UriKind.RelativeOrAbsolute);
-            SystemContext.IconResource.MergedDictionaries.Add(dictionary);
+            Miverio.IA.Client.Common.SystemContext.IconResource.MergedDictionaries.Add(dictionary);
 
             var amPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UserSetting/IconConfigToAddMod.xml");
             var rmPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UserSetting/IconConfigToRemove.xml");

@@ -5,6 +5,7 @@ using System.Windows.Media;
 using Telerik.Windows.Controls;
 using RelationshipDepict.Dto;
 using Miverio.IA.Client.Windows;
+using Miverio.IA.Client.Controls;
 using Newtonsoft.Json;
 
 namespace RelationshipDepict

@@ -28,13 +28,14 @@ namespace RelationshipDepict.Business
         private IPhoneDataManager _phoneDataManager;
         private CachePhoneUserInfo _cachePhoneUser;
         private ICommonManager _commonManager;
+        private ITargetManager _targetManager;
         /// <summary>
         /// 初始化分析接口 
         /// </summary>
         /// <param name="DBContext"></param>
         public AnalysisManager(RelationshipDepict.Data.IMysqlDb DBContext,
             CacheBillStartable cacheBill, IBankDataManager bankDataManager, CacheBankCardUserInfoStartable cacheAccount, IPhoneDataManager phoneDataManager
-            , CachePhoneUserInfo cachePhoneUser, ICommonManager commonManager)
+            , CachePhoneUserInfo cachePhoneUser, ICommonManager commonManager, ITargetManager targetManager)
         {
             this.DBContext = DBContext;
             _cacheBill = cacheBill;
@@ -43,6 +44,7 @@ namespace RelationshipDepict.Business
             _phoneDataManager = phoneDataManager;
             _cachePhoneUser = cachePhoneUser;
             _commonManager = commonManager;
+            _targetManager = targetManager;
         }
 
 
@@ -1815,5 +1817,359 @@ namespace RelationshipDepict.Business
                 TaskId = model.Taskid
             };
         }
-    }
+    
+
+        #region 分析界面统计
+
+        /// <summary>
+        /// 任务下已建档的银行卡(账号在cards中)
+        /// </summary>
+        public List<BankCardSimpleDto> GetBankCardArchives(string taskId, List<string> cards)
+        {
+            string sql = "select ID as Id, ACCOUNTNUMBER as AccountNumber from t_rs_bankcard where TASKID=@TaskId and ACCOUNTNUMBER in @Cards";
+            return this.DBContext.SqlDapper.GetModelList<BankCardSimpleDto>(sql, new { TaskId = taskId, Cards = cards ?? new List<string>() });
+        }
+
+        /// <summary>
+        /// 任务下与名称同名的人员档案
+        /// </summary>
+        public List<PersonSimpleDto> GetPersonArchives(string taskId, List<string> personNames)
+        {
+            string sql = "select ID as Id, PKEY as Name from t_rs_person where TASKID=@TaskId and PKEY in @Names";
+            return this.DBContext.SqlDapper.GetModelList<PersonSimpleDto>(sql, new { TaskId = taskId, Names = personNames ?? new List<string>() });
+        }
+
+        /// <summary>
+        /// 按条件取银行详单：本方账号(任一端)，有对方账号时只取两组账号之间的详单；时间、金额为空或0时不限
+        /// </summary>
+        public List<BankCardDetailsDto> GetBankCardDetailsByFilter(BankCardDetailsSearchDto search)
+        {
+            var accounts = search.AccountList ?? new List<string>();
+            var others = search.OtherNumberList ?? new List<string>();
+            IEnumerable<BankCardDetailsDto> dataList = this._cacheBill.GetTaskAllBANKBills(search.TaskId) ?? new List<BankCardDetailsDto>();
+            if (others.Count == 0)
+            {
+                dataList = dataList.Where(t => accounts.Contains(t.MasterAccount) || accounts.Contains(t.OtherAccountNumber) || accounts.Contains(t.BankCardNumber));
+            }
+            else
+            {
+                dataList = dataList.Where(t => (accounts.Contains(t.MasterAccount) && others.Contains(t.OtherAccountNumber))
+                    || (accounts.Contains(t.OtherAccountNumber) && others.Contains(t.MasterAccount)));
+            }
+            if (search.BeginDate != null && search.BeginDate != DateTime.MinValue)
+            {
+                dataList = dataList.Where(t => t.TradeDate >= search.BeginDate);
+            }
+            if (search.EndDate != null && search.EndDate != DateTime.MinValue)
+            {
+                dataList = dataList.Where(t => t.TradeDate <= search.EndDate);
+            }
+            if (search.StartMoney != null && search.StartMoney != 0)
+            {
+                dataList = dataList.Where(t => t.TradeMoney >= decimal.ToDouble(search.StartMoney.Value));
+            }
+            if (search.EndMoney != null && search.EndMoney != 0)
+            {
+                dataList = dataList.Where(t => t.TradeMoney <= decimal.ToDouble(search.EndMoney.Value));
+            }
+            var list = dataList.OrderBy(t => t.TradeDate).ToList();
+            if (search.ShowPersonSource)
+            {
+                //关联人名称列表
+                var personeNameList = this.DBContext.SqlDapper.GetModelList<string>(" SELECT pkey from t_rs_person t where t.TASKID =@TaskId ", new { TaskId = search.TaskId });
+                list.ForEach(p =>
+                {
+                    p.IsSourceInPerson = personeNameList.Contains(p.AccountName);
+                    p.IsOtherInPerson = personeNameList.Contains(p.OtherAccountName);
+                });
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// 电话的通话对象统计(每个电话的对端号码：次数、时长、首末通话时间)
+        /// </summary>
+        public List<PhoneStaticDto> GetPhoneStatistics(PhoneRelationSearchDto searchDto)
+        {
+            var result = new List<PhoneStaticDto>();
+            foreach (var phone in searchDto.PhoneList ?? new List<string>())
+            {
+                var list = _targetManager.GetPhoneListByPhoneRelationWithFilter(searchDto.TaskId, phone,
+                    searchDto.StartDateTime ?? DateTime.MinValue, searchDto.EndDateTime ?? DateTime.MinValue,
+                    searchDto.CountStart ?? 0, searchDto.CountEnd ?? 0);
+                result.AddRange(AutoMapperHelper.MapToList<PhoneStaticDto>(list));
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// 银行卡的交易对手统计(每张卡与每个对手一行)
+        /// </summary>
+        public List<BankCardStaticDto> GetBankCardStatistics(BankRelationSearchDto searchDto)
+        {
+            return GetCounterpartStatistics(searchDto.TaskId, searchDto.BankCodeList, searchDto.StartDateTime, searchDto.EndDateTime, searchDto.MoneyStart, searchDto.MoneyEnd);
+        }
+
+        /// <summary>
+        /// 账号的交易对手统计(每个账号与每个对手一行)
+        /// </summary>
+        public List<BankCardStaticDto> GetOtherStaticsByAccount(OtherStaticsByAccountSearchDto searchDto)
+        {
+            return GetCounterpartStatistics(searchDto.TaskId, searchDto.AccountList, searchDto.FirstCallDate, searchDto.LastCallDate, searchDto.MoneyStart, searchDto.MoneyEnd);
+        }
+
+        /// <summary>
+        /// 账号的资金来源与去向：每个交易对手一行，与所选各账号的交易合计
+        /// </summary>
+        public List<BankCardStaticDto> GetAccountNumberInAndOutStatics(OtherStaticsByAccountSearchDto searchDto)
+        {
+            var rows = GetCounterpartStatistics(searchDto.TaskId, searchDto.AccountList, searchDto.FirstCallDate, searchDto.LastCallDate, searchDto.MoneyStart, searchDto.MoneyEnd);
+            var result = new List<BankCardStaticDto>();
+            foreach (var group in rows.GroupBy(t => t.AccountNumber))
+            {
+                var first = group.First();
+                if (group.Count() > 1)
+                {
+                    first.ThisNo = string.Join(",", group.Select(t => t.ThisNo).Distinct());
+                    first.TradeNumber = group.Sum(t => t.TradeNumber);
+                    first.TrandInCount = group.Sum(t => t.TrandInCount ?? 0);
+                    first.TrandOutCount = group.Sum(t => t.TrandOutCount ?? 0);
+                    first.TrandInMoney = group.Sum(t => t.TrandInMoney ?? 0);
+                    first.TrandOutMoney = group.Sum(t => t.TrandOutMoney ?? 0);
+                    first.TrandBalance = Math.Abs(first.TrandInMoney.Value - first.TrandOutMoney.Value);
+                    first.FirstTradeDate = group.Min(t => t.FirstTradeDate);
+                    first.LastTradeDate = group.Max(t => t.LastTradeDate);
+                }
+                result.Add(first);
+            }
+            return result.OrderByDescending(t => t.TradeNumber).ToList();
+        }
+
+        /// <summary>
+        /// 账号与交易对手之间的交易统计；时间为空、金额为空或0时不限
+        /// </summary>
+        private List<BankCardStaticDto> GetCounterpartStatistics(string taskId, List<string> accounts, DateTime? beginDate, DateTime? endDate, decimal? startMoney, decimal? endMoney)
+        {
+            var list = _targetManager.GetBankCardListByBankCardRelationsWithFilter(taskId, accounts ?? new List<string>(),
+                beginDate ?? DateTime.MinValue, endDate ?? DateTime.MinValue, startMoney ?? 0, endMoney ?? 0, -1);
+            return AutoMapperHelper.MapToList<BankCardStaticDto>(list);
+        }
+
+        /// <summary>
+        /// 基站分析：电话本机话单按基站(LAC-CID)分组的通话次数、占比、首末通话时间及详单
+        /// </summary>
+        public List<PhoneJzmAnalysisDto> GetJzAnalysis(JzAnalysisSearchDto search)
+        {
+            IEnumerable<PhoneDetailsDto> bills = (this._cacheBill.GetTaskAllPhonBills(search.TaskId) ?? new List<PhoneDetailsDto>())
+                .Where(t => t.PhoneNO == search.Phone && t.CallDate != null && !string.IsNullOrEmpty(t.LAC) && !string.IsNullOrEmpty(t.CID));
+            if (search.StartDateTime != null && search.StartDateTime != DateTime.MinValue)
+            {
+                bills = bills.Where(t => t.CallDate >= search.StartDateTime);
+            }
+            if (search.EndDateTime != null && search.EndDateTime != DateTime.MinValue)
+            {
+                bills = bills.Where(t => t.CallDate <= search.EndDateTime);
+            }
+            var list = bills.ToList();
+            double total = list.Count;
+            double totalTime = list.Sum(t => (double)t.TalkTime);
+            var codes = list.Select(t => t.LAC + "-" + t.CID).Distinct().ToList();
+            // 基站库中 JZM 为 LAC-CID，DM 为基站名称
+            var names = codes.Count == 0 ? new Dictionary<string, string>() : this.DBContext.SqlDapper.GetModelList<t_rs_jzm>("select * from t_rs_jzm where JZM in @Codes", new { Codes = codes })
+                .Where(t => !string.IsNullOrEmpty(t.Dm)).GroupBy(t => t.Jzm).ToDictionary(g => g.Key, g => g.First().Dm);
+            return list.GroupBy(t => t.LAC + "-" + t.CID).Select(g =>
+            {
+                string name;
+                if (!names.TryGetValue(g.Key, out name))
+                {
+                    name = g.Select(t => t.Position).FirstOrDefault(t => !string.IsNullOrEmpty(t)) ?? g.Key;
+                }
+                return new PhoneJzmAnalysisDto
+                {
+                    Jzm = g.Key,
+                    JzmName = name,
+                    CallNumber = g.Count(),
+                    CallNumberPer = Math.Round(g.Count() * 100 / total, 2),
+                    CallTimePer = totalTime == 0 ? 0 : Math.Round(g.Sum(t => (double)t.TalkTime) * 100 / totalTime, 2),
+                    FirstCallDate = g.Min(t => t.CallDate),
+                    LastCallDate = g.Max(t => t.CallDate),
+                    Children = g.OrderBy(t => t.CallDate).ToList()
+                };
+            }).OrderByDescending(t => t.CallNumber).ToList();
+        }
+
+        /// <summary>
+        /// 人员资金统计：各人员名下银行账户的交易合计，及每个账户的统计
+        /// </summary>
+        public List<PersonStaticDto> GetPersonStatic(string taskId, List<string> personNames)
+        {
+            var persons = this.DBContext.SqlDapper.GetModelList<PersonStaticDto>("select ID as Id, PKEY as Name, IDCARD as CardNo from t_rs_person where TASKID=@TaskId and PKEY in @Names",
+                new { TaskId = taskId, Names = personNames ?? new List<string>() });
+            if (persons.Count == 0)
+            {
+                return persons;
+            }
+            var elements = this.DBContext.SqlDapper.GetModelList<t_rs_person_element>("select * from t_rs_person_element where TASKID=@TaskId and PERSONID in @Ids",
+                new { TaskId = taskId, Ids = persons.Select(t => t.Id).ToList() });
+            var bills = (this._cacheBill.GetTaskAllBANKBills(taskId) ?? new List<BankCardDetailsDto>()).Where(t => t.IsRepeat == 0).ToList();
+            foreach (var person in persons)
+            {
+                var own = elements.Where(t => t.Personid == person.Id && !string.IsNullOrEmpty(t.Elementvalue)).ToList();
+                var cards = own.Where(t => t.Elementtype == Dto.Enum.ElementTypeEnum.ACCOUNT.ToString()).Select(t => t.Elementvalue).Distinct().ToList();
+                person.PhoneNumber = own.Where(t => t.Elementtype == Dto.Enum.ElementTypeEnum.PHONE.ToString()).Select(t => t.Elementvalue).Distinct().Count();
+                person.CardNumber = cards.Count;
+                person.Children = cards.Select(card => GetCardStatic(taskId, card, bills)).ToList();
+                person.TradeAllCount = person.Children.Sum(t => t.TradeNumber);
+                person.TradeInCount = person.Children.Sum(t => t.TrandInCount ?? 0);
+                person.TradeOutCount = person.Children.Sum(t => t.TrandOutCount ?? 0);
+                person.TradeInMoney = person.Children.Sum(t => t.TrandInMoney ?? 0);
+                person.TradeOutMoney = person.Children.Sum(t => t.TrandOutMoney ?? 0);
+                person.TradeMoneySum = person.TradeInMoney + person.TradeOutMoney;
+                person.TradeInOutMoney = person.TradeInMoney - person.TradeOutMoney;
+                person.CurrencyMoney = person.Children.Sum(t => t.TrandMoneyUSA ?? 0);
+            }
+            return persons;
+        }
+
+        /// <summary>
+        /// 一个账户的交易统计(以本账户为准的进出)；外币为币种不是人民币的交易，金额取折美元金额
+        /// </summary>
+        private static BankCardStaticDto GetCardStatic(string taskId, string card, List<BankCardDetailsDto> bills)
+        {
+            var own = bills.Where(t => t.MasterAccount == card || (t.OtherAccountNumber == card && t.MasterAccount != card)).ToList();
+            var ins = own.Where(t => IsIncome(t, card)).ToList();
+            var outs = own.Where(t => !IsIncome(t, card)).ToList();
+            var foreign = own.Where(t => !string.IsNullOrEmpty(t.Currency) && !new[] { "CNY", "RMB", "人民币" }.Contains(t.Currency.Trim().ToUpper())).ToList();
+            var dto = new BankCardStaticDto
+            {
+                TaskId = taskId,
+                ThisNo = card,
+                AccountNumber = card,
+                TradeNumber = own.Count,
+                TrandInCount = ins.Count,
+                TrandInMoney = (decimal)ins.Sum(t => t.TradeMoney),
+                TrandOutCount = outs.Count,
+                TrandOutMoney = (decimal)outs.Sum(t => t.TradeMoney),
+                TrandMoneyUSA = (decimal)foreign.Sum(t => t.MoneyUSA),
+                TradeNumberUSA = foreign.Count,
+                FirstTradeDate = own.Min(t => t.TradeDate),
+                LastTradeDate = own.Max(t => t.TradeDate)
+            };
+            dto.TrandMoney = dto.TrandInMoney + dto.TrandOutMoney;
+            dto.TrandBalance = dto.TrandInMoney - dto.TrandOutMoney;
+            return dto;
+        }
+
+        /// <summary>
+        /// 对账号 card 而言是否为进账：本方为 card 且方向0(进)，或对方为 card 且方向1(出)
+        /// </summary>
+        private static bool IsIncome(BankCardDetailsDto bill, string card)
+        {
+            return bill.MasterAccount == card ? bill.TradeDirection == 0 : bill.TradeDirection == 1;
+        }
+
+        /// <summary>
+        /// 交易趋势统计：所选账号按年、季度或月的进出账合计，按时间先后
+        /// </summary>
+        public List<BillTrendStaticDto> GetBillTrendStatistics(BillTrendSearchDto search)
+        {
+            var cards = search.Cards ?? new List<string>();
+            IEnumerable<BankCardDetailsDto> bills = (this._cacheBill.GetTaskAllBANKBills(search.TaskId) ?? new List<BankCardDetailsDto>())
+                .Where(t => t.IsRepeat == 0 && t.TradeDate != null && (cards.Contains(t.MasterAccount) || cards.Contains(t.OtherAccountNumber)));
+            if (search.StartDateTime != null && search.StartDateTime != DateTime.MinValue)
+            {
+                bills = bills.Where(t => t.TradeDate >= search.StartDateTime);
+            }
+            if (search.EndDateTime != null && search.EndDateTime != DateTime.MinValue)
+            {
+                bills = bills.Where(t => t.TradeDate <= search.EndDateTime);
+            }
+            return bills.GroupBy(t => new
+            {
+                t.TradeDate.Value.Year,
+                Quarter = search.Type == 1 ? (t.TradeDate.Value.Month + 2) / 3 : 0,
+                Month = search.Type == 2 ? t.TradeDate.Value.Month : 0
+            }).Select(g =>
+            {
+                var ins = g.Where(t => IsIncome(t, cards.Contains(t.MasterAccount) ? t.MasterAccount : t.OtherAccountNumber)).ToList();
+                var dto = new BillTrendStaticDto
+                {
+                    Year = g.Key.Year,
+                    Quarter = g.Key.Quarter,
+                    Month = g.Key.Month,
+                    TradeCount = g.Count(),
+                    TradeInMoney = (decimal)ins.Sum(t => t.TradeMoney),
+                    TradeOutMoney = (decimal)(g.Sum(t => t.TradeMoney) - ins.Sum(t => t.TradeMoney))
+                };
+                dto.TradeMoneySum = dto.TradeInMoney + dto.TradeOutMoney;
+                return dto;
+            }).OrderBy(t => t.Year).ThenBy(t => t.Quarter).ThenBy(t => t.Month).ToList();
+        }
+
+        /// <summary>
+        /// 战法快进快出：资金进入所选账号后，inOutTimeSpan 小时内又转出、且进出金额差不超过进账金额的 inOutblance%
+        /// 的交易；返回这些交易的对手账户(来源与去向)及每个对手账号下的详单
+        /// </summary>
+        public FastInOutTacticsDto GetBankBillFastInOutAnalysisForTactics(FastInOutSearcherDto search)
+        {
+            var cardNos = search.cardNos ?? new List<string>();
+            double low = decimal.ToDouble(search.lowFilterMoney ?? 0);
+            double percent = decimal.ToDouble(search.inOutblance ?? 0);
+            int hours = search.inOutTimeSpan ?? 0;
+            IEnumerable<BankCardDetailsDto> bills = (this._cacheBill.GetTaskAllBANKBills(search.taskId) ?? new List<BankCardDetailsDto>())
+                .Where(t => t.TradeDate != null && t.TradeMoney >= low && (cardNos.Contains(t.MasterAccount) || cardNos.Contains(t.OtherAccountNumber)));
+            if (search.FirstCallDate != null && search.FirstCallDate != DateTime.MinValue)
+            {
+                bills = bills.Where(t => t.TradeDate >= search.FirstCallDate);
+            }
+            if (search.LastCallDate != null && search.LastCallDate != DateTime.MinValue)
+            {
+                bills = bills.Where(t => t.TradeDate <= search.LastCallDate);
+            }
+            var list = bills.ToList();
+            Func<BankCardDetailsDto, string> thisNo = t => cardNos.Contains(t.MasterAccount) ? t.MasterAccount : t.OtherAccountNumber;
+            Func<BankCardDetailsDto, string> otherNo = t => cardNos.Contains(t.MasterAccount) ? t.OtherAccountNumber : t.MasterAccount;
+            var ins = list.Where(t => IsIncome(t, thisNo(t))).ToList();
+            var outs = list.Where(t => !IsIncome(t, thisNo(t))).ToList();
+
+            var result = new FastInOutTacticsDto { StaticList = new List<BankCardStaticDto>(), Childs = new Dictionary<string, List<BankCardDetailsDto>>() };
+            Action<BankCardDetailsDto> addBill = bill =>
+            {
+                var other = otherNo(bill);
+                if (string.IsNullOrEmpty(other) || cardNos.Contains(other))
+                {
+                    return;
+                }
+                List<BankCardDetailsDto> children;
+                if (!result.Childs.TryGetValue(other, out children))
+                {
+                    children = new List<BankCardDetailsDto>();
+                    result.Childs.Add(other, children);
+                    var card = this.ConvertToBankCardDto(search.taskId, other);
+                    var dto = card == null ? new BankCardStaticDto { TaskId = search.taskId, AccountNumber = other } : AutoMapperHelper.MapTo<BankCardStaticDto>(card);
+                    dto.ThisNo = thisNo(bill);
+                    result.StaticList.Add(dto);
+                }
+                if (!children.Contains(bill))
+                {
+                    children.Add(bill);
+                }
+            };
+            foreach (var income in ins)
+            {
+                var matched = outs.Where(t => thisNo(t) == thisNo(income)
+                    && t.TradeDate >= income.TradeDate
+                    && (t.TradeDate - income.TradeDate).Value.TotalHours <= hours
+                    && Math.Abs(income.TradeMoney - t.TradeMoney) <= income.TradeMoney * percent / 100).ToList();
+                if (matched.Count > 0)
+                {
+                    addBill(income);
+                    matched.ForEach(addBill);
+                }
+            }
+            return result;
+        }
+
+        #endregion
+}
 }

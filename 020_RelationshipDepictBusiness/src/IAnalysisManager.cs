@@ -199,5 +199,28 @@ namespace RelationshipDepict.Business
         Dictionary<int, List<BankCardDto>> GetBankBillFastInOutAnalysis(string taskId, List<string> cardNos,decimal? inOutblance, 
             int? inOutTimeSpan, decimal? lowFilterMoney);
 
-    }
+    
+
+        List<BankCardSimpleDto> GetBankCardArchives(string taskId, List<string> cards);
+
+        List<PersonSimpleDto> GetPersonArchives(string taskId, List<string> personNames);
+
+        List<BankCardDetailsDto> GetBankCardDetailsByFilter(BankCardDetailsSearchDto search);
+
+        List<PhoneStaticDto> GetPhoneStatistics(PhoneRelationSearchDto searchDto);
+
+        List<BankCardStaticDto> GetBankCardStatistics(BankRelationSearchDto searchDto);
+
+        List<BankCardStaticDto> GetOtherStaticsByAccount(OtherStaticsByAccountSearchDto searchDto);
+
+        List<BankCardStaticDto> GetAccountNumberInAndOutStatics(OtherStaticsByAccountSearchDto searchDto);
+
+        List<PhoneJzmAnalysisDto> GetJzAnalysis(JzAnalysisSearchDto search);
+
+        List<PersonStaticDto> GetPersonStatic(string taskId, List<string> personNames);
+
+        List<BillTrendStaticDto> GetBillTrendStatistics(BillTrendSearchDto search);
+
+        FastInOutTacticsDto GetBankBillFastInOutAnalysisForTactics(FastInOutSearcherDto search);
+}
 }

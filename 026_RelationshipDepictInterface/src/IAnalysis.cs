@@ -36,5 +36,16 @@ namespace RelationshipDepict.Interface
         void DeleteBankBillByNumber(string taskId, string accountNumber);
         Dto.DataPaging<Dto.BankCardAttibutionDto> GetAllBankCardAttibutionData(int page = 1, int pageSize = 50);
         Dictionary<int, List<Dto.BankCardDto>> GetBankBillFastInOutAnalysis(string taskId, List<string> cardNos, decimal? inOutblance, int? inOutTimeSpan, decimal? lowFilterMoney);
+        List<Dto.BankCardSimpleDto> GetBankCardArchives(string taskId, List<string> cards);
+        List<Dto.PersonSimpleDto> GetPersonArchives(string taskId, List<string> personNames);
+        List<Dto.BankCardDetailsDto> GetBankCardDetailsByFilter(Dto.BankCardDetailsSearchDto search);
+        List<Dto.PhoneStaticDto> GetPhoneStatistics(Dto.PhoneRelationSearchDto searchDto);
+        List<Dto.BankCardStaticDto> GetBankCardStatistics(Dto.BankRelationSearchDto searchDto);
+        List<Dto.BankCardStaticDto> GetOtherStaticsByAccount(Dto.OtherStaticsByAccountSearchDto searchDto);
+        List<Dto.BankCardStaticDto> GetAccountNumberInAndOutStatics(Dto.OtherStaticsByAccountSearchDto searchDto);
+        List<Dto.PhoneJzmAnalysisDto> GetJzAnalysis(Dto.JzAnalysisSearchDto search);
+        List<Dto.PersonStaticDto> GetPersonStatic(string taskId, List<string> personNames);
+        List<Dto.BillTrendStaticDto> GetBillTrendStatistics(Dto.BillTrendSearchDto search);
+        Dto.FastInOutTacticsDto GetBankBillFastInOutAnalysisForTactics(Dto.FastInOutSearcherDto search);
     }
 }

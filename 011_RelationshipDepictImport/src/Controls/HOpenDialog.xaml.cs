@@ -4,7 +4,6 @@ using Miverio.IA.Infrastructure.Core;
 using IWshRuntimeLibrary;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Media.Imaging;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -21,7 +20,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Media.Animation;
 using File = System.IO.File;
 using System.Windows.Interop;
-using Miverio.IA.Client.Common.Tasks;
 
 namespace RelationshipDepict.Import.Controls
 {
@@ -210,7 +208,7 @@ namespace RelationshipDepict.Import.Controls
                         // They get the shell's directory icon instead of a per-extension one.
                         if (explorerItem.Extension == "文件夹")
                         {
-                            iconSouce = ShellIconHelper.GetDefaultIcon(explorerItem.Extension, ShellIconHelper.FILE_ATTRIBUTE.FILE_ATTRIBUTE_DIRECTORY);
+                            iconSouce = ShellIconHelper.GetDefaultIcon(explorerItem.Extension, ShellIconHelper.FILE_ATTRIBUTE.DIRECTORY);
                         }
                         else
                         {
@@ -449,7 +447,7 @@ namespace RelationshipDepict.Import.Controls
                     ClickedCommand = new DelegateCommand(OpenFloder)
                 };
                 MyDocuments.FolderPath = MyDocuments.Path = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-                MyDocuments.Image = ShellIconHelper.GetDefaultIcon(MyDocuments.Path, ShellIconHelper.FILE_ATTRIBUTE.FILE_ATTRIBUTE_DIRECTORY);
+                MyDocuments.Image = ShellIconHelper.GetDefaultIcon(MyDocuments.Path, ShellIconHelper.FILE_ATTRIBUTE.DIRECTORY);
                 LogicalDrives = new ExplorerItem()
                 {
                     IsRoot = true,
@@ -470,7 +468,7 @@ namespace RelationshipDepict.Import.Controls
                         FolderPath = diskDrive,
                         ClickedCommand = new DelegateCommand(OpenFloder)
                     };
-                    driveItem.Image = ShellIconHelper.GetDefaultIcon(driveItem.Path, ShellIconHelper.FILE_ATTRIBUTE.FILE_ATTRIBUTE_DIRECTORY);
+                    driveItem.Image = ShellIconHelper.GetDefaultIcon(driveItem.Path, ShellIconHelper.FILE_ATTRIBUTE.DIRECTORY);
                     LogicalDrives.Children.Add(driveItem);
                 }
 

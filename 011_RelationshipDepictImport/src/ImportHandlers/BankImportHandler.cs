@@ -1,27 +1,13 @@
-using Miverio.IA.Client.Controls.Carousel;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Infrastructure.Core;
-using Miverio.IA.Infrastructure.Frame.Interface;
-using Miverio.IA.LogService.Log;
 using NPOI.POIFS.FileSystem;
 using NPOI.SS.UserModel;
-using RelationshipDepict.Common;
-using RelationshipDepict.Common.Bll;
-using RelationshipDepict.Controls;
-using RelationshipDepict.Controls.Controls;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Dto.Enum;
 using RelationshipDepict.Interface;
-using RelationshipDepict.Interface.Bll;
-using RelationshipDepict.Interface.Entity;
-using RelationshipDepict.Interface.Model;
-using RelationshipDepict.Interface.Param;
 using RelationshipDepict.Import.ServiceProxy;
 using RelationshipDepict.Import.View;
-using RelationshipDepict.Windows.AdapterView;
 using Telerik.Windows.Controls;
-using Miverio.IA.Client.Controls.Grid;
-using Miverio.IA.Client.Windows.Forms;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -70,7 +56,7 @@ namespace RelationshipDepict.Import.ImportHandlers
             USARate = FundSetting.Rates.First(T => T.CurrencyName == "美元");
             // If the setting is missing or not a valid bool, TryParse leaves the flag false, so
             // blank card numbers are not filled.
-            bool.TryParse(ImportDataServiceProxy.Instance.GetSetting("ISAUTOCARDNULLTOFILL").Value, out IsAutoCardNullToFill);
+            bool.TryParse(ImportDataServiceProxy.Instance.GetSetting("ISAUTOCARDNULLTOFILL")?.Value, out IsAutoCardNullToFill);
         }
 
         #region 将DataRow转换为BankBillDataDto实体

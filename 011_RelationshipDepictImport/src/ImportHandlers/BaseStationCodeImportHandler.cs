@@ -1,23 +1,12 @@
-using Miverio.IA.Client.Controls.Carousel;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Infrastructure.Core;
-using Miverio.IA.Infrastructure.Frame.Interface;
-using Miverio.IA.LogService.Log;
 using NPOI.POIFS.FileSystem;
 using NPOI.SS.UserModel;
-using RelationshipDepict.Common;
-using RelationshipDepict.Common.Bll;
-using RelationshipDepict.Controls;
-using RelationshipDepict.Controls.Controls;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Dto.Enum;
 using RelationshipDepict.Interface;
-using RelationshipDepict.Interface.Bll;
-using RelationshipDepict.Interface.Entity;
-using RelationshipDepict.Interface.Model;
 using RelationshipDepict.Import.ServiceProxy;
 using RelationshipDepict.Import.View;
-using RelationshipDepict.Windows.AdapterView;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -33,7 +22,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Threading;
 using System.Runtime.InteropServices;
-using RelationshipDepict.Interface.Param;
 
 namespace RelationshipDepict.Import.ImportHandlers
 {

@@ -1,7 +1,3 @@
-using Miverio.IA.Infrastructure.Port;
-using Miverio.IA.LogService.Log;
-using RelationshipDepict.Common;
-using RelationshipDepict.Common.PortForUI;
 using RelationshipDepict.Dto.Enum;
 using System;
 using System.Collections.Generic;
@@ -30,7 +26,7 @@ namespace RelationshipDepict.Import.ImportHandlers
             // Template.
             baseImportHandlerDic = new Dictionary<TemplateTypes, BaseImportHandler>();
             //加载当前程序集的所有类型
-            List<Type> objTypes = Assembly.LoadFile(Path.Combine(AppContext.BaseDirectory, "RelationshipDepict.Import.dll"))
+            List<Type> objTypes = typeof(BaseImportHandler).Assembly
                 .GetTypes().Where(p => typeof(BaseImportHandler).IsAssignableFrom(p)).ToList();
             BaseImportHandler baseImportHandler = null;
 

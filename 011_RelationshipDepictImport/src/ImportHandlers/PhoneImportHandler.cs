@@ -10,7 +10,6 @@ using RelationshipDepict.Dto.Enum;
 using RelationshipDepict.Import.View;
 using Miverio.IA.Infrastructure.Core;
 using Miverio.IA.Client.Common;
-using Miverio.IA.Client.Controls.Common;
 
 namespace RelationshipDepict.Import.ImportHandlers
 {

@@ -1,9 +1,7 @@
 using RelationshipDepict.Dto;
 using RelationshipDepict.Dto.Enum;
-using RelationshipDepict.Dto.ExtendDto;
 using RelationshipDepict.Import.Common;
 using RelationshipDepict.Import.View;
-using RelationshipDepict.WebApiClient.ServiceAccess;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

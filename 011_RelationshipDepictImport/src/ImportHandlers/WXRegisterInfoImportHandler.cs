@@ -3,7 +3,6 @@ using RelationshipDepict.Dto;
 using RelationshipDepict.Dto.Enum;
 using RelationshipDepict.Import.View;
 using Miverio.IA.LogService;
-using RelationshipDepict.WebApiClient.ServiceAccess;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,4 +1,3 @@
-using MapTableModel;
 using System.Collections.Generic;
 using Telerik.Windows.Controls;
 using System.Collections.ObjectModel;
@@ -6,7 +5,6 @@ using System.Windows;
 using Miverio.IA.Client.Windows;
 using System.Windows.Controls;
 using System;
-using Miverio.IA.Client.Navigation.AppBase;
 
 namespace RelationshipDepict.Import.View
 {

@@ -1,7 +1,6 @@
 using Miverio.IA.Client.Controls;
 using Miverio.IA.Client.Windows;
 using Miverio.IA.Infrastructure.Core;
-using MapTableModel;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -14,7 +14,6 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using System.Windows.Data;
 using RelationshipDepict.Dto;
-using Telerik.Windows.Controls.Navigation;
 using Telerik.Windows.Data;
 using System.ComponentModel;
 
@@ -264,7 +263,7 @@ namespace RelationshipDepict.Import.View
         private object GetMapExtend()
         {
             MapTemplate template = DefaultTemplate;
-            if (template.TemplateType == TemplateTypes.Bank)
+            if (template.TemplateType == (int)TemplateTypes.Bank)
             {
                 var vm = new BankFlowMapExtendViewModel();
                 vm.MapTableheaders = GetFileTableHeaders();
@@ -283,7 +282,7 @@ namespace RelationshipDepict.Import.View
 
                 return vm;
             }
-            if (template.TemplateType == TemplateTypes.TxnMsg)
+            if (template.TemplateType == (int)TemplateTypes.TxnMsg)
             {
                 var vm = new BankFlowMapExtendViewModel();
                 vm.MapTableheaders = GetFileTableHeaders();
@@ -302,7 +301,7 @@ namespace RelationshipDepict.Import.View
 
                 return vm;
             }
-            if (template.TemplateType == TemplateTypes.Alipay)
+            if (template.TemplateType == (int)TemplateTypes.Alipay)
             {
                 var vm = new BankFlowMapExtendViewModel();
                 vm.MapTableheaders = GetFileTableHeaders();
@@ -321,7 +320,7 @@ namespace RelationshipDepict.Import.View
 
                 return vm;
             }
-            if (template.TemplateType == TemplateTypes.AutoIdentification)
+            if (template.TemplateType == (int)TemplateTypes.AutoIdentification)
             {
                 var cc = new AutoIdentificationLACViewModel(File);
                 var ex = template.Extend as AutoIdentificationLAC;
@@ -370,7 +369,7 @@ namespace RelationshipDepict.Import.View
                         var mapTemplate = ImportHelper.MapTemplateConverter(DataTemplate);
                         File.Template = mapTemplate;
                         //触发更新模板
-                        Miverio.IA.Client.Navigation.MessageEventBus.Instance.Publish(Miverio.IA.Client.Common.MessageTokens.UpdateDataTemplate, this, new MessageEventArgs()
+                        Miverio.IA.Client.Navigation.MessageEventBus.Instance.Publish(Miverio.IA.Client.Windows.MessageTokens.UpdateDataTemplate, this, new MessageEventArgs()
                         {
                             Argument = mapTemplate
                         });
@@ -450,7 +449,7 @@ namespace RelationshipDepict.Import.View
                     if (!ImportTemplateServiceProxy.Instance.ExistsTemplate(dto))
                     {
                         //触发更新模板
-                        Miverio.IA.Client.Navigation.MessageEventBus.Instance.Publish(Miverio.IA.Client.Common.MessageTokens.UpdateDataTemplate, this, new MessageEventArgs()
+                        Miverio.IA.Client.Navigation.MessageEventBus.Instance.Publish(Miverio.IA.Client.Windows.MessageTokens.UpdateDataTemplate, this, new MessageEventArgs()
                         {
                             Argument = File.Template
                         });
@@ -485,7 +484,7 @@ namespace RelationshipDepict.Import.View
                     if (!ImportTemplateServiceProxy.Instance.ExistsTemplate(dto))
                     {
                         //触发更新模板
-                        Miverio.IA.Client.Navigation.MessageEventBus.Instance.Publish(Miverio.IA.Client.Common.MessageTokens.UpdateDataTemplate, this, new MessageEventArgs()
+                        Miverio.IA.Client.Navigation.MessageEventBus.Instance.Publish(Miverio.IA.Client.Windows.MessageTokens.UpdateDataTemplate, this, new MessageEventArgs()
                         {
                             Argument = template
                         });

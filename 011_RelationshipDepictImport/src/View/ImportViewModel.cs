@@ -23,8 +23,7 @@ using Miverio.IA.Client.Windows;
 using Miverio.IA.Client.Controls;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Infrastructure.Core;
-using Miverio.IA.Infrastructure.Core.Cache;
-using Miverio.IA.WebApiClient.Gateway;
+using Miverio.IA.Client.Cache;
 
 
 namespace RelationshipDepict.Import.View

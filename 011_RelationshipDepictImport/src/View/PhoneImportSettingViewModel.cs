@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Navigation;
 
 namespace RelationshipDepict.Import.View
 {

@@ -1,12 +1,11 @@
+using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Controls;
-using Miverio.IA.Client.Mvvm;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows;
 using Miverio.IA.Infrastructure.Core;
 using Miverio.IA.Infrastructure.Core.Serializer;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Dto.Enum;
-using RelationshipDepict.Helper.Serializer;
 using RelationshipDepict.Import.Models.Import;
 using RelationshipDepict.Import.ServiceProxy;
 using System;

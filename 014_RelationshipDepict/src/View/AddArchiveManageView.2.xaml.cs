@@ -1,4 +1,5 @@
 using System;
+using Miverio.IA.Client.Common;
 using System.Collections.Generic;
 using System.Runtime.Serialization.Json;
 using System.Windows;
@@ -7,13 +8,11 @@ using System.Windows.Navigation;
 using Miverio.IA.Client.Windows;
 using Miverio.IA.Client.Windows.Proxy;
 using Miverio.IA.Client.Navigation;
-using Miverio.IA.Client.Windows.Navigation;
 using Telerik.Windows.Controls;
 using Miverio.IA.Client.Cache;
 using Miverio.IA.Infrastructure.Core;
 using RelationshipDepict.Dto;
 using RelationshipDepict.ServiceProxy;
-using RelationshipDepict.Tools;
 
 namespace RelationshipDepict.View
 {

@@ -6,14 +6,11 @@ using System.Windows.Navigation;
 using Miverio.IA.Client.Windows;
 using Miverio.IA.Client.Windows.Proxy;
 using Miverio.IA.Client.Navigation;
-using Miverio.IA.Client.Windows.Controls;
-using Miverio.IA.Client.Windows.Navigation;
 using Miverio.IA.Infrastructure.Core;
 using Telerik.Windows.Controls;
 using RelationshipDepict;
 using RelationshipDepict.Dto;
 using RelationshipDepict.ServiceProxy;
-using RelationshipDepict.Tools;
 
 namespace RelationshipDepict.View
 {

@@ -51,7 +51,7 @@ namespace RelationshipDepict.View
         protected override void AddModel()
         {
             this.PopupWindow("AddOpenAccountViewModel", "添加银行开户信息",
-        action: (r => {
+        popupWindowInitializedCallback: (r => {
             AddOpenAccountViewModel vm = r as AddOpenAccountViewModel;
             if (vm != null)
             {
@@ -78,7 +78,7 @@ namespace RelationshipDepict.View
             try
             {
                 this.PopupWindow("AddOpenAccountViewModel", "编辑银行开户信息资料", model.Id,
-                action: ( r =>
+                popupWindowInitializedCallback: ( r =>
                 {
                     AddOpenAccountViewModel vm = r as AddOpenAccountViewModel;
                     if (vm != null)

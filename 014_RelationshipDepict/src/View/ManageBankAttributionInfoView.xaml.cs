@@ -75,7 +75,7 @@ namespace RelationshipDepict.View
         protected override void AddModel()
         {
             this.PopupWindow("AddBankAttributionViewModel", "添加银行归属地信息",
-        action: (r => {
+        popupWindowInitializedCallback: (r => {
             AddBankAttributionViewModel vm = r as AddBankAttributionViewModel;
             if (vm != null)
             {
@@ -113,7 +113,7 @@ namespace RelationshipDepict.View
             try
             {
                 this.PopupWindow("AddBankAttributionViewModel", "编辑银行归属地信息", model.Id,
-                action: ( r =>
+                popupWindowInitializedCallback: ( r =>
                 {
                     AddBankAttributionViewModel vm = r as AddBankAttributionViewModel;
                     if (vm != null)
@@ -183,6 +183,11 @@ namespace RelationshipDepict.View
                 if (t.IsFaulted)
                     throw t.Exception;
             }, TaskScheduler.FromCurrentSynchronizationContext());
+        }
+
+        protected override void OpenImportView()
+        {
+            ToolDialog.ShowInfo("导入功能暂未实现！");
         }
     }
 }

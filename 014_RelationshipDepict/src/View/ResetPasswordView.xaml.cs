@@ -1,4 +1,5 @@
 using System;
+using Miverio.IA.Client.Common;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
@@ -6,13 +7,10 @@ using System.Windows.Navigation;
 using Miverio.IA.Client.Windows;
 using Miverio.IA.Client.Windows.Proxy;
 using Miverio.IA.Client.Navigation;
-using Miverio.IA.Client.Windows.Controls;
-using Miverio.IA.Client.Windows.Navigation;
 using Telerik.Windows.Controls;
 using RelationshipDepict;
 using RelationshipDepict.Dto;
 using RelationshipDepict.ServiceProxy;
-using RelationshipDepict.Tools;
 using Miverio.IA.Infrastructure.Core;
 
 namespace RelationshipDepict.View
@@ -204,7 +202,7 @@ namespace RelationshipDepict.View
             {
                 return notice;
             }
-            if (!SystemContext.SuperPassword.Equals(SuperPassword))
+            if (!SysSuperPassword.Equals(SuperPassword))
             {
                 notice = "超级密码不正确!";
                 return notice;

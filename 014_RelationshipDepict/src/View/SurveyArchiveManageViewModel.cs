@@ -1,4 +1,5 @@
 using Miverio.IA.Client.Controls;
+using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows;
 using Miverio.IA.Client.Windows.Proxy;
@@ -468,7 +469,7 @@ namespace RelationshipDepict.View
             InvokeOnUIThread(() =>
             {
                 var tortavioImageLogo = Application.Current.Resources["Tortavio_Icon_Warn_62x62"] as System.Windows.Media.Imaging.BitmapImage;
-                if (TORTAVIOMessageBox.Confirm("警告", "档案删除后不可恢复！", tortavioImageLogo, Miverio.IA.Client.Controls.EnLayoutDirectionTypes.右侧带图标, "确认删除", null, true, "是否要删除？"))
+                if (TORTAVIOMessageBox.Confirm("警告", "档案删除后不可恢复！", tortavioImageLogo, Miverio.IA.Client.Controls.EnLayoutDirectionTypes.LeftToRight, "确认删除", null, true, "是否要删除？"))
                 {
                     IsBusy = true;
                     ProxyFactory.CreateAsyncProxy<bool>().BeginInvoke(() =>

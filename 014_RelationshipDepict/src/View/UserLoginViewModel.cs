@@ -1,4 +1,5 @@
 using System;
+using Miverio.IA.Client.Common;
 using System.IO;
 using System.ComponentModel.Design;
 using System.Collections.Generic;
@@ -56,7 +57,7 @@ namespace RelationshipDepict.View
                         // The login callback can arrive after the view is disposed, so stop here
                         // before the shared session or the window is touched.
                         if (this.DisposeState) return;
-                        var userInfo = new Miverio.IA.Client.Windows.AppUserInfo
+                        var userInfo = new Miverio.IA.Client.Common.AppUserInfo
                         {
                             UserAccount = logintoken.UserAccount,
                             Password = logintoken.Password,

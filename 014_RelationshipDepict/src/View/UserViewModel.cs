@@ -1,4 +1,4 @@
-using Miverio.IA.Client.Cache.DataAccess;
+using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Controls;
 using Miverio.IA.Client.Controls.Attachment;
 using Miverio.IA.Client.Navigation;
@@ -284,7 +284,7 @@ namespace RelationshipDepict.View
 
         #region Member
 
-        private static readonly string appDataDir = Path.Combine(Miverio.IA.Client.Windows.AppContext.UserAppDataPath, "ThinkTool\\");
+        private static readonly string appDataDir = Path.Combine(Miverio.IA.Client.Common.AppContext.UserAppDataPath, "ThinkTool\\");
         private static object lockObj = new object();
 
         /// <summary>
@@ -334,6 +334,7 @@ namespace RelationshipDepict.View
                     OnPropertyChanged(nameof(SystemContext.Product.Version));
                     OnPropertyChanged(() => IsValidity);
                     break;
+                case UserStatueExecuteEnum.Login:
                 case UserStatueExecuteEnum.AccessTokenChanged:
                     if (!string.IsNullOrEmpty(SystemContext.User.AccessToken))
                     {
@@ -353,7 +354,7 @@ namespace RelationshipDepict.View
                     UserLogin = SystemContext.User;
                     break;
 
-                case UserStatueExecuteEnum.UserLogOut:
+                case UserStatueExecuteEnum.LoginOut:
                     IsLogin = false;
                     UserLogin = SystemContext.User;
                     User.Login = UserLogin;
@@ -361,7 +362,7 @@ namespace RelationshipDepict.View
                     OnPropertyChanged(() => IsValidity);
                     break;
 
-                case UserStatueExecuteEnum.PhotoChanged:
+                case UserStatueExecuteEnum.PhotoChange:
                     User.PhotoId = SystemContext.User.Photo;
                     User.PhotoTag = SystemContext.User.PhotoTag;
                     LoadUserImage();
@@ -563,7 +564,7 @@ namespace RelationshipDepict.View
             {
                 SystemContext.User.Photo = null;
                 SystemContext.User.PhotoTag = null;
-                SystemContext.AppDataChanged(UserStatueExecuteEnum.PhotoChanged);
+                SystemContext.AppDataChanged(UserStatueExecuteEnum.PhotoChange);
                 return;
             }
             var headers = new Dictionary<string, string>();
@@ -589,7 +590,7 @@ namespace RelationshipDepict.View
                             {
                                 SystemContext.User.Photo = dto.FileID;
                                 SystemContext.User.PhotoTag = pictag;
-                                SystemContext.AppDataChanged(UserStatueExecuteEnum.PhotoChanged);
+                                SystemContext.AppDataChanged(UserStatueExecuteEnum.PhotoChange);
                             }).ContinueWith(t =>
                             {
                                 if (t.IsFaulted)
@@ -794,7 +795,7 @@ namespace RelationshipDepict.View
                              if (string.IsNullOrEmpty(dto.FileID)) return;
                              SystemContext.User.Photo = dto.FileID;
                              SystemContext.User.PhotoTag = null;
-                             SystemContext.AppDataChanged(UserStatueExecuteEnum.PhotoChanged);
+                             SystemContext.AppDataChanged(UserStatueExecuteEnum.PhotoChange);
                          });
                      }).ContinueWith(t =>
                      {

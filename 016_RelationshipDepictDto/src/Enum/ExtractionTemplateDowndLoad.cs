@@ -168,19 +168,7 @@ namespace RelationshipDepict.Dto.Enum
         下载完成,
 
         [EnumMember]
-        下载失败,
-
-        // The import screen (011) names the same states in English; the last three are states of
-        // their own.
-        Idle = 1,
-        Downloading = 4,
-        DownLoadFail = 下载失败,
-        [EnumMember]
-        CheckForUpdateComplete = 7,
-        [EnumMember]
-        NeedDownload = 8,
-        [EnumMember]
-        NotNeedDownload = 9
+        下载失败
     }
 
     /// <summary>
@@ -215,8 +203,8 @@ namespace RelationshipDepict.Dto.Enum
 
         // The import screen (011) names the same states in English; the last three are states of
         // their own.
-        Idle = 1,
-        Downloading = 4,
+        Idle = 未开始,
+        Downloading = 下载中,
         DownLoadFail = 下载失败,
         [EnumMember]
         CheckForUpdateComplete = 7,

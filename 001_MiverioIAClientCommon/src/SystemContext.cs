@@ -97,6 +97,11 @@ namespace Miverio.IA.Client.Common
         public static string CurrentOpenedTaskName { get; set; }
 
         /// <summary>
+        /// 当前协同（共享）的导图文件Id，随同步消息一起发送
+        /// </summary>
+        public static string CurrentShareFile { get; set; }
+
+        /// <summary>
         /// Default chart limit of 99999 until something adjusts it.
         /// </summary>
         public static int MaxChartCount { get; set; } = 99999;

@@ -31,6 +31,7 @@ namespace RelationshipDepict.WCF
         private Business.IThinkingStyleManager thinkingStyleManager;
         private Business.ISynergyManager synergyManager;
         private Business.IAttachFileManager attachFileManager;
+        private Business.IThinkingChartManager thinkingChartManager;
 
         /// <summary>
         /// 构造函数
@@ -54,7 +55,8 @@ namespace RelationshipDepict.WCF
               Business.ICompanyManager companyManager,
               Business.IThinkingStyleManager thinkingStyleManager,
               Business.ISynergyManager synergyManager,
-              Business.IAttachFileManager attachFileManager
+              Business.IAttachFileManager attachFileManager,
+              Business.IThinkingChartManager thinkingChartManager
          )
         {
             this.importManager = importManager;
@@ -76,6 +78,7 @@ namespace RelationshipDepict.WCF
             this.thinkingStyleManager = thinkingStyleManager;
             this.synergyManager = synergyManager;
             this.attachFileManager = attachFileManager;
+            this.thinkingChartManager = thinkingChartManager;
         }
 
         public int Import(string importNo, byte[] data)
@@ -842,6 +845,11 @@ namespace RelationshipDepict.WCF
             analysisManager.DeletePhoneCallList( taskId,  phone);
         }
 
+        public void DeletePhoneCallList(string taskId, List<string> phones)
+        {
+            analysisManager.DeletePhoneCallList(taskId, phones);
+        }
+
 
         public void RemoveFollwTarget(string taskId, int followType, string id)
         {
@@ -864,6 +872,11 @@ namespace RelationshipDepict.WCF
         public void DeleteBankBillByNumber(string taskId, string accountNumber)
         {
             analysisManager.DeleteBankBillByNumber(taskId,accountNumber);
+        }
+
+        public void DeleteBankBillByNumber(string taskId, List<string> accountNumbers)
+        {
+            analysisManager.DeleteBankBillByNumber(taskId, accountNumbers);
         }
 
 
@@ -1092,6 +1105,11 @@ namespace RelationshipDepict.WCF
             return analysisManager.GetBankCardDetailsByFilter(search);
         }
 
+        public List<Dto.BankCardDetailsDto> GetCashInOutBankFlowList(Dto.BankCardDetailsSearchDto search)
+        {
+            return analysisManager.GetCashInOutBankFlowList(search);
+        }
+
         public List<Dto.PhoneStaticDto> GetPhoneStatistics(Dto.PhoneRelationSearchDto searchDto)
         {
             return analysisManager.GetPhoneStatistics(searchDto);
@@ -1245,6 +1263,16 @@ namespace RelationshipDepict.WCF
         public bool DeleteAttachFile(string fileId)
         {
             return attachFileManager.DeleteAttachFile(fileId);
+        }
+
+        public void UpdateChart(Dto.ThinkingChartDto info)
+        {
+            thinkingChartManager.UpdateChart(info);
+        }
+
+        public string GetChartTabName(string chartId)
+        {
+            return thinkingChartManager.GetChartTabName(chartId);
         }
     }
 }

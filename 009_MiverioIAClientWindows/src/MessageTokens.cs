@@ -6,7 +6,7 @@ namespace Miverio.IA.Client.Windows
     /// <summary>
     /// 各种消息传递消息定义。
     /// </summary>
-    public class MessageTokens
+    public partial class MessageTokens
     {
         //数据导入--更新数据模板
         public static readonly MessageToken UpdateDataTemplate = new MessageToken(Guid.NewGuid());

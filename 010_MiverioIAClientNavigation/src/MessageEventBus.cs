@@ -89,7 +89,7 @@ namespace Miverio.IA.Client.Navigation
         /// <summary>
         /// 发布事件
         /// </summary>
-        public void Publish(MessageToken token, object sender, MessageEventArgs args)
+        public void Publish(MessageToken token, object sender = null, MessageEventArgs args = null)
         {
             List<object> deds = null;
             lock (sync)
@@ -113,6 +113,14 @@ namespace Miverio.IA.Client.Navigation
                     (item as MessageEventHandler)(sender, args);
                 }
             }
+        }
+
+        /// <summary>
+        /// 发布事件（泛型发送者）
+        /// </summary>
+        public void Publish<T>(MessageToken token, T sender, MessageEventArgs args = null)
+        {
+            Publish(token, (object)sender, args);
         }
 
         /// <summary>

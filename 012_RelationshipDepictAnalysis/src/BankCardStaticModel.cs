@@ -478,15 +478,15 @@ namespace RelationshipDepict.Analysis
             Icon = dto.Icon;
             FirstTradeDate = dto.FirstTradeDate;
             LastTradeDate = dto.LastTradeDate;
-            TrandBalance = dto.TrandBalance;
-            TrandInCount = dto.TrandInCount;
-            TrandInMoney = dto.TrandInMoney;
-            TrandOutCount = dto.TrandOutCount;
-            TrandOutMoney = dto.TrandOutMoney;
+            TrandBalance = dto.TrandBalance ?? 0;
+            TrandInCount = dto.TrandInCount ?? 0;
+            TrandInMoney = dto.TrandInMoney ?? 0;
+            TrandOutCount = dto.TrandOutCount ?? 0;
+            TrandOutMoney = dto.TrandOutMoney ?? 0;
             Bankcardtype = dto.Bankcardtype;
             BankcardTagType = dto.BankCardTagType;
             MaxTrandMoney = dto.MaxTrandMoney;
-            TrandMoney = dto.TrandMoney;
+            TrandMoney = dto.TrandMoney ?? 0;
             ThisNo = dto.ThisNo;
             IsHaveImportFileRecord = dto.IsHaveImportFileRecord;
         }

@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using RelationshipDepict.Dto;
 using System.Collections.ObjectModel;
+using RelationshipDepict.Diagram;
 
 namespace RelationshipDepict.Analysis
 {

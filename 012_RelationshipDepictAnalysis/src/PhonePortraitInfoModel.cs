@@ -7,6 +7,7 @@ using Telerik.Windows.Controls;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using RelationshipDepict.Diagram;
 
 namespace RelationshipDepict.Analysis
 {

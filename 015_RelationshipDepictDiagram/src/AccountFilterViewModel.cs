@@ -11,6 +11,7 @@ using Telerik.Windows.Controls;
 using Miverio.IA.Infrastructure.Core;
 using RelationshipDepict.Dto;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
+using RelationshipDepict.Analysis;
 
 namespace RelationshipDepict.Diagram
 {

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using Miverio.IA.Client.Windows;
 using RelationshipDepict.Dto;
 using Telerik.Windows.Controls;
+using Miverio.IA.Client.Controls;
 
 namespace RelationshipDepict.Diagram
 {

@@ -8,6 +8,7 @@ using System.Windows.Input;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Diagrams.Core;
 using Telerik.Windows.Documents;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace RelationshipDepict.Diagram
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using Telerik.Windows.Diagrams.Core;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace RelationshipDepict.Diagram
 {

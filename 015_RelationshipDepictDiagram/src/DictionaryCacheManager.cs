@@ -6,6 +6,7 @@ using RelationshipDepict.Dto;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Miverio.IA.Client.Common;
 
 namespace RelationshipDepict.Diagram
 {

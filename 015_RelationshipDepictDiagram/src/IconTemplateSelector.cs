@@ -4,6 +4,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using Miverio.IA.Client.Common;
 
 namespace RelationshipDepict.Diagram
 {

@@ -17,7 +17,7 @@ namespace RelationshipDepict.Diagram
 
         public IndexSequence(string key)
         {
-            string source = Miverio.IA.Client.Windows.AppContext.UserAppDataFullPath + key + ".is";
+            string source = Miverio.IA.Client.Common.AppContext.UserAppDataFullPath + key + ".is";
 
             _memoryMappedFileService = new MemoryMappedFileService(source);
             SequenceList = _memoryMappedFileService.ReadData();

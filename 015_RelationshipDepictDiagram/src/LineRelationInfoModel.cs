@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using RelationshipDepict.Diagram.Object;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Dto.Enum;
-using RelationshipDepict.Interface.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -633,11 +632,11 @@ namespace RelationshipDepict.Diagram
                 if (LineRelation == ManualRelationshipTypeEnum.Person_Person)
                 {
                     PersonInfoModel person = (PersonInfoModel)Source;
-                    // Values come from the person's elements whose EType is ElementTypeEnum.Name,
+                    // Values come from the person's elements whose EType is ElementTypeEnum.PHONE,
                     // wrapped in brackets. Elements "x" and "y" give "(x,y)", and a person with no
                     // matching element gives "()". Only Person_Person and Person_Phone produce
                     // text; every other type gives "".
-                    str = "(" + GetElementListByPerson(person, ElementTypeEnum.Name.ToString()) + ")";
+                    str = "(" + GetElementListByPerson(person, ElementTypeEnum.PHONE.ToString()) + ")";
 
                 }
                 if (LineRelation == ManualRelationshipTypeEnum.Person_Phone)
@@ -645,7 +644,7 @@ namespace RelationshipDepict.Diagram
                     if (Source is PersonInfoModel)
                     {
                         PersonInfoModel person = (PersonInfoModel)Source;
-                        str = "(" + GetElementListByPerson(person, ElementTypeEnum.Name.ToString()) + ")";
+                        str = "(" + GetElementListByPerson(person, ElementTypeEnum.PHONE.ToString()) + ")";
                     }
                     else
                     {
@@ -667,7 +666,7 @@ namespace RelationshipDepict.Diagram
                 if (LineRelation == ManualRelationshipTypeEnum.Person_Person)
                 {
                     PersonInfoModel person = (PersonInfoModel)Target;
-                    str = "(" + GetElementListByPerson(person, ElementTypeEnum.Name.ToString()) + ")";
+                    str = "(" + GetElementListByPerson(person, ElementTypeEnum.PHONE.ToString()) + ")";
 
                 }
                 if (LineRelation == ManualRelationshipTypeEnum.Person_Phone)
@@ -675,7 +674,7 @@ namespace RelationshipDepict.Diagram
                     if (Target is PersonInfoModel)
                     {
                         PersonInfoModel person = (PersonInfoModel)Target;
-                        str = "(" + GetElementListByPerson(person, ElementTypeEnum.Name.ToString()) + ")";
+                        str = "(" + GetElementListByPerson(person, ElementTypeEnum.PHONE.ToString()) + ")";
                     }
                     else
                     {
@@ -697,10 +696,10 @@ namespace RelationshipDepict.Diagram
                 if (LineRelation == ManualRelationshipTypeEnum.Person_Person)
                 {
                     PersonInfoModel person = (PersonInfoModel)Source;
-                    // This reads elements typed ElementTypeEnum.BankCard. A BankCard_BankCard line
+                    // This reads elements typed ElementTypeEnum.ACCOUNT. A BankCard_BankCard line
                     // gives "" rather than a card number, and types other than the three listed
                     // also give "".
-                    str = "(" + GetElementListByPerson(person, ElementTypeEnum.BankCard.ToString()) + ")";
+                    str = "(" + GetElementListByPerson(person, ElementTypeEnum.ACCOUNT.ToString()) + ")";
 
                 }
                 else if (LineRelation == ManualRelationshipTypeEnum.Person_BankCard)
@@ -708,7 +707,7 @@ namespace RelationshipDepict.Diagram
                     if (Source is PersonInfoModel)
                     {
                         PersonInfoModel person = (PersonInfoModel)Source;
-                        str = "(" + GetElementListByPerson(person, ElementTypeEnum.BankCard.ToString()) + ")";
+                        str = "(" + GetElementListByPerson(person, ElementTypeEnum.ACCOUNT.ToString()) + ")";
                     }
                     else
                     {
@@ -735,7 +734,7 @@ namespace RelationshipDepict.Diagram
                 if (LineRelation == ManualRelationshipTypeEnum.Person_Person)
                 {
                     PersonInfoModel person = (PersonInfoModel)Target;
-                    str = "(" + GetElementListByPerson(person, ElementTypeEnum.BankCard.ToString()) + ")";
+                    str = "(" + GetElementListByPerson(person, ElementTypeEnum.ACCOUNT.ToString()) + ")";
 
                 }
                 else if (LineRelation == ManualRelationshipTypeEnum.Person_BankCard)
@@ -743,7 +742,7 @@ namespace RelationshipDepict.Diagram
                     if (Target is PersonInfoModel)
                     {
                         PersonInfoModel person = (PersonInfoModel)Target;
-                        str = "(" + GetElementListByPerson(person, ElementTypeEnum.BankCard.ToString()) + ")";
+                        str = "(" + GetElementListByPerson(person, ElementTypeEnum.ACCOUNT.ToString()) + ")";
                     }
                     else
                     {

@@ -10,6 +10,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using Icon = RelationshipDepict.Dto.Icon;
+using Miverio.IA.Client.Common;
 
 namespace RelationshipDepict.Diagram
 {

@@ -1,4 +1,3 @@
-using RelationshipDepict.Diagram.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -8,6 +7,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Diagrams.Core;
+using ICommand = System.Windows.Input.ICommand;
 
 namespace RelationshipDepict.Diagram
 {

@@ -12,7 +12,6 @@ using Miverio.IA.Client.Windows;
 using Miverio.IA.Client.Windows.Proxy;
 using RelationshipDepict.Diagram;
 using RelationshipDepict.Diagram.Object;
-using RelationshipDepict.Diagram.Tools;
 using RelationshipDepict.Interface;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Diagrams;
@@ -22,6 +21,7 @@ using RelationshipDepict.Dto.Enum;
 using Miverio.IA.Client.Controls.Attachment;
 using Microsoft.Win32;
 using RelationshipDepict.Import;
+using Miverio.IA.Client.Common;
 
 namespace RelationshipDepict.Diagram
 {
@@ -175,7 +175,7 @@ namespace RelationshipDepict.Diagram
                 if (vms.Count > 0)
                 {
                     //提示保存
-                    var result = TORTAVIOMessageBox.ConfirmMessage(TORTAVIOMessageBox.GetCurrentWindow(), "提示", "关系图表未保存，是否保存？", "保存", "不保存", null, EnLayoutDirectionTypes.Horizontal);
+                    var result = TORTAVIOMessageBox.ConfirmMessage(TORTAVIOMessageBox.GetCurrentWindow(), "提示", "关系图表未保存，是否保存？", "保存", "不保存", null, EnLayoutDirectionTypes.LeftToRight);
                     // A null answer means the dialog was dismissed without choosing, so leaving is
                     // cancelled. Choosing "不保存" falls through to return true, and the page is left
                     // without saving.
@@ -385,7 +385,7 @@ namespace RelationshipDepict.Diagram
             }
             //nodeList中存的是对象，由于类型不同，无法直接类型转换过来
             List<RelationshipNode> nodeList = SelectedItem.DiagramViewModel.DiagramSource.InternalItems.Where(T => T.Content is ObjectViewModelBase).ToList();
-            NavigationService.OpenWindow<RsToolWindow>(new Uri("tortavio://SelectTargetObjectViewModel?taskid=" + TaskId + "&taskname=" + TaskName + "&filtertype=" + (int)TargetSearchTypes.OBJECT + "&title=" + obj.ToString()), null, nodeList);
+            NavigationService.OpenWindow<RsToolWindow>(new Uri("tortavio://SelectTargetObjectViewModel?taskid=" + TaskId + "&taskname=" + TaskName + "&filtertype=" + (int)TargetSearchTypes.Person + "&title=" + obj.ToString()), null, nodeList);
         }
 
         /// <summary>
@@ -400,7 +400,7 @@ namespace RelationshipDepict.Diagram
             }
             //nodeList中存的是对象，由于类型不同，无法直接类型转换过来
             List<RelationshipNode> nodeList = SelectedItem.DiagramViewModel.DiagramSource.InternalItems.Where(T => T.Content is ObjectViewModelBase).ToList();
-            NavigationService.OpenWindow<RsToolWindow>(new Uri("tortavio://SelectTargetObjectViewModel?taskid=" + TaskId + "&taskname=" + TaskName + "&filtertype=" + (int)TargetSearchTypes.BANK + "&title=" + obj.ToString()), null, nodeList);
+            NavigationService.OpenWindow<RsToolWindow>(new Uri("tortavio://SelectTargetObjectViewModel?taskid=" + TaskId + "&taskname=" + TaskName + "&filtertype=" + (int)TargetSearchTypes.BankCard + "&title=" + obj.ToString()), null, nodeList);
         }
 
         /// <summary>
@@ -415,7 +415,7 @@ namespace RelationshipDepict.Diagram
             }
             //nodeList中存的是对象，由于类型不同，无法直接类型转换过来
             List<RelationshipNode> nodeList = SelectedItem.DiagramViewModel.DiagramSource.InternalItems.Where(T => T.Content is ObjectViewModelBase).ToList();
-            NavigationService.OpenWindow<RsToolWindow>(new Uri("tortavio://SelectTargetObjectViewModel?taskid=" + TaskId + "&taskname=" + TaskName + "&filtertype=" + (int)TargetSearchTypes.PHONE + "&title=" + obj.ToString()), null, nodeList);
+            NavigationService.OpenWindow<RsToolWindow>(new Uri("tortavio://SelectTargetObjectViewModel?taskid=" + TaskId + "&taskname=" + TaskName + "&filtertype=" + (int)TargetSearchTypes.Phone + "&title=" + obj.ToString()), null, nodeList);
         }
 
         /// <summary>
@@ -432,7 +432,7 @@ namespace RelationshipDepict.Diagram
             List<RelationshipNode> nodeList = SelectedItem.DiagramViewModel.DiagramSource.InternalItems.Where(T => T.Content is ObjectViewModelBase).ToList();
             // This differs from the fund analysis only by iscommon=true. The same holds for the
             // call variant below, which sets iscommon=true on top of the call analysis.
-            NavigationService.OpenWindow<RsToolWindow>(new Uri("tortavio://SelectTargetObjectViewModel?taskid=" + TaskId + "&taskname=" + TaskName + "&filtertype=" + (int)TargetSearchTypes.BANK + "&iscommon=true" + "&title=" + obj.ToString()), null, nodeList);
+            NavigationService.OpenWindow<RsToolWindow>(new Uri("tortavio://SelectTargetObjectViewModel?taskid=" + TaskId + "&taskname=" + TaskName + "&filtertype=" + (int)TargetSearchTypes.BankCard + "&iscommon=true" + "&title=" + obj.ToString()), null, nodeList);
         }
 
         /// <summary>
@@ -447,7 +447,7 @@ namespace RelationshipDepict.Diagram
             }
             //nodeList中存的是对象，由于类型不同，无法直接类型转换过来
             List<RelationshipNode> nodeList = SelectedItem.DiagramViewModel.DiagramSource.InternalItems.Where(T => T.Content is ObjectViewModelBase).ToList();
-            NavigationService.OpenWindow<RsToolWindow>(new Uri("tortavio://SelectTargetObjectViewModel?taskid=" + TaskId + "&taskname=" + TaskName + "&filtertype=" + (int)TargetSearchTypes.PHONE + "&iscommon=true" + "&title=" + obj.ToString()), null,nodeList);
+            NavigationService.OpenWindow<RsToolWindow>(new Uri("tortavio://SelectTargetObjectViewModel?taskid=" + TaskId + "&taskname=" + TaskName + "&filtertype=" + (int)TargetSearchTypes.Phone + "&iscommon=true" + "&title=" + obj.ToString()), null,nodeList);
         }
         #region 数据导入命令定义
         /// <summary>
@@ -496,7 +496,7 @@ namespace RelationshipDepict.Diagram
             }
             Dictionary<string, object> paramDict = new Dictionary<string, object>();
             paramDict.Add("TaskId", TaskId);
-            paramDict.Add("TemplateType", TemplateTypes.BankBill);
+            paramDict.Add("TemplateType", TemplateTypes.银行流水模板);
             NavigationService.OpenWindow<RsToolWindow>(new Uri("tortavio://dataimport/importviewmodel"), null, paramDict);
         }
 
@@ -508,7 +508,7 @@ namespace RelationshipDepict.Diagram
         {
             Dictionary<string, object> paramDict = new Dictionary<string, object>();
             paramDict.Add("TaskId", TaskId);
-            paramDict.Add("TemplateType", TemplateTypes.PhoneBill);
+            paramDict.Add("TemplateType", TemplateTypes.话单清单模板);
             NavigationService.OpenWindow<RsToolWindow>(new Uri("tortavio://dataimport/importviewmodel"), null, paramDict);
         }
 
@@ -539,7 +539,7 @@ namespace RelationshipDepict.Diagram
             //导入人员模板
             Dictionary<string, object> paramDict = new Dictionary<string, object>();
             paramDict.Add("TaskId", TaskId);
-            paramDict.Add("TemplateType", TemplateTypes.Person);
+            paramDict.Add("TemplateType", TemplateTypes.人员模板);
             paramDict.Add("PersonData", persons);
             NavigationService.OpenWindow<RsToolWindow>(new Uri("tortavio://dataimport/importviewmodel"), null, paramDict);
         }
@@ -617,7 +617,7 @@ namespace RelationshipDepict.Diagram
                                     {//在【数据管理】页面关联人员
                                         showStr = "本次识别目标0个";
                                         subStr = "请前往【数据管理】关联人员";
-                                        TORTAVIOMessageBox.Confirm("提示", showStr, null, EnLayoutDirectionTypes.Horizontal, subStrContent: subStr);
+                                        TORTAVIOMessageBox.Confirm("提示", showStr, null, EnLayoutDirectionTypes.LeftToRight, msgDescription: subStr);
                                         return;
                                     }
                                     else
@@ -626,7 +626,7 @@ namespace RelationshipDepict.Diagram
                                         subStr = "是否进行通话关系分析？";
                                         // Declining the prompt does not skip the update. Every
                                         // chart is still called, only with canAdd false.
-                                        if (TORTAVIOMessageBox.Confirm("确认", showStr, null, EnLayoutDirectionTypes.Horizontal, subStrContent: subStr))
+                                        if (TORTAVIOMessageBox.Confirm("确认", showStr, null, EnLayoutDirectionTypes.LeftToRight, msgDescription: subStr))
                                         {
                                             canAdd = true;
                                         }
@@ -650,14 +650,14 @@ namespace RelationshipDepict.Diagram
                                         //在【数据管理】页面关联人员
                                         showStr = "本次识别目标0个";
                                         subStr = "请前往【数据管理】关联人员";
-                                        TORTAVIOMessageBox.Confirm("提示", showStr, null, EnLayoutDirectionTypes.Horizontal, subStrContent: subStr);
+                                        TORTAVIOMessageBox.Confirm("提示", showStr, null, EnLayoutDirectionTypes.LeftToRight, msgDescription: subStr);
                                         return;
                                     }
                                     else
                                     {
                                         subStr = "是否进行资金流向分析？";
                                         showStr = $"本次识别目标{elementList.Count}个";
-                                        if (TORTAVIOMessageBox.Confirm("确认", showStr, null, EnLayoutDirectionTypes.Horizontal, subStrContent: subStr))
+                                        if (TORTAVIOMessageBox.Confirm("确认", showStr, null, EnLayoutDirectionTypes.LeftToRight, msgDescription: subStr))
                                         {
                                             canAdd = true;
                                         }
@@ -856,7 +856,7 @@ namespace RelationshipDepict.Diagram
             BusyIndicator.BeginAutoBusy(() =>
             {
                 SelectTargetObjectViewModel selectTarget = sender as SelectTargetObjectViewModel;
-                if (selectTarget.TargetSearchType == TargetSearchTypes.BANK)//资金分析
+                if (selectTarget.TargetSearchType == TargetSearchTypes.BankCard)//资金分析
                 {
                     SelectFundAnalysisFilterViewModel filter = (SelectFundAnalysisFilterViewModel)selectTarget.FilterViewModel;
                     BankRelationSearchDto search = new BankRelationSearchDto();
@@ -891,7 +891,7 @@ namespace RelationshipDepict.Diagram
                     SelectedItem.DiagramViewModel.FilterModelEntiry.BankCodeList = search.BankCodeList;
                     SelectedItem.DiagramViewModel.BankRelationAnalysis(search);
                 }
-                else if (selectTarget.TargetSearchType == TargetSearchTypes.PHONE)
+                else if (selectTarget.TargetSearchType == TargetSearchTypes.Phone)
                 {
                     SelectCommunicateAnalysisFilterViewModel filter = (SelectCommunicateAnalysisFilterViewModel)selectTarget.FilterViewModel;
                     PhoneRelationSearchDto search = new PhoneRelationSearchDto();
@@ -915,7 +915,7 @@ namespace RelationshipDepict.Diagram
                     //调用通话关系方法
                     SelectedItem.DiagramViewModel.PhoneRelationAnalysis(search);
                 }
-                else if (selectTarget.TargetSearchType == TargetSearchTypes.OBJECT)
+                else if (selectTarget.TargetSearchType == TargetSearchTypes.Person)
                 {
                     // Object analysis passes the checked children's Id values rather than
                     // ElementNO, and applies no de-duplication.

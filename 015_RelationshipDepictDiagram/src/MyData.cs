@@ -14,13 +14,13 @@ namespace RelationshipDepict.Diagram
         /// <summary>
         /// Taken from the enum member name, so renaming that member changes this stored string.
         /// </summary>
-        public static readonly string PHONE_ELEMENT_EType = Dto.Enum.ElementTypeEnum.电话.ToString();
+        public static readonly string PHONE_ELEMENT_EType = Dto.Enum.ElementTypeEnum.PHONE.ToString();
         public static readonly string PHONE_ELEMENT_EName = "手机号码";
         /// <summary>
         /// 审讯笔录上账户保留字段
         /// </summary>
         public static readonly string ACCOUNT_ELEMENT_ETypeID = "7e1a06c3-30a7-11eb-bb11-309c236fc0be";
-        public static readonly string ACCOUNT_ELEMENT_EType = Dto.Enum.ElementTypeEnum.账户.ToString();
+        public static readonly string ACCOUNT_ELEMENT_EType = Dto.Enum.ElementTypeEnum.ACCOUNT.ToString();
         public static readonly string ACCOUNT_ELEMENT_EName = "银行账户";
         /// <summary>
         /// 目标默认颜色

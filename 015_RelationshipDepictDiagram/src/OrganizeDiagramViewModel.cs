@@ -2,7 +2,6 @@ using System;
 using Telerik.Windows.Controls;
 using System.Windows;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
-using Telerik.Windows.Controls.Diagrams.Extensions.Connectors;
 using Telerik.Windows.Controls.Diagrams.Extensions;
 using Miverio.IA.Client.Windows;
 using RelationshipDepict.Dto;
@@ -10,7 +9,6 @@ using System.Collections.Generic;
 using System.Windows.Input;
 using Miverio.IA.Client.Navigation;
 using System.Linq.Expressions;
-using Miverio.IA.Client.Windows.Applications;
 using Miverio.IA.Client.Windows.Proxy;
 using Miverio.IA.Infrastructure.Core;
 using RelationshipDepict.Interface;
@@ -19,6 +17,9 @@ using Newtonsoft.Json;
 using System.Linq;
 using System.Windows.Controls;
 using Telerik.Windows.Controls.Diagrams;
+using InputBindingModel = RelationshipDepict.ThinkingMap.InputBindingModel;
+using ObjectJsonConverter = RelationshipDepict.ThinkingMap.ObjectJsonConverter;
+using Miverio.IA.Client.Controls;
 
 namespace RelationshipDepict.Diagram
 {
@@ -210,7 +211,7 @@ namespace RelationshipDepict.Diagram
             // Tab is bound by property path, so renaming AddDepartmentCommand breaks the shortcut
             // without a compile error. The command is created after the converters, which works
             // because their menu items read the property only when clicked.
-            var addDepartmentInput = new InputBindingModel() { Source = this, CommandPropertyPath = "AddDepartmentCommand", Key = Key.Tab };
+            var addDepartmentInput = new InputBindingModel() { Source = this, CommandPropertyPath = "AddDepartmentCommand", Key = System.Windows.Input.Key.Tab };
             inputs.Add(addDepartmentInput);
             DiagramSource.InputBindingModels = inputs;
         }

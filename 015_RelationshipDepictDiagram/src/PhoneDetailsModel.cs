@@ -7,6 +7,7 @@ using Miverio.IA.Infrastructure.Core;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Diagrams;
 using System.Collections.ObjectModel;
+using Miverio.IA.Client.Controls;
 
 namespace RelationshipDepict.Diagram
 {

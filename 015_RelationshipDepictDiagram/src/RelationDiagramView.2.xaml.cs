@@ -13,24 +13,16 @@ using System.Windows.Threading;
 using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
-using Telerik.Windows.Controls.Navigation;
 using Telerik.Windows.Data;
 using Telerik.Windows.Diagrams.Core;
-using Telerik.Windows.Documents.Fixed.Model.Navigation;
-using Telerik.Windows.Layout.TreeLayout;
 
 using Miverio.IA.Client.Navigation;
-using Miverio.IA.Client.Windows.Services;
 using Miverio.IA.Client.Windows;
 
 using RelationshipDepict.Interface;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Diagram.Object;
-using RelationshipDepict.Diagram.Layouter;
 using RelationshipDepict.Import;
-using RelationshipDepict.Diagram.SpaceFilling;
-using Miverio.IA.Client.Controls.Table;
-using RelationshipDepict.Diagram.Cache;
 using System.Linq;
 
 namespace RelationshipDepict.Diagram
@@ -38,7 +30,6 @@ namespace RelationshipDepict.Diagram
     /// <summary>
     /// 实体图界面的ViewModel
     /// </summary>
-    [RegisterViewModelUrlAttribute(typeof(RelationDiagramView), "RelationshipDepict/RelationDiagramViewModel", false)]
     public partial class RelationDiagramViewModel : HViewModelBase
     {
         #region 与对象相关
@@ -87,9 +78,9 @@ namespace RelationshipDepict.Diagram
                                 // Only an unchanged company is marked as modified. Any other
                                 // operation state is left as it is, so an existing state is never
                                 // downgraded to Modify.
-                                if(company.OperationType == (int)OperationTypeEnum.None)
+                                if(company.OperationType == OperationType.None)
                                 {
-                                    company.OperationType = (int)OperationTypeEnum.Modify;
+                                    company.OperationType = OperationType.Update;
                                 }
                                 // First() requires the dropped person to still exist as a diagram
                                 // item with the same Id; otherwise it throws. The standalone node
@@ -565,7 +556,7 @@ namespace RelationshipDepict.Diagram
             }
             
             var options = new List<DisplayItem>();
-            options.Add(new DisplayItem() { Key = nameof(CompanyInfoModel.MangeType), Name = "机构类型" });
+            options.Add(new DisplayItem() { Key = nameof(CompanyInfoModel.Type), Name = "机构类型" });
             options.Add(new DisplayItem() { Key = nameof(CompanyInfoModel.Remark), Name = "描述" });
 
             foreach(var item in options)

@@ -2,38 +2,22 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RelationshipDepict.Diagram;
-using Miverio.IA.Infrastructure.Log;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
 using Telerik.Windows.Diagrams.Core;
 using Miverio.IA.Client.Navigation;
-using Miverio.IA.Client.Controls.CustomComponent.TaskManage;
-using Telerik.Windows.Documents.Flow.FormatProviders.Txt;
 using RelationshipDepict.Dto.Enum;
-using RelationshipDepict.Service;
 using Newtonsoft.Json;
-using Miverio.IA.Client.Windows.Animations;
 using System.Windows.Forms;
-using Miverio.IA.Client.Controls.Configuration;
 using Miverio.IA.Client.Windows;
 using Telerik.Windows.Controls.Diagrams;
-using Telerik.Windows.Controls.Navigation;
-using Miverio.IA.Client.Security;
 using System.Windows;
 using System.Windows.Input;
 using RelationshipDepict.Dto;
-using Telerik.Windows.Controls.Diagrams.Automation.Peers;
-using Telerik.Windows.Input.Touch;
-using RelationshipDepict.Dto.Attributes;
-using RelationshipDepict.Dto.Input;
 using RelationshipDepict.Import;
 using System.Xml.Linq;
-using RelationshipDepict.Dto.RGV_analysis;
-using Telerik.Windows.Documents.Fixed.Model.Recognition.Tables.XYCut;
 using System.Windows.Controls.Primitives;
-using ComboBoxIItem = Miverio.IA.Client.Controls.CustomComponent.ComboBoxIItem;
 using Object = RelationshipDepict.Diagram.Object;
-using Settings = Miverio.IA.Client.Controls.Configuration.Settings;
 
 namespace RelationshipDepict.Diagram
 {
@@ -100,7 +84,7 @@ namespace RelationshipDepict.Diagram
                     {
                         // The first person owning this number stands in for the phone, so the
                         // number is shown inside that person and not as a separate node.
-                        PersonDto personDto = personsDic.Values.FirstOrDefault(a => a.ElementList.Any(b => b.EType == ElementTypeEnum.Telephone.ToString() && b.EValue == item.PhoneNO));
+                        PersonDto personDto = personsDic.Values.FirstOrDefault(a => a.ElementList.Any(b => b.EType == ElementTypeEnum.PHONE.ToString() && b.EValue == item.PhoneNO));
                         //所有人里面包含这个号码，但是没有加载
                         if (personDto != null && !relationPerson.ContainsKey(personDto.Id))
                         {
@@ -144,7 +128,7 @@ namespace RelationshipDepict.Diagram
                     // Only links that touch at least one requested phone are kept; links among
                     // phones that were already shown are left to the existing diagram.
                     var links = GetPhoneRelation(searchDto).Where(a => phones.Any(b => b == a.SourceId) || phones.Any(b => b == a.TargetId))?.ToList();
-                    var persons = personsDic.Where(a => a.Value.ElementList.Any(b => b.EType == ElementTypeEnum.Telephone.ToString() && phones.Any(c => c == b.EValue))).Select(a => a.Value);
+                    var persons = personsDic.Where(a => a.Value.ElementList.Any(b => b.EType == ElementTypeEnum.PHONE.ToString() && phones.Any(c => c == b.EValue))).Select(a => a.Value);
                     if (isMergeSameName)
                     {
                         MergeSameNamePerson(persons.ToList());
@@ -179,7 +163,7 @@ namespace RelationshipDepict.Diagram
                     //银行卡的卡号
                     foreach (var item in bankCardModels)
                     {
-                        PersonDto personDto = personsDic.Values.FirstOrDefault(a => a.ElementList.Any(b => b.EType == ElementTypeEnum.BankAccount.ToString() && b.EValue == item.AccountNumber));
+                        PersonDto personDto = personsDic.Values.FirstOrDefault(a => a.ElementList.Any(b => b.EType == ElementTypeEnum.ACCOUNT.ToString() && b.EValue == item.AccountNumber));
                         //所有人里面包含这个号码，但是没有加载
                         if (personDto != null)
                         {
@@ -350,7 +334,7 @@ namespace RelationshipDepict.Diagram
                     // As with phones, only links whose source or target is a requested card are
                     // merged.
                     var links = GetBankRelation(searchDto).Where(a => bankCards.Any(b => b == a.SourceId) || bankCards.Any(b => b == a.TargetId))?.ToList();
-                    var persons = personsDic.Where(a => a.Value.ElementList.Any(b => b.EType == ElementTypeEnum.BankAccount.ToString() && bankCards.Any(c => c == b.EValue))).Select(a => a.Value);
+                    var persons = personsDic.Where(a => a.Value.ElementList.Any(b => b.EType == ElementTypeEnum.ACCOUNT.ToString() && bankCards.Any(c => c == b.EValue))).Select(a => a.Value);
                     if (isMergeSameName)
                     {
                         MergeSameNamePerson(persons.ToList());

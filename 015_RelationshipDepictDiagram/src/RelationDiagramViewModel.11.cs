@@ -1,23 +1,14 @@
-using Miverio.IA.Client.Cache.Entity;
 using Miverio.IA.Client.Navigation;
-using Miverio.IA.Infrastructure.Core.DataProcess;
-using Miverio.IA.Infrastructure.Core.ObjectRelationMap;
 using RelationshipDepict.Diagram.Object;
-using RelationshipDepict.Diagram.Object.Attribute;
-using RelationshipDepict.Diagram.ViewModels.Base;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Interface;
-using Miverio.IA.Cache;
-using Source.Entity;
 using Miverio.IA.Client.Windows;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Telerik.Windows.Controls.Diagrams;
-using Telerik.Windows.Data.Model;
 using Telerik.Windows.Diagrams.Core;
 using System.Windows;
-using Source.Utils;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
 
 namespace RelationshipDepict.Diagram

@@ -6,27 +6,19 @@ using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Diagrams.Core;
-using Telerik.Windows.Controls.Navigation;
 using System.Windows.Data;
 using System.Windows;
-using RelationshipDepict.Dto.Helper;
-using RelationshipDepict.Diagram.Converters;
-using RelationshipDepict.Diagram.Behaviors;
-using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels.Layout;
 using RelationshipDepict.Diagram.Object;
-using RelationshipDepict.Diagram.Layouts;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Interface;
 using Miverio.IA.Client.Windows;
 using System.Windows.Input;
 using Telerik.Windows.Controls.Diagrams.Extensions;
-using Telerik.Windows.Input;
 using System.Windows.Threading;
 using Miverio.IA.Client.Navigation;
 using RelationshipDepict.Import;
 using NPOI.XSSF.UserModel;
 using NPOI.SS.Util;
-using Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx;
 
 namespace RelationshipDepict.Diagram
 {

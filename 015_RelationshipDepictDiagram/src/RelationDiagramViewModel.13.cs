@@ -9,10 +9,8 @@ using Miverio.IA.Client.Cache;
 using Miverio.IA.Client.Controls;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows;
-using Miverio.IA.Client.Utils;
 using Miverio.IA.Infrastructure.Core;
 
-using RelationshipDepict.Diagram.Control;
 using RelationshipDepict.Diagram.Object;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Interface;
@@ -173,7 +171,7 @@ namespace RelationshipDepict.Diagram
             // Every phone link is paired with every bank link. For example, 2 phone and 3 bank
             // links give 6 pairs and 12 entries with repeats. If either kind is absent, the list
             // stays empty and every non-border node is hidden.
-            phoneLinks.SelectMany(p => bankLinks, (p, b) => new { pL = p, bL = b })
+            phoneLinks.SelectMany(p => bankLinks, (p, b) => new { pL = p, bL = b }).ToList()
                 .ForEach(T =>
                 {
                     filterLinks.Add(T.pL);

@@ -13,25 +13,19 @@ using System.ComponentModel;
 using RelationshipDepict.Diagram.Tool;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
 using RelationshipDepict.Interface;
-using RelationshipDepict.Diagram.Info;
 using Miverio.IA.Infrastructure.Core;
 using Miverio.IA.Client.Windows;
 using Miverio.IA.Client.Controls.Attachment;
 using Miverio.IA.Client.Controls;
 using Miverio.IA.Client.Cache;
-using RelationshipDepict.Diagram.Converter;
 using Newtonsoft.Json;
 using System.Windows.Controls;
 using SharpVectors.Converters;
-using RelationshipDepict.Diagram.Function;
 using System.Windows.Controls.Primitives;
-using Telerik.Windows.Diagrams.Core.Primitives;
 using Telerik.Windows.Controls.Diagrams;
 using Miverio.IA.Infrastructure.Core;
 using Telerik.Windows.Controls.Diagrams.Extensions;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
-using RelationshipDepict.Diagram.Graph;
-using RelationshipDepict.Diagram.Data;
 
 using System.Windows.Input;
 using System.Windows;
@@ -39,9 +33,6 @@ using Telerik.Windows.Diagrams.Core;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Diagrams;
 using System.Security.Cryptography;
-using Miverio.IA.Client.Media;
-using Miverio.IA.Client.Media.Image.RoundImage;
-using Miverio.IA.Client.Media.Image;
 
 namespace RelationshipDepict.Diagram
 {
@@ -600,7 +591,7 @@ namespace RelationshipDepict.Diagram
     #region 折叠相关
     private void IsCollapsedCommandExecuted(object obj)
     {
-        Node containerNode = obj as Node;
+        BorderBase containerNode = obj as BorderBase;
         // Redo and undo both toggle, so each reverses the other only while nothing else changes
         // IsCollapsed in between.
         UndoableDelegateCommand command = new UndoableDelegateCommand(ContainerCollapsed,

@@ -1,28 +1,10 @@
-using Miverio.IA.Client.Cache.Commands;
 using Miverio.IA.Client.Controls;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows;
-using Miverio.IA.Infrastructure.Commands;
-using Miverio.IA.Infrastructure.MessageAggregation;
-using Miverio.IA.Infrastructure.ServiceInterface;
-using Miverio.IA.Infrastructure.Services;
 using Newtonsoft.Json;
-using RelationshipDepict.Common;
-using RelationshipDepict.Common.Enum;
-using RelationshipDepict.Diagram.Converters;
-using RelationshipDepict.Diagram.Event;
-using RelationshipDepict.Diagram.Export;
 using RelationshipDepict.Diagram.Object;
-using RelationshipDepict.Diagram.SaveData;
 using RelationshipDepict.Dto;
-using RelationshipDepict.Dto.CachesData;
 using RelationshipDepict.Interface;
-using RelationshipDepict.Interface.Import;
-using RelationshipDepict.Interface.Tool;
-using RelationshipDepict.Model;
-using RelationshipDepict.Proxy;
-using RelationshipDepict.Tool;
-using RelationshipDepict.WebApi;
 using System;
 using System.Collections.Generic;
 using System.Drawing.Printing;
@@ -162,10 +144,12 @@ namespace RelationshipDepict.Diagram
                     });
                     ExcuteCommand(com);
                 });
+                // The merged person takes the place of the first merged node.
+                var position = DiagramSource.InternalItems.FirstOrDefault(T => ((IEnumerable<object>)personModelList).Contains(T.Content))?.Position ?? new Point();
                 DiagramSource.Delete(DiagramSource.InternalItems.Where(T => ((IEnumerable<object>)personModelList).Contains(T.Content)).ToArray());
                 var personNode = DiagramSource.AddNodeItem(newperson);
 
-                personNode.Position = this.Position;
+                personNode.Position = position;
                 // Each remaining link has exactly one end among the merged people. The source end
                 // is tested first, and the other end keeps its existing node.
                 foreach (var line in links)

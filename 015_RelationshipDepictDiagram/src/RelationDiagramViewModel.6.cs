@@ -1,5 +1,4 @@
 using Miverio.IA.Client.Navigation;
-using Miverio.IA.Client.Windows.Command;
 using RelationshipDepict.Diagram;
 using RelationshipDepict.Diagram.Object;
 using RelationshipDepict.Dto;
@@ -46,7 +45,7 @@ namespace RelationshipDepict.Diagram
                     // The icon comes from the first incoming item in the group; if every member
                     // was already on the diagram it becomes null.
                     vm.Icon = ovmb.FirstOrDefault(a => s1.Any(b => b.Id == a.Id))?.Icon;
-                    vm.OperationType = RelationshipDepict.Diagram.Object.RelationCommonTypes.OperationType.Updated;
+                    vm.OperationType = OperationType.Update;
                     if (nodes.ContainsKey(vm.Id))
                     {
                         var node = nodes[vm.Id];
@@ -113,7 +112,7 @@ namespace RelationshipDepict.Diagram
                     vm.Id = s1.FirstOrDefault()?.Id ?? Guid.NewGuid().ToString();
                     // Null when no incoming event is in the group.
                     vm.Icon = ovmb.FirstOrDefault(a => s1.Any(b => b.Id == a.Id))?.Icon;
-                    vm.OperationType = RelationshipDepict.Diagram.Object.RelationCommonTypes.OperationType.Updated;
+                    vm.OperationType = OperationType.Update;
                     if (nodes.ContainsKey(vm.Id))
                     {
                         var node = nodes[vm.Id];
@@ -176,7 +175,7 @@ namespace RelationshipDepict.Diagram
                     vm.Id = s1.FirstOrDefault()?.Id ?? Guid.NewGuid().ToString();
                     // Null when no incoming custom item is in the group.
                     vm.Icon = ovmb.FirstOrDefault(a => s1.Any(b => b.Id == a.Id))?.Icon;
-                    vm.OperationType = RelationshipDepict.Diagram.Object.RelationCommonTypes.OperationType.Updated;
+                    vm.OperationType = OperationType.Update;
                     if (nodes.ContainsKey(vm.Id))
                     {
                         var node = nodes[vm.Id];

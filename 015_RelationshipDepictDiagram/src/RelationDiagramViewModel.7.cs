@@ -2,7 +2,6 @@ using Miverio.IA.Client.Navigation;
 using RelationshipDepict.Diagram.Object;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Interface;
-using RelationshipDepict.Interface.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,16 +1,8 @@
 #region using
 
-using Miverio.IA.Client.HBusy;
 using Miverio.IA.Client.Navigation;
-using Miverio.IA.Client.Properties;
-using Miverio.IA.Client.Service;
-using Miverio.IA.Client.Service.Interface;
-using Miverio.IA.Client.Service.Proxy;
 using Miverio.IA.Client.Windows;
-using Miverio.IA.Client.Windows.Commanding;
-using Miverio.IA.Client.Windows.Interface;
 using Miverio.IA.Infrastructure.Core;
-using Miverio.IA.ServiceModel.Client;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Import;
 using RelationshipDepict.Interface;
@@ -22,7 +14,6 @@ using RelationshipDepict.Diagram.Object;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 using Telerik.Windows.Diagrams.Core;
-using Telerik.Windows.Diagrams.Core.Commands;
 
 #endregion
 
@@ -106,7 +97,7 @@ namespace RelationshipDepict.Diagram
                 // most one node per person id, per phone number and per content id.
                 var nodesPerson = nodeItems.Where(d => d.Content is PersonInfoModel).Select(n => n.Content as PersonInfoModel).ToDictionary(k => k.Id, v => v);
                 var nodesPhone = nodeItems.Where(d => d.Content is PhoneInfoModel).Select(n => n.Content as PhoneInfoModel).ToDictionary(k => k.PhoneNO, v => v);
-                var nodes = nodeItems.ToDictionary(k => k.Content.Id, v => v);
+                var nodes = nodeItems.ToDictionary(k => ContentId(k.Content), v => v);
                 PhoneRelationLink margeRelationLink = null;
                 PersonInfoModel sourcePerson = null;
                 PersonInfoModel targetPerson = null;
@@ -314,8 +305,8 @@ namespace RelationshipDepict.Diagram
                     // Only phone links are matched, in either direction, so person, bank and
                     // manual links between the same nodes stay untouched.
                     var findLink = linkItems.FirstOrDefault(a => (a.Source.Content != null && a.Target.Content != null)
-                            && (((a.Source.Content.Id == margeRelationLink.SourceId && a.Target.Content.Id == margeRelationLink.TargetId)
-                            || (a.Target.Content.Id == margeRelationLink.SourceId && a.Source.Content.Id == margeRelationLink.TargetId))
+                            && (((ContentId(a.Source.Content) == margeRelationLink.SourceId && ContentId(a.Target.Content) == margeRelationLink.TargetId)
+                            || (ContentId(a.Target.Content) == margeRelationLink.SourceId && ContentId(a.Source.Content) == margeRelationLink.TargetId))
                             && a.Content is PhoneRelationLink));
 
                     if (findLink != null)

@@ -1,30 +1,10 @@
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Infrastructure.Core;
-using Miverio.IA.Infrastructure.CSharp.Serializers;
-using Miverio.IA.Infrastructure.CSharp.Utils;
-using newindex;
-using RelationshipDepict.Diagram.Import;
 using RelationshipDepict.Diagram.Object;
-using RelationshipDepict.Diagram.Linkages;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Import;
-using RelationshipDepict.Import.Koala;
 using RelationshipDepict.Interface;
-using RelationshipDepict.Models;
-using RelationshipDepict.UserCommon;
-using RelationshipDepict.Utility;
-using JALRORO.Dto;
 using Miverio.IA.Client.Controls;
-using JALRORO.Dto.Base;
-using JALRORO.Dto.Wcf.Request;
-using JALRORO.Enum.Wcf;
-using JALRORO.Model;
-using JALRORO.Model.Enum;
-using JALRORO.Model.Interface;
-using JALRORO.Server.Wcf;
-using JALRORO.Service.Proxy.Wcf;
-using JALRORO.Utility;
-using JALRORO.Utility.Password;
 using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Controls.Diagrams.Extensions;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
@@ -32,28 +12,7 @@ using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JALRORO.Model.Attachment;
-using JALRORO.Forensics.QQMessage;
-using Miverio.IA.Infrastructure.Core.Serializers;
-using JALRORO.Dto.Config;
-using RelationshipDepict.Utility.Helper;
 using System.Windows;
-using JALRORO.Catch_Clews.Model.Net;
-using JALRORO.Dto.Catch_Clews.Net;
-using JALRORO.Dto.WebData.Request;
-using RelationshipDepict.Forensics.QQGroup;
-using RelationshipDepict.Forensics.QQFriend;
-using RelationshipDepict.QQGroup;
-using JALRORO.Forensics.QQUcm;
-using JALRORO.Forensics.Telegram;
-using RelationshipDepict.Diagram.Object.Entity;
-using RelationshipDepict.Diagram.Object.Entity.Link;
-using JALRORO.PDF;
-using JALRORO.Utility.CSharp.WinForm.Core.Dispatcher;
-using JALRORO.Extend.Graph.Analysis.TrackLine;
-using JALRORO.Extend.Graph.Analysis.OnePerson;
-using JALRORO.Service.Proxy.Wcf.MessageReducer;
-using RelationshipDepict.ViewModel;
 
 namespace RelationshipDepict.Diagram
 {
@@ -101,10 +60,10 @@ namespace RelationshipDepict.Diagram
 
                 // Person nodes are keyed by model Id. ToDictionary throws if two distinct models
                 // share an Id.
-                var personInfos = nodes.Where(i => i.NodeType == NodeTypeEnum.位置 && i.Model is PersonInfoModel).Select(i => (PersonInfoModel)i.Model).Distinct().ToDictionary(i => i.Id, i => i);
+                var personInfos = nodes.Where(i => i.Content is PersonInfoModel).Select(i => (PersonInfoModel)i.Content).Distinct().ToDictionary(i => i.Id, i => i);
                 // Bank nodes are keyed by account number. Later lookups by SourceId or TargetId
                 // rely on those ids being account numbers.
-                var bankCardInfos = nodes.Where(i => i.NodeType == NodeTypeEnum.银行 && i.Model is BankCardInfoModel).Select(i => (BankCardInfoModel)i.Model).Distinct().ToDictionary(i => i.AccountNumber, i => i);
+                var bankCardInfos = nodes.Where(i => i.Content is BankCardInfoModel).Select(i => (BankCardInfoModel)i.Content).Distinct().ToDictionary(i => i.AccountNumber, i => i);
                 // This dictionary is kept in step with the diagram. Every AddNodeItem below also
                 // adds its result here, so later link lookups by id can find the node.
                 var nodeDic = nodes.ToDictionary(i => i.Id, i => i);

@@ -1,19 +1,10 @@
-using Miverio.IA.Client.Attachment;
 using Miverio.IA.Client.Controls.Attachment;
-using Miverio.IA.Client.Infrastructure;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows;
-using Miverio.IA.Infrastructure.Core.Json;
-using Miverio.IA.Interface;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NPOI.XSSF.UserModel;
 using RelationshipDepict.Dto;
-using RelationshipDepict.Interface.Implementation;
-using RelationshipDepict.Interface.Models;
-using RelationshipDepict.Interface.Serialize;
-using RelationshipDepict.Interface.Utility;
-using RelationshipDepict.Interface.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,13 +21,8 @@ using RelationshipDepict.Diagram.Object;
 using System.Xml.Linq;
 using System.Windows.Threading;
 using System.Collections.Concurrent;
-using RelationshipDepict.Diagram.Inplants;
-using RelationshipDepict.Diagram.Service;
-using RelationshipDepict.Diagram.View;
 using SharpVectors.Converters;
-using Miverio.IA.Infrastructure.Core.Logging;
 using Telerik.Windows.Controls.Diagrams;
-using RelationshipDepict.Diagram.Converters;
 using Miverio.IA.Client.Cache;
 using DelegateCommand = Telerik.Windows.Controls.DelegateCommand;
 
@@ -46,7 +32,7 @@ namespace RelationshipDepict.Diagram
     [RegisterViewModelUrlAttribute(typeof(RelationDiagramView), "RelationshipDepict/RelationDiagramViewModel", false)]
     public partial class RelationDiagramViewModel : HViewModelBase
     {
-        private Miverio.IA.Client.Windows.ContextMenuItem DisplayItemContextMenuItem;
+        private Miverio.IA.Client.Controls.ContextMenuItem DisplayItemContextMenuItem;
         private const string NODETEXT_DATAFORMAT = "Node";
         private const string PersonDisplayItemKey = "PersonDisplayItemKey";
         private const string PhoneDisplayItemKey = "PhoneDisplayItemKey";
@@ -257,12 +243,12 @@ namespace RelationshipDepict.Diagram
             UndoCommand = new RoutedUICommand();
             // Ctrl+Z and Ctrl+Y belong to the commands themselves and take effect where these
             // class bindings apply.
-            UndoCommand.InputGestures.Add(new KeyGesture(Key.Z, ModifierKeys.Control));
+            UndoCommand.InputGestures.Add(new KeyGesture(System.Windows.Input.Key.Z, ModifierKeys.Control));
             binding = new CommandBinding(UndoCommand, UndoCommandExecute, CanUndoCommandExecute);
             CommandManager.RegisterClassCommandBinding(typeof(RelationshipDiagram), binding);
 
             RedoCommand = new RoutedUICommand();
-            RedoCommand.InputGestures.Add(new KeyGesture(Key.Y, ModifierKeys.Control));
+            RedoCommand.InputGestures.Add(new KeyGesture(System.Windows.Input.Key.Y, ModifierKeys.Control));
             binding = new CommandBinding(RedoCommand, RedoCommandExecute, CanRedoCommandExecute);
             CommandManager.RegisterClassCommandBinding(typeof(RelationshipDiagram), binding);
 
@@ -329,7 +315,7 @@ namespace RelationshipDepict.Diagram
             relation.IsInEditMode = !relation.IsInEditMode;
             var style = relation.Styles[LineStylesKey] as LineStyles;
             // The link is serialized before its values are copied into the editor model.
-            Serialize(relation as LinkModel);
+            Serialize((LinkModel)relation);
 
             LineRelationInfoModel modelInfo = new LineRelationInfoModel();
             modelInfo.TaskId = this.TaskId;

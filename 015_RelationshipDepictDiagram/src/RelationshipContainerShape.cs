@@ -5,11 +5,9 @@ using System.Windows;
 using System.Windows.Input;
 using Telerik.Windows.Diagrams.Core;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Navigation;
 using Telerik.Windows.Controls.Diagrams;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Interface;
-using Telerik.Windows.Media.Imaging;
 
 namespace RelationshipDepict.Diagram
 {

@@ -1,5 +1,4 @@
 using Miverio.IA.Client.Windows;
-using RelationshipDepict.Diagram.Control;
 using RelationshipDepict.Diagram.Tool;
 using System;
 using System.Collections.Generic;
@@ -14,6 +13,9 @@ using System.Windows.Threading;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Diagrams.Core;
+using ICommand = System.Windows.Input.ICommand;
+using InputBindingModel = RelationshipDepict.ThinkingMap.InputBindingModel;
+using Miverio.IA.Client.Controls;
 
 namespace RelationshipDepict.Diagram
 {

@@ -1,10 +1,6 @@
 using Miverio.IA.Client.Windows;
 using Newtonsoft.Json;
-using RelationshipDepict.Diagram.Converters;
-using RelationshipDepict.Diagram.Dialog;
-using RelationshipDepict.Diagram.Enum;
 using RelationshipDepict.Diagram.Object;
-using RelationshipDepict.Diagram.UndoRedoCommand;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Interface;
 using System;
@@ -20,6 +16,8 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
 using Telerik.Windows.Diagrams.Core;
+using InputBindingModel = RelationshipDepict.ThinkingMap.InputBindingModel;
+using Miverio.IA.Client.Controls;
 
 namespace RelationshipDepict.Diagram
 {
@@ -547,7 +545,7 @@ namespace RelationshipDepict.Diagram
                 SourceId = (source as RelationshipNode)?.Id,
                 TargetId = (target as RelationshipNode)?.Id,
                 Relation = new List<RelationLinkBase>(),
-                OperationType = RelationshipOperationTypeEnum.新建,
+                OperationType = OperationType.New,
                 LinkType = LinkTypeEnum.手工
 
             };

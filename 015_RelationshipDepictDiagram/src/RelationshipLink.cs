@@ -28,6 +28,32 @@ namespace RelationshipDepict.Diagram
         {
         }
 
+        /// <summary>
+        /// 连线标识
+        /// </summary>
+        public string Id { get; set; } = Guid.NewGuid().ToString();
+
+        /// <summary>
+        /// 起点节点 Id
+        /// </summary>
+        public string SourceId
+        {
+            get { return Source?.Id; }
+        }
+
+        /// <summary>
+        /// 终点节点 Id
+        /// </summary>
+        public string TargetId
+        {
+            get { return Target?.Id; }
+        }
+
+        /// <summary>
+        /// 隐藏节点时随之临时隐藏
+        /// </summary>
+        public bool TempIsHide { get; set; }
+
         public string GetKey
         {
             get

@@ -6,6 +6,7 @@ using System.Linq.Expressions;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
 using Telerik.Windows.Diagrams.Core;
+using Miverio.IA.Client.Controls;
 
 namespace RelationshipDepict.Diagram
 {

@@ -1,4 +1,5 @@
 using Miverio.IA.Client.Windows;
+using Miverio.IA.Client.Common;
 
 namespace RelationshipDepict.Diagram
 {

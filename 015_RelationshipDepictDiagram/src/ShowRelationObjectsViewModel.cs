@@ -16,6 +16,7 @@ using System.Windows;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
+using RelationshipDepict.Analysis;
 
 namespace RelationshipDepict.Diagram
 {
@@ -1029,7 +1030,7 @@ namespace RelationshipDepict.Diagram
         /// Called with a List&lt;object&gt; of the picked models, only when at least one was
         /// picked.
         /// </summary>
-        public Action<Object> ConfirmComplated;
+        public Action<object> ConfirmComplated;
 
         #endregion
 

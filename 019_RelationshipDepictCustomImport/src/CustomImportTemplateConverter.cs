@@ -252,9 +252,8 @@ namespace RelationshipDepict.CustomImport
                 rules = rules.Where(t => t != requiredRule).ToList();
                 var dict = new Dictionary<string, T>();
                 var empty = new T();
-                // With a fixed name, every row writes into one shared object. That same instance
-                // is added to the list once per row, so the list holds as many references to it as
-                // there are rows.
+                // With a fixed name, every row writes into one shared object, which is added to the
+                // list once.
                 if (requiredRule.IsFixedValue)
                 {
                     var obj = new T() { Id = Guid.NewGuid().ToString(), Name = requiredRule.FixedValue };
@@ -321,8 +320,8 @@ namespace RelationshipDepict.CustomImport
                                 }
                             }
                         }
-                        lst.Add(obj);
                     }
+                    lst.Add(obj);
                 }
                 else
                 {

@@ -3,8 +3,6 @@ using RelationshipDepict.Diagram.DiagramObject;
 using System.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Diagrams.Extensions;
-using Telerik.Windows.Controls.Diagrams.Extensions.Commands.DataModelMapping;
-using Telerik.Windows.Controls.Diagrams.Extensions.Events;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
 using Telerik.Windows.Diagrams.Core;
 using System.Linq.Expressions;

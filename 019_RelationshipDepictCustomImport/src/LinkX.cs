@@ -6,8 +6,6 @@ using System.Windows;
 using System.Windows.Media;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Diagrams.Extensions;
-using Telerik.Windows.Controls.Diagrams.Extensions.Commands.DataModelMapping;
-using Telerik.Windows.Controls.Diagrams.Extensions.Events;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
 using Telerik.Windows.Diagrams.Core;
 using System.ComponentModel;

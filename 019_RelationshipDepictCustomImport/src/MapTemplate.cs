@@ -289,12 +289,12 @@ namespace RelationshipDepict.CustomImport
         }
 
         /// <summary>
-        /// Follows IgnoreEmpty, so the fallback value is omitted from the JSON whenever empty cells
-        /// are not ignored.
+        /// The fallback value is written only when empty cells are not ignored, the one case that
+        /// uses it.
         /// </summary>
         public bool ShouldSerializeFixedValueOnEmpty()
         {
-            return IgnoreEmpty;
+            return !IgnoreEmpty;
         }
 
         /// <summary>

@@ -1621,6 +1621,22 @@ namespace RelationshipDepict.Business
         }
 
         /// <summary>
+        /// 删除多个账号的银行详单
+        /// </summary>
+        public void DeleteBankBillByNumber(string taskId, List<string> accountNumbers)
+        {
+            accountNumbers.ForEach(t => DeleteBankBillByNumber(taskId, t));
+        }
+
+        /// <summary>
+        /// 删除多个电话的通话详单
+        /// </summary>
+        public void DeletePhoneCallList(string taskId, List<string> phones)
+        {
+            phones.ForEach(t => DeletePhoneCallList(taskId, t));
+        }
+
+        /// <summary>
         /// 根据电话号删除通话记录
         /// </summary>
         /// <param name="taskId"></param>
@@ -1884,6 +1900,14 @@ namespace RelationshipDepict.Business
                 });
             }
             return list;
+        }
+
+        /// <summary>
+        /// 存取现明细：按条件取到的详单中现金标志为现金(现金、存现、取现等含“现”字)的交易
+        /// </summary>
+        public List<BankCardDetailsDto> GetCashInOutBankFlowList(BankCardDetailsSearchDto search)
+        {
+            return GetBankCardDetailsByFilter(search).Where(t => !string.IsNullOrEmpty(t.CashIdentifying) && t.CashIdentifying.Contains("现")).ToList();
         }
 
         /// <summary>

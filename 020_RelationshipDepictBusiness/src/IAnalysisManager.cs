@@ -118,6 +118,11 @@ namespace RelationshipDepict.Business
         /// </summary>
         void DeleteBankBillByNumber(string taskId, string accountNumber);
 
+        /// <summary>
+        /// Deletes the bills of each listed account.
+        /// </summary>
+        void DeleteBankBillByNumber(string taskId, List<string> accountNumbers);
+
 
         /// <summary>
         /// GetMasterAccountByFilter
@@ -180,6 +185,11 @@ namespace RelationshipDepict.Business
         /// Removes the call records of one phone number within the task.
         /// </summary>
         void DeletePhoneCallList(string taskId, string phone);
+
+        /// <summary>
+        /// Deletes the calls of each listed phone.
+        /// </summary>
+        void DeletePhoneCallList(string taskId, List<string> phones);
         #endregion
 
         #region 账户属性
@@ -206,6 +216,8 @@ namespace RelationshipDepict.Business
         List<PersonSimpleDto> GetPersonArchives(string taskId, List<string> personNames);
 
         List<BankCardDetailsDto> GetBankCardDetailsByFilter(BankCardDetailsSearchDto search);
+
+        List<BankCardDetailsDto> GetCashInOutBankFlowList(BankCardDetailsSearchDto search);
 
         List<PhoneStaticDto> GetPhoneStatistics(PhoneRelationSearchDto searchDto);
 

@@ -76,7 +76,8 @@ namespace RelationshipDepict.Business
             string autoSetDefaultTargetSql = @"select `VALUE` from t_sys_setting where `KEY`='ISAUTODISTINGUISHTARGETCARD'";
             string autoSetDefaultTargetStr = _dbContext.SqlDapper.GetModelList<string>(autoSetDefaultTargetSql).FirstOrDefault();
             bool isAutoTargetCard = true;
-            bool.TryParse(autoSetDefaultTargetStr, out isAutoTargetCard);
+            if (!string.IsNullOrEmpty(autoSetDefaultTargetStr))
+                bool.TryParse(autoSetDefaultTargetStr, out isAutoTargetCard);
 
             List<PersonDto> plist = new List<PersonDto>();
             List<string> updatePersonList = new List<string>();//用于判断是否需要更新
@@ -424,7 +425,8 @@ namespace RelationshipDepict.Business
             string createPersonSql = @"select `VALUE` from t_sys_setting where `KEY`='IMPORTCREATEPERSONBYPHONE'";
             string createPersonStr = _dbContext.SqlDapper.GetModelList<string>(createPersonSql).FirstOrDefault();
             bool isCreatePerson = true;
-            bool.TryParse(createPersonStr, out isCreatePerson);
+            if (!string.IsNullOrEmpty(createPersonStr))
+                bool.TryParse(createPersonStr, out isCreatePerson);
 
 
 

@@ -49,6 +49,12 @@ namespace Miverio.IA.Client.Auth
         public static readonly string Diagram_MainView_rdb_DataManagement = "Diagram_MainView_rdb_DataManagement";
         public static readonly string Diagram_MainView_rdb_BattleAnaly = "Diagram_MainView_rdb_BattleAnaly";
         public static readonly string Diagram_MainView_rdb_RelationDiagram = "Diagram_MainView_rdb_RelationDiagram";
+        /// <summary>
+        /// Brain keys tag the partner role items of the thinking map's partner menu.
+        /// </summary>
+        public static readonly string Brain_SetOrganizer_FriendMenuItem = "Brain_SetOrganizer_FriendMenuItem";
+        public static readonly string Brain_SetCooperator_FriendMenuItem = "Brain_SetCooperator_FriendMenuItem";
+        public static readonly string Brain_SetReader_FriendMenuItem = "Brain_SetReader_FriendMenuItem";
     }
 
     /// <summary>

@@ -32,13 +32,16 @@ namespace RelationshipDepict.Interface
         List<Dto.PhoneDetailsDto> GetPhoneDetailsListByPersonMapping(string taskId, string personId_0, string personId_1, DateTime? beingDate, DateTime? endDate);
         List<Dto.BankCardDetailsDto> GetBankCardDetailsListByPersonBankCardRelation(string taskID, List<string> bankCardListOne, List<string> bankCardListTwo, DateTime? beginDate, DateTime? endDate, decimal? startMoney, decimal? endMoney);
         void DeletePhoneCallList(string taskId, string phone);
+        void DeletePhoneCallList(string taskId, List<string> phones);
         int GetBankCardDetailsCount(string taskID, string bankCardNO);
         void DeleteBankBillByNumber(string taskId, string accountNumber);
+        void DeleteBankBillByNumber(string taskId, List<string> accountNumbers);
         Dto.DataPaging<Dto.BankCardAttibutionDto> GetAllBankCardAttibutionData(int page = 1, int pageSize = 50);
         Dictionary<int, List<Dto.BankCardDto>> GetBankBillFastInOutAnalysis(string taskId, List<string> cardNos, decimal? inOutblance, int? inOutTimeSpan, decimal? lowFilterMoney);
         List<Dto.BankCardSimpleDto> GetBankCardArchives(string taskId, List<string> cards);
         List<Dto.PersonSimpleDto> GetPersonArchives(string taskId, List<string> personNames);
         List<Dto.BankCardDetailsDto> GetBankCardDetailsByFilter(Dto.BankCardDetailsSearchDto search);
+        List<Dto.BankCardDetailsDto> GetCashInOutBankFlowList(Dto.BankCardDetailsSearchDto search);
         List<Dto.PhoneStaticDto> GetPhoneStatistics(Dto.PhoneRelationSearchDto searchDto);
         List<Dto.BankCardStaticDto> GetBankCardStatistics(Dto.BankRelationSearchDto searchDto);
         List<Dto.BankCardStaticDto> GetOtherStaticsByAccount(Dto.OtherStaticsByAccountSearchDto searchDto);

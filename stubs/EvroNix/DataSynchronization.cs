@@ -95,6 +95,15 @@ namespace EvroNix.DataSynchronization
         public string NodeId { get; set; }
 
         public bool IsDeleted { get; set; }
+
+        /// <summary>The schedule record as it was kept (the caller's own schedule data), or null.</summary>
+        public object Schedule { get; set; }
+
+        /// <summary>The kept schedule record, typed by the caller.</summary>
+        public dynamic GetScheduleDto()
+        {
+            return Schedule;
+        }
     }
 
     /// <summary>The local cache of synchronised schedules.</summary>
@@ -110,6 +119,18 @@ namespace EvroNix.DataSynchronization
         public void RemoveSchedule(string scheduleId)
         {
             SynchManage.Instance.RemoveSchedule(scheduleId);
+        }
+
+        /// <summary>Whether a schedule is kept locally for that node.</summary>
+        public bool ContainsKey(string nodeId)
+        {
+            return GetScheduleModel(nodeId) != null;
+        }
+
+        /// <summary>The schedule kept locally for that node, or null.</summary>
+        public SyncScheduleModel GetScheduleModel(string nodeId)
+        {
+            return SynchManage.Instance.FindScheduleByNodeId(nodeId) as SyncScheduleModel;
         }
     }
 

@@ -108,6 +108,9 @@ namespace EvroNix.Schedules.Model
         public sbyte ObjectType { get; set; }
 
         public DateTime RemindTime { get; set; }
+
+        /// <summary>The user the reminder is for.</summary>
+        public string UserId { get; set; }
     }
 
     /// <summary>The start, end and reminders of a schedule.</summary>

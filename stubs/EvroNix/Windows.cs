@@ -44,6 +44,22 @@ namespace EvroNix.Windows
 
     public static class TORTAVIOMessageBox
     {
+        /// <summary>The buttons a message box shows.</summary>
+        public enum Buttons
+        {
+            OK,
+            OKCancel,
+            YesNo
+        }
+
+        /// <summary>True for OK or Yes, false for Cancel or No.</summary>
+        public static bool? Show(string message, Buttons buttons)
+        {
+            var button = buttons == Buttons.YesNo ? MessageBoxButton.YesNo : buttons == Buttons.OKCancel ? MessageBoxButton.OKCancel : MessageBoxButton.OK;
+            var result = MessageBox.Show(message, string.Empty, button, MessageBoxImage.Information);
+            return result == MessageBoxResult.OK || result == MessageBoxResult.Yes;
+        }
+
         public static void ShowInfo(string message, DialogInfoTypes type = DialogInfoTypes.Information)
         {
             MessageBox.Show(message, string.Empty, MessageBoxButton.OK, ToImage(type));

@@ -7,6 +7,9 @@ using Miverio.IA.Client.Cache;
 using Miverio.IA.LogService.LogLocal;
 using Xunit;
 
+// The tests share one container and one database: one test class at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace RelationshipDepict.Tests
 {
     public class FoundationTests

@@ -1,10 +1,7 @@
-using RelationshipDepict.Analysis.Utils;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Interface;
-using RelationshipDepict.Utils;
 using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Controls;
-using Miverio.IA.Client.Core;
 using Miverio.IA.Client.Windows;
 using System;
 using System.Collections.Generic;
@@ -14,10 +11,10 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using RelationshipDepict.Interface.Callback;
-using RelationshipDepict.Analysis.Domain;
-using RelationshipDepict.Analysis.Windows;
 using Telerik.Windows.Controls.GridView;
+using RelationshipDepict.Diagram;
+using RelationshipDepict.Analysis.Utils;
+using Telerik.Windows.Controls;
 
 namespace RelationshipDepict.Analysis.Controls
 {

@@ -10,6 +10,7 @@ using RelationshipDepict.Dto;
 using RelationshipDepict.Interface;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
+using RelationshipDepict.Diagram;
 
 namespace RelationshipDepict.Analysis.Controls
 {

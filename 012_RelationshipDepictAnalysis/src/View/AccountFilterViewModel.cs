@@ -9,7 +9,6 @@ using Miverio.IA.Infrastructure.Core;
 using NPOI.HSSF.UserModel;
 using NPOI.HSSF.Util;
 using NPOI.SS.UserModel;
-using RelationshipDepict.DataExchangeExtendInterface;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Interface;
 using System;
@@ -20,6 +19,7 @@ using System.Linq;
 using System.Windows.Input;
 using Telerik.Windows.Data;
 using Telerik.Windows.Controls;
+using RelationshipDepict.Diagram;
 
 namespace RelationshipDepict.Analysis.View
 {
@@ -406,7 +406,7 @@ namespace RelationshipDepict.Analysis.View
                         tagApply = new ModifyApplyCustomTagModel();
                         tagApply.TagValue = dic.Id;
                         tagApply.TitleNames = new List<string>();
-                        tagApply.TitleType = CustomTagModel.TITLETYPE_ONLY;
+                        tagApply.TitleType = ((int)CustomTagType.Tag).ToString();
                         tagApply.ObjectType = (int)ObjectType.BankCard;
                         TagApplyModels.Add(tagApply);
                         var liststr = dic.TagObject?.Tags?.Select(t => t.Title).ToList();
@@ -908,11 +908,11 @@ namespace RelationshipDepict.Analysis.View
                     oldCardInfoModel.AccountName = bankCardStaticDto.AccountName;
 
                     oldCardInfoModel.TradeNumber = bankCardStaticDto.TradeNumber;
-                    oldCardInfoModel.TrandInCount = bankCardStaticDto.TrandInCount;
-                    oldCardInfoModel.TrandOutMoney = bankCardStaticDto.TrandOutMoney;
-                    oldCardInfoModel.TrandInMoney = bankCardStaticDto.TrandInMoney;
-                    oldCardInfoModel.TrandOutCount = bankCardStaticDto.TrandOutCount;
-                    oldCardInfoModel.TrandBalance = bankCardStaticDto.TrandBalance;
+                    oldCardInfoModel.TrandInCount = bankCardStaticDto.TrandInCount ?? 0;
+                    oldCardInfoModel.TrandOutMoney = bankCardStaticDto.TrandOutMoney ?? 0;
+                    oldCardInfoModel.TrandInMoney = bankCardStaticDto.TrandInMoney ?? 0;
+                    oldCardInfoModel.TrandOutCount = bankCardStaticDto.TrandOutCount ?? 0;
+                    oldCardInfoModel.TrandBalance = bankCardStaticDto.TrandBalance ?? 0;
                     oldCardInfoModel.BankName = bankCardStaticDto.BankName;
                     oldCardInfoModel.Remark = bankCardStaticDto.Remark;
 

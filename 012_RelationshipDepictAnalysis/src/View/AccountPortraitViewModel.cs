@@ -10,6 +10,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
+using Miverio.IA.Client.Windows.Proxy;
+using RelationshipDepict.Diagram;
 
 namespace RelationshipDepict.Analysis.View
 {
@@ -203,20 +205,20 @@ namespace RelationshipDepict.Analysis.View
 				this.BankCardModel.AccountNumber = this.AccountNumber;
 			}
 			//银行卡详单数(高亮显示)
-			int detailsCount = Core.RelationshipServiceProxy.Instance.GetBankCardDetailsCount(TaskId, AccountNumber);
+			int detailsCount = RelationshipServiceProxy.Instance.GetBankCardDetailsCount(TaskId, AccountNumber);
 			this.CanShowPhoneDetails = detailsCount > 0;
 			if (detailsCount > 0) {
 				this.DetailsCountShow = "(" + detailsCount.ToString() + ")";
 			}
 			//对手详单数
-			int rivalCount = Core.RelationshipServiceProxy.Instance.GetOtherNumberTotalByAccountNumber(TaskId, AccountNumber);
+			int rivalCount = RelationshipServiceProxy.Instance.GetOtherNumberTotalByAccountNumber(TaskId, AccountNumber);
 			// The counterparty count is gated on detailsCount, the same as in the phone window.
 			if (detailsCount > 0) {
 				RivalCountShow = "(" + rivalCount.ToString() + ")";
 			}
 			// Bank details from the account lookup overwrite the fields that came from the diagram
 			// node, and they apply to the placeholder model as well.
-			var bankUserInfoDto = Core.RelationshipServiceProxy.Instance.GetBankAccountInfoByAccount(AccountNumber);
+			var bankUserInfoDto = RelationshipServiceProxy.Instance.GetBankAccountInfoByAccount(AccountNumber);
 			if (bankUserInfoDto != null)
 			{
 				this.BankCardModel.AccountName = bankUserInfoDto.AccountName;
@@ -353,7 +355,7 @@ namespace RelationshipDepict.Analysis.View
 				var selectedlist = this.currentAccountportaitRivalViewModel.BankCardInfoModelList.Where(p => p.IsChecked && p.IsEnabled).ToList();
 				selectedlist.ForEach(p =>
 				{
-					var model = Core.RelationshipServiceProxy.Instance.GetBankCardInfo(p.TaskId,p.Id);
+					var model = RelationshipServiceProxy.Instance.GetBankCardInfo(p.TaskId,p.Id);
 					if (model != null)
 					{
 						// The service result is mapped to BankCardStaticDto before binding,

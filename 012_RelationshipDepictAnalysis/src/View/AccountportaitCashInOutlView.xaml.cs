@@ -17,12 +17,21 @@ using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using System.Windows.Navigation;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.TreeListView;
-using Miverio.IA.Client.Controls.Tag.Model;
-using Telerik.Windows.Media;
+using RelationshipDepict.Diagram;
 
 namespace RelationshipDepict.Analysis.View
 {
+    /// <summary>
+    /// AccountportaitCashInOutlView.xaml 的交互逻辑
+    /// </summary>
+    public partial class AccountportaitCashInOutlView : System.Windows.Controls.UserControl
+    {
+        public AccountportaitCashInOutlView()
+        {
+            InitializeComponent();
+        }
+    }
+
     /// <summary>
     /// View model for the cash deposit and withdrawal list of one bank account, loaded in the
     /// background once the view is initialized.
@@ -92,7 +101,7 @@ namespace RelationshipDepict.Analysis.View
                     {
                         TagValue = giRowModel.Id,
                         TitleNames = new List<string>(),
-                        TitleType = TabTitleType.Normal.ToString(),
+                        TitleType = ((int)TabTitleType.Normal).ToString(),
                         ObjectType = ((int)TabTitleType.Normal),
                     };
                     TagApplyModels.Add(tag);
@@ -110,7 +119,7 @@ namespace RelationshipDepict.Analysis.View
                     {
                         TagValue = giFlowModel.Id,
                         TitleNames = new List<string>(),
-                        TitleType = TabTitleType.Trade.ToString(),
+                        TitleType = ((int)TabTitleType.Trade).ToString(),
                         ObjectType = ((int)TabTitleType.Trade),
                     };
                     TagApplyModels.Add(tag);
@@ -126,7 +135,7 @@ namespace RelationshipDepict.Analysis.View
                     {
                         TagValue = giPersonModel.Id,
                         TitleNames = new List<string>(),
-                        TitleType = TabTitleType.PersonInformation.ToString(),
+                        TitleType = ((int)TabTitleType.PersonInformation).ToString(),
                         ObjectType = ((int)TabTitleType.PersonInformation),
                     };
                     TagApplyModels.Add(tag);

@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Telerik.Windows.Controls;
+using RelationshipDepict.Diagram;
 
 namespace RelationshipDepict.Analysis.View
 {
@@ -316,8 +317,8 @@ namespace RelationshipDepict.Analysis.View
                     var pr = ((IPerson)RelationshipServiceProxy.Instance).GetPerson(this.PersonID_0);
                     var pr2 = ((IPerson)RelationshipServiceProxy.Instance).GetPerson(this.PersonID_1);
 
-                    var list2 = pr.ElementList.Where(p => p.EType == ElementTypeEnum.BankCard.ToString()).Select(p => p.EValue).ToList();
-                    var list3 = pr2.ElementList.Where(p => p.EType == ElementTypeEnum.BankCard.ToString()).Select(p => p.EValue).ToList();
+                    var list2 = pr.ElementList.Where(p => p.EType == ElementTypeEnum.ACCOUNT.ToString()).Select(p => p.EValue).ToList();
+                    var list3 = pr2.ElementList.Where(p => p.EType == ElementTypeEnum.ACCOUNT.ToString()).Select(p => p.EValue).ToList();
 
                     var pra = new BankCardDetailsSearchDto()
                     {
@@ -341,7 +342,7 @@ namespace RelationshipDepict.Analysis.View
                     // against the single card BankCardNO_1.
                     var pr = ((IPerson)RelationshipServiceProxy.Instance).GetPerson(this.PersonID_0);
 
-                    var list1 = pr.ElementList.Where(p => p.EType == ElementTypeEnum.BankCard.ToString()).Select(p => p.EValue).ToList();
+                    var list1 = pr.ElementList.Where(p => p.EType == ElementTypeEnum.ACCOUNT.ToString()).Select(p => p.EValue).ToList();
                     var list3 = new List<string>() { BankCardNO_1 };
 
                     var pra = new BankCardDetailsSearchDto()

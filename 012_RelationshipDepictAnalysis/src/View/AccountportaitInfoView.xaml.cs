@@ -9,15 +9,9 @@ using Miverio.IA.Client.Windows;
 using Newtonsoft.Json;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Dto.Enum;
-using RelationshipDepict.Dto.PoliceBase;
-using RelationshipDepict.Dto.PoliceBase.PoliceDto;
 using RelationshipDepict.Interface;
 using Telerik.Windows.Controls;
 using Miverio.IA.Infrastructure.Core;
-using RelationshipDepict.Dto.Analysis.Accountportait;
-using RelationshipDepict.ReportGenerator.Core;
-using RelationshipDepict.ReportGenerator.Core.Excel;
-using RelationshipDepict.ReportGenerator.Type;
 
 namespace RelationshipDepict.Analysis.View
 {

@@ -8,24 +8,16 @@ using Miverio.IA.Client.Controls;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows;
 using Miverio.IA.Infrastructure.Core;
-using Miverio.IA.Infrastructure.Logger;
 using Newtonsoft.Json;
-using RelationshipDepict.Analysis.Report;
-using RelationshipDepict.Analysis.Service;
 using RelationshipDepict.Dto;
-using RelationshipDepict.Dto.Analysis.Accountportait;
-using RelationshipDepict.Dto.Chart;
 using RelationshipDepict.Dto.Enum;
-using RelationshipDepict.Dto.Exclude;
-using RelationshipDepict.Dto.PoliceBase.PoliceDto;
 using RelationshipDepict.Interface;
-using RelationshipDepict.ReportGenerator.Core;
-using RelationshipDepict.ReportGenerator.Core.Excel;
-using RelationshipDepict.ReportGenerator.Type;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.ChartView;
 using Telerik.Windows.Data;
 using Point = System.Windows.Point;
+using Miverio.IA.Client.Windows.Proxy;
+using RelationshipDepict.Diagram;
 
 namespace RelationshipDepict.Analysis.View
 {
@@ -314,7 +306,7 @@ namespace RelationshipDepict.Analysis.View
                     SurveyarchivList = list;
                 }
                 //根据账户查询是否有导入卷宗记录信息 
-                this.IsHaveImportFileRecord = ((IImportFileRecord)RelationshipServiceProxy.Instance).GetIsImportFileRecord(TaskId, FileTypes.BankcardDetailsRecord, BankCardModel.AccountNumber);
+                this.IsHaveImportFileRecord = ((IImportFileRecord)RelationshipServiceProxy.Instance).GetIsImportFileRecord(TaskId, FileTypes.银行流水, BankCardModel.AccountNumber);
                 //是否存在银行开户账户
 
                 var accountDetail = ((IBankData)RelationshipServiceProxy.Instance).GetBankAccountInfoByAccount(this.BankCardModel.AccountNumber);
@@ -335,13 +327,13 @@ namespace RelationshipDepict.Analysis.View
                 {
                     this.BankCardModel.LastTradeDate = bankcardstatic.LastTradeDate;
                     this.BankCardModel.FirstTradeDate = bankcardstatic.FirstTradeDate;
-                    this.BankCardModel.TrandMoney = bankcardstatic.TrandMoney;
+                    this.BankCardModel.TrandMoney = bankcardstatic.TrandMoney ?? 0;
                     this.BankCardModel.TradeNumber = bankcardstatic.TradeNumber;
-                    this.BankCardModel.TrandInMoney = bankcardstatic.TrandInMoney;
-                    this.BankCardModel.TrandOutMoney = bankcardstatic.TrandOutMoney;
-                    this.BankCardModel.TrandBalance = bankcardstatic.TrandBalance;
+                    this.BankCardModel.TrandInMoney = bankcardstatic.TrandInMoney ?? 0;
+                    this.BankCardModel.TrandOutMoney = bankcardstatic.TrandOutMoney ?? 0;
+                    this.BankCardModel.TrandBalance = bankcardstatic.TrandBalance ?? 0;
                     this.BankCardModel.TradeNumberUSA = bankcardstatic.TradeNumberUSA;
-                    this.BankCardModel.TrandMoneyUSA = bankcardstatic.TrandMoneyUSA;
+                    this.BankCardModel.TrandMoneyUSA = bankcardstatic.TrandMoneyUSA ?? 0;
                 }
                 #region 获取账户统计饼图数据
                 Dictionary<string, double> curDic = new Dictionary<string, double>();
@@ -420,7 +412,7 @@ namespace RelationshipDepict.Analysis.View
         /// </summary>
         public override void Initialized()
         {
-            MessageEventBus.Instance.Publish(MessageTokens.ByryingPoint, "银行卡账户分析画像");
+            MessageEventBus.Instance.Publish(MessageTokens.ByryingPoint, "银行卡账户分析画像", null);
         }
 
         /// <summary>
@@ -644,7 +636,7 @@ namespace RelationshipDepict.Analysis.View
                       {
                           // Deleting import records in the opened window re-queries the flag so
                           // the button here follows the change.
-                          this.IsHaveImportFileRecord = ((IImportFileRecord)RelationshipServiceProxy.Instance).GetIsImportFileRecord(TaskId, FileTypes.BankcardDetailsRecord, BankCardModel.AccountNumber);
+                          this.IsHaveImportFileRecord = ((IImportFileRecord)RelationshipServiceProxy.Instance).GetIsImportFileRecord(TaskId, FileTypes.银行流水, BankCardModel.AccountNumber);
                       };
                   }
               }, null, false, true);

@@ -3,7 +3,6 @@ using Miverio.IA.Client.Controls;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows;
 using Miverio.IA.Infrastructure.Core;
-using RelationshipDepict.Analysis.Utils;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Interface;
 using Telerik.Windows.Controls;
@@ -13,15 +12,27 @@ using System.Collections.ObjectModel;
 using System.Data;
 using System.Linq;
 using System.Windows;
-using Aspose.Cells;
 using Aspose.Words.Drawing.Charts;
 using Microsoft.Win32;
 using Point = System.Windows.Point;
 using ChartType = Aspose.Words.Drawing.Charts.ChartType;
 using LegendPosition = Aspose.Words.Drawing.Charts.LegendPosition;
+using RelationshipDepict.Diagram;
+using RelationshipDepict.Analysis.Utils;
 
 namespace RelationshipDepict.Analysis.View
 {
+    /// <summary>
+    /// AccountportaitReportFilterView.xaml 的交互逻辑
+    /// </summary>
+    public partial class AccountportaitReportFilterView : System.Windows.Controls.UserControl
+    {
+        public AccountportaitReportFilterView()
+        {
+            InitializeComponent();
+        }
+    }
+
     /// <summary>
     /// AccountportaitReportFilterView.xaml 的交互逻辑
     /// </summary>
@@ -940,13 +951,13 @@ namespace RelationshipDepict.Analysis.View
                         row["BankCode"] = item.AccountNumber;
                         row["BankName"] = item.AccountName;
                         row["TradeNumber"] = item.TradeNumber;
-                        row["TrandMoneyShow"] = item.TrandMoney.ToString(MoneyFormString);
+                        row["TrandMoneyShow"] = item.TrandMoney.GetValueOrDefault().ToString(MoneyFormString);
                         row["FirstTradeDate"] = item.FirstTradeDate;
                         row["LastTradeDate"] = item.LastTradeDate;
                         row["MaxTrandMoneyShow"] = item.MaxTrandMoney.ToString(MoneyFormString);
-                        row["TrandInMoneyShow"] = item.TrandInMoney.ToString(MoneyFormString);
-                        row["TrandOutMoneyShow"] = item.TrandOutMoney.ToString(MoneyFormString);
-                        row["TrandBalanceShow"] = item.TrandBalance.ToString(MoneyFormString);
+                        row["TrandInMoneyShow"] = item.TrandInMoney.GetValueOrDefault().ToString(MoneyFormString);
+                        row["TrandOutMoneyShow"] = item.TrandOutMoney.GetValueOrDefault().ToString(MoneyFormString);
+                        row["TrandBalanceShow"] = item.TrandBalance.GetValueOrDefault().ToString(MoneyFormString);
                         dt.Rows.Add(row);
                     }
                 }
@@ -993,13 +1004,13 @@ namespace RelationshipDepict.Analysis.View
                         row["BankCode"] = item.AccountNumber;
                         row["BankName"] = item.AccountName;
                         row["TradeNumber"] = item.TradeNumber;
-                        row["TrandMoneyShow"] = item.TrandMoney.ToString(MoneyFormString);
+                        row["TrandMoneyShow"] = item.TrandMoney.GetValueOrDefault().ToString(MoneyFormString);
                         row["FirstTradeDate"] = item.FirstTradeDate;
                         row["LastTradeDate"] = item.LastTradeDate;
                         row["MaxTrandMoneyShow"] = item.MaxTrandMoney.ToString(MoneyFormString);
-                        row["TrandInMoneyShow"] = item.TrandInMoney.ToString(MoneyFormString);
-                        row["TrandOutMoneyShow"] = item.TrandOutMoney.ToString(MoneyFormString);
-                        row["TrandBalanceShow"] = item.TrandBalance.ToString(MoneyFormString);
+                        row["TrandInMoneyShow"] = item.TrandInMoney.GetValueOrDefault().ToString(MoneyFormString);
+                        row["TrandOutMoneyShow"] = item.TrandOutMoney.GetValueOrDefault().ToString(MoneyFormString);
+                        row["TrandBalanceShow"] = item.TrandBalance.GetValueOrDefault().ToString(MoneyFormString);
                         dt.Rows.Add(row);
                     }
                 }

@@ -1,4 +1,3 @@
-using Miverio.IA.Client.Controls.Tag.Button;
 using Miverio.IA.Client.Windows;
 using System;
 using System.Windows;

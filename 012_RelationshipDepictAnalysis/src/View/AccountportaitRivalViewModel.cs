@@ -1,7 +1,6 @@
 using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Controls;
 using Miverio.IA.Client.Controls.Tag.View;
-using Miverio.IA.Client.Module;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows;
 using Miverio.IA.Infrastructure.Core;
@@ -22,6 +21,7 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 using NPOI.HSSF.Util;
 using Telerik.Windows.Controls.GridView;
+using RelationshipDepict.Diagram;
 
 namespace RelationshipDepict.Analysis.View
 {

@@ -1,9 +1,6 @@
-using Miverio.IA.Client.Controls.AccountSelected.Model;
-using Miverio.IA.Client.Controls.Indenfity.Model;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows;
 using Miverio.IA.Infrastructure.Core;
-using Miverio.IA.Infrastructure.Core.Models;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Interface;
 

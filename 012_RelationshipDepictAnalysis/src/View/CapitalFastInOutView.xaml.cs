@@ -1,6 +1,5 @@
 using Miverio.IA.Client.Controls;
 using Miverio.IA.Client.Windows;
-using RelationshipDepict.Analysis.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,6 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
+using RelationshipDepict.Analysis.Utils;
 
 namespace RelationshipDepict.Analysis.View
 {

@@ -27,6 +27,7 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 using HorizontalAlignment = NPOI.SS.UserModel.HorizontalAlignment;
 using VerticalAlignment = NPOI.SS.UserModel.VerticalAlignment;
+using RelationshipDepict.Diagram;
 
 namespace RelationshipDepict.Analysis.View
 {
@@ -843,7 +844,7 @@ namespace RelationshipDepict.Analysis.View
                 Viewbox viewbox = new Viewbox();
                 // The icon key must name a DataTemplate in IconResource whose content contains an
                 // SvgCanvas.
-                SvgCanvas svgCanvas = ((DataTemplate)SystemContext.IconResource[icon]).LoadContent().GetChild<SvgCanvas>();
+                SvgCanvas svgCanvas = VisualHelper.GetChild<SvgCanvas>(((DataTemplate)SystemContext.IconResource[icon]).LoadContent());
                 viewbox.Child = svgCanvas;
                 viewbox.Stretch = Stretch.Uniform;
                 //强制计算，并更新布局，确保对视图赋宽高值生效，整体渲染到位图

@@ -27,6 +27,7 @@ using Telerik.Windows.Data;
 using Miverio.IA.Client.Controls.Attachment;
 using HorizontalAlignment = NPOI.SS.UserModel.HorizontalAlignment;
 using VerticalAlignment = NPOI.SS.UserModel.VerticalAlignment;
+using RelationshipDepict.Diagram;
 
 #endregion
 
@@ -2558,7 +2559,7 @@ namespace RelationshipDepict.Analysis.View
             try
             {
                 var viewbox = new Viewbox();
-                var svgCanvas = ((DataTemplate)SystemContext.IconResource[icon]).LoadContent().GetChild<SvgCanvas>();
+                var svgCanvas = VisualHelper.GetChild<SvgCanvas>(((DataTemplate)SystemContext.IconResource[icon]).LoadContent());
                 viewbox.Child = svgCanvas;
                 viewbox.Stretch = Stretch.Uniform;
                 viewbox.Measure(new System.Windows.Size(36, 36));

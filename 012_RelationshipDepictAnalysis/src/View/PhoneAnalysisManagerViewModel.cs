@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Telerik.Windows.Controls;
+using RelationshipDepict.Diagram;
 namespace RelationshipDepict.Analysis.View
 {
     /// <summary>

@@ -10,6 +10,8 @@ using System.Windows.Controls;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Miverio.IA.Client.Windows.Proxy;
+using RelationshipDepict.Diagram;
 
 
 namespace RelationshipDepict.Analysis.View
@@ -70,7 +72,7 @@ namespace RelationshipDepict.Analysis.View
             {
                 this.NaviAccountportaitInfoCommandExecute(null);
             }
-            Miverio.IA.Client.Navigation.MessageEventBus.Instance.Publish(Miverio.IA.Client.Common.MessageTokens.ByryingPoint, "手机分析画像", null);
+            Miverio.IA.Client.Navigation.MessageEventBus.Instance.Publish(Miverio.IA.Client.Windows.MessageTokens.ByryingPoint, "手机分析画像", null);
         }
         #region 属性
         public ViewModelBase ClientContent
@@ -237,13 +239,13 @@ namespace RelationshipDepict.Analysis.View
             }
             // The detail count decides whether the detail tab is shown, and it is displayed as
             // "(n)". For example, 12 records give "(12)".
-            int detailsCount = Core.RelationshipServiceProxy.Instance.GetPhoneDetailsBasic(this.TaskId, this.PhoneNO).Count;
+            int detailsCount = RelationshipServiceProxy.Instance.GetPhoneDetailsBasic(this.TaskId, this.PhoneNO).Count;
             this.CanShowPhoneDetails = detailsCount > 0;
             if (detailsCount > 0)
             {
                 this.DetailsCountShow = "(" + detailsCount.ToString() + ")";
             }
-            int rivalCount = Core.RelationshipServiceProxy.Instance.GetOtherNoTotalByPhone(TaskId, PhoneNO);
+            int rivalCount = RelationshipServiceProxy.Instance.GetOtherNoTotalByPhone(TaskId, PhoneNO);
             // The counterparty count is shown only when detailsCount is above zero, because the
             // check uses detailsCount and not rivalCount.
             if (detailsCount > 0)
@@ -302,7 +304,7 @@ namespace RelationshipDepict.Analysis.View
             var curent_selected = obj as PhonePortraitOwnerModel;
             if (curent_selected != null)
             {
-                List<PersonDto> personlist = Core.RelationshipServiceProxy.Instance.GetPersonListByDisplaName(TaskId, curent_selected.Name);
+                List<PersonDto> personlist = RelationshipServiceProxy.Instance.GetPersonListByDisplaName(TaskId, curent_selected.Name);
                 if (personlist != null && personlist.Count > 0)
                 {
 
@@ -465,7 +467,7 @@ namespace RelationshipDepict.Analysis.View
                 var selectedlist = this.currentPhoneportaitRivalViewModel.PhoneInfoModelList.Where(p => p.IsChecked && p.IsEnabled).ToList();
                 selectedlist.ForEach(p =>
                 {
-                    var model = Core.RelationshipServiceProxy.Instance.GetPhone(p.TaskId, p.Id);
+                    var model = RelationshipServiceProxy.Instance.GetPhone(p.TaskId, p.Id);
                     if (model != null)
                     {
                         var tobankcard = PhonePortraitInfoModel.BindToModel(model);

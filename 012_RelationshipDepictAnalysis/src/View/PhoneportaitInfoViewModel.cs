@@ -1,6 +1,5 @@
 using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Navigation;
-using Miverio.IA.Client.Navigation.NavigationServer;
 using Miverio.IA.Client.Windows;
 using Miverio.IA.Infrastructure.Core;
 using RelationshipDepict.Dto;
@@ -13,6 +12,8 @@ using System.Linq;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.ChartView;
+using Miverio.IA.Client.Windows.Proxy;
+using RelationshipDepict.Diagram;
 
 namespace RelationshipDepict.Analysis.View
 {
@@ -494,7 +495,7 @@ namespace RelationshipDepict.Analysis.View
                                 {
                                     // The diagram node's user and person id override the ones
                                     // loaded from the service, so the caller's selection wins.
-                                    Source_phoneModel = AutoMapperHelper.MapTo<Miverio.IA.Client.Controls.Attachment.PhonePortraitInfoModel>(curCurrent.Data);
+                                    Source_phoneModel = AutoMapperHelper.MapTo<PhonePortraitInfoModel>(curCurrent.Data);
                                     if (Source_phoneModel != null)
                                     {
                                         this.PhoneModel.PhoneUser = Source_phoneModel.PhoneUser;
@@ -528,7 +529,7 @@ namespace RelationshipDepict.Analysis.View
                 }
 
                 //是否存在导入文件记录
-                this.IsHaveImportFileRecord = RelationshipServiceProxy.Instance.GetIsImportFileRecord(this.TaskId, FileTypes.Phone, this.PhoneModel.PhoneNO);
+                this.IsHaveImportFileRecord = RelationshipServiceProxy.Instance.GetIsImportFileRecord(this.TaskId, FileTypes.话单流水, this.PhoneModel.PhoneNO);
                 //获取手机所属人
                 List<PhoneOwnerDto> phoneOwners = RelationshipServiceProxy.Instance.GetPhoneOwners(this.PhoneModel.PhoneNO);
                 // With no owners, or a null list, the owner lists are left as they were and
@@ -863,7 +864,7 @@ namespace RelationshipDepict.Analysis.View
                     // reflects what remains.
                     vm.DeletedComplated += (ImportFileInfoDetailViewModel parm) =>
                     {
-                        this.IsHaveImportFileRecord = RelationshipServiceProxy.Instance.GetIsImportFileRecord(this.TaskId, FileTypes.Phone, PhoneModel.PhoneNO);
+                        this.IsHaveImportFileRecord = RelationshipServiceProxy.Instance.GetIsImportFileRecord(this.TaskId, FileTypes.话单流水, PhoneModel.PhoneNO);
                     };
                 }
             }, null, false, true);

@@ -3,7 +3,6 @@ using Miverio.IA.Client.Controls;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows;
 using Miverio.IA.Infrastructure.Core;
-using RelationshipDepict.Analysis.Utils;
 using RelationshipDepict.Analysis.View;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Interface;
@@ -15,6 +14,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Forms;
 using Telerik.Windows.Controls;
+using RelationshipDepict.Diagram;
+using RelationshipDepict.Analysis.Utils;
 
 namespace RelationshipDepict.Analysis.View
 {

@@ -20,6 +20,7 @@ using System.Windows.Forms;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
+using RelationshipDepict.Diagram;
 
 namespace RelationshipDepict.Analysis.View
 {
@@ -836,7 +837,7 @@ namespace RelationshipDepict.Analysis.View
 
             if (TagApplyModels.Count > 0)
             {
-                NavigationService.OpenWindow<Miverio.IA.Client.Controls.Tag.View.AddTagBox>(new Uri($"tortavio://AddTagBoxModel?type={(int)Miverio.IA.Client.Controls.Tag.View.AddTagType.AddTagObject}&taskId={this.TaskID}"), (para) =>
+                NavigationService.OpenWindow<Miverio.IA.Client.Controls.Tag.View.AddTagBox>(new Uri($"tortavio://AddTagBoxModel?type={(int)RelationshipDepict.Dto.Custom.EnumOnDataTitleType.ObjectTag}&taskId={this.TaskID}"), (para) =>
                 {
                     var model = para as Miverio.IA.Client.Controls.Tag.View.AddTagBoxModel;
                     if (model != null)

@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Telerik.Windows.Controls;
+using RelationshipDepict.Diagram;
 
 namespace RelationshipDepict.Analysis.View
 {
@@ -136,8 +137,8 @@ namespace RelationshipDepict.Analysis.View
 
                     // Only the person's elements of type BankCard count as their cards. A person
                     // with none gives an empty account list.
-                    var sourceCardList = person.ElementList.Where(p => p.EType == ElementTypeEnum.BankCard.ToString()).Select(p => p.EValue).ToList();
-                    var targetCardList = person2.ElementList.Where(p => p.EType == ElementTypeEnum.BankCard.ToString()).Select(p => p.EValue).ToList();
+                    var sourceCardList = person.ElementList.Where(p => p.EType == ElementTypeEnum.ACCOUNT.ToString()).Select(p => p.EValue).ToList();
+                    var targetCardList = person2.ElementList.Where(p => p.EType == ElementTypeEnum.ACCOUNT.ToString()).Select(p => p.EValue).ToList();
 
                     var dto = new BankCardDetailsSearchDto
                     {
@@ -154,7 +155,7 @@ namespace RelationshipDepict.Analysis.View
                 }
                 if (Type == 2)
                 {
-                    var sourceCardList = RelationshipServiceProxy.Instance.GetPerson(PersonID_0).ElementList.Where(p => p.EType == ElementTypeEnum.BankCard.ToString()).Select(p => p.EValue).ToList();
+                    var sourceCardList = RelationshipServiceProxy.Instance.GetPerson(PersonID_0).ElementList.Where(p => p.EType == ElementTypeEnum.ACCOUNT.ToString()).Select(p => p.EValue).ToList();
                     var targetCardList = new List<string> { BankCardNO_1 };
 
                     var dto = new BankCardDetailsSearchDto
@@ -283,7 +284,7 @@ namespace RelationshipDepict.Analysis.View
                     ModifyApplyCustomTagModel customTagModel = new ModifyApplyCustomTagModel();
                     customTagModel.TagValue = bankCardModel.Id;
                     customTagModel.TitleNames = new List<string>();
-                    customTagModel.TitleType = CardTagTypeEnum.Detail.ToString();
+                    customTagModel.TitleType = ((int)TagTypeEnum.Detail).ToString();
                     customTagModel.ObjectType = (int)CardObjectTypeEnum.BankCard;
                     TagApplyModels.Add(customTagModel);
                     //获取已经添加的标签

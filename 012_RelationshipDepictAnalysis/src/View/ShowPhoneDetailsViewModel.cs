@@ -10,6 +10,7 @@ using RelationshipDepict.Interface;
 using RelationshipDepict.Dto;
 using Miverio.IA.Client.Controls.Tag.View;
 using Miverio.IA.Client.Controls;
+using RelationshipDepict.Diagram;
 
 namespace RelationshipDepict.Analysis.View
 {

@@ -12,12 +12,13 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using Telerik.Windows.Controls;
+using RelationshipDepict.Diagram;
 namespace RelationshipDepict.Analysis.View
 {
     /// <summary>
     /// 查看
     /// </summary>
-    [RegisterViewModelUrl(typeof(ShowWXBillDetailView), "ShowWXBillDetailViewModel", isCached: false)]
+    [RegisterViewModelUrl(typeof(ShowWXBillDetailView), "ShowWXBillDetailViewModel", isStatic: false)]
     public class ShowWXBillDetailViewModel : RsWindowBase
     {
         public ShowWXBillDetailViewModel()
@@ -258,13 +259,13 @@ namespace RelationshipDepict.Analysis.View
                 {
                     var peron0 = RelationshipServiceProxy.Instance.GetPerson(PersonID_0);
                     var peron1 = RelationshipServiceProxy.Instance.GetPerson(PersonID_1);
-                    // Each person's accounts are taken to be the values of their PersonPhone
+                    // Each person's accounts are taken to be the values of their PHONE
                     // elements. A person with no such elements gives an empty list.
                     var numberlist1 = peron0.ElementList
-                        .Where(p => p.EType == ElementTypeEnum.PersonPhone.ToString())
+                        .Where(p => p.EType == ElementTypeEnum.PHONE.ToString())
                         .Select(p => p.EValue).ToList();
                     var numberlist2 = peron1.ElementList
-                        .Where(p => p.EType == ElementTypeEnum.PersonPhone.ToString())
+                        .Where(p => p.EType == ElementTypeEnum.PHONE.ToString())
                         .Select(p => p.EValue).ToList();
                     var filter = new WXBillSearchDto
                     {
@@ -285,7 +286,7 @@ namespace RelationshipDepict.Analysis.View
                 if (Type == 2)
                 {
                     var numberlist1 = RelationshipServiceProxy.Instance.GetPerson(PersonID_0).ElementList
-                    .Where(p => p.EType == ElementTypeEnum.PersonPhone.ToString())
+                    .Where(p => p.EType == ElementTypeEnum.PHONE.ToString())
                     .Select(p => p.EValue).ToList();
                     var numberlist2 = new List<string> { BankCardNO_1 };
                     var filter = new WXBillSearchDto

@@ -2,17 +2,8 @@ using Miverio.IA.Client.Controls;
 using Miverio.IA.Client.Controls.Attachment;
 using Miverio.IA.Client.Controls.Tag;
 using Miverio.IA.Client.Controls.Tag.View;
-using Miverio.IA.Client.Extensions;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows;
-using RelationshipDepict.BLL;
-using RelationshipDepict.Common.Resources;
-using RelationshipDepict.Dto.Taskassess;
-using RelationshipDepict.SvgViewModel.Extends.Extensions;
-using RelationshipDepict.SvgViewModel.Extensions;
-using RelationshipDepict.SvgViewModel.Graphics;
-using RelationshipDepict.SvgViewModel.Manager;
-using RelationshipDepict.SvgViewModel.Models;
 using SharpVectors.Converters;
 using System;
 using System.Collections.Generic;
@@ -22,7 +13,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Navigation;
 using Telerik.Windows.Diagrams.Core;
 
 namespace RelationshipDepict.Analysis.View
@@ -99,7 +89,7 @@ namespace RelationshipDepict.Analysis.View
         }
         private void OpenCapitalManagerCommandExecute(object obj)
         {
-            NavigationService.Navigate(new Uri("tortavio://TacticsCapitalManagerViewModel"), null);
+            NavigationService.Navigate(new Uri("tortavio://TacticsCapitalManagerViewModel"));
         }
     }
 }

@@ -14,6 +14,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Controls;
+using RelationshipDepict.Diagram;
 
 namespace RelationshipDepict.Analysis.View
 {

@@ -10,11 +10,11 @@ using System.Collections.ObjectModel;
 using Miverio.IA.Client.Controls;
 using Miverio.IA.Client.Windows;
 using System.Windows.Controls.Primitives;
-using RelationshipDepict.Analysis.Utils;
 using System.Windows.Threading;
 using RelationshipDepict.Dto;
 using System.Threading.Tasks;
 using RelationshipDepict.Interface;
+using RelationshipDepict.Analysis.Utils;
 
 namespace RelationshipDepict.Analysis.View
 {

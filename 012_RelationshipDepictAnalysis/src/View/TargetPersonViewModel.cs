@@ -1,4 +1,3 @@
-using Miverio.IA.Client.Bank.TradeParise;
 using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Controls;
 using Miverio.IA.Client.Controls.Attachment;
@@ -26,6 +25,7 @@ using System.Windows.Media.Imaging;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 using WinForm = System.Windows.Forms;
+using RelationshipDepict.Diagram;
 
 namespace RelationshipDepict.Analysis.View
 {

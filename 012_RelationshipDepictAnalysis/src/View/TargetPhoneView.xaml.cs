@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using Miverio.IA.Client.Common;
 using RelationshipDepict.Dto;
 using Miverio.IA.Client.Windows;
+using RelationshipDepict.Diagram;
 
 namespace RelationshipDepict.Analysis.View
 {

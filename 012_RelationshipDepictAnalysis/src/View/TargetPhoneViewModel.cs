@@ -1,6 +1,5 @@
 using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Controls;
-using Miverio.IA.Client.Controls.SelectPerson;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows;
 using Miverio.IA.Infrastructure.Core;
@@ -13,6 +12,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
+using RelationshipDepict.Diagram;
 
 namespace RelationshipDepict.Analysis.View
 {
@@ -354,15 +354,15 @@ namespace RelationshipDepict.Analysis.View
                                 EType = Constant.PHONE_ELEMENT_EType,
                                 EName = Constant.PHONE_ELEMENT_EName,
                                 EValue = model.ElementNO,
-                                OperationType = (int)OperationEnums.Add,
-                                IsArchives = (int)IsArchivesEnums.IsArchives_false,
+                                OperationType = (int)RelationshipDepict.Dto.Enum.OperationType.Add,
+                                IsArchives = 0,
                                 ETypeID = Constant.PHONE_ELEMENT_ETypeID,
                                 EId = phone.Id
                             };
                             // The phone element is appended to the person's existing elements, and
                             // the person is flagged as followed before saving.
                             selectedperson.ElementList.Add(ele);
-                            selectedperson.IsFollow = (int)IsFollowEnums.IsFollow_true;
+                            selectedperson.IsFollow = (int)RelationshipDepict.Dto.IsFollow.Follow;
                             RelationshipServiceProxy.Instance.SavePerson(selectedperson);
                             MessageEventBus.Instance.Publish(MessageTokens.RefreshurFromImportData, this, new MessageEventArgs() { EventType = "BingdingPerson", Argument = new object[] { "Phone", new List<string> { model.ElementNO, selectedperson.Id, selectedperson.Name } } });
 

@@ -1,7 +1,5 @@
-using ExtendDraw.Controls;
 using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Controls;
-using Miverio.IA.Client.Ext.Config;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows;
 using Miverio.IA.Infrastructure.Core;
@@ -14,6 +12,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.ChartView;
+using RelationshipDepict.Diagram;
 
 namespace RelationshipDepict.Analysis.View
 {

@@ -1,7 +1,5 @@
-using ExtendDraw.Controls;
 using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Controls;
-using Miverio.IA.Client.Ext.Config;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows;
 using Miverio.IA.Infrastructure.Core;
@@ -18,6 +16,7 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.ChartView;
 using System.Threading.Tasks;
 using System.Windows.Navigation;
+using RelationshipDepict.Diagram;
 
 namespace RelationshipDepict.Analysis.View
 {

@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Telerik.Windows.Controls;
+using RelationshipDepict.Diagram;
 
 namespace RelationshipDepict.Analysis.View
 {
@@ -258,8 +259,8 @@ namespace RelationshipDepict.Analysis.View
                         // Type 1 compares every phone element of one person against every phone
                         // element of the other; GetPerson returning null here throws and is shown
                         // through the catch below.
-                        List<string> p0 = p0elements.ElementList.Where(p => p.EType == ElementTypeEnum.Phone.ToString()).Select(p => p.EValue).ToList();
-                        List<string> p1 = p1elements.ElementList.Where(p => p.EType == ElementTypeEnum.Phone.ToString()).Select(p => p.EValue).ToList();
+                        List<string> p0 = p0elements.ElementList.Where(p => p.EType == ElementTypeEnum.PHONE.ToString()).Select(p => p.EValue).ToList();
+                        List<string> p1 = p1elements.ElementList.Where(p => p.EType == ElementTypeEnum.PHONE.ToString()).Select(p => p.EValue).ToList();
                         WXBillSearchDto searchDto = new WXBillSearchDto
                         {
                             TaskId = TaskId,
@@ -280,7 +281,7 @@ namespace RelationshipDepict.Analysis.View
                         var p0elements = RelationshipServiceProxy.Instance.GetPerson(PersonID_0);
                         // Type 2 matches all bank cards of the first person against one given
                         // card.
-                        List<string> p0 = p0elements.ElementList.Where(p => p.EType == ElementTypeEnum.BankCard.ToString()).Select(p => p.EValue).ToList();
+                        List<string> p0 = p0elements.ElementList.Where(p => p.EType == ElementTypeEnum.ACCOUNT.ToString()).Select(p => p.EValue).ToList();
                         List<string> p1 = new List<string> { BankCardNO_1 };
                         WXBillSearchDto searchDto = new WXBillSearchDto
                         {

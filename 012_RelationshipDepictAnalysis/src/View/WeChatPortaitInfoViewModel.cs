@@ -11,6 +11,8 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.ChartView;
+using Miverio.IA.Client.Windows.Proxy;
+using RelationshipDepict.Diagram;
 
 namespace RelationshipDepict.Analysis.View
 {

@@ -17,6 +17,8 @@ namespace RelationshipDepict.Diagram.Archives
     using System.Linq;
     using System.Windows;
     using Telerik.Windows.Controls;
+using RelationshipDepict.Analysis;
+using Miverio.IA.Client.Common;
 
     [RegisterViewModelUrl(typeof(AddPersonArchivesView), "AddPersonArchivesViewModel")]
     public class AddPersonArchivesViewModel : RsWindowBase
@@ -469,7 +471,7 @@ namespace RelationshipDepict.Diagram.Archives
                             break;
                         }
 
-                        if (ele.EType == ElementTypeEnum.MOBILE.ToString() &&
+                        if (ele.EType == ElementTypeEnum.PHONE.ToString() &&
                            !string.IsNullOrWhiteSpace(ele.EValue))
                         {
                             var phoneArchives = RelationshipServiceProxy.Instance.GetPhoneByNO(this.PersonModel.TaskId, ele.EValue);
@@ -478,7 +480,7 @@ namespace RelationshipDepict.Diagram.Archives
                                 this.PersonModel.IsFollow = phoneArchives.IsFollow;
                             }
                         }
-                        else if (ele.EType == ElementTypeEnum.BANKACCOUNT.ToString()
+                        else if (ele.EType == ElementTypeEnum.ACCOUNT.ToString()
                            && !string.IsNullOrWhiteSpace(ele.EValue))
                         {
                             var bankArchives = RelationshipServiceProxy.Instance.GetBankCardInfoByNO(this.PersonModel.TaskId, ele.EValue);
@@ -620,19 +622,19 @@ namespace RelationshipDepict.Diagram.Archives
                             //手机号资料汇总
                             e.Values.ForEach(v =>
                             {
-                                if (!this.PersonModel.ElementList.ToList().Exists(o => o.EType == ElementTypeEnum.MOBILE.ToString() && o.EValue == v))
+                                if (!this.PersonModel.ElementList.ToList().Exists(o => o.EType == ElementTypeEnum.PHONE.ToString() && o.EValue == v))
                                 {
-                                    var model = this.PersonModel.ElementList.FirstOrDefault(o => o.EType == ElementTypeEnum.MOBILE.ToString() && o.EValue == "");
+                                    var model = this.PersonModel.ElementList.FirstOrDefault(o => o.EType == ElementTypeEnum.PHONE.ToString() && o.EValue == "");
                                     if (model == null)
                                     {
                                         // Mobile, mail and bank account entries are created with
                                         // IsArchives 1. Passport, WeChat and QQ entries are not.
                                         this.PersonModel.ElementList.Add(new ElementModel
                                         {
-                                            EType = ElementTypeEnum.MOBILE.ToString(),
+                                            EType = ElementTypeEnum.PHONE.ToString(),
                                             EName = "手机号码",
                                             EValue = v,
-                                            ETypeID = GetElementTypeID(ElementTypeEnum.MOBILE.ToString()),
+                                            ETypeID = GetElementTypeID(ElementTypeEnum.PHONE.ToString()),
                                             IsArchives = 1
                                         });
                                     }
@@ -647,16 +649,16 @@ namespace RelationshipDepict.Diagram.Archives
                             //邮箱资料汇总
                             e.Values.ForEach(v =>
                             {
-                                if (!this.PersonModel.ElementList.ToList().Exists(o => o.EType == ElementTypeEnum.MAIL.ToString() && o.EValue == v))
+                                if (!this.PersonModel.ElementList.ToList().Exists(o => o.EType == ElementTypeEnum.EMAIL.ToString() && o.EValue == v))
                                 {
-                                    var model = this.PersonModel.ElementList.FirstOrDefault(o => o.EType == ElementTypeEnum.MAIL.ToString() && o.EValue == "");
+                                    var model = this.PersonModel.ElementList.FirstOrDefault(o => o.EType == ElementTypeEnum.EMAIL.ToString() && o.EValue == "");
                                     if (model == null)
                                     {
                                         this.PersonModel.ElementList.Add(new ElementModel
                                         {
-                                            EType = ElementTypeEnum.MAIL.ToString(),
+                                            EType = ElementTypeEnum.EMAIL.ToString(),
                                             EName = "邮箱号",
-                                            ETypeID = GetElementTypeID(ElementTypeEnum.MAIL.ToString()),
+                                            ETypeID = GetElementTypeID(ElementTypeEnum.EMAIL.ToString()),
                                             IsArchives = 1,
                                             EValue = v
                                         });
@@ -672,16 +674,16 @@ namespace RelationshipDepict.Diagram.Archives
                             //银行卡资料汇总
                             e.Values.ForEach(v =>
                             {
-                                if (!this.PersonModel.ElementList.ToList().Exists(o => o.EType == ElementTypeEnum.BANKACCOUNT.ToString() && o.EValue == v))
+                                if (!this.PersonModel.ElementList.ToList().Exists(o => o.EType == ElementTypeEnum.ACCOUNT.ToString() && o.EValue == v))
                                 {
-                                    var model = this.PersonModel.ElementList.FirstOrDefault(o => o.EType == ElementTypeEnum.BANKACCOUNT.ToString() && o.EValue == "");
+                                    var model = this.PersonModel.ElementList.FirstOrDefault(o => o.EType == ElementTypeEnum.ACCOUNT.ToString() && o.EValue == "");
                                     if (model == null)
                                     {
                                         this.PersonModel.ElementList.Add(new ElementModel
                                         {
-                                            EType = ElementTypeEnum.BANKACCOUNT.ToString(),
+                                            EType = ElementTypeEnum.ACCOUNT.ToString(),
                                             EName = "银行账户",
-                                            ETypeID = GetElementTypeID(ElementTypeEnum.BANKACCOUNT.ToString()),
+                                            ETypeID = GetElementTypeID(ElementTypeEnum.ACCOUNT.ToString()),
                                             IsArchives = 1,
                                             EValue = v
                                         });

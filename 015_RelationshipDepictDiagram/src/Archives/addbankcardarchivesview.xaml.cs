@@ -16,6 +16,16 @@ using Newtonsoft.Json;
 namespace RelationshipDepict.Diagram.Archives
 {
     /// <summary>
+    /// 银行卡档案界面
+    /// </summary>
+    public partial class AddBankCardArchivesView : UserControl
+    {
+        public AddBankCardArchivesView()
+        {
+            InitializeComponent();
+        }
+    }
+    /// <summary>
     /// Dialog for viewing or editing one bank account record. It works on a copy of the passed
     /// model and hands that copy back through ConfirmComplated.
     /// </summary>

@@ -15,7 +15,6 @@ using Newtonsoft.Json;
 using System.Threading;
 using Miverio.IA.Infrastructure.Core;
 using System.Windows;
-using Telerik.Windows.Controls.Navigation;
 
 namespace RelationshipDepict.Diagram.Archives
 {

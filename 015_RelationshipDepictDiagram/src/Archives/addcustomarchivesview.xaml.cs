@@ -10,7 +10,6 @@ using Miverio.IA.Client.Controls.Attachment;
 using Newtonsoft.Json;
 using Miverio.IA.Infrastructure.Core;
 using System.Windows;
-using Telerik.Windows.Controls.Navigation;
 
 namespace RelationshipDepict.Diagram.Archives
 {

@@ -1,8 +1,6 @@
 using Miverio.IA.Infrastructure.Core;
 using Newtonsoft.Json;
-using RelationshipDepict.Common;
 using RelationshipDepict.Dto;
-using RelationshipDepict.Ui.Common;
 using Telerik.Windows.Controls;
 using System;
 using System.Collections.Generic;

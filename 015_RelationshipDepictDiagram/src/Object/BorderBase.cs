@@ -1,4 +1,3 @@
-using RelationshipDepict.Diagram.Utilty;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using Telerik.Windows.Diagrams.Core;

@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using System.Windows;
 using System.Windows.Resources;
 using System.Windows.Controls;
-using RelationshipDepict.Diagram.Controls;
 
 
 namespace RelationshipDepict.Diagram.Object

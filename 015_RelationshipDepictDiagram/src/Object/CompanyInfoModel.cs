@@ -1,7 +1,5 @@
 using RelationshipDepict.Diagram.DiagramObject.CustomImport;
 using RelationshipDepict.Dto;
-using RelationshipDepict.Ui.Common;
-using RelationshipDepict.Common;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Diagrams.Core;
 using System;

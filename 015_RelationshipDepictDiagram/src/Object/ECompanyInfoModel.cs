@@ -1,6 +1,5 @@
 using Miverio.IA.Infrastructure.Core;
 using RelationshipDepict.Dto;
-using RelationshipDepict.Diagram.Utilty;
 
 namespace RelationshipDepict.Diagram.Object
 {

@@ -1,7 +1,6 @@
 using RelationshipDepict.Dto;
 using Miverio.IA.Infrastructure.Core;
 using Newtonsoft.Json;
-using RelationshipDepict.Diagram.Utilty;
 
 namespace RelationshipDepict.Diagram.Object
 {

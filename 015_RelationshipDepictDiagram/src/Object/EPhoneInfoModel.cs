@@ -1,7 +1,5 @@
 using Miverio.IA.Infrastructure.Core;
-using RelationshipDepict.Common;
 using RelationshipDepict.Dto;
-using RelationshipDepict.Entity;
 using System;
 using System.Windows;
 using System.Windows.Media;

@@ -1,8 +1,5 @@
 using Miverio.IA.Infrastructure.Core;
-using RelationshipDepict.Common;
 using RelationshipDepict.Dto;
-using RelationshipDepict.Entity;
-using RelationshipDepict.Ui.Common;
 using System;
 
 namespace RelationshipDepict.Diagram.Object

@@ -1,9 +1,7 @@
 using Miverio.IA.Infrastructure.Core;
 using Newtonsoft.Json;
-using RelationshipDepict.Common;
 using RelationshipDepict.Diagram.DiagramObject.CustomImport;
 using RelationshipDepict.Dto;
-using RelationshipDepict.Ui.Common;
 using Telerik.Windows.Controls;
 
 namespace RelationshipDepict.Diagram.Object

@@ -42,6 +42,16 @@ namespace RelationshipDepict.Diagram.Object
         }
 
         /// <summary>
+        /// 起点号码（电话号码或账号）
+        /// </summary>
+        public string SourceNumber { get; set; }
+
+        /// <summary>
+        /// 终点号码（电话号码或账号）
+        /// </summary>
+        public string TargetNumber { get; set; }
+
+        /// <summary>
         /// 当前连接的数据对象
         /// </summary>
         [JsonIgnore]

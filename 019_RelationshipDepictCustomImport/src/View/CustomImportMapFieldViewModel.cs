@@ -9,11 +9,10 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Diagrams.Extensions.Dtos;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
 using Telerik.Windows.Controls.GridView;
 using Miverio.IA.Client.Controls.Behavior;
-using Miverio.IA.Client.Controls.HCombobox;
+using static Miverio.IA.Client.Controls.HCombobox;
 
 namespace RelationshipDepict.CustomImport.View
 {
@@ -345,8 +344,8 @@ namespace RelationshipDepict.CustomImport.View
             {
                 if (obj is DragEventArgs e)
                 {
-                    var t = DragDropData.GetValue(e.Data);
-                    var d = DragDropData.GetData(e.Data);
+                    var t = EvroNix.Controls.DropData.GetValue(e.Data);
+                    var d = EvroNix.Controls.DropData.GetData(e.Data);
                     var tt = e.Source;
                     if (t is GridViewHeaderCell grvHeaderCell)
                     {
@@ -465,7 +464,7 @@ namespace RelationshipDepict.CustomImport.View
         {
             if (obj is DragEventArgs e)
             {
-                var t = DragDropData.GetValue(e.Data);
+                var t = EvroNix.Controls.DropData.GetValue(e.Data);
                 var tt = e.Source;
                 if (t is GridViewHeaderCell)
                 {

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Windows;
+using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Controls;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows;
@@ -18,6 +19,17 @@ using Telerik.Windows.Controls;
 namespace RelationshipDepict.CustomImport.View
 {
     using System.Collections.ObjectModel;
+
+    /// <summary>
+    /// CustomPanelView.xaml 的交互逻辑
+    /// </summary>
+    public partial class CustomPanelView : System.Windows.Controls.UserControl
+    {
+        public CustomPanelView()
+        {
+            InitializeComponent();
+        }
+    }
 
     [RegisterViewModelUrl(typeof(CustomPanelView))]
     public class CustomPanelViewModel : TViewModelBase
@@ -141,7 +153,7 @@ namespace RelationshipDepict.CustomImport.View
             if (ofd.ShowDialog() == true)
             {
                 var filePath = ofd.FileName;
-                var objs = SerializeHelp.BinaryDeserialize<List<object>>(this.CurrentTemplate.Dto.Content, new CoreTmplateSerializationBinder());
+                var objs = SerializeHelp.BinaryDeserialize<List<object>>(this.CurrentTemplate.Dto.Content, new RelationshipDepict.Import.TmplateSerializationBinder());
                 CustomImportFileReader importReader = new CustomImportFileReader(filePath);
                 DataTable dataTable = null;
                 if (importReader.HasSheet)

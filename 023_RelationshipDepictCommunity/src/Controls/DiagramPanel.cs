@@ -1,10 +1,7 @@
 using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Windows;
 using Miverio.IA.LogService.LogLocal;
-using Miverio.IA.WebApiClient.API;
-using RelationshipDepict.Community.Consts;
 using RelationshipDepict.Community.Model;
-using RelationshipDepictTool.Core.Controls;
 using System;
 using System.ComponentModel;
 using System.IO;

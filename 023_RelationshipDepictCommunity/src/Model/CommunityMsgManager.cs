@@ -2,12 +2,10 @@ using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Windows;
 using Miverio.IA.LogService.LogLocal;
 using Miverio.IA.WebApiClient;
-using Miverio.IA.WebApiClient.API;
 using Newtonsoft.Json.Linq;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Dto.Community;
 using RelationshipDepict.Interface;
-using RelationshipDepict.Utils;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -38,7 +36,7 @@ namespace RelationshipDepict.Community.Model
                     dto.Version = SystemContext.Product.Version;
                     Dictionary<string, string> keyValuePairs = new Dictionary<string, string>();
                     keyValuePairs.Add("Authorization", AuthenticationHeader.CreateAuthenticationHeader(SystemContext.User.AccessToken));
-                    var result = WebApiClient.Post<List<WPFNotifyRemindOutputDto>>("Community/api/services/app/Diagrams/DiagramsNotifyRemind", new Dictionary<string, object>(), dto, header: keyValuePairs, strtoken: "");
+                    var result = WebApiClient.Post<List<WPFNotifyRemindOutputDto>>("Community/api/services/app/Diagrams/DiagramsNotifyRemind", new Dictionary<string, object>(), dto, headers: keyValuePairs, url: "");
 
                     if (result != null && result.Count > 0)
                     {

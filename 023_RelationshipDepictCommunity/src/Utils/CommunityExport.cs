@@ -1,14 +1,10 @@
-using Miverio.IA.Client.Common.Utils;
 using Miverio.IA.Client.Windows;
 using Miverio.IA.Infrastructure.Core;
 using Miverio.IA.Infrastructure.Core.Security;
-using Miverio.IA.Infrastructure.Core.Utils;
-using Miverio.IA.WebApiClient.API;
 using RelationshipDepict.Community.Model;
+using RelationshipDepict.Diagram;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Interface;
-using RelationshipDepictTool.Core.Controls;
-using RelationshipDepictTool.Export.Project;
 using System;
 using System.Collections.Generic;
 using System.IO;

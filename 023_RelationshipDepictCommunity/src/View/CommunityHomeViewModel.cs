@@ -33,7 +33,7 @@ namespace RelationshipDepict.Community.View
         public CommunityHomeViewModel()
         {
             this.ClearSearchTextCommand = new DelegateCommand(ClearSearchTextCommandExecute);
-            this.SearchCommand = new HCommand(SearchCommandExecute, new HCommandTracking() { ModuleType = "图谱社区", EventOpera = "主页", OperaType = "【搜索】" });
+            this.SearchCommand = new HCommand(SearchCommandExecute, "图谱社区 主页 【搜索】");
             this.RootCateGoryChangedCommand = new DelegateCommand(RootCateGoryChangedCommandExecute);
             this.FirstCateGoryChangedCommand = new DelegateCommand(FirstCateGoryChangedCommandExecute);
             this.SecondCateGoryChangedCommand = new DelegateCommand(SecondCateGoryChangedCommandExecute);
@@ -41,7 +41,7 @@ namespace RelationshipDepict.Community.View
             this.SortChangedCommand = new DelegateCommand(SortChangedCommandExecute);
             this.HomeLoadedCommand = new DelegateCommand(HomeLoadedCommandExecute);
             this.ReflashCommand = new DelegateCommand(ReflashCommandExecute);
-            this.PreviewDiagramCommand = new HCommand(PreviewDiagramCommandExecute, new HCommandTracking() { ModuleType = "图谱社区", EventOpera = "主页", OperaType = "【查看详情】" });
+            this.PreviewDiagramCommand = new HCommand(PreviewDiagramCommandExecute, "图谱社区 主页 【查看详情】");
             this.LaudDiagramCommand = new DelegateCommand(LaudDiagramCommandExecute);
             this.ChangePageCommand = new DelegateCommand(ChangePageCommandExecute);
             NavigationService.Navigate(new Uri("tortavio://PreviewDiagramViewModel"), obj =>

@@ -7,8 +7,6 @@ using Miverio.IA.Infrastructure.Core.Exceptions;
 using Miverio.IA.LogService.LogLocal;
 using Miverio.IA.WebApiClient;
 using Newtonsoft.Json;
-using RelationshipDepict.Community.Consts;
-using RelationshipDepict.Community.Events;
 using RelationshipDepict.Community.Model;
 using RelationshipDepict.Community.Utils;
 using RelationshipDepict.Dto;
@@ -21,6 +19,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 
@@ -730,7 +729,7 @@ namespace RelationshipDepict.Community.View
                     if (ossStsClient == null)
                     {
                         LoadingText = "网络异常，请重试";
-                        LogLocalFactory.LogError("获取临时授权异常，请重试");
+                        LogLocalFactory.LogError("获取临时授权异常，请重试", null);
                         return;
                     }
                     OSSManager oSSManager = new OSSManager(ossStsClient.AccessKeyId,
@@ -745,7 +744,7 @@ namespace RelationshipDepict.Community.View
                     if (string.IsNullOrEmpty(imgPath) || string.IsNullOrEmpty(PDFPath) || string.IsNullOrEmpty(zipPath))
                     {
                         LoadingText = "社区文件上传异常，请重试";
-                        LogLocalFactory.LogError("无法找到本地上传文件");
+                        LogLocalFactory.LogError("无法找到本地上传文件", null);
                         return;
                     }
                     if (isCancel) return;

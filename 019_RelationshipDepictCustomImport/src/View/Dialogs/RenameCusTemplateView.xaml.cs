@@ -21,7 +21,7 @@ namespace RelationshipDepict.CustomImport.View.Dialogs
 
 
 
-    [RegisterViewModelUrl(typeof(RenameCusTemplateView), Key = "RenameCusTemplateViewModel")]
+    [RegisterViewModelUrl(typeof(RenameCusTemplateView), "RenameCusTemplateViewModel")]
     public class RenameCusTemplateViewModel : TViewModelBase
     {
         private string _oldName;

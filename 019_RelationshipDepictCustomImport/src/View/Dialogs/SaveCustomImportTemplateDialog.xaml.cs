@@ -21,7 +21,7 @@ namespace RelationshipDepict.CustomImport.View.Dialogs
             this.InitializeComponent();
         }
     }
-    [RegisterViewModelUrl(typeof(SaveCustomImportTemplateDialog), Key = "SaveCustomImportTemplateDialogViewModel")]
+    [RegisterViewModelUrl(typeof(SaveCustomImportTemplateDialog), "SaveCustomImportTemplateDialogViewModel")]
     public class SaveCustomImportTemplateDialogViewModel : TViewModelBase
     {
         private string _newName;

@@ -1,3 +1,4 @@
+using RelationshipDepict.Diagram;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows;
 using Miverio.IA.Infrastructure.Core;

@@ -165,7 +165,7 @@ namespace RelationshipDepict.CustomImport.View.Dialogs
             {
                 if (string.IsNullOrEmpty(SelectedColumn))
                 {
-                    TORTAVIOMessageBox.Show("出错了", "请至少选择一个列！", null, EnLayoutDirectionTypes.LeftRight);
+                    TORTAVIOMessageBox.Show("出错了", "请至少选择一个列！", null, EnLayoutDirectionTypes.LeftToRight);
                     return;
                 }
             }
@@ -173,7 +173,7 @@ namespace RelationshipDepict.CustomImport.View.Dialogs
             {
                 if (string.IsNullOrWhiteSpace(ConntionDes))
                 {
-                    TORTAVIOMessageBox.Show("出错了", "文字描述不能为空！", null, EnLayoutDirectionTypes.LeftRight);
+                    TORTAVIOMessageBox.Show("出错了", "文字描述不能为空！", null, EnLayoutDirectionTypes.LeftToRight);
                     return;
                 }
             }

@@ -219,12 +219,12 @@ namespace RelationshipDepict.CustomImport.View.Dialogs
             {
                 if (string.IsNullOrEmpty(SelectedColumn))
                 {
-                    TORTAVIOMessageBox.Show("出错了", "请选择一个列作为方向参考！", null, EnLayoutDirectionTypes.LeftRight);
+                    TORTAVIOMessageBox.Show("出错了", "请选择一个列作为方向参考！", null, EnLayoutDirectionTypes.LeftToRight);
                     return;
                 }
                 if (!Valid())
                 {
-                    TORTAVIOMessageBox.Show("出错了", "字段值不能重复或全空，请检查！", null, EnLayoutDirectionTypes.LeftRight);
+                    TORTAVIOMessageBox.Show("出错了", "字段值不能重复或全空，请检查！", null, EnLayoutDirectionTypes.LeftToRight);
                     return;
                 }
             }

@@ -1,0 +1,12 @@
+namespace RelationshipDepict.Interface
+{
+    /// <summary>
+    /// Service contract of the thinking charts the thinking map (024) saves and names;
+    /// RelationshipDepict.WCF.RelationshipDepict carries it out.
+    /// </summary>
+    public interface IThinkingChart
+    {
+        void UpdateChart(Dto.ThinkingChartDto info);
+        string GetChartTabName(string chartId);
+    }
+}

@@ -1,0 +1,182 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Miverio.IA.Infrastructure.Core.Ioc;
+using Miverio.IA.Infrastructure.Core.Serializer;
+using RelationshipDepict.Dto;
+using RelationshipDepict.Interface;
+using Xunit;
+
+namespace RelationshipDepict.Tests
+{
+    /// <summary>
+    /// The analysis screens (012): their view models all derive from WPF window bases and read
+    /// SystemContext, so these tests run the service queries those view models call, through
+    /// IRelationshipDepict from the program's container, on bills a test imported. Bank-bill
+    /// imports side by side disturb each other's after-import work, so this class runs in
+    /// BusinessTests' collection.
+    /// </summary>
+    [Collection("Test collection for RelationshipDepict.Tests.BusinessTests")]
+    public class AnalysisTests
+    {
+        private const string PhoneA = "13811110001";
+        private const string PhoneB = "13922220002";
+        private const string PhoneC = "13733330003";
+        private const string CardX = "6222111122223333";
+        private const string CardY = "6222444455556666";
+        private const string CardZ = "6222777788889999";
+
+        private static readonly DateTime Day = new DateTime(2024, 5, 6, 9, 0, 0);
+
+        private static IRelationshipDepict Service()
+        {
+            if (Container.Current == null)
+            {
+                Container.Init(typeof(IRelationshipDepict).Assembly);
+            }
+            return Container.Resolve<IRelationshipDepict>();
+        }
+
+        private static string NewArchive(IRelationshipDepict service)
+        {
+            return service.SaveSurveyArchive(new SurveyArchiveDto { Name = "分析 " + Guid.NewGuid().ToString("N"), Code = "A-1" });
+        }
+
+        private static void Import(IRelationshipDepict service, string taskId, IEnumerable<ImportBase> rows)
+        {
+            var importNo = Guid.NewGuid().ToString();
+            var list = rows.ToList();
+            foreach (var row in list)
+            {
+                row.Id = Guid.NewGuid().ToString();
+                row.ImportNo = importNo;
+                row.TaskId = taskId;
+            }
+            service.Import(importNo, SerializeHelp.ProtobufSerializer(list));
+            Assert.Equal(list.Count, service.ImportCommit(importNo).InsertCount);
+            service.HandleAfterImportCompleted(new List<string> { importNo });
+        }
+
+        private static MobileDataDto Call(string phone, string other, DateTime date, int hash)
+        {
+            return new MobileDataDto { PhoneNO = phone, OtherPhoneNO = other, CallDirection = "主叫", CallDate = date, TalkTime = 60, EqualHash = hash };
+        }
+
+        private static BankBillDataDto Bill(string account, string other, double money, bool inward, DateTime date, int hash)
+        {
+            return new BankBillDataDto
+            {
+                AccountNumber = account, BankCardNumber = account, MasterAccount = account, AccountName = "王五",
+                OtherAccountNumber = other, OtherAccountName = "赵六",
+                TradeMoney = money, MoneyCNY = money, TradeDirection = !inward, InIdentifying = inward ? "进" : "出",
+                TradeDate = date, EqualHash = hash, NoTimeEqualHash = hash, Currency = "CNY", CreateTime = DateTime.Now
+            };
+        }
+
+        /// <summary>
+        /// Phone portrait and the link between two phones: the time spread of a number, the calls
+        /// between two numbers in both directions and inside a date range, and deleting a number's
+        /// calls.
+        /// </summary>
+        [Fact]
+        public void PhoneCallsAreSpreadPairedFilteredAndDeleted()
+        {
+            var service = Service();
+            var taskId = NewArchive(service);
+            try
+            {
+                Import(service, taskId, new List<ImportBase>
+                {
+                    Call(PhoneA, PhoneB, Day, 41),
+                    Call(PhoneA, PhoneB, Day.AddHours(2), 42),
+                    Call(PhoneB, PhoneA, Day.AddDays(1), 43),
+                    Call(PhoneA, PhoneC, Day.AddDays(3), 44),
+                });
+
+                var spread = service.GetPhoneMinAndMaxCallDate(taskId, new List<string> { PhoneB });
+                Assert.Equal(Day, spread.MinDateTime);
+                Assert.Equal(Day.AddDays(1), spread.MaxDateTime);
+
+                var pair = service.GetPhoneDetailsListByPhoneMapping(taskId, PhoneB, PhoneA, null, null);
+                Assert.Equal(new[] { Day, Day.AddHours(2), Day.AddDays(1) }, pair.Select(t => t.CallDate.Value));
+                Assert.Equal(2, service.GetPhoneDetailsListByPhoneMapping(taskId, PhoneA, PhoneB, Day.AddHours(1), null).Count);
+                Assert.Empty(service.GetPhoneDetailsListByPhoneMapping(taskId, PhoneB, PhoneC, null, null));
+
+                service.DeletePhoneCallList(taskId, PhoneC);
+                Assert.Equal(3, service.GetPhoneDetailsCount(taskId, PhoneA));
+                Assert.Equal(Day.AddDays(1), service.GetPhoneMinAndMaxCallDate(taskId, new List<string> { PhoneA }).MaxDateTime);
+            }
+            finally
+            {
+                service.DeleteSurveyArchive(taskId);
+            }
+        }
+
+        /// <summary>
+        /// Account portrait and the bills between two sets of accounts: the time spread of an
+        /// account, the date and money filters, an empty side, and deleting a counterpart's bills.
+        /// </summary>
+        [Fact]
+        public void BankBillsAreSpreadPairedFilteredAndDeleted()
+        {
+            var service = Service();
+            var taskId = NewArchive(service);
+            try
+            {
+                Import(service, taskId, new List<ImportBase>
+                {
+                    Bill(CardX, CardY, 1000, true, Day, 51),
+                    Bill(CardX, CardY, 950, false, Day.AddMinutes(30), 52),
+                    Bill(CardX, CardZ, 50, true, Day.AddDays(1), 53),
+                });
+
+                var spread = service.GetBankCardMinAndMaxCallDate(taskId, new List<string> { CardY });
+                Assert.Equal(Day, spread.MinDateTime);
+                Assert.Equal(Day.AddMinutes(30), spread.MaxDateTime);
+
+                var one = new List<string> { CardX };
+                var two = new List<string> { CardY, CardZ };
+                Assert.Equal(3, service.GetBankCardDetailsListByPersonBankCardRelation(taskId, one, two, null, null, null, null).Count);
+                Assert.Equal(3, service.GetBankCardDetailsListByPersonBankCardRelation(taskId, two, one, null, null, null, null).Count);
+                Assert.Equal(new[] { 1000d, 950d }, service.GetBankCardDetailsListByPersonBankCardRelation(taskId, one, two, null, null, 100m, null).Select(t => t.TradeMoney));
+                Assert.Equal(new[] { 950d, 50d }, service.GetBankCardDetailsListByPersonBankCardRelation(taskId, one, two, null, null, null, 990m).Select(t => t.TradeMoney));
+                Assert.Equal(2, service.GetBankCardDetailsListByPersonBankCardRelation(taskId, one, two, null, Day.AddHours(1), null, null).Count);
+                Assert.Null(service.GetBankCardDetailsListByPersonBankCardRelation(taskId, one, new List<string>(), null, null, null, null));
+
+                service.DeleteBankBillByNumber(taskId, CardZ);
+                Assert.Equal(2, service.GetBankCardDetailsCount(taskId, CardX));
+            }
+            finally
+            {
+                service.DeleteSurveyArchive(taskId);
+            }
+        }
+
+        /// <summary>
+        /// The account portrait lists the other cases that hold the same account, never the open one.
+        /// </summary>
+        [Fact]
+        public void OtherCasesHoldingTheSameAccountAreListed()
+        {
+            var service = Service();
+            var first = NewArchive(service);
+            var second = NewArchive(service);
+            try
+            {
+                foreach (var taskId in new[] { first, second })
+                {
+                    Import(service, taskId, new List<ImportBase> { Bill(CardX, CardY, 10, true, Day, 62) });
+                }
+
+                var byAccount = service.GetSurveyarchiveByAccountNo(second, CardX);
+                Assert.Contains(byAccount, a => a.Id == first);
+                Assert.DoesNotContain(byAccount, a => a.Id == second);
+            }
+            finally
+            {
+                service.DeleteSurveyArchive(first);
+                service.DeleteSurveyArchive(second);
+            }
+        }
+    }
+}

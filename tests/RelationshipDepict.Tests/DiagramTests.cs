@@ -1,0 +1,73 @@
+using System.Linq;
+using RelationshipDepict.Diagram;
+using RelationshipDepict.Diagram.Object;
+using RelationshipDepict.Dto;
+using Xunit;
+
+namespace RelationshipDepict.Tests
+{
+    /// <summary>
+    /// The relationship diagram (015): its view models and graph source derive from WPF types, so
+    /// these tests run the part that holds the diagram's objects between charts, ModelContainer,
+    /// with the bank-card model the diagram shows, as the diagram's add, edit, delete and undo
+    /// steps call it.
+    /// </summary>
+    public class DiagramTests
+    {
+        private static BankCardInfoModel Card(string id, string account, string remark, int operationType)
+        {
+            var card = new BankCardInfoModel { Id = id, AccountNumber = account, Remark = remark };
+            card.OperationType = operationType;
+            return card;
+        }
+
+        [Fact]
+        public void A_card_shared_by_two_charts_is_deleted_only_when_the_last_one_lets_go()
+        {
+            var container = new ModelContainer();
+            var card = Card("c4", "6222000077778888", null, OperationType.None);
+            container.GetObject(card, true, "chart1");
+            container.GetObject(card, true, "chart2");
+
+            container.Remove(card, "chart1");
+            Assert.NotEqual(OperationType.Delete, card.OperationType);
+            Assert.Single(container.GetAllObject<BankCardInfoModel>());
+
+            container.Remove(card, "chart2");
+            Assert.Equal(OperationType.Delete, card.OperationType);
+            Assert.Single(container.GetAllObject<BankCardInfoModel>(false));
+        }
+
+        [Fact]
+        public void A_loaded_card_whose_icon_is_set_is_marked_changed_unless_it_is_new()
+        {
+            // Loading goes through the Icon setter after the operation type is copied.
+            Assert.Equal(3, BankCardInfoModel.MapToModel(new BankCardDto { Id = "c5", OperationType = 0, Icon = "card" }).OperationType);
+            Assert.Equal(1, BankCardInfoModel.MapToModel(new BankCardDto { Id = "c6", OperationType = 1, Icon = "card" }).OperationType);
+
+            var card = BankCardInfoModel.MapToModel(new BankCardDto { Id = "c7", OperationType = 1 });
+            Assert.Equal(0, ((BankCardDto)card.GetData(true)).OperationType);
+            Assert.Equal(1, card.OperationType);
+        }
+
+        [Theory]
+        [InlineData("9999", "9999")]
+        [InlineData("20000", "2万")]
+        [InlineData("-25000", "-2.5万")]
+        [InlineData("-9999", "-9999")]
+        public void Card_balances_from_ten_thousand_up_are_shown_in_wan(string balance, string shown)
+        {
+            var card = new BankCardInfoModel { TrandBalance = decimal.Parse(balance, System.Globalization.CultureInfo.InvariantCulture) };
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+            try
+            {
+                Assert.Equal(shown, card.TrandBalanceShow);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+    }
+}

@@ -32,6 +32,7 @@ namespace RelationshipDepict.WCF
         private Business.ISynergyManager synergyManager;
         private Business.IAttachFileManager attachFileManager;
         private Business.IThinkingChartManager thinkingChartManager;
+        private Business.IReleaseManager releaseManager;
 
         /// <summary>
         /// 构造函数
@@ -56,7 +57,8 @@ namespace RelationshipDepict.WCF
               Business.IThinkingStyleManager thinkingStyleManager,
               Business.ISynergyManager synergyManager,
               Business.IAttachFileManager attachFileManager,
-              Business.IThinkingChartManager thinkingChartManager
+              Business.IThinkingChartManager thinkingChartManager,
+              Business.IReleaseManager releaseManager
          )
         {
             this.importManager = importManager;
@@ -79,6 +81,7 @@ namespace RelationshipDepict.WCF
             this.synergyManager = synergyManager;
             this.attachFileManager = attachFileManager;
             this.thinkingChartManager = thinkingChartManager;
+            this.releaseManager = releaseManager;
         }
 
         public int Import(string importNo, byte[] data)
@@ -835,7 +838,7 @@ namespace RelationshipDepict.WCF
             return targetManager.GetPhoneListByPhoneRelationWithFilter(TaskId, phoneNO, beingDate, endDate, startCount, endCount, beginTime, endTime);
         }
 
-        public List<Dto.PhoneUserDto> GetPhoneUsers(string taskId)
+        public List<Dto.AnalyCardUserDto> GetPhoneUsers(string taskId)
         {
             return targetManager.GetPhoneUsers(taskId);
         }
@@ -880,7 +883,7 @@ namespace RelationshipDepict.WCF
         }
 
 
-        public List<Dto.BankCardUserDto> GetBankCardUsers(string taskId)
+        public List<Dto.AnalyCardUserDto> GetBankCardUsers(string taskId)
         {
             return targetManager.GetBankCardUsers(taskId);
         }
@@ -1263,6 +1266,51 @@ namespace RelationshipDepict.WCF
         public bool DeleteAttachFile(string fileId)
         {
             return attachFileManager.DeleteAttachFile(fileId);
+        }
+
+        public bool GetFileCanDelete(Dto.FileInfoDTO fileInfoDTO)
+        {
+            return attachFileManager.GetFileCanDelete(fileInfoDTO);
+        }
+
+        public List<Dto.FileInfoDTO> GetAttachFilesByMasterId(string masterDiagramId, bool includeDeleted)
+        {
+            return attachFileManager.GetAttachFilesByMasterId(masterDiagramId, includeDeleted);
+        }
+
+        public bool UpdateNodeAttachFileState(Dto.FileInfoDTO dto, bool isRemoved)
+        {
+            return attachFileManager.UpdateNodeAttachFileState(dto, isRemoved);
+        }
+
+        public List<Dto.FileInfoDTO> GetAttachFilesByIds(List<string> fileIds)
+        {
+            return attachFileManager.GetAttachFilesByIds(fileIds);
+        }
+
+        public bool UpdateAttachFile(Dto.FileInfoDTO dto)
+        {
+            return attachFileManager.UpdateAttachFile(dto);
+        }
+
+        public void AddChart(Dto.ThinkingChartDto info)
+        {
+            thinkingChartManager.AddChart(info);
+        }
+
+        public List<Dto.ThinkingMapRelease> GetMapReleases(string masterId)
+        {
+            return releaseManager.GetMapReleases(masterId);
+        }
+
+        public string DeleteRelease(string id)
+        {
+            return releaseManager.DeleteRelease(id);
+        }
+
+        public void RemaneReleaseThinkingChart(string diagramId, string name)
+        {
+            releaseManager.RemaneReleaseThinkingChart(diagramId, name);
         }
 
         public void UpdateChart(Dto.ThinkingChartDto info)

@@ -1,8 +1,6 @@
 using Miverio.IA.Client.Common;
-using RelationshipDepict.ThinkingMap.Dto;
 using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Data;
-using RelationshipDepict.ThinkingMap.Dto;
 using System.Windows.Controls;
 using System.Windows;
 

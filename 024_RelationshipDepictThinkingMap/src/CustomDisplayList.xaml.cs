@@ -9,6 +9,8 @@ using Telerik.Windows.Controls;
 using System.Windows.Threading;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Common;
+using Miverio.IA.Client.Windows;
+using PersonInfoModel = RelationshipDepict.Diagram.Object.PersonInfoModel;
 
 namespace RelationshipDepict.ThinkingMap
 {
@@ -95,7 +97,7 @@ namespace RelationshipDepict.ThinkingMap
                 var bd = obs.First();
                 // Walks the visual tree to find which list hosts the border, because the handler
                 // is static and has no instance.
-                var obj_this = ParentOfTypeExtensions.GetVisualParent<CustomDisplayList>(bd);
+                var obj_this = bd.GetVisualParent<CustomDisplayList>();
                 if(obj_this!=null&&obj_this.IsNodeSelected)
                 {
                     ClickBorder = bd;

@@ -10,6 +10,7 @@ using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Navigation;
 using Telerik.Windows.Controls;
 using static RelationshipDepict.ThinkingMap.CustomDisplayPropertyView;
+using Miverio.IA.Client.Windows;
 
 
 namespace RelationshipDepict.ThinkingMap

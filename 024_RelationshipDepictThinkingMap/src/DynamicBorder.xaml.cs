@@ -1,9 +1,6 @@
 using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows;
-using RelationshipDepict.ThinkingMap.Home;
-using Miverio.IA.Client.Controls.Behaviors;
-using RelationshipDepict.ThinkingMap.Services.Map;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,6 +13,8 @@ using System.Windows.Interactivity;
 using System.Windows.Media;
 using RelationshipDepict.ThinkingMap.Converters;
 using Telerik.Windows.Controls;
+using ElementModel = RelationshipDepict.Diagram.Object.ElementModel;
+using PersonInfoModel = RelationshipDepict.Diagram.Object.PersonInfoModel;
 
 namespace RelationshipDepict.ThinkingMap
 {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using PersonElementTypeModel = RelationshipDepict.Diagram.PersonElementTypeModel;
 
 namespace RelationshipDepict.ThinkingMap
 {

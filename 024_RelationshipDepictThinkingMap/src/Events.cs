@@ -4,24 +4,6 @@ using Telerik.Windows.Diagrams.Core;
 namespace RelationshipDepict.ThinkingMap
 {
     #region 目标动作的属性
-    /// <summary>
-    /// 目标动作类型
-    /// </summary>
-    internal enum TargetActionEnum
-    {
-        /// <summary>
-        /// 缩放
-        /// </summary>
-        缩放动作,
-        /// <summary>
-        /// 移入
-        /// </summary>
-        移入动作,
-        /// <summary>
-        /// 无
-        /// </summary>
-        无
-    }
 
     /// <summary>
     /// 目标动作统计数据

@@ -5,7 +5,7 @@ namespace RelationshipDepict.ThinkingMap
     /// <summary>
     /// Adds no members; constructors pass through to the base attachment model.
     /// </summary>
-    public class FileInfoModel : EvroNix.AttachFileManage.AttachFileInfoModel
+    public class FileInfoModel : AttachFileInfoModel
     {
         public FileInfoModel()
         {

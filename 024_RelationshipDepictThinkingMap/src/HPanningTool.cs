@@ -124,7 +124,7 @@ namespace RelationshipDepict.ThinkingMap
             if (Mouse.LeftButton == MouseButtonState.Pressed && HitItem != null)
             {
                 OrgTeamViewModel shapeModel = HitItem.Content as OrgTeamViewModel;
-                if (shapeModel != null && shapeModel.Level == NodeLevelEnum.RootNode)
+                if (shapeModel != null && shapeModel.Level == NodeLevelEnum.Root)
                 {
                     hitSubjectShape = true;
                 }

@@ -6,12 +6,13 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using wpfim = System.Windows.Media.Imaging;
 using System.Windows.Input;
-using RelationshipDepict.ThinkingMap.Panels;
 using Telerik.Windows.Controls;
 using System.Collections.ObjectModel;
 using RelationshipDepict.Dto;
 using Miverio.IA.Client.Common;
 using Miverio.IA.Infrastructure.Core;
+using Miverio.IA.Client.Navigation;
+using Miverio.IA.Client.Windows;
 
 namespace RelationshipDepict.ThinkingMap
 {

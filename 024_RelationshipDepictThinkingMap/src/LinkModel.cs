@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows;
 using Miverio.IA.Infrastructure.Core.Exceptions;
 using RelationshipDepict.Dto;
-using RelationshipDepict.ThinkingMap.Views.Controls.Links;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
 
 namespace RelationshipDepict.ThinkingMap

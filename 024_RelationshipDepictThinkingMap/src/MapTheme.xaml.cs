@@ -9,9 +9,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 using System.Windows.Threading;
 using RelationshipDepict.Dto;
-using RelationshipDepict.ThinkingMap.ViewModel.NodeViewModels;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Diagrams.Core;
 using static RelationshipDepict.ThinkingMap.StyleRuleManager;
@@ -33,7 +33,7 @@ namespace RelationshipDepict.ThinkingMap
             ShapeChangedCommand = new DelegateCommand(ShapeChangedCommandExecute);
             // The subscription reloads themes whenever the style list changes; the direct call
             // below fills the list once at construction.
-            Miverio.IA.Client.Common.MessageEventBus.Instance.Subscribe(Miverio.IA.Client.Common.MessageTokens.StyleListFreshEvent, ThemeStyleLoad);
+            Miverio.IA.Client.Navigation.MessageEventBus.Instance.Subscribe(Miverio.IA.Client.Windows.MessageTokens.StyleListFreshEvent, ThemeStyleLoad);
             ThemeStyleLoad(null,null);
         }
 
@@ -179,7 +179,7 @@ namespace RelationshipDepict.ThinkingMap
         /// <summary>
         /// 加载主题样式
         /// </summary>
-        private void ThemeStyleLoad(object sender, Miverio.IA.Client.Common.MessageEventArgs args)
+        private void ThemeStyleLoad(object sender, Miverio.IA.Client.Navigation.MessageEventArgs args)
         {
             // Loading runs off the UI thread because reading the style cache and building preview
             // images for every theme can be slow; this also runs once from the constructor and
@@ -298,7 +298,7 @@ namespace RelationshipDepict.ThinkingMap
                 LayoutTransformEditCommand?.Execute(DiagramStyleSource.LayoutTransformSelected);
                 // Only accepted layout changes are recorded for usage tracking; rejected or
                 // guarded-out clicks publish nothing.
-                Miverio.IA.Client.Common.MessageEventBus.Instance.Publish(Miverio.IA.Client.Common.MessageTokens.ByryingPoint, null, new Miverio.IA.Client.Common.MessageEventArgs() { Argument = new Miverio.IA.Client.Common.HCommandTracking() { ModuleType = "样式面板", EventOpera = "布局结构", OperaType = "修改布局结构" } });
+                Miverio.IA.Client.Navigation.MessageEventBus.Instance.Publish(Miverio.IA.Client.Windows.MessageTokens.ByryingPoint, null, new Miverio.IA.Client.Navigation.MessageEventArgs() { Argument = new Miverio.IA.Client.Common.HCommandTracking() { ModuleType = "样式面板", EventOpera = "布局结构", OperaType = "修改布局结构" } });
             }
         }
         #endregion

@@ -6,7 +6,6 @@ using System.Collections;
 using System.Windows;
 using System.Windows.Input;
 
-using Miverio.IA.Client.Common.Diag;
 
 using Telerik.Windows;
 using Telerik.Windows.Diagrams.Core;

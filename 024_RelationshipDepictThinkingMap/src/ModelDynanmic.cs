@@ -40,6 +40,10 @@ namespace RelationshipDepict.ThinkingMap
         /// 是否必要
         /// </summary>
         public bool IsMust { get; set; }
+        /// <summary>
+        /// 对应的要素类型（与要素类型的 Meaning 相同）
+        /// </summary>
+        public RelationshipDepict.Dto.Enum.ElementTypeEnum ModelElementTypeEnum { get; set; }
     }
 
 

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using EvroNix.Controls;
+using Telerik.Windows.Controls;
 
 namespace RelationshipDepict.ThinkingMap
 {

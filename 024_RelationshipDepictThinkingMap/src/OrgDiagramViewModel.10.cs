@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Miverio.IA.Client.Navigation;
 using EvroNix.DataSynchronization;
+using EvroNix.Schedules;
 
 namespace RelationshipDepict.ThinkingMap
 {

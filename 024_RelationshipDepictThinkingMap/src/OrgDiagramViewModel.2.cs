@@ -1,56 +1,12 @@
 #region 命名空间
 
 using Miverio.IA.Client.Auth;
-using Miverio.IA.Client.Auth.Contract;
 using Miverio.IA.Client.Common;
-using Miverio.IA.Client.IconResource;
 using Miverio.IA.Client.Navigation;
-using Miverio.IA.Infrastructure.Core.EventBus;
-using Miverio.IA.Infrastructure.Core.Operation;
 using Miverio.IA.WebApiClient;
 using Microsoft.Win32;
-using RelationshipDepict.Convertor.ConvertorHelper;
-using RelationshipDepict.Dashboard.Objects;
 using RelationshipDepict.Dto;
-using RelationshipDepict.Dto.Layouts;
-using RelationshipDepict.Dto.Objects;
-using RelationshipDepict.Dto.QuoteCategories;
-using RelationshipDepict.Dto.Relation;
 using RelationshipDepict.Interface;
-using RelationshipDepict.ThinkingMap.Diagram;
-using RelationshipDepict.ThinkingMap.Diagram.Applications.BindingConverters;
-using RelationshipDepict.ThinkingMap.Diagram.Applications.Layout;
-using RelationshipDepict.ThinkingMap.Diagram.Applications.Schedule;
-using RelationshipDepict.ThinkingMap.Diagram.Applications.Setting;
-using RelationshipDepict.ThinkingMap.Diagram.Applications.Style;
-using RelationshipDepict.ThinkingMap.Diagram.Applications.Style.PartnerStyle;
-using RelationshipDepict.ThinkingMap.Diagram.Layouts;
-using RelationshipDepict.ThinkingMap.Diagram.Routings;
-using RelationshipDepict.ThinkingMap.Diagram.Synchronous;
-using RelationshipDepict.ThinkingMap.Diagram.Tasks;
-using RelationshipDepict.ThinkingMap.Diagram.Themes;
-using RelationshipDepict.ThinkingMap.Dto;
-using RelationshipDepict.ThinkingMap.DTO;
-using RelationshipDepict.ThinkingMap.QuoteModeNs;
-using RelationshipDepict.ThinkingMap.ByryingPoints;
-using RelationshipDepict.ThinkingMap.Setting;
-using RelationshipDepict.ThinkingMap.Undo;
-using RelationshipDepict.ThinkingMap.ViewModels;
-using RelationshipDepict.ThinkingMap.ViewModels.Msgs;
-using RelationshipDepict.ThinkingMap.Views;
-using RelationshipDepict.ThinkingMap.Views.Diagram;
-using RelationshipDepict.ThinkingMap.Views.Diagram.Schedule;
-using RelationshipDepict.UI.Common.Layout;
-using RelationshipDepict.UI.Common.Setting;
-using RelationshipDepict.UI.File;
-using RelationshipDepict.UI.SchedulesCommon.Models;
-using RelationshipDepict.UI.SchedulesCommon.UI.Styles;
-using RelationshipDepict.UI.SchedulesCommon.ViewModels;
-using RelationshipDepict.UI.Transformers;
-using RelationshipDepict.UI.Transformers.Records;
-using RelationshipDepict.UI.Transformers.Records.Styles;
-using RelationshipDepict.UI.Views;
-using RelationshipDepict.UI.Views.Controls;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -58,17 +14,16 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using EvroNix.AttachFileManage;
 using EvroNix.Controls;
-using EvroNix.Controls.Binding.Converters;
 using EvroNix.DataSynchronization;
-using EvroNix.PartnerDataManager;
 using EvroNix.Schedules;
-using EvroNix.Web.Contract.Object;
 using EvroNix.Windows;
 using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Controls.Diagrams.Extensions;
 using Telerik.Windows.Diagrams.Core;
+using ContextMenuItem = Miverio.IA.Client.Controls.ContextMenuItem;
+using Miverio.IA.Client.Windows;
+using SeparateItem = Miverio.IA.Client.Controls.SeparateItem;
 
 #endregion
 
@@ -298,7 +253,7 @@ namespace RelationshipDepict.ThinkingMap
             // Each menu item gets its own RoutedUICommand. The key gesture on it is what makes the
             // shortcut work even when the menu is closed.
             routedUiCommand = new RoutedUICommand();
-            routedUiCommand.InputGestures.Add(new KeyGesture(Key.Enter, ModifierKeys.None));
+            routedUiCommand.InputGestures.Add(new KeyGesture(System.Windows.Input.Key.Enter, ModifierKeys.None));
             s1.ClickedCommand = routedUiCommand;
             commandBinding = new CommandBinding(routedUiCommand, AddSameLevelCommandExecute, CanAddSameLevelCommandExecute);
 
@@ -314,7 +269,7 @@ namespace RelationshipDepict.ThinkingMap
                 Icon = icon,
             };
             routedUiCommand = new RoutedUICommand();
-            routedUiCommand.InputGestures.Add(new KeyGesture(Key.Tab, ModifierKeys.None));
+            routedUiCommand.InputGestures.Add(new KeyGesture(System.Windows.Input.Key.Tab, ModifierKeys.None));
             s1.ClickedCommand = routedUiCommand;
             commandBinding = new CommandBinding(routedUiCommand, AddChildLevelCommandExecute, CanAddChildLevelCommandExecute);
 
@@ -388,7 +343,7 @@ namespace RelationshipDepict.ThinkingMap
                 InputGestureText = "Ctrl+S"
             };
             routedUiCommand = new RoutedUICommand();
-            routedUiCommand.InputGestures.Add(new KeyGesture(Key.S, ModifierKeys.Control));
+            routedUiCommand.InputGestures.Add(new KeyGesture(System.Windows.Input.Key.S, ModifierKeys.Control));
             s1.ClickedCommand = routedUiCommand;
             commandBinding = new CommandBinding(routedUiCommand, SaveAllCommandExecute, CanSaveAllCommandExecute);
             DiagramSource.CommandBindingModels.Add(commandBinding);
@@ -402,7 +357,7 @@ namespace RelationshipDepict.ThinkingMap
                 Icon = icon
             };
             routedUiCommand = new RoutedUICommand();
-            routedUiCommand.InputGestures.Add(new KeyGesture(Key.A, ModifierKeys.Control));
+            routedUiCommand.InputGestures.Add(new KeyGesture(System.Windows.Input.Key.A, ModifierKeys.Control));
             s1.ClickedCommand = routedUiCommand;
             commandBinding = new CommandBinding(routedUiCommand, SelectAllCommandExecute, CanSelectAllCommandExecute);
             DiagramSource.ContextMenu.Add(s1);
@@ -418,7 +373,7 @@ namespace RelationshipDepict.ThinkingMap
                 Icon = icon
             };
             routedUiCommand = new RoutedUICommand();
-            routedUiCommand.InputGestures.Add(new KeyGesture(Key.X, ModifierKeys.Control));
+            routedUiCommand.InputGestures.Add(new KeyGesture(System.Windows.Input.Key.X, ModifierKeys.Control));
             s1.ClickedCommand = routedUiCommand;
             commandBinding = new CommandBinding(routedUiCommand, CutCommandExecute, CanCutCommandExecute);
             DiagramSource.ContextMenu.Add(s1);
@@ -434,7 +389,7 @@ namespace RelationshipDepict.ThinkingMap
                 Icon = icon
             };
             routedUiCommand = new RoutedUICommand();
-            routedUiCommand.InputGestures.Add(new KeyGesture(Key.C, ModifierKeys.Control));
+            routedUiCommand.InputGestures.Add(new KeyGesture(System.Windows.Input.Key.C, ModifierKeys.Control));
             s1.ClickedCommand = routedUiCommand;
             commandBinding = new CommandBinding(routedUiCommand, CopyCommandExecute, CanCopyCommandExecute);
             DiagramSource.ContextMenu.Add(s1);
@@ -450,7 +405,7 @@ namespace RelationshipDepict.ThinkingMap
                 Icon = icon
             };
             routedUiCommand = new RoutedUICommand();
-            routedUiCommand.InputGestures.Add(new KeyGesture(Key.V, ModifierKeys.Control));
+            routedUiCommand.InputGestures.Add(new KeyGesture(System.Windows.Input.Key.V, ModifierKeys.Control));
             s1.ClickedCommand = routedUiCommand;
             commandBinding = new CommandBinding(routedUiCommand, PasteCommandExecute, CanPasteCommandExecute);
             DiagramSource.ContextMenu.Add(s1);
@@ -480,7 +435,7 @@ namespace RelationshipDepict.ThinkingMap
                 Icon = icon
             };
             routedUiCommand = new RoutedUICommand();
-            routedUiCommand.InputGestures.Add(new KeyGesture(Key.Delete, ModifierKeys.None));
+            routedUiCommand.InputGestures.Add(new KeyGesture(System.Windows.Input.Key.Delete, ModifierKeys.None));
             s1.ClickedCommand = routedUiCommand;
             commandBinding = new CommandBinding(routedUiCommand, DeleteCommandExecute, CanDeletelCommandExecute);
             DiagramSource.ContextMenu.Add(s1);
@@ -497,7 +452,7 @@ namespace RelationshipDepict.ThinkingMap
                 Icon = icon
             };
             routedUiCommand = new RoutedUICommand();
-            routedUiCommand.InputGestures.Add(new KeyGesture(Key.Delete, ModifierKeys.Control));
+            routedUiCommand.InputGestures.Add(new KeyGesture(System.Windows.Input.Key.Delete, ModifierKeys.Control));
             s1.ClickedCommand = routedUiCommand;
             commandBinding = new CommandBinding(routedUiCommand, DeleteOnlySeletedCommandExecute, CanDeletelOnlySeletedCommandExecute);
             DiagramSource.ContextMenu.Add(s1);
@@ -526,7 +481,7 @@ namespace RelationshipDepict.ThinkingMap
             // This binding has no menu entry and is reachable only through its Ctrl+Divide
             // gesture.
             DuplicateCommand = new RoutedUICommand();
-            DuplicateCommand.InputGestures.Add(new KeyGesture(Key.Divide, ModifierKeys.Control));
+            DuplicateCommand.InputGestures.Add(new KeyGesture(System.Windows.Input.Key.Divide, ModifierKeys.Control));
             commandBinding = new CommandBinding(DuplicateCommand, DuplicateCommandExecute, CanDuplicateCommandExecute);
 
             DiagramSource.CommandBindingModels.Add(commandBinding);

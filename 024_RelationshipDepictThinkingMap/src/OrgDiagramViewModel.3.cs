@@ -1,3 +1,4 @@
+using EvroNix.Schedules;
 using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Infrastructure.Core;
@@ -10,39 +11,21 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
-using TanZong.DataSynchronization;
-using TanZong.Partner;
-using TanZong.Schedules.Model;
-using TanZong.Windows;
-using static RelationshipDepict.ThinkingMap.XYUndoHelper;
+using EvroNix.DataSynchronization;
+using EvroNix.Schedules.Model;
+using EvroNix.Windows;
 using DelegateCommand = Telerik.Windows.Controls.DelegateCommand;
+using Miverio.IA.Client.Windows;
+using FileAndFolderConstants = RelationshipDepict.Import.FileAndFolderConstants;
 
 namespace RelationshipDepict.ThinkingMap
 {
-    [RegisterViewModelUrl(typeof(OrgDiagramView), "ThinkingMap/OrgDiagramViewModel", false)]
     public partial class OrgDiagramViewModel : HViewModelBase
     {
         #region 属性
 
-        #region 数据源
-
-        public DiagramGraphSource DiagramSource { get; set; }
-        public ThinkingChartDto chartDto;
-
-        #endregion 数据源
-
-        #region UI属性
-
-        public bool CanUpdateProperty { get; set; } = true;
-
-        private const string NODETEXT_DATAFORMAT = "Node";
-
-        #endregion UI属性
-
         #region 绑定于界面的数据
 
-        public Telerik.Windows.Diagrams.Core.TreeLayoutType CurrentTreeLayoutType { get; set; }
-        public string ThemeId { get; set; }
         public string Id { get; set; }
         public string Name { get; set; }
         public string MasterId { get; set; }
@@ -50,20 +33,9 @@ namespace RelationshipDepict.ThinkingMap
 
         #endregion 绑定于界面的数据
 
-        public HUndoRedoService GetUndoRedoService => HUndoRedoService.Default;
-
         #endregion 属性
 
         #region 事件
-
-        #region 撤销重做命令
-
-        public const string UpdateItem = "Update Item";
-        private const string PasteItems = "Paste Items";
-        private const string AddNode = "Add Node";
-        private const string AddOutlineNode = "AddOutline Node";
-
-        #endregion 撤销重做命令
 
         #region 复制
 
@@ -318,7 +290,7 @@ namespace RelationshipDepict.ThinkingMap
                                         txt.IsSendByMe = true;
                                         txt.Operator = (SyncUserModel)SynchManage.Instance.FindBySyncId(txt.CreatorId);
                                         var schedulOperateEnum = ScheduleOperateEnum.DeleteSchedule;
-                                        txt.ScheduleState = TanZong.Schedules.ScheduleStates.None;
+                                        txt.ScheduleState = EvroNix.Schedules.ScheduleStates.None;
                                         txt.Participants = new System.Collections.ObjectModel.ObservableCollection<SyncScheduleParticipant>();
                                         txt.RemindTimeModels = new List<RemindTimeModel>();
                                         txt.ModifierId = SystemContext.User?.UserID;

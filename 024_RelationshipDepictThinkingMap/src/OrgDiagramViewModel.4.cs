@@ -5,38 +5,30 @@ using System.Linq;
 using System.Threading.Tasks;
 using Miverio.IA.Client.Auth;
 using Miverio.IA.Client.Common;
-using Miverio.IA.Client.Common.Config;
-using Miverio.IA.Client.IconResource;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Infrastructure.Core;
 using Miverio.IA.WebApiClient;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RelationshipDepict.Dto;
-using RelationshipDepict.Dto.Common;
 using RelationshipDepict.Interface;
-using RelationshipDepict.ThinkingMap.Build;
 using RelationshipDepict.ThinkingMap.Model;
-using RelationshipDepict.ThinkingMap.Modules;
-using RelationshipDepict.ThinkingMap.Utility;
-using TanZong.AttachFileManage;
-using TanZong.Controls;
-using TanZong.DataSynchronization;
-using TanZong.PartnerDataManager;
-using TanZong.PartnerDataManager.Response;
-using TanZong.Schedules;
-using TanZong.Web.Contract;
-using TanZong.Windows;
+using EvroNix.Controls;
+using EvroNix.DataSynchronization;
+using EvroNix.Schedules;
+using EvroNix.Web.Contract;
+using EvroNix.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
 using Telerik.Windows.Diagrams.Core;
 using DragEventArgs = System.Windows.DragEventArgs;
 using Point = System.Windows.Point;
+using ContextMenuItem = Miverio.IA.Client.Controls.ContextMenuItem;
+using Miverio.IA.Client.Windows;
 
 namespace RelationshipDepict.ThinkingMap
 {
-    [RegisterViewModelUrl(typeof(OrgDiagramView), "ThinkingMap/OrgDiagramViewModel")]
     public partial class OrgDiagramViewModel : HViewModelBase
     {
         private ObservableCollection<ContextMenuItem> _ContextMenuList = new ObservableCollection<ContextMenuItem>();
@@ -561,7 +553,7 @@ namespace RelationshipDepict.ThinkingMap
 
             // Only move drags show a placeholder. Other payloads, such as people, icons, cards or
             // files, leave the layout as it is.
-            if (TanZong.Controls.DropData.GetData(args.Data)?.Format != TanZong.Controls.DragFormat.Move)
+            if (EvroNix.Controls.DropData.GetData(args.Data)?.Format != EvroNix.Controls.DragFormat.Move)
                 return;
 
             // The pointer position is converted into diagram coordinates, so the placeholder stays
@@ -675,7 +667,7 @@ namespace RelationshipDepict.ThinkingMap
             }
         }
 
-        private void DorpToShape(OrgTeamViewModel target, object source, TanZong.Controls.DragFormat dragFormat)
+        private void DorpToShape(OrgTeamViewModel target, object source, EvroNix.Controls.DragFormat dragFormat)
         {
             if (target == null)
                 return;

@@ -8,12 +8,15 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 using Telerik.Windows.Diagrams.Core;
 using EvroNix.Controls;
 using EvroNix.DataSynchronization;
 using EvroNix.Windows;
 using RelationshipDepict.Interface;
 using EvroNix.Web.Contract;
+using Miverio.IA.Client.Windows;
+using Telerik.Windows.Controls;
 
 namespace RelationshipDepict.ThinkingMap
 {

@@ -8,9 +8,9 @@ using Miverio.IA.Client.Navigation;
 using EvroNix.Web.Contract;
 using System.Windows;
 using Miverio.IA.Infrastructure.Core.Exceptions;
-using MessageBoxImage = Miverio.IA.Client.Common.MessageBoxImage;
 using System.Threading.Tasks;
-using EvroNix.Partner;
+using Miverio.IA.Client.Windows;
+using EvroNix.Windows;
 namespace RelationshipDepict.ThinkingMap
 {
     public partial class OrgDiagramViewModel : HViewModelBase
@@ -182,7 +182,7 @@ namespace RelationshipDepict.ThinkingMap
                         linkItems = DiagramSource.InternalLinks.Join(selectedItems, a => a.Source, b => b, (a, b) => a).ToList();
                     }
                 }
-                Miverio.IA.Client.Common.MessageEventBus.Instance.Publish(MessageTokens.ByryingPoint, null, new MessageEventArgs()
+                Miverio.IA.Client.Navigation.MessageEventBus.Instance.Publish(MessageTokens.ByryingPoint, null, new MessageEventArgs()
                 {
                     Argument = new Miverio.IA.Client.Common.HCommandTracking()
                     {
@@ -203,7 +203,7 @@ namespace RelationshipDepict.ThinkingMap
                         linkItems = DiagramSource.InternalLinks.Join(selectedItems, a => a.Source, b => b, (a, b) => a).ToList();
                     }
                 }
-                Miverio.IA.Client.Common.MessageEventBus.Instance.Publish(MessageTokens.ByryingPoint, null, new MessageEventArgs()
+                Miverio.IA.Client.Navigation.MessageEventBus.Instance.Publish(MessageTokens.ByryingPoint, null, new MessageEventArgs()
                 {
                     Argument = new Miverio.IA.Client.Common.HCommandTracking()
                     {
@@ -524,7 +524,7 @@ namespace RelationshipDepict.ThinkingMap
                 }
                 // The message is published whenever a node is selected, including when it is not a
                 // text node and nothing was reset.
-                Miverio.IA.Client.Common.MessageEventBus.Instance.Publish(MessageTokens.LightMessageEvent,
+                Miverio.IA.Client.Navigation.MessageEventBus.Instance.Publish(MessageTokens.LightMessageEvent,
                     new LightMessageArgs()
                     {
                         Message = "重置风格成功"
@@ -589,13 +589,13 @@ namespace RelationshipDepict.ThinkingMap
                     var newDtoModel = StyleRuleManager.Instance.CreateStyleData(val, selectedItem);
                     ThinkingMapStyleCache.Instance.AddStyle(newDtoModel);
                     //添加风格保存状态的消息给UI显示
-                    Miverio.IA.Client.Common.MessageEventBus.Instance.Publish(MessageTokens.LightMessageEvent,
+                    Miverio.IA.Client.Navigation.MessageEventBus.Instance.Publish(MessageTokens.LightMessageEvent,
                         new LightMessageArgs()
                         {
                             Message = "保存风格成功",
                             MessageImage = MessageImages.True
                         }, new MessageEventArgs());
-                    Miverio.IA.Client.Common.MessageEventBus.Instance.Publish(MessageTokens.ByryingPoint, null, new MessageEventArgs()
+                    Miverio.IA.Client.Navigation.MessageEventBus.Instance.Publish(MessageTokens.ByryingPoint, null, new MessageEventArgs()
                     {
                         Argument = new Miverio.IA.Client.Common.HCommandTracking()
                         {
@@ -611,13 +611,13 @@ namespace RelationshipDepict.ThinkingMap
                     // generic text. Both kinds are logged.
                     if (ex is MiverioException)
                     {
-                        Miverio.IA.Client.Common.ExceptionHelper.Show(ex, ex.Message);
+                        Miverio.IA.Client.Windows.ExceptionHelper.Show(ex, ex.Message);
                     }
                     else
                     {
-                        Miverio.IA.Client.Common.ExceptionHelper.Show(ex, "保存风格失败");
+                        Miverio.IA.Client.Windows.ExceptionHelper.Show(ex, "保存风格失败");
                     }
-                    Miverio.IA.Client.Common.ExceptionHelper.CatchAndLog(ex);
+                    Miverio.IA.Client.Windows.ExceptionHelper.CatchAndLog(ex);
                 }
             }
         }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Miverio.IA.WebApiClient;
 using Miverio.IA.Client.Common;
+using Miverio.IA.Infrastructure.Core;
 using Miverio.IA.Client.Navigation;
 using Newtonsoft.Json;
 using RelationshipDepict.Dto;
@@ -15,22 +16,20 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 using System.Windows.Shapes;
 using DiagramLine = System.Windows.Shapes.Line;
 using DiagramPath = System.Windows.Shapes.Path;
 using System.IO;
-using Miverio.IA.Client.Partner.Helper;
-using Miverio.IA.Web.Contract.Partner;
 using System.Windows;
 using EvroNix.Schedules;
-using EvroNix.Schedules.Controls;
 using EvroNix.DataSynchronization;
 using EvroNix.Windows;
+using EvroNix.Schedules.Controls;
 using Telerik.Windows.Controls.Diagrams;
-using Telerik.Windows.Controls.RichTextBoxUI;
-using EvroNix.AttachFileManage.ClientManager;
-using EvroNix.Schedules.Controls.Schedule;
-using RelationshipDepict.ThinkingMap.Helpers;
+using HUndoRedoService = RelationshipDepict.Diagram.HUndoRedoService;
+using Miverio.IA.Client.Windows;
+using LimitCommand = Miverio.IA.Client.Controls.LimitCommand;
 
 namespace RelationshipDepict.ThinkingMap
 {
@@ -466,9 +465,9 @@ namespace RelationshipDepict.ThinkingMap
                         if (SystemContext.User.UserID == syncUser.SyncId)
                         {
                             participant.UserRoleType = (sbyte)SynergyModel.ExecuteUser;
-                            // ParticipaintState is set only while the undo service allows
-                            // execution, so the state is not touched when it is blocked.
-                            if (((HUndoRedoService)DiagramSource.UndoRedoService).CanExcute)
+                            // ParticipaintState is set only on the first execution, not while
+                            // the undo service is redoing the command.
+                            if (!((HUndoRedoService)DiagramSource.UndoRedoService).IsActive)
                             {
                                 txt.ParticipaintState = (int)ItemShape.ParticipantState.Normal;
                             }
@@ -488,12 +487,12 @@ namespace RelationshipDepict.ThinkingMap
                         txt.ModifierId = SystemContext.User.UserID;
                         if (!isTodoSchedule)
                         {
-                            txt.ScheduleState = "RemindDone";
+                            txt.ScheduleState = EvroNix.Schedules.ScheduleStates.RemindDone;
                         }
                         else
                         {
                             // 如果一开始没有Schedule,现在的是状态全部设为未完成
-                            txt.ScheduleState = EvroNix.Schedules.ScheduleStates.NotDone.ToString();
+                            txt.ScheduleState = EvroNix.Schedules.ScheduleStates.NotDone;
                         }
 
                         PushScheduleChanged(txt, @enum );
@@ -536,7 +535,7 @@ namespace RelationshipDepict.ThinkingMap
             {
                 if (txt.Files?.Count > 0 && NetWorkDetection.IsNetDisconnected)
                 {
-                    if (needShowMessage) Miverio.IA.Client.Common.MessageEventBus.Instance.Publish(Miverio.IA.Client.Common.MessageTokens.LightMessageEvent,
+                    if (needShowMessage) Miverio.IA.Client.Navigation.MessageEventBus.Instance.Publish(Miverio.IA.Client.Windows.MessageTokens.LightMessageEvent,
                     new LightMessageArgs { Message = "离线状态下，不允许往有附件的节点添加事项", MessageImage = MessageImages.Warning }, new MessageEventArgs());
                     return false;
                 }
@@ -579,9 +578,9 @@ namespace RelationshipDepict.ThinkingMap
                             // The node keeps its schedule and falls back to RemindDone unless it
                             // is already RemindDone with a single participant left, in which case
                             // the schedule is removed from the node.
-                            if (text.ScheduleState != EvroNix.Schedules.ScheduleStates.RemindDone.ToString()||text.Participants.Count>1)
+                            if (text.ScheduleState != EvroNix.Schedules.ScheduleStates.RemindDone||text.Participants.Count>1)
                             {
-                                text.ScheduleState = EvroNix.Schedules.ScheduleStates.RemindDone.ToString();
+                                text.ScheduleState = EvroNix.Schedules.ScheduleStates.RemindDone;
                             }
                             else
                             {
@@ -666,7 +665,7 @@ namespace RelationshipDepict.ThinkingMap
                     // nodes selected nothing is added.
                     if (cardWidget.Classify == "添加描述" && nodes.Count>1)
                     {
-                        Miverio.IA.Client.Common.MessageEventBus.Instance.Publish(MessageTokens.LightMessageEvent, new LightMessageArgs { Message = "不支持多节点同时添加描述", MessageImage = MessageImages.Warning }, new MessageEventArgs());
+                        Miverio.IA.Client.Navigation.MessageEventBus.Instance.Publish(MessageTokens.LightMessageEvent, new LightMessageArgs { Message = "不支持多节点同时添加描述", MessageImage = MessageImages.Warning }, new MessageEventArgs());
                         return;
                     }
                     AddCardToNodes(cardWidget,nodes);

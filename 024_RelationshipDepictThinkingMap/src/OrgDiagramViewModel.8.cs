@@ -2,13 +2,10 @@ using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Navigation;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Interface;
-using RelationshipDepict.Model;
 using RelationshipDepict.ThinkingMap.Model;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
 using Telerik.Windows.Diagrams.Core;
-using EvroNix.AttachFileManage;
 using EvroNix.DataSynchronization;
-using EvroNix.PartnerDataManager;
 using EvroNix.Schedules;
 using Newtonsoft.Json;
 using System;
@@ -18,15 +15,18 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 using System.Windows.Threading;
-using EvroNix.Web.Contract.Dto;
 using EvroNix.Windows;
+using EvroNix.Web.Contract.Dto;
 using Miverio.IA.WebApiClient;
 using Miverio.IA.Infrastructure.Core;
 using Miverio.IA.Infrastructure.Core.Security;
-using Miverio.IA.WebApiClient.Common;
 using Miverio.IA.WebApiClient.Model;
-using EvroNix.Partner.Common;
+using Miverio.IA.Client.Windows;
+using RelationshipDepict.Import;
+using TemplateModel = RelationshipDepict.Dto.TemplateModel;
+using Telerik.Windows.Controls;
 
 namespace RelationshipDepict.ThinkingMap
 {
@@ -459,7 +459,7 @@ namespace RelationshipDepict.ThinkingMap
 
                     // This holds the original icon collections by node Id. Redo swaps in a new
                     // empty collection, so undo can put the original instances back.
-                    Dictionary<string, ObservableCollection<RelationshipDepict.Model.IconModel>> oldIconsDic = new Dictionary<string, ObservableCollection<IconModel>>();
+                    Dictionary<string, ObservableCollection<IconModel>> oldIconsDic = new Dictionary<string, ObservableCollection<IconModel>>();
                     UndoableDelegateCommand command = new UndoableDelegateCommand(UpdateItem, (redo) =>
                     {
                         foreach (var selectItem in selectItems)
@@ -467,7 +467,7 @@ namespace RelationshipDepict.ThinkingMap
                             if (selectItem.Content is TextInfoModel)
                             {
                                 // Every selected text node is hidden, whatever objectType names.
-                                selectItem.Content.IsHidden = true;
+                                ((TextInfoModel)selectItem.Content).IsHidden = true;
                                 var text = selectItem.Content as TextInfoModel;
                                 if (objectType.Equals(IconModel.Classify.Schedule.ToString()))
                                 {
@@ -505,7 +505,7 @@ namespace RelationshipDepict.ThinkingMap
                         {
                             if (selectItem.Content is TextInfoModel)
                             {
-                                selectItem.Content.IsHidden = false;
+                                ((TextInfoModel)selectItem.Content).IsHidden = false;
                                 var text = selectItem.Content as TextInfoModel;
                                 // Nodes with no saved collection, for example when objectType
                                 // matched no icon group, are skipped. They have already been

@@ -20,11 +20,13 @@ using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
 using Telerik.Windows.Diagrams.Core;
 
-using EvroNix.AttachFileManage;
 using EvroNix.DataSynchronization;
 using EvroNix.Schedules;
 using EvroNix.Schedules.Model;
 using EvroNix.Windows;
+using Miverio.IA.Client.Windows;
+using RelationshipDepict.Import;
+using TemplateModel = RelationshipDepict.Dto.TemplateModel;
 
 #endregion
 
@@ -450,7 +452,7 @@ namespace RelationshipDepict.ThinkingMap
         #region 节点描述的操作（刪除）
         private void DeleteDescriptionCommandExecuted(object obj)
         {
-            RelationshipDepict.Dto.TextInfoModel text = obj as RelationshipDepict.Dto.TextInfoModel;
+            TextInfoModel text = obj as TextInfoModel;
             if (text != null)
             {
                 // Only the description is cleared. The old text is captured before the command
@@ -507,14 +509,14 @@ namespace RelationshipDepict.ThinkingMap
             if (args == null || args.Length != 2) { return; }
             NodeShapeBase nodeShape = args.GetValue(0) as NodeShapeBase;
 
-            Telerik.Windows.Controls.Diagrams.OrgTeamViewModel vm = nodeShape.Content as OrgTeamViewModel;
+            OrgTeamViewModel vm = nodeShape.Content as OrgTeamViewModel;
 
 
             if (vm == null)
             {
                 vm = nodeShape.Content as OutlineViewModel;
             }
-            RelationshipDepict.Dto.TextInfoModel text = vm?.Content as RelationshipDepict.Dto.TextInfoModel;
+            TextInfoModel text = vm?.Content as TextInfoModel;
             string newDescription = args.GetValue(1)?.ToString();
             // A null text is treated as empty. Comparing against Description ?? "" means null
             // versus empty counts as no change, so no undo entry is pushed.
@@ -552,7 +554,7 @@ namespace RelationshipDepict.ThinkingMap
         #region 解除节点引用
         private void RemoveQuoteCommandExecuted(object obj)
         {
-            if (obj is RelationshipDepict.Dto.TextInfoModel node)
+            if (obj is TextInfoModel node)
             {
                 // The current reference id is kept so undo can restore it. Both do and undo push a
                 // Quote change so schedule sync sees each side.
@@ -596,7 +598,7 @@ namespace RelationshipDepict.ThinkingMap
                 System.Windows.Controls.Primitives.Popup popup = args.GetValue(1) as System.Windows.Controls.Primitives.Popup;
                 NodeShapeBase nodeShape = args.GetValue(0) as NodeShapeBase;
 
-                Telerik.Windows.Controls.Diagrams.OrgTeamViewModel vm = nodeShape.Content as OrgTeamViewModel;
+                OrgTeamViewModel vm = nodeShape.Content as OrgTeamViewModel;
 
                 if (vm == null)
                 {
@@ -639,7 +641,7 @@ namespace RelationshipDepict.ThinkingMap
                 if (args == null || args.Length != 2) { return; }
                 NodeShapeBase nodeShape = args.GetValue(0) as NodeShapeBase;
 
-                Telerik.Windows.Controls.Diagrams.OrgTeamViewModel vmOrg = nodeShape?.Content as OrgTeamViewModel;
+                OrgTeamViewModel vmOrg = nodeShape?.Content as OrgTeamViewModel;
                 if (vmOrg == null)
                 {
                     OutlineViewModel vmOutline = nodeShape?.Content as OutlineViewModel;

@@ -1,15 +1,14 @@
 using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Navigation;
 using Microsoft.Win32;
-using RelationshipDepict.Config;
 using RelationshipDepict.Dto;
-using RelationshipDepictDto;
-using RelationshipDepictDto.Enum;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
 using Telerik.Windows.Controls.Diagrams;
+using Miverio.IA.Client.Windows;
+using EvroNix.Windows;
 
 namespace RelationshipDepict.ThinkingMap
 {
@@ -160,7 +159,7 @@ namespace RelationshipDepict.ThinkingMap
 
                 // The style is built before the icon dialog opens, so cancelling the dialog still
                 // saves the style, just with no icon.
-                ThinkingMapStyleDto style = StyleRuleManager.Instance.CreateDefaultStyleData(objDit, diagram, Dto.Enum.DataEnum.主题);
+                ThinkingMapStyleDto style = StyleRuleManager.Instance.CreateDefaultStyleData(objDit, diagram, DataEnum.主题);
                 //下面是图片的
                 OpenFileDialog fileDialog = new OpenFileDialog();
                 // ShowDialog returns a nullable bool, and .Value works here because a modal dialog
@@ -279,7 +278,7 @@ namespace RelationshipDepict.ThinkingMap
             {
                 return;
             }
-            viewModel.AddAttachFileCommandExecute(viewModel.DiagramSource.Diagram);
+            viewModel.AddAttachFileCommandExecute(viewModel.DiagramSource.Diagram, null);
         }
 
         private static void CanAddToDoCommandExecute(object sender, System.Windows.Input.CanExecuteRoutedEventArgs e)

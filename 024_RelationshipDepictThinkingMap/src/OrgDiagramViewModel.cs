@@ -15,27 +15,12 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Interface;
-using RelationshipDepict.ThinkingMap.StyleService;
-using RelationshipDepict.ThinkingMap.ViewModel;
-using RelationshipDepict.ThinkingMap.ViewModel.NodeStyles;
-using RelationshipDepict.ThinkingMap.ViewModel.StackPanelViewModel;
-using EvroNix.AttachFileManage;
-using EvroNix.Controls.Writers;
 using EvroNix.DataSynchronization;
-using EvroNix.Dtos;
-using EvroNix.Interface;
-using EvroNix.Interop;
-using EvroNix.Partner;
 using EvroNix.Schedules;
-using EvroNix.Schedules.Schedules;
-using EvroNix.Schedules.Schedules.Projects;
-using EvroNix.Utilities;
 using EvroNix.Web.Contract;
-using EvroNix.Web.Contract.Dto;
-using EvroNix.Web.Contract.Dto.BrainStorms;
-using EvroNix.Web.Contract.Dto.Projects;
-using EvroNix.Web.Contract.Output;
 using EvroNix.Windows;
+using EvroNix.AttachFileManage;
+using EvroNix.Web.Contract.Dto;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Diagrams;
@@ -51,6 +36,7 @@ using ICommand = System.Windows.Input.ICommand;
 using Path = System.IO.Path;
 using Point = System.Windows.Point;
 using SaveFileDialog = Microsoft.Win32.SaveFileDialog;
+using Miverio.IA.Client.Windows;
 
 namespace RelationshipDepict.ThinkingMap
 {

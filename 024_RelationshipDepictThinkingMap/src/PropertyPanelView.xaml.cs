@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using EvroNix.Web.Contract.GenerateData;
-using EvroNix.Web.Contract.Model;
 
 namespace RelationshipDepict.ThinkingMap
 {

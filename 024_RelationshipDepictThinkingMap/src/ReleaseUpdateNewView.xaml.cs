@@ -1,6 +1,7 @@
 using System.Windows.Controls;
 using System.Windows;
 using EvroNix.Controls;
+using Telerik.Windows.Controls;
 
 namespace RelationshipDepict.ThinkingMap
 {

@@ -11,6 +11,8 @@ using RelationshipDepict.Dto;
 using RelationshipDepict.Interface;
 using EvroNix.Controls;
 using Telerik.Windows.Controls;
+using ContextMenuItem = Miverio.IA.Client.Controls.ContextMenuItem;
+using Miverio.IA.Client.Windows;
 
 namespace RelationshipDepict.ThinkingMap
 {

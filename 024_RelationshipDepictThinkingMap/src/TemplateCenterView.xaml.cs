@@ -10,6 +10,11 @@ using Miverio.IA.Client.Common;
 using Miverio.IA.Infrastructure.Core;
 using Miverio.IA.Infrastructure.Core.Security;
 using Newtonsoft.Json;
+using Miverio.IA.Client.Navigation;
+using RelationshipDepict.Dto;
+using Miverio.IA.Client.Windows;
+using RelationshipDepict.Import;
+using TemplateModel = RelationshipDepict.Dto.TemplateModel;
 
 namespace RelationshipDepict.ThinkingMap
 {

@@ -2,24 +2,25 @@ using Miverio.IA.Client.Auth;
 using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Infrastructure.Core;
-using Miverio.IA.Infrastructure.Core.Mapper;
 using Miverio.IA.Infrastructure.Core.Security;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using RelationshipDepict.Dto;
-using RelationshipDepict.ThanksCircle.Interface;
 using Telerik.Windows.Controls;
-using TanZong.Windows;
+using EvroNix.Windows;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Input;
+using Miverio.IA.Client.Windows;
+using RelationshipDepict.Import;
+using TemplateModel = RelationshipDepict.Dto.TemplateModel;
 
 namespace RelationshipDepict.ThinkingMap
 {
     [RegisterViewModelUrl(typeof(TemplateCenterView), null, false)]
-    public class TemplateCenterViewModel : HViewModelBase
+    public class TemplateCenterViewModel : RsWindowBase
     {
 
         #region 模板中心

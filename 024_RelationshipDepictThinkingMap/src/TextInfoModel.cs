@@ -6,11 +6,14 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using TanZong.DataSynchronization;
-using TanZong.Schedules;
-using TanZong.Schedules.Interface;
-using TanZong.Schedules.Model;
-using TanZong.Web.Contract;
+using EvroNix.DataSynchronization;
+using EvroNix.Schedules;
+using EvroNix.Schedules.Interface;
+using EvroNix.Schedules.Model;
+using EvroNix.Web.Contract;
+using Telerik.Windows.Controls;
+using Miverio.IA.Client.Navigation;
+using Miverio.IA.Client.Windows;
 
 namespace RelationshipDepict.ThinkingMap
 {
@@ -19,7 +22,7 @@ namespace RelationshipDepict.ThinkingMap
 	/// picture, a description and a link to another diagram. It converts to and from ScheduleDto
 	/// for synchronisation.
 	/// </summary>
-	public class TextInfoModel : ViewModelBase, ISysBaseModelSerialize, ICopyModel, ISyncModelBase, IDisposable, IScheduleTime
+	public class TextInfoModel : ViewModelBase, ISysBaseModelSerialize, ICopyModel, ISyncModelBase, IScheduleTime
 	{
 		private string _SubjectText;
 		private string _SyncUserId;
@@ -113,9 +116,24 @@ namespace RelationshipDepict.ThinkingMap
 			set
 			{
 				this._IsSendByMe = value;
-				base.RaisePropertyChanged("IsSendByMe");
+				base.OnPropertyChanged("IsSendByMe");
 			}
 		}
+
+		/// <summary>
+		/// 节点的图标组是否隐藏
+		/// </summary>
+		public bool IsHidden
+		{
+			get { return this._IsHidden; }
+			set
+			{
+				this._IsHidden = value;
+				base.OnPropertyChanged("IsHidden");
+			}
+		}
+
+		private bool _IsHidden;
 
 		public SyncUserModel Operator
 		{
@@ -123,7 +141,7 @@ namespace RelationshipDepict.ThinkingMap
 			set
 			{
 				this._Operator = value;
-				base.RaisePropertyChanged("Operator");
+				base.OnPropertyChanged("Operator");
 			}
 		}
 
@@ -220,7 +238,7 @@ namespace RelationshipDepict.ThinkingMap
 			set
 			{
 				this._MasterDiagramId = value;
-				base.RaisePropertyChanged("MasterDiagramId");
+				base.OnPropertyChanged("MasterDiagramId");
 			}
 		}
 
@@ -544,6 +562,57 @@ namespace RelationshipDepict.ThinkingMap
 				this._Icons = value;
 				base.OnPropertyChanged("Icons");
 			}
+		}
+
+		private ObservableCollection<IconModel> _ScheduleIcons = new ObservableCollection<IconModel>();
+		private ObservableCollection<IconModel> _InteractionIcons = new ObservableCollection<IconModel>();
+		private ObservableCollection<IconModel> _EntityIcons = new ObservableCollection<IconModel>();
+		private ObservableCollection<IconModel> _WeatherIcons = new ObservableCollection<IconModel>();
+		private int _ParticipaintState;
+
+		/// <summary>
+		/// 事项图标
+		/// </summary>
+		public ObservableCollection<IconModel> ScheduleIcons
+		{
+			get { return this._ScheduleIcons; }
+			set { this._ScheduleIcons = value; base.OnPropertyChanged("ScheduleIcons"); }
+		}
+
+		/// <summary>
+		/// 互动图标
+		/// </summary>
+		public ObservableCollection<IconModel> InteractionIcons
+		{
+			get { return this._InteractionIcons; }
+			set { this._InteractionIcons = value; base.OnPropertyChanged("InteractionIcons"); }
+		}
+
+		/// <summary>
+		/// 实体图标
+		/// </summary>
+		public ObservableCollection<IconModel> EntityIcons
+		{
+			get { return this._EntityIcons; }
+			set { this._EntityIcons = value; base.OnPropertyChanged("EntityIcons"); }
+		}
+
+		/// <summary>
+		/// 情绪图标
+		/// </summary>
+		public ObservableCollection<IconModel> WeatherIcons
+		{
+			get { return this._WeatherIcons; }
+			set { this._WeatherIcons = value; base.OnPropertyChanged("WeatherIcons"); }
+		}
+
+		/// <summary>
+		/// 参与人状态 (an ItemShape.ParticipantState value)
+		/// </summary>
+		public int ParticipaintState
+		{
+			get { return this._ParticipaintState; }
+			set { this._ParticipaintState = value; base.OnPropertyChanged("ParticipaintState"); }
 		}
 
 		public bool HasDescription

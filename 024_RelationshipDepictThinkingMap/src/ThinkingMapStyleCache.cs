@@ -4,15 +4,14 @@ using System.Linq;
 
 using Newtonsoft.Json;
 
-using EvroNix.Windows.ProgressHandlerControl;
 
 using Miverio.IA.Client.Common;
 using Miverio.IA.WebApiClient;
 using RelationshipDepict.Interface;
 using RelationshipDepict.Dto;
-using RelationshipDepict.Common;
-using EvroNix.Controls.Common.MessageBox;
 using Telerik.Windows.Controls;
+using Miverio.IA.Client.Navigation;
+using Miverio.IA.Client.Windows;
 
 namespace RelationshipDepict.ThinkingMap
 {

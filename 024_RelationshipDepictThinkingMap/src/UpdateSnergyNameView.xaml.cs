@@ -1,9 +1,8 @@
 using Miverio.IA.Client.Auth;
 using Miverio.IA.Client.Common;
-using RelationshipDepict.ThanksCircle.Interface;
 using System.Windows;
 using System.Windows.Controls;
-using TanZong.Windows;
+using EvroNix.Windows;
 
 namespace RelationshipDepict.ThinkingMap
 {

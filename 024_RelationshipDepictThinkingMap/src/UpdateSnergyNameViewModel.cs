@@ -1,11 +1,8 @@
 using Miverio.IA.Client.Auth;
 using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Navigation;
-using Miverio.IA.Client.Service;
-using Miverio.IA.Client.Service.Model;
-using RelationshipDepict.ThinkingMap.Properties;
+using Miverio.IA.Client.Windows;
 using RelationshipDepict.Dto;
-using RelationshipDepict.ThanksCircle.Interface;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,7 +11,7 @@ using System.Windows;
 namespace RelationshipDepict.ThinkingMap
 {
     [RegisterViewModelUrl(typeof(UpdateSnergyNameView), null, false)]
-    public class UpdateSnergyNameViewModel : HViewModelBase
+    public class UpdateSnergyNameViewModel : RsWindowBase
     {
 
         private Telerik.Windows.Controls.DelegateCommand _cancelCommand;

@@ -1,8 +1,4 @@
-using RelationshipDepict.Dto.Common;
-using RelationshipDepict.Dto.ThinkingMap;
-using RelationshipDepict.ThinkingMap.Factory;
 using RelationshipDepict.ThinkingMap.Model;
-using RelationshipDepict.ThinkingMap.Operates;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -16,6 +12,11 @@ using Miverio.IA.Infrastructure.Core;
 using Miverio.IA.Infrastructure.Core.Security;
 using Microsoft.Win32;
 using Newtonsoft.Json;
+using Miverio.IA.Client.Navigation;
+using RelationshipDepict.Dto;
+using Miverio.IA.Client.Windows;
+using RelationshipDepict.Import;
+using TemplateModel = RelationshipDepict.Dto.TemplateModel;
 
 namespace RelationshipDepict.ThinkingMap
 {

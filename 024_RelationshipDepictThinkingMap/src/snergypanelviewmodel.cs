@@ -14,6 +14,7 @@ using System.Windows.Input;
 using EvroNix.DataSynchronization;
 using EvroNix.Web.Contract;
 using EvroNix.Windows;
+using Miverio.IA.Client.Windows;
 
 namespace RelationshipDepict.ThinkingMap
 {

@@ -284,14 +284,4 @@ namespace RelationshipDepict.ThinkingMap
             }
         }
     }
-
-    /// <summary>
-    /// 无 is the default and means no style list has been chosen yet.
-    /// </summary>
-    public enum DataEnum
-    {
-        无,
-        主题,
-        人员
-    }
 }

@@ -7,5 +7,10 @@ namespace RelationshipDepict.Interface
     {
         string AddAttachFile(Dto.FileInfoDTO fileinfo);
         bool DeleteAttachFile(string fileId);
+        bool GetFileCanDelete(Dto.FileInfoDTO fileInfoDTO);
+        System.Collections.Generic.List<Dto.FileInfoDTO> GetAttachFilesByMasterId(string masterDiagramId, bool includeDeleted);
+        bool UpdateNodeAttachFileState(Dto.FileInfoDTO dto, bool isRemoved);
+        System.Collections.Generic.List<Dto.FileInfoDTO> GetAttachFilesByIds(System.Collections.Generic.List<string> fileIds);
+        bool UpdateAttachFile(Dto.FileInfoDTO dto);
     }
 }

@@ -10,11 +10,11 @@ namespace RelationshipDepict.Interface
     {
         List<Dto.PhoneDto> GetPhoneListByPhoneRelation(string TaskId, string phoneNO);
         List<Dto.PhoneDto> GetPhoneListByPhoneRelationWithFilter(string TaskId, string phoneNO, DateTime beingDate, DateTime endDate, int startCount, int endCount, DateTime? beginTime = null, DateTime? endTime = null);
-        List<Dto.PhoneUserDto> GetPhoneUsers(string taskId);
+        List<Dto.AnalyCardUserDto> GetPhoneUsers(string taskId);
         void RemoveFollwTarget(string taskId, int followType, string id);
         void AddFollwTarget(string taskId, int followType, string id);
         bool SetToTargetPhone(string taskId, string phoneNO);
-        List<Dto.BankCardUserDto> GetBankCardUsers(string taskId);
+        List<Dto.AnalyCardUserDto> GetBankCardUsers(string taskId);
         List<Dto.BankCardDto> GetBankCardListByBankCardRelation(string taskId, string bankCardNO);
         List<Dto.BankCardDto> GetBankCardListByBankCardRelations(string taskId, List<string> bankCardNOs);
         List<Dto.BankCardDto> GetBankCardListByBankCardRelationWithFilter(string taskId, string bankCardNO, DateTime beingDate, DateTime endDate, decimal startCount, decimal endCount, int direction);

@@ -6,6 +6,7 @@ namespace RelationshipDepict.Interface
     /// </summary>
     public interface IThinkingChart
     {
+        void AddChart(Dto.ThinkingChartDto info);
         void UpdateChart(Dto.ThinkingChartDto info);
         string GetChartTabName(string chartId);
     }

@@ -13,6 +13,7 @@ using EvroNix.Schedules;
 using EvroNix.Schedules.Model;
 using EvroNix.Windows;
 using Newtonsoft.Json.Linq;
+using Miverio.IA.Client.Navigation;
 
 namespace RelationshipDepict.ThinkingMap.Controls
 {

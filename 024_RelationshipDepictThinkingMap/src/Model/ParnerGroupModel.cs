@@ -1,7 +1,9 @@
 using Miverio.IA.Client.Common;
 using System;
 using System.Collections.ObjectModel;
-using TanZong.Controls;
+using EvroNix.Controls;
+using Telerik.Windows.Controls;
+using ContextMenuItem = Miverio.IA.Client.Controls.ContextMenuItem;
 
 namespace RelationshipDepict.ThinkingMap.Model
 {

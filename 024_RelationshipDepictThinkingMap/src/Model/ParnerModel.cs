@@ -4,8 +4,11 @@ using RelationshipDepict.Dto;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using TanZong.Controls;
-using TanZong.DataSynchronization;
+using EvroNix.Controls;
+using EvroNix.DataSynchronization;
+using Telerik.Windows.Controls;
+using ContextMenuItem = Miverio.IA.Client.Controls.ContextMenuItem;
+using SubItemContextMenu = RelationshipDepict.Diagram.SubItemContextMenu;
 
 namespace RelationshipDepict.ThinkingMap.Model
 {

@@ -1,6 +1,7 @@
 using Miverio.IA.Client.Common;
 using System;
-using TanZong.DataSynchronization;
+using EvroNix.DataSynchronization;
+using Telerik.Windows.Controls;
 
 namespace RelationshipDepict.ThinkingMap.Model
 {

@@ -1,5 +1,6 @@
 using Miverio.IA.Client.Common;
 using System.Windows.Input;
+using Telerik.Windows.Controls;
 
 namespace RelationshipDepict.ThinkingMap.Model
 {

@@ -2,8 +2,10 @@ using Miverio.IA.Client.Auth;
 using Miverio.IA.Client.Common;
 using System;
 using System.Collections.ObjectModel;
-using TanZong.Controls;
-using TanZong.DataSynchronization;
+using EvroNix.Controls;
+using EvroNix.DataSynchronization;
+using Telerik.Windows.Controls;
+using ContextMenuItem = Miverio.IA.Client.Controls.ContextMenuItem;
 
 namespace RelationshipDepict.ThinkingMap.Model
 {

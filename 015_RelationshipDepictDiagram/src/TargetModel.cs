@@ -178,6 +178,34 @@ namespace RelationshipDepict.Diagram
             }
         }
         /// <summary>
+        /// 是否已关联使用人(人员节点，或其实际使用人的号码节点)
+        /// </summary>
+        private bool _isUsed;
+
+        public bool IsUsed
+        {
+            get { return _isUsed; }
+            set
+            {
+                _isUsed = value;
+                this.OnPropertyChanged("IsUsed");
+            }
+        }
+        /// <summary>
+        /// 是否显示勾选框
+        /// </summary>
+        private bool _isShowCheckBox;
+
+        public bool IsShowCheckBox
+        {
+            get { return _isShowCheckBox; }
+            set
+            {
+                _isShowCheckBox = value;
+                this.OnPropertyChanged("IsShowCheckBox");
+            }
+        }
+        /// <summary>
         /// 是否可见
         /// </summary>
         private bool _isDisplay;

@@ -60,6 +60,24 @@ namespace RelationshipDepict.Dto
         public decimal? MoneyEnd { get; set; }
 
         /// <summary>
+        /// 交易金额起(按单笔交易金额筛选；为空时取MoneyStart)
+        /// </summary>
+        [DataMember]
+        public decimal? MoneyTotalStart { get; set; }
+
+        /// <summary>
+        /// 交易金额止(按单笔交易金额筛选；为空时取MoneyEnd)
+        /// </summary>
+        [DataMember]
+        public decimal? MoneyTotalEnd { get; set; }
+
+        /// <summary>
+        /// 交易方向：-1 不限，0 进，1 出
+        /// </summary>
+        [DataMember]
+        public int Direction { get; set; } = -1;
+
+        /// <summary>
         /// 是否进行人员统筹
         /// </summary>
         [DataMember]

@@ -26,6 +26,16 @@ namespace RelationshipDepict.Dto
         [DataMember]
         public DateTime? EndDateTime { get; set; }
         /// <summary>
+        /// 每日时段起(只取时刻)
+        /// </summary>
+        [DataMember]
+        public DateTime? StartTime { get; set; }
+        /// <summary>
+        /// 每日时段止(只取时刻)
+        /// </summary>
+        [DataMember]
+        public DateTime? EndTime { get; set; }
+        /// <summary>
         /// Member name spelled with three m's. It is also the contract name on the wire.
         /// </summary>
         [DataMember]

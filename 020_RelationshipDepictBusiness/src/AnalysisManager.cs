@@ -672,7 +672,11 @@ namespace RelationshipDepict.Business
                 List<string> rmb = new List<string>() { "人民币", "RMB", "rmb", "人民币元" };
                 dto.TradeNumberUSA = allBills.Where(t => !rmb.Contains(t.Currency)).Count(p => p.MoneyUSA > 0);
                 dto.TrandMoneyUSA = (decimal)allBills.Where(t => !rmb.Contains(t.Currency) && t.MoneyUSA > 0).Sum(t => t.MoneyUSA);
+                // 币种分布图所依的交易(各币种，含人民币)
+                dto.TrandUSAChildren = allBills;
+                dto.MaxTrandMoney = allBills.Count > 0 ? (decimal)allBills.Max(t => t.TradeMoney) : 0;
             }
+            dto.TrandUSAChildren = dto.TrandUSAChildren ?? new List<BankCardDetailsDto>();
             return dto;
         }
 
@@ -1920,7 +1924,7 @@ namespace RelationshipDepict.Business
             {
                 var list = _targetManager.GetPhoneListByPhoneRelationWithFilter(searchDto.TaskId, phone,
                     searchDto.StartDateTime ?? DateTime.MinValue, searchDto.EndDateTime ?? DateTime.MinValue,
-                    searchDto.CountStart ?? 0, searchDto.CountEnd ?? 0);
+                    searchDto.CountStart ?? 0, searchDto.CountEnd ?? 0, searchDto.StartTime, searchDto.EndTime);
                 result.AddRange(AutoMapperHelper.MapToList<PhoneStaticDto>(list));
             }
             return result;
@@ -1931,7 +1935,7 @@ namespace RelationshipDepict.Business
         /// </summary>
         public List<BankCardStaticDto> GetBankCardStatistics(BankRelationSearchDto searchDto)
         {
-            return GetCounterpartStatistics(searchDto.TaskId, searchDto.BankCodeList, searchDto.StartDateTime, searchDto.EndDateTime, searchDto.MoneyStart, searchDto.MoneyEnd);
+            return GetCounterpartStatistics(searchDto.TaskId, searchDto.BankCodeList, searchDto.StartDateTime, searchDto.EndDateTime, searchDto.MoneyTotalStart ?? searchDto.MoneyStart, searchDto.MoneyTotalEnd ?? searchDto.MoneyEnd, searchDto.Direction);
         }
 
         /// <summary>
@@ -1963,6 +1967,8 @@ namespace RelationshipDepict.Business
                     first.TrandBalance = Math.Abs(first.TrandInMoney.Value - first.TrandOutMoney.Value);
                     first.FirstTradeDate = group.Min(t => t.FirstTradeDate);
                     first.LastTradeDate = group.Max(t => t.LastTradeDate);
+                    first.Children = group.SelectMany(t => t.Children).OrderBy(t => t.TradeDate).ToList();
+                    first.MaxTrandMoney = group.Max(t => t.MaxTrandMoney);
                 }
                 result.Add(first);
             }
@@ -1970,13 +1976,32 @@ namespace RelationshipDepict.Business
         }
 
         /// <summary>
-        /// 账号与交易对手之间的交易统计；时间为空、金额为空或0时不限
+        /// 账号与交易对手之间的交易统计；时间为空、金额为空或0时不限，方向-1时不限(0进1出，以账号计)。
+        /// 每行的Children为该账号(ThisNo)与该对手之间、合乎同样条件的非重复交易
         /// </summary>
-        private List<BankCardStaticDto> GetCounterpartStatistics(string taskId, List<string> accounts, DateTime? beginDate, DateTime? endDate, decimal? startMoney, decimal? endMoney)
+        private List<BankCardStaticDto> GetCounterpartStatistics(string taskId, List<string> accounts, DateTime? beginDate, DateTime? endDate, decimal? startMoney, decimal? endMoney, int direction = -1)
         {
             var list = _targetManager.GetBankCardListByBankCardRelationsWithFilter(taskId, accounts ?? new List<string>(),
-                beginDate ?? DateTime.MinValue, endDate ?? DateTime.MinValue, startMoney ?? 0, endMoney ?? 0, -1);
-            return AutoMapperHelper.MapToList<BankCardStaticDto>(list);
+                beginDate ?? DateTime.MinValue, endDate ?? DateTime.MinValue, startMoney ?? 0, endMoney ?? 0, direction);
+            var rows = AutoMapperHelper.MapToList<BankCardStaticDto>(list);
+            var bills = (_cacheBill.GetTaskAllBANKBills(taskId) ?? new List<BankCardDetailsDto>()).Where(t => t.IsRepeat == 0
+                && (beginDate == null || beginDate == DateTime.MinValue || t.TradeDate >= beginDate)
+                && (endDate == null || endDate == DateTime.MinValue || t.TradeDate <= endDate)
+                && ((startMoney ?? 0) <= 0 || (decimal)t.TradeMoney >= startMoney)
+                && ((endMoney ?? 0) <= 0 || (decimal)t.TradeMoney <= endMoney)).ToList();
+            // 已导入流水文件的账号(导入记录的目标号码)，与 GetIsImportFileRecord 同样按包含判断
+            var imported = DBContext.SqlDapper.GetModelList<string>("select TARGETNUMBER from t_rs_importfilerecord where TASKID=@TaskId and FILETYPE=@FileType",
+                new { TaskId = taskId, FileType = (int)Dto.Enum.FileTypes.银行流水 });
+            foreach (var row in rows)
+            {
+                row.Children = bills.Where(t =>
+                    (t.MasterAccount == row.ThisNo && t.OtherAccountNumber == row.AccountNumber && (direction < 0 || t.TradeDirection == direction))
+                    || (t.OtherAccountNumber == row.ThisNo && t.MasterAccount == row.AccountNumber && t.MasterAccount != t.OtherAccountNumber && (direction < 0 || t.TradeDirection == 1 - direction)))
+                    .OrderBy(t => t.TradeDate).ToList();
+                row.MaxTrandMoney = row.Children.Count > 0 ? (decimal)row.Children.Max(t => t.TradeMoney) : 0;
+                row.IsHaveImportFileRecord = !string.IsNullOrEmpty(row.AccountNumber) && imported.Any(t => t != null && t.Contains(row.AccountNumber)) ? "是" : "否";
+            }
+            return rows;
         }
 
         /// <summary>
@@ -2081,6 +2106,11 @@ namespace RelationshipDepict.Business
             };
             dto.TrandMoney = dto.TrandInMoney + dto.TrandOutMoney;
             dto.TrandBalance = dto.TrandInMoney - dto.TrandOutMoney;
+            // 存取现：现金标志含“现”的进账与出账(同 GetCashInOutBankFlowList)；当前余额：最后一笔交易后本账户的余额
+            dto.TotalCashInlMoney = (decimal)ins.Where(t => !string.IsNullOrEmpty(t.CashIdentifying) && t.CashIdentifying.Contains("现")).Sum(t => t.TradeMoney);
+            dto.TotalCashOutlMoney = (decimal)outs.Where(t => !string.IsNullOrEmpty(t.CashIdentifying) && t.CashIdentifying.Contains("现")).Sum(t => t.TradeMoney);
+            var last = own.Where(t => t.TradeDate != null).OrderBy(t => t.TradeDate).LastOrDefault();
+            dto.Balance = last == null ? (decimal?)null : (decimal)(last.MasterAccount == card ? last.Balance : last.OtherBalance);
             return dto;
         }
 

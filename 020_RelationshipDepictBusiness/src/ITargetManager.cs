@@ -49,7 +49,7 @@ namespace RelationshipDepict.Business
         /// </summary>
         /// <param name="taskId"></param>
         /// <returns></returns>
-        List<PhoneUserDto> GetPhoneUsers(string taskId);
+        List<AnalyCardUserDto> GetPhoneUsers(string taskId);
 
         /// <summary>
         /// 列表编辑画面--将电话号码设为目标对象
@@ -73,7 +73,7 @@ namespace RelationshipDepict.Business
         /// </summary>
         /// <param name="taskId"></param>
         /// <returns></returns>
-        List<BankCardUserDto> GetBankCardUsers(string taskId);
+        List<AnalyCardUserDto> GetBankCardUsers(string taskId);
 
         /// <summary>
         /// 列表编辑画面--将银行账号设为目标对象

@@ -49,7 +49,7 @@ namespace RelationshipDepict.Business
         /// 获取银行卡用户小结吧
         /// </summary>
         /// <returns></returns>
-        public List<BankCardUserDto> GetBankCardUsers(string taskId)
+        public List<AnalyCardUserDto> GetBankCardUsers(string taskId)
         {
             //查询关注的案化银行卡信息
             string searchsql = $@"select
@@ -102,7 +102,7 @@ namespace RelationshipDepict.Business
                 return null;
             }
 
-            return tempUsererList;
+            return GroupByUser(taskId, tempUsererList.Select(t => Tuple.Create(t.BankCardNO, t.PersonNameList, t.MaybeUser)));
 
         }
 
@@ -739,7 +739,7 @@ namespace RelationshipDepict.Business
         /// 获取手机用户小结吧
         /// </summary>
         /// <returns></returns>
-        public List<PhoneUserDto> GetPhoneUsers(string taskId)
+        public List<AnalyCardUserDto> GetPhoneUsers(string taskId)
         {
             //查询关注的手机信息
             string searchsql = $@"  select 
@@ -785,7 +785,38 @@ from t_rs_phoneuserinfo a where name <>''group by name,phone) t4 on
                 return null;
             }
 
-            return tempUsererList;
+            return GroupByUser(taskId, tempUsererList.Select(t => Tuple.Create(t.Phone, t.PersonNameList, t.MaybeUser)));
+        }
+
+        /// <summary>
+        /// 按使用人归并号码(号码, 关联人员名列表, 可能使用人)：号码归到与其关联的每个人员名下(实际使用人)；
+        /// 无关联人员的归到其可能使用人名下(非实际使用人)；两者都没有的归到无名一项(PersonName为空)
+        /// </summary>
+        private List<AnalyCardUserDto> GroupByUser(string taskId, IEnumerable<Tuple<string, string, string>> numbers)
+        {
+            var persons = DBContext.SqlDapper.GetModelList<PersonDto>("select ID as Id, PKEY as Pkey, ICON as Icon, PHOTO as Photo from t_rs_person where TASKID=@TaskId", new { TaskId = taskId });
+            var users = new List<AnalyCardUserDto>();
+            foreach (var number in numbers)
+            {
+                var names = (number.Item2 ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+                bool isActualUser = names.Count > 0;
+                if (!isActualUser)
+                {
+                    names.Add(string.IsNullOrEmpty(number.Item3) ? null : number.Item3);
+                }
+                foreach (var name in names)
+                {
+                    var user = users.FirstOrDefault(t => t.PersonName == name);
+                    if (user == null)
+                    {
+                        var person = name == null ? null : persons.FirstOrDefault(t => t.Pkey == name);
+                        user = new AnalyCardUserDto { PersonName = name, PersonId = person?.Id, PersonIcon = person?.Icon, PersonPhoto = person?.Photo, CardList = new List<AnalyCardDto>() };
+                        users.Add(user);
+                    }
+                    user.CardList.Add(new AnalyCardDto { Number = number.Item1, IsActualUser = isActualUser });
+                }
+            }
+            return users;
         }
 
         /// <summary>

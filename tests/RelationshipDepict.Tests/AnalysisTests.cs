@@ -178,5 +178,146 @@ namespace RelationshipDepict.Tests
                 service.DeleteSurveyArchive(second);
             }
         }
+
+        /// <summary>
+        /// Counterpart rows of an account (rival and filter views): each row carries the bills
+        /// behind it and its largest bill, and the direction and total-money filters narrow both.
+        /// </summary>
+        [Fact]
+        public void CounterpartRowsCarryTheirBillsAndFollowDirectionAndMoney()
+        {
+            var service = Service();
+            var taskId = NewArchive(service);
+            try
+            {
+                Import(service, taskId, new List<ImportBase>
+                {
+                    Bill(CardX, CardY, 1000, true, Day, 71),
+                    Bill(CardX, CardY, 950, false, Day.AddMinutes(30), 72),
+                    Bill(CardX, CardZ, 50, true, Day.AddDays(1), 73),
+                });
+
+                var search = new BankRelationSearchDto { TaskId = taskId, BankCodeList = new List<string> { CardX } };
+                var withY = service.GetBankCardStatistics(search).Single(t => t.AccountNumber == CardY);
+                Assert.Equal(new[] { 1000d, 950d }, withY.Children.Select(t => t.TradeMoney));
+                Assert.Equal(1000m, withY.MaxTrandMoney);
+
+                search.Direction = 1;
+                var outOfX = service.GetBankCardStatistics(search);
+                Assert.Equal(950d, outOfX.Single().Children.Single().TradeMoney);
+
+                search.Direction = -1;
+                search.MoneyTotalStart = 100;
+                Assert.DoesNotContain(service.GetBankCardStatistics(search), t => t.AccountNumber == CardZ);
+            }
+            finally
+            {
+                service.DeleteSurveyArchive(taskId);
+            }
+        }
+
+        /// <summary>
+        /// Target cards and phones are listed under their users: a number linked to a person stands
+        /// under that person as actually used, another number under its possible user or the
+        /// unnamed entry.
+        /// </summary>
+        [Fact]
+        public void TargetNumbersAreGroupedUnderTheirUsers()
+        {
+            var service = Service();
+            var taskId = NewArchive(service);
+            try
+            {
+                Import(service, taskId, new List<ImportBase> { Bill(CardX, CardY, 1000, true, Day, 81) });
+                Import(service, taskId, new List<ImportBase> { Call(PhoneA, PhoneB, Day, 82) });
+                var personId = Guid.NewGuid().ToString();
+                service.SavePerson(new PersonDto
+                {
+                    Id = personId, TaskId = taskId, Name = "钱二", IDCard = "110101199202021234", DisplayIconList = new List<AttachDto>(),
+                    ElementList = new List<ElementDto> { new ElementDto { EType = "ACCOUNT", EValue = CardX }, new ElementDto { EType = "PHONE", EValue = PhoneA } }
+                });
+                foreach (var card in new[] { CardX, CardY })
+                {
+                    service.SetToTargetBankAccount(taskId, card);
+                }
+                service.SetToTargetPhone(taskId, PhoneA);
+                service.SetToTargetPhone(taskId, PhoneB);
+
+                var cardUsers = service.GetBankCardUsers(taskId);
+                var owner = cardUsers.Single(t => t.PersonName == "钱二");
+                Assert.Equal(personId, owner.PersonId);
+                Assert.True(owner.CardList.Single(t => t.Number == CardX).IsActualUser);
+                Assert.False(cardUsers.Where(t => t.PersonName != "钱二").SelectMany(t => t.CardList).Single(t => t.Number == CardY).IsActualUser);
+
+                var phoneUsers = service.GetPhoneUsers(taskId);
+                Assert.True(phoneUsers.Single(t => t.PersonId == personId).CardList.Single().IsActualUser);
+                Assert.False(phoneUsers.Single(t => t.PersonId == null).CardList.Single(t => t.Number == PhoneB).IsActualUser);
+            }
+            finally
+            {
+                service.DeleteSurveyArchive(taskId);
+            }
+        }
+
+        /// <summary>
+        /// A target person's card rows (target person export): cash paid in and drawn, and the
+        /// balance after the card's last bill.
+        /// </summary>
+        [Fact]
+        public void PersonCardRowsShowCashAndLastBalance()
+        {
+            var service = Service();
+            var taskId = NewArchive(service);
+            try
+            {
+                var paidIn = Bill(CardX, CardY, 1000, true, Day, 91);
+                paidIn.Balance = 1000;
+                var drawn = Bill(CardX, "", 300, false, Day.AddDays(1), 92);
+                drawn.CashIdentifying = "取现";
+                drawn.Balance = 700;
+                Import(service, taskId, new List<ImportBase> { drawn, paidIn });
+                service.SavePerson(new PersonDto
+                {
+                    Id = Guid.NewGuid().ToString(), TaskId = taskId, Name = "孙三", IDCard = "110101199303031234", DisplayIconList = new List<AttachDto>(),
+                    ElementList = new List<ElementDto> { new ElementDto { EType = "ACCOUNT", EValue = CardX } }
+                });
+
+                var card = service.GetPersonStatic(taskId, new List<string> { "孙三" }).Single().Children.Single();
+                Assert.Equal(300m, card.TotalCashOutlMoney);
+                Assert.Equal(0m, card.TotalCashInlMoney);
+                Assert.Equal(700m, card.Balance);
+            }
+            finally
+            {
+                service.DeleteSurveyArchive(taskId);
+            }
+        }
+
+        /// <summary>
+        /// Phone counterparts (phone rival view) narrowed to a time of day on every date.
+        /// </summary>
+        [Fact]
+        public void PhoneCounterpartsFollowTheTimeOfDay()
+        {
+            var service = Service();
+            var taskId = NewArchive(service);
+            try
+            {
+                Import(service, taskId, new List<ImportBase>
+                {
+                    Call(PhoneA, PhoneB, Day, 101),
+                    Call(PhoneA, PhoneC, Day.AddDays(1).AddHours(12), 102),
+                });
+
+                var search = new PhoneRelationSearchDto { TaskId = taskId, PhoneList = new List<string> { PhoneA } };
+                Assert.Equal(2, service.GetPhoneStatistics(search).Count);
+                search.StartTime = Day.Date.AddHours(20);
+                Assert.Equal(PhoneC, service.GetPhoneStatistics(search).Single().PhoneNo);
+            }
+            finally
+            {
+                service.DeleteSurveyArchive(taskId);
+            }
+        }
     }
 }

@@ -135,21 +135,21 @@ namespace RelationshipDepict.Analysis.Controls
             var reportGridView = this.radGridView;
             if (reportGridView?.Items == null)
             {
-                Miverio.IA.Client.Windows.ToolDialog.ShowInfo("没有数据，不能导出", null, DialogInfoTypes.Info);
+                Miverio.IA.Client.Windows.ToolDialog.ShowInfo("没有数据，不能导出", null, DialogInfoTypes.Notify);
                 return;
             }
 
             var items = reportGridView.Items.Cast<PhoneFormDetailsModel>().ToList();
             if (items == null)
             {
-                Miverio.IA.Client.Windows.ToolDialog.ShowInfo("表格数据异常，不能导出", null, DialogInfoTypes.Info);
+                Miverio.IA.Client.Windows.ToolDialog.ShowInfo("表格数据异常，不能导出", null, DialogInfoTypes.Notify);
                 return;
             }
 
             var col = reportGridView?.Columns;
             if (col == null)
             {
-                Miverio.IA.Client.Windows.ToolDialog.ShowInfo("没有数据，不能导出", null, DialogInfoTypes.Info);
+                Miverio.IA.Client.Windows.ToolDialog.ShowInfo("没有数据，不能导出", null, DialogInfoTypes.Notify);
                 return;
             }
 

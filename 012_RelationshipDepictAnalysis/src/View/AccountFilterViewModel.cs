@@ -354,7 +354,7 @@ namespace RelationshipDepict.Analysis.View
                 LoggerHelper.ShowCommunicationError(ex);
                 ViewModelBase.InvokeOnUIThread(() =>
                 {
-                    ToolDialog.ShowInfo("加载交易对手失败！", null, DialogInfoTypes.Confirmation, null, null, null, false);
+                    ToolDialog.ShowInfo("加载交易对手失败！", null, DialogInfoTypes.Notify, null, null, null, false);
                 });
             }
             IsBusy = false;
@@ -955,7 +955,7 @@ namespace RelationshipDepict.Analysis.View
             {
                 if (obj == null)
                 {
-                    ToolDialog.ShowInfo("没有数据，不能导出", null, DialogInfoTypes.Confirmation, null, null, null, false);
+                    ToolDialog.ShowInfo("没有数据，不能导出", null, DialogInfoTypes.Notify, null, null, null, false);
                     return;
                 }
 
@@ -965,7 +965,7 @@ namespace RelationshipDepict.Analysis.View
                 List<BankCardStaticModel> list = (obj as DataItemCollection).Cast<BankCardStaticModel>().ToList();
                 if (list == null || list.Count == 0)
                 {
-                    ToolDialog.ShowInfo("没有数据，不能导出", null, DialogInfoTypes.Confirmation, null, null, null, false);
+                    ToolDialog.ShowInfo("没有数据，不能导出", null, DialogInfoTypes.Notify, null, null, null, false);
                     return;
                 }
 
@@ -1122,7 +1122,7 @@ namespace RelationshipDepict.Analysis.View
                         workbook.Write(stream);
                     }
                     //导出完成提示
-                    ToolDialog.ShowInfo("文件导出成功", null, DialogInfoTypes.Confirmation, null, null, null, false);
+                    ToolDialog.ShowInfo("文件导出成功", null, DialogInfoTypes.Notify, null, null, null, false);
                 }
             }
             catch (Exception ex)
@@ -1131,11 +1131,11 @@ namespace RelationshipDepict.Analysis.View
                 // other UI languages it shows the generic error.
                 if (ex.Message.IndexOf("正由另一进程使用，因此该进程无法访问此文件") != -1)
                 {
-                    ToolDialog.ShowInfo("文件已被打开,无法导出!", null, DialogInfoTypes.Confirmation, null, null, null, false);
+                    ToolDialog.ShowInfo("文件已被打开,无法导出!", null, DialogInfoTypes.Notify, null, null, null, false);
                 }
                 else
                 {
-                    ToolDialog.ShowInfo("导出异常!", null, DialogInfoTypes.Confirmation, null, null, null, false);
+                    ToolDialog.ShowInfo("导出异常!", null, DialogInfoTypes.Notify, null, null, null, false);
                 }
                 ExceptionHelper.CatchAndLog(ex);
             }

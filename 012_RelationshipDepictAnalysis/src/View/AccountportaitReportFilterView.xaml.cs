@@ -369,9 +369,9 @@ namespace RelationshipDepict.Analysis.View
                     }
                     var bankDtoList1 = RelationshipServiceProxy.Instance.GetBankCardStatistics(search);
                     search.Direction = 0;
-                    bankDtoInList = bankDtoList1;
+                    bankDtoInList = RelationshipServiceProxy.Instance.GetBankCardStatistics(search);
                     search.Direction = 1;
-                    bankDtoOutList = bankDtoInList;
+                    bankDtoOutList = RelationshipServiceProxy.Instance.GetBankCardStatistics(search);
                    
                     bankDtoList = new List<BankCardStaticModel>();
                     // If the service returns null, bankDtoList stays empty. Every type table then

@@ -222,7 +222,7 @@ namespace RelationshipDepict.Analysis.View
         {
             // Where never returns null, so the check below always passes; with no phone links the
             // list is replaced by an empty one.
-            var phoneRelationList = LineRelationModel.RelationLinkBaseList.Where(t => t.LinkType == LinkTypeEnum.PhoneCallRelationLink);
+            var phoneRelationList = LineRelationModel.RelationLinkBaseList.Where(t => t.LinkType == LinkTypeEnum.通联);
             List<PhoneDetailsDto> list = new List<PhoneDetailsDto>();
             if (phoneRelationList != null)
             {
@@ -254,7 +254,7 @@ namespace RelationshipDepict.Analysis.View
         /// </summary>
         void BankStatementCheckCommandExecute(object obj)
         {
-            var bankCardRelationList = LineRelationModel.RelationLinkBaseList.Where(t => t.LinkType == LinkTypeEnum.BankCardRelationLink);
+            var bankCardRelationList = LineRelationModel.RelationLinkBaseList.Where(t => t.LinkType == LinkTypeEnum.资金);
             List<BankCardDetailsDto> list = new List<BankCardDetailsDto>();
             if (bankCardRelationList != null)
             {
@@ -326,34 +326,34 @@ namespace RelationshipDepict.Analysis.View
             string name = "";
             switch (LineRelationModel.LineRelation)
             {
-                case ManualRelationshipTypeEnum.PersonAndPerson:
+                case ManualRelationshipTypeEnum.Person_Person:
                     name = "人和人关系";
                     break;
-                case ManualRelationshipTypeEnum.PersonAndPhone:
+                case ManualRelationshipTypeEnum.Person_Phone:
                     name = "人和手机关系";
                     break;
-                case ManualRelationshipTypeEnum.PersonAndCompany:
+                case ManualRelationshipTypeEnum.Person_Company:
                     name = "人和企业关系";
                     // For a person-and-company link, the duty-content button is shown only when
                     // the duty itself is not shown.
                     LineRelationModel.IsShowDutyContentButton = !LineRelationModel.IsShowDuty;
                     break;
-                case ManualRelationshipTypeEnum.CompanyAndCompany:
+                case ManualRelationshipTypeEnum.Company_Company:
                     name = "企业和企业关系";
                     break;
-                case ManualRelationshipTypeEnum.PhoneAndPhone:
+                case ManualRelationshipTypeEnum.Phone_Phone:
                     name = "手机和手机关系";
                     break;
-                case ManualRelationshipTypeEnum.BankAccountAndBankAccount:
+                case ManualRelationshipTypeEnum.BankCard_BankCard:
                     name = "银行账户和银行账户关系";
                     break;
-                case ManualRelationshipTypeEnum.PersonAndBankAccount:
+                case ManualRelationshipTypeEnum.Person_BankCard:
                     name = "人和银行账户关系";
                     break;
-                case ManualRelationshipTypeEnum.BankAccountAndCompany:
+                case ManualRelationshipTypeEnum.BankCard_Company:
                     name = "银行账户和企业关系";
                     break;
-                case ManualRelationshipTypeEnum.BankAccountAndPhone:
+                case ManualRelationshipTypeEnum.BankCard_Phone:
                     name = "银行账户和手机关系";
                     break;
                 // Any other relationship type leaves the window title empty.
@@ -372,11 +372,11 @@ namespace RelationshipDepict.Analysis.View
         public override void Initialized()
         {
             base.Initialized();
-            if (LineRelationModel.RelationLinkBaseList.Any(r => r.LinkType == LinkTypeEnum.BankCardRelationLink && r.IsShow))
+            if (LineRelationModel.RelationLinkBaseList.Any(r => r.LinkType == LinkTypeEnum.资金 && r.IsShow))
             {
                 BankStatementCheckCommandExecute(null);
             }
-            if (LineRelationModel.RelationLinkBaseList.Any(r => r.LinkType == LinkTypeEnum.PhoneCallRelationLink && r.IsShow))
+            if (LineRelationModel.RelationLinkBaseList.Any(r => r.LinkType == LinkTypeEnum.通联 && r.IsShow))
             {
                 PhoneCallCheckCommandExecute(null);
             }
@@ -447,14 +447,14 @@ namespace RelationshipDepict.Analysis.View
                     HSSFWorkbook hssfworkbook = new HSSFWorkbook();
                     ISheet sheet = hssfworkbook.CreateSheet("通话记录");
                     var style1 = (HSSFCellStyle)hssfworkbook.CreateCellStyle();
-                    style1.Alignment = HorizontalAlignment.Center;
+                    style1.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
                     IFont font = hssfworkbook.CreateFont();//创建一个字体样式对象  
                     // FontHeight is in twentieths of a point, so 16 * 16 = 256 gives a 12.8 pt
                     // header font.
                     font.FontHeight = 16 * 16;
                     style1.SetFont(font);
                     var style2 = (HSSFCellStyle)hssfworkbook.CreateCellStyle();
-                    style2.Alignment = HorizontalAlignment.Center;
+                    style2.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
 
                     using (FileStream stream = new FileStream(path, FileMode.Create))
                     {
@@ -562,14 +562,14 @@ namespace RelationshipDepict.Analysis.View
                     HSSFWorkbook hssfworkbook = new HSSFWorkbook();
                     ISheet sheet = hssfworkbook.CreateSheet("资金交易记录");
                     var style1 = (HSSFCellStyle)hssfworkbook.CreateCellStyle();
-                    style1.Alignment = HorizontalAlignment.Center;
+                    style1.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
 
                     IFont font = hssfworkbook.CreateFont();//创建一个字体样式对象  
                     font.FontHeight = 16 * 16;
                     style1.SetFont(font);
 
                     var style2 = (HSSFCellStyle)hssfworkbook.CreateCellStyle();
-                    style2.Alignment = HorizontalAlignment.Center;
+                    style2.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
 
                     using (FileStream stream = new FileStream(path, FileMode.Create))
                     {

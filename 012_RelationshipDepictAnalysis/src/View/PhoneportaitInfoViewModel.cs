@@ -735,7 +735,7 @@ namespace RelationshipDepict.Analysis.View
                 string text = ValidateHelper.ValidateStringLength(this.PhoneModel.Remark, "描述", new int[] { 1, 200 }, false);
                 if (text.Length > 0)
                 {
-                    ToolDialog.ShowInfo(text, null, Miverio.IA.Client.Controls.DialogInfoTypes.Information, null, null, null, false);
+                    ToolDialog.ShowInfo(text, null, Miverio.IA.Client.Controls.DialogInfoTypes.Notify, null, null, null, false);
                     return;
                 }
                 // TaskId is copied onto the model before it goes to the callback.

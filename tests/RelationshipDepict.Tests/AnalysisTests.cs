@@ -156,7 +156,7 @@ namespace RelationshipDepict.Tests
         /// The account portrait lists the other cases that hold the same account, never the open one.
         /// </summary>
         [Fact]
-        public void OtherCasesHoldingTheSameAccountAreListed()
+        public void OtherCasesHoldingTheSameAccountOrPhoneAreListed()
         {
             var service = Service();
             var first = NewArchive(service);
@@ -166,11 +166,16 @@ namespace RelationshipDepict.Tests
                 foreach (var taskId in new[] { first, second })
                 {
                     Import(service, taskId, new List<ImportBase> { Bill(CardX, CardY, 10, true, Day, 62) });
+                    // With no IMPORTCREATEPERSONBYPHONE setting, phones are recorded as by default.
+                    Import(service, taskId, new List<ImportBase> { Call(PhoneC, PhoneB, Day, 63) });
                 }
 
                 var byAccount = service.GetSurveyarchiveByAccountNo(second, CardX);
                 Assert.Contains(byAccount, a => a.Id == first);
                 Assert.DoesNotContain(byAccount, a => a.Id == second);
+                var byPhone = service.GetSurveyarchiveByPhoneNo(second, PhoneC);
+                Assert.Contains(byPhone, a => a.Id == first);
+                Assert.DoesNotContain(byPhone, a => a.Id == second);
             }
             finally
             {

@@ -10,7 +10,7 @@ namespace Miverio.IA.Infrastructure.Core
     /// <summary>
     /// 对象映射：按属性名（不区分大小写）把源对象的可读属性复制到目标类型的新对象。
     /// 类型不同时转换：可空与非空、枚举与数值/字符串、数值之间、任意值到字符串；
-    /// 集合逐项映射，其他类对象递归映射。源为 null 时结果为 default（列表为空列表）。
+    /// 集合逐项映射，其他类对象递归映射。源为 null 时结果为 default（列表为空列表）；源属性为 null 时新对象保留自己的值。
     /// </summary>
     public static class AutoMapperHelper
     {
@@ -106,10 +106,7 @@ namespace Miverio.IA.Infrastructure.Core
                 var value = pair.Item1.GetValue(source, null);
                 if (value == null)
                 {
-                    if (!pair.Item2.PropertyType.IsValueType || Nullable.GetUnderlyingType(pair.Item2.PropertyType) != null)
-                    {
-                        pair.Item2.SetValue(dest, null, null);
-                    }
+                    // The new object keeps its own value (e.g. BaseInfo's fresh Id for a DTO sent without one).
                     continue;
                 }
                 pair.Item2.SetValue(dest, Map(value, pair.Item2.PropertyType), null);

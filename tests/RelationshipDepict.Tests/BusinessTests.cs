@@ -30,6 +30,24 @@ namespace RelationshipDepict.Tests
         }
 
         [Fact]
+        public void AttachedFileIsStoredReadBackAndFoundAgainByItsContent()
+        {
+            var service = Service();
+            var content = System.Text.Encoding.UTF8.GetBytes("附件 " + Guid.NewGuid());
+            var md5 = BitConverter.ToString(System.Security.Cryptography.MD5.Create().ComputeHash(content)).Replace("-", "");
+            var file = new FileInfoDTO { Name = "report", Extension = ".txt", Filesize = content.Length, Md5 = md5 };
+
+            var id = service.CreateFile(file, out var exist);
+            Assert.False(exist);
+            Assert.True(service.UploadFileTrunk(id, content, 0, content.Length));
+            Assert.Equal(content, service.GetFileContent(id));
+            Assert.Equal("report", service.GetFileInfo(id).Name);
+
+            Assert.Equal(id, service.CreateFile(new FileInfoDTO { Name = "copy", Extension = ".txt", Filesize = content.Length, Md5 = md5 }, out exist));
+            Assert.True(exist);
+        }
+
+        [Fact]
         public void ArchiveIsSavedListedOpenedAndDeleted()
         {
             var service = Service();

@@ -73,8 +73,8 @@ namespace Miverio.IA.Client.Common
         private IPAddress InternalIP { get; set; }
 
         /// <summary>
-        /// The break leaves only the inner loop, so the result is the first IPv4 address of the
-        /// last adapter that has one, loopback included. It is cached once non-null.
+        /// The result is the first IPv4 address of the first adapter that has one, loopback
+        /// included. It is cached once non-null.
         /// </summary>
         public IPAddress GetInternalIP()
         {
@@ -91,7 +91,7 @@ namespace Miverio.IA.Client.Common
                     if (addr.Address.AddressFamily == AddressFamily.InterNetwork)
                     {
                         InternalIP = addr.Address;
-                        break;
+                        return InternalIP;
                     }
                 }
             }

@@ -564,14 +564,13 @@ DependencyProperty.Register("Multiple", typeof(bool), typeof(HCombobox),
         /// </summary>
         private void RadAutoCompleteBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            var temp = sender as RadAutoCompleteBox;
+            // Setting SearchText to "" below raises this event again. This return stops that
+            // second call before it unchecks anything, so the item just picked stays checked.
+            if (temp != null && temp.SearchText == "") return;
             (DataContext as ComboxboxDataList).DownListData.ToList().ForEach(T => {
                 T.IsChecked = false;
             });
-            var temp = sender as RadAutoCompleteBox;
-            // Setting SearchText to "" below raises this event again. This return stops that
-            // second call from re-checking anything, although every item has already been
-            // unchecked by then.
-            if (temp != null && temp.SearchText == "") return;
             ComboboxDataModel modelnew = e.AddedItems[0] as ComboboxDataModel;
             if (modelnew != null)
             {

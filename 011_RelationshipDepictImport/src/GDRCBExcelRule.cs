@@ -186,10 +186,8 @@ namespace RelationshipDepict.Import
                     li.Add(avabileAmout);
                     li.Add(accountType);
                     li.Add(clientNum);
-                    // Number is added before type while the columns run type then number, so each
-                    // lands in the other's column.
-                    li.Add(certNum);
                     li.Add(certType);
+                    li.Add(certNum);
                     li.Add(phone);
                     // Values stay from the previous block unless overwritten, so a block missing a
                     // detail row repeats the earlier account's value.

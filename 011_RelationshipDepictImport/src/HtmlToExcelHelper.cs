@@ -215,10 +215,7 @@ namespace RelationshipDepict.Import
                             continue;
                         }
                     }
-                    // The dictionary is keyed by account, but here the lookup uses the holder
-                    // name; when nothing matches, bankName becomes null and the field is left
-                    // empty.
-                    clientNameAccount.TryGetValue(OwnName, out bankName);
+                    clientNameAccount.TryGetValue(OwnCustomID, out bankName);
                     fromAccountAndName = row.Contains("交易日期") ? "账号,账户名称,交易证件号码," : OwnCustomID + "," + OwnName + "," + bankName + ",";
                     // Commas become semicolons before pipes become commas, so the pipe-separated
                     // fields are the only ones the CSV splits on.

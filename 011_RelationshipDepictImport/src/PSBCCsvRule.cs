@@ -271,7 +271,10 @@ namespace RelationshipDepict.Import
                     }
                 }
             }
-            // A pending row still held when the file ends is not added.
+            if (prerow.Count > 0)
+            {
+                dtFlow.Rows.Add(prerow.ToArray());
+            }
             return dtFlow;
         }
         private void GetHeaderData(string rowdata, ref string s1, ref string s2)

@@ -227,9 +227,9 @@ namespace RelationshipDepict.Business
                         // source 合适
                         if (compareValue > 0)
                         {
-                            // The earlier candidate's date minus the import's is zero or negative,
-                            // so this check always passes.
-                            if (source.TradeDate.Value.Subtract(item.TradeDate.Value).TotalSeconds <= timeSecondOffset)
+                            // Accepted when the earlier candidate lies no more than the window
+                            // before the import.
+                            if (item.TradeDate.Value.Subtract(source.TradeDate.Value).TotalSeconds <= timeSecondOffset)
                             {
                                 AddHandle(item, source, target);
                                 continue;

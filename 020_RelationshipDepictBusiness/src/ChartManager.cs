@@ -292,8 +292,8 @@ namespace RelationshipDepict.Business
             DeleteObjectXML(deleteObjectIds);
             var objectIds = this.DBContext.SqlDapper.GetModelList<t_rs_company>("SELECT id from t_rs_company t where t.ISFOLLOW=0 and t.ID in @Id", new { Id = deleteObjectIds });
             var companyList = diagramDto.UpdateObject.Where(T => T is CompanyDto).Cast<CompanyDto>();
-            // Updated companies are deleted and re-added, so each gets a new Guid and its organise
-            // rows are rebuilt against that new id.
+            // Updated companies are deleted and re-added under their own id, and their organise
+            // rows are rebuilt.
             deleteObjectIds = companyList.Select(T => T.Id).Concat(objectIds.Select(T => T.Id)).ToList();
             // The left join also removes the t_rs_company_organize rows of each deleted company.
             this.DBContext.SqlDapper.ExecuteCommand(@" DELETE c,o from t_rs_company c 
@@ -303,7 +303,6 @@ namespace RelationshipDepict.Business
             foreach (var item in companyList)
             {
                 var  data = item.MapTo<t_rs_company>();
-                data.Id = Guid.NewGuid().ToString();
                 this.DBContext.Add(data);
                 if (item.PersonList != null)
                 {

@@ -63,7 +63,7 @@ namespace RelationshipDepict.Business
                 throw new Exception("不存在文件数据。");
             // Reads the file written by UploadFileTrunk for the same Id; a missing file makes the
             // FileStream constructor throw FileNotFoundException.
-            var filePath = appDataDir + "\\" + fr.Id + Extension;
+            var filePath = appDataDir + "/" + fr.Id + Extension;
             MemoryStream ms = new MemoryStream();
             //此处不进行文件流转换为.net客户端和服务器已经进行编码了，不能进行转码否则文件数据会出错。
             using (var fs = new FileStream(filePath, FileMode.Open, FileAccess.Read))

@@ -130,17 +130,15 @@ namespace RelationshipDepict.Business
 
                 // Page count rounds up, e.g. 250000 rows with PAGESIZE 100000 gives 3 pages of
                 // 100000, 100000 and 50000.
-                var insertCount = (int)Math.Ceiling(data.Count / (double)PAGESIZE);
+                var insertCount = (int)Math.Ceiling(validData.Count / (double)PAGESIZE);
                 for (var i = 0; i < insertCount; i++)
                 {
-                    // Pages are taken from the full input data, not from validData, so rows
-                    // counted as repeats are written to the table as well.
-                    var pageData = data.Skip(i * PAGESIZE).Take(PAGESIZE).ToList();
+                    // Pages are taken from validData, so rows counted as repeats are not written.
+                    var pageData = validData.Skip(i * PAGESIZE).Take(PAGESIZE).ToList();
                     InsertToTable(pageData?.Cast<ImportBase>().ToList());
                 }
             }
-            // InsertCount reports validDataList.Count, which can differ from the number of rows
-            // actually written above.
+            // InsertCount reports validDataList.Count, the number of rows written above.
             state.InsertCount = validDataList.Count;
             state.RepeatCount = repeatData.Count;
             state.RepeatList = repeatData.Select(T => (ImportBase)T).ToList();

@@ -73,10 +73,8 @@ namespace RelationshipDepict.Import.ImportHandlers
                         importDto.PhoneNO = GetCellStringValueByTemplate(file.Template, row, "PhoneNO");
                         importDto.PhoneNOLocation = GetCellStringValueByTemplate(file.Template, row, "PhoneNOLocation");
                         importDto.Position = GetCellStringValueByTemplate(file.Template, row, "Position");
-                        // The assignment chains leave Position holding the LAT value, and the
-                        // value read from "Position" above is overwritten.
-                        importDto.LNG = importDto.Position = GetCellStringValueByTemplate(file.Template, row, "LNG");
-                        importDto.LAT = importDto.Position = GetCellStringValueByTemplate(file.Template, row, "LAT");
+                        importDto.LNG = GetCellStringValueByTemplate(file.Template, row, "LNG");
+                        importDto.LAT = GetCellStringValueByTemplate(file.Template, row, "LAT");
                         // Only rows with both numbers and a parsed call date go on to the checks.
                         // Any other row is logged as empty.
                         if (!string.IsNullOrEmpty(importDto.PhoneNO) && !string.IsNullOrEmpty(importDto.OtherPhoneNO) &&

@@ -68,7 +68,7 @@ namespace RelationshipDepict.Import.Models.Import {
                     else { continue; }
                 }
                 else if (dr.ItemArray.Any(T => T.ToString() != "")) {
-                    if (Regex.IsMatch(tempText, AccountRule) && Regex.IsMatch(tempText, AccountRule)) {
+                    if (Regex.IsMatch(tempText, AccountRule) && Regex.IsMatch(tempText, AccountNameRule)) {
                         //账户单元格赋值
                         tempName = Regex.Match(tempText, AccountNameRule).Groups[1].Value;
                         // A new account line closes the current block. Merge matches columns by

@@ -1,0 +1,222 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Miverio.IA.Infrastructure.Core.Ioc;
+using Miverio.IA.Infrastructure.Core.Serializer;
+using RelationshipDepict.Dto;
+using RelationshipDepict.Interface;
+using Xunit;
+
+namespace RelationshipDepict.Tests
+{
+    /// <summary>
+    /// Rules of the managers and startables of 020 that the first commit got wrong, each checked
+    /// against MariaDB on 127.0.0.1 through the program's container.
+    /// </summary>
+    public class BusinessFaultTests
+    {
+        private static IRelationshipDepict Service()
+        {
+            if (Container.Current == null)
+            {
+                Container.Init(typeof(IRelationshipDepict).Assembly);
+            }
+            return Container.Resolve<IRelationshipDepict>();
+        }
+
+        private static ImportState ImportRows(IRelationshipDepict service, string taskId, IEnumerable<ImportBase> rows)
+        {
+            var importNo = Guid.NewGuid().ToString();
+            var list = rows.ToList();
+            foreach (var row in list)
+            {
+                row.Id = row.Id ?? Guid.NewGuid().ToString();
+                row.ImportNo = importNo;
+                row.TaskId = taskId;
+            }
+            service.Import(importNo, SerializeHelp.ProtobufSerializer(list));
+            var state = service.ImportCommit(importNo);
+            service.HandleAfterImportCompleted(new List<string> { importNo });
+            return state;
+        }
+
+        [Fact]
+        public void BaseStationRowsCountedAsRepeatsAreNotStored()
+        {
+            var service = Service();
+            var code = "J" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            Func<BaseStationCodeDataDto> row = () => new BaseStationCodeDataDto { Code = code, Name = "重复基站", AreaCode = "0999", Longitude = "100.1", Latitude = "30.2" };
+            try
+            {
+                var first = ImportRows(service, "", new List<ImportBase> { row(), row() });
+                Assert.Equal(1, first.InsertCount);
+                Assert.Equal(1, first.RepeatCount);
+                var again = ImportRows(service, "", new List<ImportBase> { row() });
+                Assert.Equal(0, again.InsertCount);
+                Assert.Single(service.GetBaseStationCodeInfoList(code, 0, 50, 0));
+            }
+            finally
+            {
+                foreach (var station in service.GetBaseStationCodeInfoList(code, 0, 50, 0))
+                {
+                    service.DeleteBaseStationCode(station.Id);
+                }
+            }
+        }
+
+        private static BankCardDetailsDto Bill(string master, string other, int direction, DateTime date)
+        {
+            return new BankCardDetailsDto
+            {
+                Id = Guid.NewGuid().ToString(), TaskId = "t", MasterAccount = master, AccountNumber = master, OtherAccountNumber = other,
+                TradeDirection = direction, TradeMoney = 1000, TradeDate = date
+            };
+        }
+
+        [Fact]
+        public void RepeatPairingRejectsAnEarlierBillOutsideTheWindow()
+        {
+            Service();
+            var repeat = Container.Resolve<Business.BillRepeatStarable>();
+            // A window of one hour, as BillRepeatHandle(taskId, importNos) would set it from the
+            // setting.
+            typeof(Business.BillRepeatStarable).GetField("timeSecondOffset", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(repeat, 3600.0);
+            var at = new DateTime(2024, 5, 1, 12, 0, 0);
+            var imported = Bill("A", "B", 1, at);
+            // The earlier mirror, 50 minutes before the import, is nearer than the later one and
+            // within the window, so it is paired.
+            var near = Bill("B", "A", 0, at.AddMinutes(-50));
+            var later = Bill("B", "A", 0, at.AddMinutes(55));
+            Assert.Equal(near.Id, Assert.Single(repeat.BillRepeatHandle(new List<BankCardDetailsDto> { imported }, new List<BankCardDetailsDto> { imported, near, later })).TargetId);
+
+            // With imports three hours either side, the task range covers bills 70 minutes before
+            // and 80 minutes after the middle import; both lie outside its one-hour window.
+            var fresh = Container.Resolve<Business.BillRepeatStarable>();
+            typeof(Business.BillRepeatStarable).GetField("timeSecondOffset", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(fresh, 3600.0);
+            var imports = new List<BankCardDetailsDto> { Bill("C", "D", 1, at.AddHours(-3)), imported, Bill("C", "D", 1, at.AddHours(3)) };
+            var far = Bill("B", "A", 0, at.AddMinutes(-70));
+            var farther = Bill("B", "A", 0, at.AddMinutes(80));
+            Assert.Empty(fresh.BillRepeatHandle(imports, imports.Concat(new[] { far, farther }).ToList()));
+        }
+
+        [Fact]
+        public void TagStartableTitlesAccountsByHolderNameAndOwnAccountsFirst()
+        {
+            var service = Service();
+            var db = Container.Resolve<Data.IMysqlDb>();
+            var tags = Container.Resolve<Business.CacheTagsStartable>();
+            var task = Guid.NewGuid().ToString();
+            Func<string, string, BankCardDetailsDto> bill = (other, otherName) => new BankCardDetailsDto
+            {
+                AccountNumber = "A", BankCardNumber = "A", AccountName = "财付通支付科技有限公司", OtherAccountNumber = other, OtherAccountName = otherName
+            };
+            try
+            {
+                Assert.Equal(0, tags.AddTagHandle(1, task, "", new List<BankCardDetailsDto>()));
+                Assert.Equal(1, tags.AddTagHandle(1, task, "", new List<BankCardDetailsDto>
+                {
+                    bill("B", "某某贸易有限公司"), bill("C", "李四"), bill("D", null), bill("E", "ABCDEFGHIJ"), bill("A", "李四")
+                }));
+                // A keyword beats "公司"; a counterpart that is also an own account keeps the own title.
+                Assert.Equal(new[] { "A" }, service.GetBusTagValueByTitle(task, "8f3cadd8-d35e-4e36-8b54-6fe254c3daba"));
+                Assert.Equal(new[] { "B" }, service.GetBusTagValueByTitle(task, "2e7919e7-064c-421f-a27d-b68f61a00da0"));
+                Assert.Equal(new[] { "C" }, service.GetBusTagValueByTitle(task, "200859ec-d3cd-11eb-89dd-6c4b901b54b2"));
+                Assert.Equal(new[] { "D" }, service.GetBusTagValueByTitle(task, "c1669aed-ea8c-11eb-902b-002324eecd67"));
+                Assert.Equal(new[] { "E" }, service.GetBusTagValueByTitle(task, "fcea0ff9-d3cc-11eb-89dd-6c4b901b54b2"));
+            }
+            finally
+            {
+                db.SqlDapper.ExecuteCommand("delete from t_rs_tag_aply where Taskid=@Task", new { Task = task });
+            }
+        }
+
+        [Fact]
+        public void AccountHolderCacheLooksUpCardNumberThenAccountThenIdCardAndPrefersANamedRow()
+        {
+            Service();
+            var db = Container.Resolve<Data.IMysqlDb>();
+            var holders = Container.Resolve<Business.CacheBankCardUserInfoStartable>();
+            var key = Guid.NewGuid().ToString("N").Substring(0, 12);
+            string account = "ACC" + key, card = "CARD" + key, idCard = "ID" + key;
+            Action<string, string, string, string> row = (acc, cardNumber, name, cardNo) => db.SqlDapper.ExecuteCommand(
+                "insert into t_rs_bankcarduserinfo (Id, Account, Bankcardnumber, Accountname, Cardno, Source) values (@Id, @Acc, @Card, @Name, @CardNo, 2)",
+                new { Id = Guid.NewGuid().ToString(), Acc = acc, Card = cardNumber, Name = name, CardNo = cardNo });
+            try
+            {
+                row(account, card, "张三", idCard);
+                row(card, "", "李四", null);
+                row(account, "", null, null);
+                holders.Update();
+
+                Assert.Equal("张三", holders.GetBankCardUserInfoDto(card).AccountName);
+                Assert.Equal(2, holders.GetBankCardUserInfoDtoList(account).Count);
+                Assert.Equal("张三", holders.GetBankCardUserInfoDto(account).AccountName);
+                Assert.Null(holders.GetBankCardUserInfoDto("NONE" + key));
+                Assert.Equal("张三", holders.GetBankCardUserInfoDto("NONE" + key, idCard).AccountName);
+            }
+            finally
+            {
+                db.SqlDapper.ExecuteCommand("delete from t_rs_bankcarduserinfo where Account in @Keys", new { Keys = new[] { account, card } });
+                holders.Update();
+            }
+        }
+
+        [Fact]
+        public void BillCacheMergesByIdAndSeparatesRepeatedAndDeletedBills()
+        {
+            Service();
+            var bills = Container.Resolve<Business.CacheBillStartable>();
+            var task = Guid.NewGuid().ToString();
+            var first = new BankCardDetailsDto { Id = Guid.NewGuid().ToString(), TaskId = task, MasterAccount = "A", Remark = "old" };
+            var second = new BankCardDetailsDto { Id = Guid.NewGuid().ToString(), TaskId = task, MasterAccount = "A" };
+            try
+            {
+                Assert.Empty(bills.GetTaskAllBANKBills(task));
+                bills.UpdateBankBills(task, new List<BankCardDetailsDto> { first, second });
+                bills.UpdateBankBills(task, new List<BankCardDetailsDto> { new BankCardDetailsDto { Id = first.Id, TaskId = task, MasterAccount = "A", Remark = "new" } });
+                Assert.Equal(2, bills.GetTaskAllBANKBills(task).Count);
+                Assert.Equal("new", bills.GetTaskAllBANKBills(task).Single(b => b.Id == first.Id).Remark);
+
+                bills.UpdateBankBillIsReapt(task, new List<string> { second.Id }, 1);
+                Assert.Equal(first.Id, Assert.Single(bills.GetTaskAllBANKBills(task)).Id);
+                Assert.Equal(second.Id, Assert.Single(bills.GetTaskAllRepeatBills(task)).Id);
+
+                bills.DeleteBankBills(task, new List<string> { first.Id });
+                Assert.Empty(bills.GetTaskAllBANKBills(task));
+            }
+            finally
+            {
+                bills.DeleteBankBills(task, new List<string>());
+            }
+        }
+
+        [Fact]
+        public void CompanySavedWithTheDiagramKeepsItsIdAcrossSaves()
+        {
+            var service = Service();
+            var db = Container.Resolve<Data.IMysqlDb>();
+            var task = service.SaveSurveyArchive(new SurveyArchiveDto { Name = "档案 " + Guid.NewGuid().ToString("N"), Code = "C-9" });
+            var chart = service.AddRelationshipChart(new RelationshipChartDto { TaskId = task, Name = "关系图", DiagramData = "{\"Nodes\":[]}" });
+            var company = new CompanyDto { Id = Guid.NewGuid().ToString(), TaskId = task, Name = "某某公司" };
+            var update = new UpdateDiagramDto
+            {
+                TaskId = task, DiagramId = chart, DiagramData = "{\"Nodes\":[]}",
+                UpdateObject = new List<RelationshipDtoBase> { company }, ObjectIds = new List<string> { company.Id }, DeleteObjectIds = new List<string>()
+            };
+            try
+            {
+                service.UpdateRSChartDiagram(update);
+                service.UpdateRSChartDiagram(update);
+                Assert.Equal(company.Id, Assert.Single(service.GetCompanyList(task)).Id);
+                Assert.Equal("某某公司", service.GetCompany(company.Id).Name);
+            }
+            finally
+            {
+                db.SqlDapper.ExecuteCommand("delete from t_rs_company where Taskid=@Task", new { Task = task });
+                db.SqlDapper.ExecuteCommand("delete from t_rs_object_relation where Objectone=@Chart", new { Chart = chart });
+                service.DeleteRSChart(chart);
+                service.DeleteSurveyArchive(task);
+            }
+        }
+    }
+}

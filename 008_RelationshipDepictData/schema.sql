@@ -1348,6 +1348,9 @@ BEGIN
   DELETE FROM `t_rs_relationshipchart` WHERE `Taskid` = p_taskid;
   DELETE FROM `t_rs_repeatbill_timediff` WHERE `Taskid` = p_taskid;
   DELETE FROM `t_rs_tag_aply` WHERE `Taskid` = p_taskid;
+  DELETE FROM `t_rs_wxaccount` WHERE `TaskId` = p_taskid;
+  DELETE FROM `t_rs_wxbilldetails` WHERE `TaskId` = p_taskid;
+  DELETE FROM `t_rs_wxregisterinfo` WHERE `TaskId` = p_taskid;
 END$$
 
 DELIMITER ;
@@ -1378,4 +1381,99 @@ INSERT IGNORE INTO `t_rs_person_elementtype` (`Id`, `Paretn_id`, `Depth`, `Name`
 ('795e40e0-30a7-11eb-bb11-309c236fc0be', NULL, 1, '手机号码', 'PHONE', 1, NULL),
 ('7e1a06c3-30a7-11eb-bb11-309c236fc0be', NULL, 1, '银行账户', 'ACCOUNT', 1, NULL),
 ('827e8a98-30a7-11eb-bb11-309c236fc0be', NULL, 1, '邮箱号', 'EMAIL', 0, NULL),
-('85449cfb-30a7-11eb-bb11-309c236fc0be', NULL, 1, '护照号', 'PASSPORT', 0, NULL);
+('85449cfb-30a7-11eb-bb11-309c236fc0be', NULL, 1, '护照号', 'PASSPORT', 0, NULL),
+('b8f002c9-2641-43c4-aeb5-dfb1d3c93071', NULL, 1, '微信账号', 'WECHAT', 1, NULL);
+
+-- t_rs_wxbilldetails: class t_rs_wxbilldetails (t_rs_wx.cs)
+CREATE TABLE IF NOT EXISTS `t_rs_wxbilldetails` (
+  `Id` varchar(64) NOT NULL,
+  `AccountId` varchar(255) DEFAULT NULL,
+  `TradeNo` varchar(255) DEFAULT NULL,
+  `InIdentifying` varchar(255) DEFAULT NULL,
+  `TradeWay` varchar(255) DEFAULT NULL,
+  `TradeMoney` double DEFAULT NULL,
+  `Balance` double DEFAULT NULL,
+  `OrginalTradeDate` datetime DEFAULT NULL,
+  `BankType` varchar(255) DEFAULT NULL,
+  `TradeDescribe` text DEFAULT NULL,
+  `PayName` varchar(255) DEFAULT NULL,
+  `AccountNumber` varchar(255) DEFAULT NULL,
+  `AccountName` varchar(255) DEFAULT NULL,
+  `OtherAccountNumber` varchar(255) DEFAULT NULL,
+  `OtherAccountName` varchar(255) DEFAULT NULL,
+  `BillNo` varchar(255) DEFAULT NULL,
+  `BankOutSideBillNo` varchar(255) DEFAULT NULL,
+  `OtherBalance` double DEFAULT NULL,
+  `SendMoney` double DEFAULT NULL,
+  `ReMoney` double DEFAULT NULL,
+  `ReDate` datetime DEFAULT NULL,
+  `BankNo` varchar(255) DEFAULT NULL,
+  `BankCard` varchar(255) DEFAULT NULL,
+  `TradeDirection` tinyint(1) DEFAULT NULL,
+  `TradeDate` datetime DEFAULT NULL,
+  `EqualHash` int DEFAULT NULL,
+  `MD5` varchar(255) DEFAULT NULL,
+  `MoneyCNY` double DEFAULT NULL,
+  `PayShopNo` varchar(255) DEFAULT NULL,
+  `Currency` varchar(255) DEFAULT NULL,
+  `PayBankOrgNo` varchar(255) DEFAULT NULL,
+  `PayBankName` varchar(255) DEFAULT NULL,
+  `PayBankCard` varchar(255) DEFAULT NULL,
+  `ReceiveBankOrgNo` varchar(255) DEFAULT NULL,
+  `ReceiveBankName` varchar(255) DEFAULT NULL,
+  `ReceiveBankCard` varchar(255) DEFAULT NULL,
+  `POSNo` varchar(255) DEFAULT NULL,
+  `TradeEquipmentType` varchar(255) DEFAULT NULL,
+  `TradeIP` varchar(255) DEFAULT NULL,
+  `TradeMAC` varchar(255) DEFAULT NULL,
+  `TradeLNG` varchar(255) DEFAULT NULL,
+  `TradeLAT` varchar(255) DEFAULT NULL,
+  `TradeEquipmentNo` varchar(255) DEFAULT NULL,
+  `Remark` text DEFAULT NULL,
+  `Extend1` varchar(255) DEFAULT NULL,
+  `Extend2` varchar(255) DEFAULT NULL,
+  `Extend3` varchar(255) DEFAULT NULL,
+  `Extend4` varchar(255) DEFAULT NULL,
+  `TaskId` varchar(64) DEFAULT NULL,
+  `ImportNo` varchar(64) DEFAULT NULL,
+  PRIMARY KEY (`Id`),
+  KEY `ix_t_rs_wxbilldetails_taskid` (`TaskId`),
+  KEY `ix_t_rs_wxbilldetails_accountnumber` (`AccountNumber`),
+  KEY `ix_t_rs_wxbilldetails_otheraccountnumber` (`OtherAccountNumber`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- t_rs_wxregisterinfo: class t_rs_wxregisterinfo (t_rs_wx.cs)
+CREATE TABLE IF NOT EXISTS `t_rs_wxregisterinfo` (
+  `Id` varchar(64) NOT NULL,
+  `Account` varchar(255) DEFAULT NULL,
+  `BankCard` varchar(255) DEFAULT NULL,
+  `BindPhone` varchar(255) DEFAULT NULL,
+  `BindState` varchar(255) DEFAULT NULL,
+  `Openbank` varchar(255) DEFAULT NULL,
+  `ReCard` varchar(255) DEFAULT NULL,
+  `Redate` datetime DEFAULT NULL,
+  `State` varchar(255) DEFAULT NULL,
+  `UserName` varchar(255) DEFAULT NULL,
+  `Remark` text DEFAULT NULL,
+  `UpdateDate` datetime DEFAULT NULL,
+  `EqualHash` int DEFAULT NULL,
+  `TaskId` varchar(64) DEFAULT NULL,
+  `ImportNo` varchar(64) DEFAULT NULL,
+  PRIMARY KEY (`Id`),
+  KEY `ix_t_rs_wxregisterinfo_taskid` (`TaskId`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- t_rs_wxaccount: class t_rs_wxaccount (t_rs_wx.cs)
+CREATE TABLE IF NOT EXISTS `t_rs_wxaccount` (
+  `Id` varchar(64) NOT NULL,
+  `TaskId` varchar(64) DEFAULT NULL,
+  `AccountNumber` varchar(255) DEFAULT NULL,
+  `AccountName` varchar(255) DEFAULT NULL,
+  `PersonID` varchar(255) DEFAULT NULL,
+  `ActualUser` varchar(255) DEFAULT NULL,
+  `Remark` text DEFAULT NULL,
+  `IsFollow` int DEFAULT NULL,
+  `CreateTime` datetime DEFAULT NULL,
+  PRIMARY KEY (`Id`),
+  KEY `ix_t_rs_wxaccount_taskid` (`TaskId`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

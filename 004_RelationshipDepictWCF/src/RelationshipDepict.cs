@@ -1322,5 +1322,50 @@ namespace RelationshipDepict.WCF
         {
             return thinkingChartManager.GetChartTabName(chartId);
         }
-    }
+
+        public List<Dto.WXBillDto> GetWXBillListByFilter(Dto.WXBillSearchDto search)
+        {
+            return analysisManager.GetWXBillListByFilter(search);
+        }
+
+        public Dto.WXAccountDto GetWXAccountByAccount(string taskId, string account)
+        {
+            return analysisManager.GetWXAccountByAccount(taskId, account);
+        }
+
+        public List<Dto.WXAccountSimpleDto> GetWXAccountArchives(string taskId, List<string> cards)
+        {
+            return analysisManager.GetWXAccountArchives(taskId, cards);
+        }
+
+        public Dto.WXAccountStaticDto GetWXAccountStatic(string taskId, string account)
+        {
+            return analysisManager.GetWXAccountStatic(taskId, account);
+        }
+
+        public int GetWXBillsCount(string taskId, string account)
+        {
+            return analysisManager.GetWXBillsCount(taskId, account);
+        }
+
+        public List<Dto.SurveyArchiveDto> GetSurveyarchiveByWXAccount(string taskId, string account)
+        {
+            return analysisManager.GetSurveyarchiveByWXAccount(taskId, account);
+        }
+
+        public List<Dto.AnalyCardUserDto> GetWXAccountUsers(string taskId)
+        {
+            return targetManager.GetWXAccountUsers(taskId);
+        }
+
+        public void DeleteWXBillsByNumber(string taskId, List<string> accountNumbers)
+        {
+            analysisManager.DeleteWXBillsByNumber(taskId, accountNumbers);
+        }
+
+        public bool SetToTargetWXAccount(string taskId, string account)
+        {
+            return targetManager.SetToTargetWXAccount(taskId, account);
+        }
+}
 }

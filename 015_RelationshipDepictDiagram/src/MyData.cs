@@ -23,6 +23,12 @@ namespace RelationshipDepict.Diagram
         public static readonly string ACCOUNT_ELEMENT_EType = Dto.Enum.ElementTypeEnum.ACCOUNT.ToString();
         public static readonly string ACCOUNT_ELEMENT_EName = "银行账户";
         /// <summary>
+        /// 微信账号保留字段
+        /// </summary>
+        public static readonly string WECHAT_ELEMENT_ETypeID = "b8f002c9-2641-43c4-aeb5-dfb1d3c93071";
+        public static readonly string WECHAT_ELEMENT_EType = Dto.Enum.ElementTypeEnum.WECHAT.ToString();
+        public static readonly string WECHAT_ELEMENT_EName = "微信账号";
+        /// <summary>
         /// 目标默认颜色
         /// </summary>
         public static string DEFAULTCOLOR = "#FF56A4E5";

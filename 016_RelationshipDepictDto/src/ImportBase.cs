@@ -19,6 +19,8 @@ namespace RelationshipDepict.Dto
     [ProtoInclude(600, typeof(TeFuHaoDataDto))]
     [ProtoInclude(700, typeof(PhoneUserInfoDataDto))]
     [ProtoInclude(800, typeof(BankCardDetailsDto))]
+    [ProtoInclude(900, typeof(WXBillDto))]
+    [ProtoInclude(1000, typeof(WXRegisterInfoDto))]
     [KnownType(typeof(MobileDataDto))]
     [KnownType(typeof(BankBillDataDto))]
     [KnownType(typeof(OpenAccountDataDto))]
@@ -27,6 +29,8 @@ namespace RelationshipDepict.Dto
     [KnownType(typeof(TeFuHaoDataDto))]
     [KnownType(typeof(PhoneUserInfoDataDto))]
     [KnownType(typeof(BankCardDetailsDto))]
+    [KnownType(typeof(WXBillDto))]
+    [KnownType(typeof(WXRegisterInfoDto))]
     public class ImportBase
     {
         /// <summary>

@@ -2225,5 +2225,128 @@ namespace RelationshipDepict.Business
         }
 
         #endregion
+
+        #region 微信账单
+
+        /// <summary>
+        /// 按条件取微信账单：本方账号(任一端)，有对方账号时只取两组账号之间的账单；时间、金额为空或0时不限
+        /// </summary>
+        public List<WXBillDto> GetWXBillListByFilter(WXBillSearchDto search)
+        {
+            var param = new DynamicParameters();
+            param.Add("@TaskId", search.TaskId);
+            var sql = "select * from t_rs_wxbilldetails where TaskId=@TaskId";
+            var accounts = search.AccountList ?? new List<string>();
+            var others = search.OtherNumberList ?? new List<string>();
+            if (accounts.Count > 0)
+            {
+                param.Add("@Accounts", accounts);
+                if (others.Count == 0)
+                {
+                    sql += " and (AccountNumber in @Accounts or OtherAccountNumber in @Accounts)";
+                }
+                else
+                {
+                    param.Add("@Others", others);
+                    sql += " and ((AccountNumber in @Accounts and OtherAccountNumber in @Others) or (AccountNumber in @Others and OtherAccountNumber in @Accounts))";
+                }
+            }
+            if (search.BeginDate.HasValue)
+            {
+                param.Add("@BeginDate", search.BeginDate.Value);
+                sql += " and TradeDate>=@BeginDate";
+            }
+            if (search.EndDate.HasValue)
+            {
+                param.Add("@EndDate", search.EndDate.Value);
+                sql += " and TradeDate<=@EndDate";
+            }
+            if (search.StartMoney.HasValue && search.StartMoney.Value != 0)
+            {
+                param.Add("@StartMoney", search.StartMoney.Value);
+                sql += " and TradeMoney>=@StartMoney";
+            }
+            if (search.EndMoney.HasValue && search.EndMoney.Value != 0)
+            {
+                param.Add("@EndMoney", search.EndMoney.Value);
+                sql += " and TradeMoney<=@EndMoney";
+            }
+            return this.DBContext.SqlDapper.GetModelList<WXBillDto>(sql + " order by TradeDate", param);
+        }
+
+        /// <summary>
+        /// 任务下的微信账户
+        /// </summary>
+        public WXAccountDto GetWXAccountByAccount(string taskId, string account)
+        {
+            string sql = "select * from t_rs_wxaccount where TaskId=@TaskId and AccountNumber=@Account limit 1";
+            return this.DBContext.SqlDapper.GetModelList<WXAccountDto>(sql, new { TaskId = taskId, Account = account }).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// 任务下已建档的微信账户(账号在cards中)
+        /// </summary>
+        public List<WXAccountSimpleDto> GetWXAccountArchives(string taskId, List<string> cards)
+        {
+            string sql = "select Id, AccountNumber as Account from t_rs_wxaccount where TaskId=@TaskId and AccountNumber in @Cards";
+            return this.DBContext.SqlDapper.GetModelList<WXAccountSimpleDto>(sql, new { TaskId = taskId, Cards = cards ?? new List<string>() });
+        }
+
+        /// <summary>
+        /// 微信账户统计：账号在任一端的账单；收入为本方收入(TradeDirection为真)或对方支出
+        /// </summary>
+        public WXAccountStaticDto GetWXAccountStatic(string taskId, string account)
+        {
+            WXAccountStaticDto dto = new WXAccountStaticDto { TaskId = taskId, AccountNumber = account };
+            var bills = GetWXBillListByFilter(new WXBillSearchDto { TaskId = taskId, AccountList = new List<string> { account } });
+            if (bills.Count > 0)
+            {
+                dto.FirstTradeDate = bills.Min(t => t.TradeDate);
+                dto.LastTradeDate = bills.Max(t => t.TradeDate);
+                dto.TradeNumber = bills.Count;
+                dto.TrandMoney = (decimal)bills.Sum(t => t.TradeMoney);
+                dto.TrandInMoney = (decimal)bills.Where(t => (t.TradeDirection && t.AccountNumber == account)
+                    || (!t.TradeDirection && t.OtherAccountNumber == account)).Sum(t => t.TradeMoney);
+                dto.TrandOutMoney = (decimal)bills.Where(t => (!t.TradeDirection && t.AccountNumber == account)
+                    || (t.TradeDirection && t.OtherAccountNumber == account)).Sum(t => t.TradeMoney);
+                dto.TrandBalance = dto.TrandInMoney - dto.TrandOutMoney;
+                List<string> rmb = new List<string>() { "人民币", "RMB", "rmb", "人民币元", "CNY" };
+                var foreign = bills.Where(t => !string.IsNullOrEmpty(t.Currency) && !rmb.Contains(t.Currency)).ToList();
+                dto.TradeNumberUSA = foreign.Count;
+                dto.TrandMoneyUSA = (decimal)foreign.Sum(t => t.TradeMoney);
+                dto.TotalWithDrawMoney = (decimal)bills.Where(t => (t.TradeWay ?? "").Contains("提现")).Sum(t => t.TradeMoney);
+                dto.TotalTransferMoney = (decimal)bills.Where(t => (t.TradeWay ?? "").Contains("转账")).Sum(t => t.TradeMoney);
+            }
+            return dto;
+        }
+
+        /// <summary>
+        /// 微信账号在任务下(任一端)的账单数
+        /// </summary>
+        public int GetWXBillsCount(string taskId, string account)
+        {
+            string sql = "select count(1) from t_rs_wxbilldetails where TaskId=@TaskId and (AccountNumber=@Account or OtherAccountNumber=@Account)";
+            return this.DBContext.SqlDapper.GetModelList<int>(sql, new { TaskId = taskId, Account = account }).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// 根据微信账号获取该账号所在的其它任务信息
+        /// </summary>
+        public List<SurveyArchiveDto> GetSurveyarchiveByWXAccount(string taskId, string account)
+        {
+            string querySql = "SELECT b.* FROM `t_rs_wxaccount` a LEFT JOIN t_rs_surveyarchive b ON a.TaskId = b.id WHERE a.AccountNumber = @account AND  a.TaskId <> @taskId";
+            return DBContext.SqlDapper.GetModelList<SurveyArchiveDto>(querySql, new { account, taskId });
+        }
+
+        /// <summary>
+        /// 删除多个微信账号(任一端)的账单
+        /// </summary>
+        public void DeleteWXBillsByNumber(string taskId, List<string> accountNumbers)
+        {
+            string deletesql = "delete from t_rs_wxbilldetails where TaskId=@TaskId and (AccountNumber in @Numbers or OtherAccountNumber in @Numbers)";
+            this.DBContext.SqlDapper.ExecuteCommand(deletesql, new { TaskId = taskId, Numbers = accountNumbers ?? new List<string>() });
+        }
+
+        #endregion
 }
 }

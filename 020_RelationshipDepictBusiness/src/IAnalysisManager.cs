@@ -234,5 +234,13 @@ namespace RelationshipDepict.Business
         List<BillTrendStaticDto> GetBillTrendStatistics(BillTrendSearchDto search);
 
         FastInOutTacticsDto GetBankBillFastInOutAnalysisForTactics(FastInOutSearcherDto search);
+
+        List<WXBillDto> GetWXBillListByFilter(WXBillSearchDto search);
+        WXAccountDto GetWXAccountByAccount(string taskId, string account);
+        List<WXAccountSimpleDto> GetWXAccountArchives(string taskId, List<string> cards);
+        WXAccountStaticDto GetWXAccountStatic(string taskId, string account);
+        int GetWXBillsCount(string taskId, string account);
+        List<SurveyArchiveDto> GetSurveyarchiveByWXAccount(string taskId, string account);
+        void DeleteWXBillsByNumber(string taskId, List<string> accountNumbers);
 }
 }

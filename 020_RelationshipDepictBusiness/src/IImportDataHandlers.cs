@@ -32,4 +32,12 @@ namespace RelationshipDepict.Business
     public interface IImportPhoneUserInfoDataHandler : IDataHandler<PhoneUserInfoDataDto>
     {
     }
+
+    public interface IImportWXBillDataHandler : IDataHandler<WXBillDto>
+    {
+    }
+
+    public interface IImportWXRegisterInfoDataHandler : IDataHandler<WXRegisterInfoDto>
+    {
+    }
 }

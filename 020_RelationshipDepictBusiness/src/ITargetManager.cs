@@ -180,5 +180,8 @@ namespace RelationshipDepict.Business
         /// Lists the task's targets of the given type number.
         /// </summary>
         List<TargetDto> GetTargetList(string taskId,int targetTypeNumber);
-    }
+
+        List<AnalyCardUserDto> GetWXAccountUsers(string taskId);
+        bool SetToTargetWXAccount(string taskId, string account);
+}
 }

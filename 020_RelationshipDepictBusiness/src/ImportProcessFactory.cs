@@ -41,6 +41,8 @@ namespace RelationshipDepict.Business
 
             //其他数据处理
             RegisterDataHandler(typeof(IImportPhoneUserInfoDataHandler), typeof(PhoneUserInfoDataDto));
+            RegisterDataHandler(typeof(IImportWXBillDataHandler), typeof(WXBillDto));
+            RegisterDataHandler(typeof(IImportWXRegisterInfoDataHandler), typeof(WXRegisterInfoDto));
         }
 
         /// <summary>

@@ -1422,5 +1422,42 @@ from t_rs_phoneuserinfo a where name <>''group by name,phone) t4 on
                 return true;
             });
         }
-    }
+
+        /// <summary>
+        /// 关注的微信账户按使用人分组：使用人为关联人员，无关联人员时为户名
+        /// </summary>
+        public List<AnalyCardUserDto> GetWXAccountUsers(string taskId)
+        {
+            string searchsql = @"select t1.AccountNumber as BankCardNO,
+                        group_concat(distinct t3.pkey) as PersonNameList,
+                        max(t1.AccountName) as MaybeUser
+                        from t_rs_wxaccount t1
+                        left join t_rs_person_element t2 on t2.TASKID=t1.TaskId and t1.AccountNumber=t2.ELEMENTVALUE and t2.ELEMENTTYPE='WECHAT'
+                        left join t_rs_person t3 on t3.TASKID=t1.TaskId and t2.PERSONID=t3.Id
+                        where t1.TaskId=@TaskId and t1.IsFollow=1
+                        group by t1.AccountNumber";
+            List<BankCardUserDto> result = DBContext.SqlDapper.GetModelList<BankCardUserDto>(searchsql, new { TaskId = taskId }, true);
+            return GroupByUser(taskId, result.Select(t => Tuple.Create(t.BankCardNO, t.PersonNameList, t.MaybeUser)));
+        }
+
+        /// <summary>
+        /// 设置为目标微信账户，并关注有该账号元素的人员
+        /// </summary>
+        public bool SetToTargetWXAccount(string taskId, string account)
+        {
+            return this.DBContext.SqlDapper.BeginTransaction(cnt =>
+            {
+                DBContext.SqlDapper.ExecuteCommand(
+                    "update t_rs_wxaccount set IsFollow=1 where TaskId=@TASKID and AccountNumber=@ACCOUNT"
+                    , new { TASKID = taskId, ACCOUNT = account });
+                DBContext.SqlDapper.ExecuteCommand(
+                    @"update t_rs_person p INNER JOIN t_rs_person_element e
+                        on p.id = e.PERSONID
+                        set p.ISFOLLOW = 1
+                        where e.TASKID =@TASKID and e.ELEMENTVALUE = @ELEMENTVALUE"
+                    , new { TASKID = taskId, ELEMENTVALUE = account });
+                return true;
+            });
+        }
+}
 }

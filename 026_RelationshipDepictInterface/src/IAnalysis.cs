@@ -50,5 +50,12 @@ namespace RelationshipDepict.Interface
         List<Dto.PersonStaticDto> GetPersonStatic(string taskId, List<string> personNames);
         List<Dto.BillTrendStaticDto> GetBillTrendStatistics(Dto.BillTrendSearchDto search);
         Dto.FastInOutTacticsDto GetBankBillFastInOutAnalysisForTactics(Dto.FastInOutSearcherDto search);
-    }
+        List<Dto.WXBillDto> GetWXBillListByFilter(Dto.WXBillSearchDto search);
+        List<Dto.WXAccountSimpleDto> GetWXAccountArchives(string taskId, List<string> cards);
+        Dto.WXAccountStaticDto GetWXAccountStatic(string taskId, string account);
+        int GetWXBillsCount(string taskId, string account);
+        List<Dto.SurveyArchiveDto> GetSurveyarchiveByWXAccount(string taskId, string account);
+        List<Dto.AnalyCardUserDto> GetWXAccountUsers(string taskId);
+        void DeleteWXBillsByNumber(string taskId, List<string> accountNumbers);
+}
 }

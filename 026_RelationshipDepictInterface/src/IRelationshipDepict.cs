@@ -6,7 +6,7 @@ namespace RelationshipDepict.Interface
     /// </summary>
     public interface IRelationshipDepict : IImport, ITemplate, IBankData, IPhoneData, IAnalysis, ISurveyArchive,
         ISetting, IChart, ITarget, ICustomTag, IFileService, IElement, IBusinessTag, IPerson, IImportFileRecord,
-        ICompany, IMapStyle, ISynergy, IAttachFile, IThinkingChart, IRelease
+        ICompany, IMapStyle, ISynergy, IAttachFile, IThinkingChart, IRelease, IWXData
     {
     }
 }

@@ -28,5 +28,6 @@ namespace RelationshipDepict.Interface
         List<Dto.BankCardDto> GetBankCardListByPersonRelation(string taskId, string personId);
         List<Dto.BankCardDto> GetBankCardListByPersonRelationWithFilter(string taskId, string personId, DateTime beingDate, DateTime endDate, decimal startCount, decimal endCount);
         List<Dto.BankCardDto> GetBankCardListByPersonRelationWithFilter2(string taskId, string personId, DateTime beingDate, DateTime endDate, decimal startCount, decimal endCount, int direction);
-    }
+        bool SetToTargetWXAccount(string taskId, string account);
+}
 }

@@ -15,5 +15,7 @@ namespace RelationshipDepict.Dto.Enum
         银行流水 = 2,
         [EnumMember]
         银行开户 = 3,
+        [EnumMember]
+        WX = 4,
     }
 }

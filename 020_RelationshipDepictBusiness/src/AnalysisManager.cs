@@ -2293,7 +2293,7 @@ namespace RelationshipDepict.Business
         }
 
         /// <summary>
-        /// 微信账户统计：账号在任一端的账单；收入为本方收入(TradeDirection为真)或对方支出
+        /// 微信账户统计：账号在任一端的账单；TradeDirection 为真是本方支出（导入按借贷规则定方向），收入为本方收入或对方支出
         /// </summary>
         public WXAccountStaticDto GetWXAccountStatic(string taskId, string account)
         {
@@ -2305,10 +2305,10 @@ namespace RelationshipDepict.Business
                 dto.LastTradeDate = bills.Max(t => t.TradeDate);
                 dto.TradeNumber = bills.Count;
                 dto.TrandMoney = (decimal)bills.Sum(t => t.TradeMoney);
-                dto.TrandInMoney = (decimal)bills.Where(t => (t.TradeDirection && t.AccountNumber == account)
-                    || (!t.TradeDirection && t.OtherAccountNumber == account)).Sum(t => t.TradeMoney);
-                dto.TrandOutMoney = (decimal)bills.Where(t => (!t.TradeDirection && t.AccountNumber == account)
+                dto.TrandInMoney = (decimal)bills.Where(t => (!t.TradeDirection && t.AccountNumber == account)
                     || (t.TradeDirection && t.OtherAccountNumber == account)).Sum(t => t.TradeMoney);
+                dto.TrandOutMoney = (decimal)bills.Where(t => (t.TradeDirection && t.AccountNumber == account)
+                    || (!t.TradeDirection && t.OtherAccountNumber == account)).Sum(t => t.TradeMoney);
                 dto.TrandBalance = dto.TrandInMoney - dto.TrandOutMoney;
                 List<string> rmb = new List<string>() { "人民币", "RMB", "rmb", "人民币元", "CNY" };
                 var foreign = bills.Where(t => !string.IsNullOrEmpty(t.Currency) && !rmb.Contains(t.Currency)).ToList();

@@ -26,7 +26,7 @@ namespace RelationshipDepict.Tests
             return new WXBillDto
             {
                 AccountId = account, AccountNumber = account, AccountName = "微信甲", OtherAccountNumber = other,
-                TradeMoney = money, TradeDirection = income, InIdentifying = income ? "入" : "出", TradeWay = way,
+                TradeMoney = money, TradeDirection = !income, InIdentifying = income ? "入" : "出", TradeWay = way,
                 TradeDate = Day.AddDays(days), OrginalTradeDate = Day.AddDays(days), EqualHash = hash
             };
         }
@@ -62,7 +62,7 @@ namespace RelationshipDepict.Tests
                     TaskId = taskId, AccountList = new List<string> { WxB }, OtherNumberList = new List<string> { WxA }
                 });
                 Assert.Equal(new[] { 100d, 30d }, pair.Select(t => t.TradeMoney));
-                Assert.True(pair[0].TradeDirection);
+                Assert.False(pair[0].TradeDirection);
                 Assert.Single(service.GetWXBillListByFilter(new WXBillSearchDto
                 {
                     TaskId = taskId, AccountList = new List<string> { WxA }, BeginDate = Day.AddDays(1), EndDate = Day.AddDays(1).AddHours(1)

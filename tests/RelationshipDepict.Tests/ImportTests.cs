@@ -18,24 +18,11 @@ using Xunit;
 namespace RelationshipDepict.Tests
 {
     /// <summary>
-    /// Runs where WPF is present. 011's readers find their rules by scanning the program assembly,
-    /// whose WPF types Mono cannot load, and the rules and handlers reach the service through
-    /// SystemContext, whose static state builds a WPF ResourceDictionary.
-    /// </summary>
-    public sealed class ImportFactAttribute : FactAttribute
-    {
-        public ImportFactAttribute()
-        {
-            if (Type.GetType("Mono.Runtime") != null) Skip = "011's readers and handlers need PresentationFramework, which Mono lacks";
-        }
-    }
-
-    /// <summary>
-    /// The import jobs of 011 without a window. Template management and the default maps run
-    /// everywhere against the service (004 over 020, MariaDB). Where WPF is present, a workbook made
-    /// here is read by the program's own reader (FileReaderFactory / ExcelReader), its header found
-    /// by the rule, its rows mapped by a template and converted by the import handlers, then handed
-    /// to the service by the handler as the import screen does: batch, commit.
+    /// The import jobs of 011 without a window, against the service (004 over 020, MariaDB). A
+    /// workbook made here is read by the program's own reader (FileReaderFactory / ExcelReader), its
+    /// header found by the rule, its rows mapped by a template and converted by the import handlers,
+    /// then handed to the service by the handler as the import screen does: batch, commit. Under
+    /// Mono the plain WPF stand-in (stubs/WPF) lets the readers' scan of the program load its types.
     /// </summary>
     public class ImportTests : IDisposable
     {
@@ -87,6 +74,7 @@ namespace RelationshipDepict.Tests
         /// <summary>The file entry as ImportViewModel.CreateFile builds it.</summary>
         private static ImportFileViewModel OpenFile(string path, string headerRule, MapTemplate template)
         {
+            EntryAssembly.Ensure();
             var reader = FileReaderFactory.CreatFileReader(path, false);
             var header = reader.GetTableHeader(new TableHeaderExtractRule { Rule = headerRule, MatchCount = 2 }).Single();
             return new ImportFileViewModel
@@ -108,6 +96,16 @@ namespace RelationshipDepict.Tests
                 Container.Init(typeof(IRelationshipDepict).Assembly);
             }
             return Container.Resolve<IRelationshipDepict>();
+        }
+
+        /// <summary>Drops the account records an import draws out of its rows.</summary>
+        private static void DeleteAccounts(IRelationshipDepict service, params string[] accounts)
+        {
+            foreach (var account in accounts)
+            {
+                var opened = service.GetBankAccountInfoByAccount(account);
+                if (opened != null) service.DeleteBankAccountInfo(opened.Id);
+            }
         }
 
         /// <summary>The service as the screens, readers and handlers reach it: SystemContext.ProxyFactory over the container.</summary>
@@ -160,7 +158,7 @@ namespace RelationshipDepict.Tests
             Assert.DoesNotContain(service.GetAllTemplates(Dto.Enum.TemplateTypes.BankLiuShui), t => t.Id == template.Id);
         }
 
-        [ImportFact]
+        [Fact]
         public void PersonWorkbookIsReadMappedAndStoredInTheCase()
         {
             var path = Workbook(
@@ -201,7 +199,7 @@ namespace RelationshipDepict.Tests
         /// A bank statement: direction from the 借贷 column by the template's rule, rows stored in
         /// the case, and the same statement imported again is found as repeats.
         /// </summary>
-        [ImportFact]
+        [Fact]
         public void BankStatementIsImportedAndItsRepeatsAreFound()
         {
             var path = Workbook(
@@ -241,6 +239,7 @@ namespace RelationshipDepict.Tests
             }
             finally
             {
+                DeleteAccounts(service, "6222000011112222");
                 service.DeleteSurveyArchive(taskId);
             }
         }
@@ -287,27 +286,33 @@ namespace RelationshipDepict.Tests
             Assert.Equal(new DateTime(2024, 3, 1, 9, 30, 15), TradeTimeConverter.ConverCallTime("20240301", "93015"));
         }
 
-        [ImportFact]
+        [Fact]
         public void BaseStationRowsWithoutCodeAndNameAreRejectedAndLogged()
         {
+            // A code no earlier run has stored, as base-station codes are base data, kept across cases.
+            var code = DateTime.Now.Ticks.ToString().Substring(10);
             var path = Workbook(
                 new[] { "基站码", "基站名称", "经度", "纬度" },
-                new[] { "12345", "东门站", "116.1", "39.9" },
+                new[] { code, "东门站", "116.1", "39.9" },
                 new[] { "", "", "116.2", "39.8" });
             var template = Template(Dto.Enum.TemplateTypes.Jizhanma, ("Code", "基站码"), ("Name", "基站名称"), ("Longitude", "经度"), ("Latitude", "纬度"));
             ScreenService();
             var file = OpenFile(path, "(基站码)|(基站名称)", template);
 
+            var handler = ImportHandlerFactory.GetImportHandler(null, Dto.Enum.TemplateTypes.Jizhanma);
+            var importNo = Guid.NewGuid().ToString();
             var log = new StringBuilder();
-            var rows = new BaseStationCodeImportHandler().Convert(file, Guid.NewGuid().ToString(), ref log).Cast<BaseStationCodeDataDto>().ToList();
+            var rows = handler.Convert(file, importNo, ref log).Cast<BaseStationCodeDataDto>().ToList();
 
             var row = Assert.Single(rows);
-            Assert.Equal("12345", row.Code);
+            Assert.Equal(code, row.Code);
             Assert.Equal("116.1", row.Longitude);
             Assert.Contains("基站码和名称为空", log.ToString());
+            handler.Import(importNo, rows.Cast<ImportBase>().ToList());
+            Assert.Equal(1, handler.Commit(importNo).InsertCount);
         }
 
-        [ImportFact]
+        [Fact]
         public void PhoneBillRowsAreCheckedAndTalkTimeIsRead()
         {
             var path = Workbook(
@@ -318,18 +323,109 @@ namespace RelationshipDepict.Tests
                 new[] { "13800000001", "13900000004", "2024-03-01 13:00:00", "半分钟", "", "" });
             var template = Template(Dto.Enum.TemplateTypes.MobileData, ("PhoneNO", "本机号码"), ("OtherPhoneNO", "对方号码"), ("CallDate", "通话时间"), ("TalkTime", "通话时长"), ("LAC", "LAC"), ("CID", "CID"));
             template.Extend = new AutoIdentificationLAC { NumericType = NumericType.HEX };
-            ScreenService();
+            var service = ScreenService();
             var file = OpenFile(path, "(本机号码)|(对方号码)", template);
+            var taskId = service.SaveSurveyArchive(new SurveyArchiveDto { Name = "导入 " + Guid.NewGuid().ToString("N"), Code = "I-3" });
+            try
+            {
+                var handler = ImportHandlerFactory.GetImportHandler(taskId, Dto.Enum.TemplateTypes.MobileData);
+                var importNo = Guid.NewGuid().ToString();
+                var log = new StringBuilder();
+                var rows = handler.Convert(file, importNo, ref log).Cast<MobileDataDto>().OrderBy(r => r.CallDate).ToList();
 
-            var log = new StringBuilder();
-            var rows = new PhoneImportHandler().Convert(file, Guid.NewGuid().ToString(), ref log).Cast<MobileDataDto>().OrderBy(r => r.CallDate).ToList();
+                Assert.Equal(new[] { 150, 45 }, rows.Select(r => r.TalkTime));
+                Assert.Equal("6699", rows[0].LAC);
+                Assert.Equal("255", rows[0].CID);
+                Assert.Equal(new DateTime(2024, 3, 1, 10, 0, 0), rows[0].CallDate);
+                Assert.Contains("对方号码格式不正确", log.ToString());
+                Assert.Contains("通话时长格式不正确", log.ToString());
+                handler.Import(importNo, rows.Cast<ImportBase>().ToList());
+                Assert.Equal(2, handler.Commit(importNo).InsertCount);
+            }
+            finally
+            {
+                service.DeleteSurveyArchive(taskId);
+            }
+        }
 
-            Assert.Equal(new[] { 150, 45 }, rows.Select(r => r.TalkTime));
-            Assert.Equal("6699", rows[0].LAC);
-            Assert.Equal("255", rows[0].CID);
-            Assert.Equal(new DateTime(2024, 3, 1, 10, 0, 0), rows[0].CallDate);
-            Assert.Contains("对方号码格式不正确", log.ToString());
-            Assert.Contains("通话时长格式不正确", log.ToString());
+        /// <summary>
+        /// An account-opening list: the open-account type is told from the name when the sheet
+        /// has none, a row without account and card is refused, the rest are stored in the case.
+        /// </summary>
+        [Fact]
+        public void AccountOpeningListIsImportedIntoTheCase()
+        {
+            // Accounts no other test has stored, so neither is taken for an earlier record.
+            var stamp = DateTime.Now.Ticks.ToString().Substring(6);
+            var path = Workbook(
+                new[] { "账号", "户名", "开户日期", "开户行" },
+                new[] { "6222" + stamp, "张三", "2020-01-02", "工商银行" },
+                new[] { "6223" + stamp, "某某贸易有限公司", "2021-05-06", "建设银行" },
+                new[] { "", "李四", "2022-01-01", "农业银行" });
+            var template = Template(Dto.Enum.TemplateTypes.BankKaiHu, ("Account", "账号"), ("AccountName", "户名"), ("OpenAccountDate", "开户日期"), ("BankName", "开户行"));
+            var service = ScreenService();
+            var file = OpenFile(path, "(账号)|(户名)", template);
+            var taskId = service.SaveSurveyArchive(new SurveyArchiveDto { Name = "导入 " + Guid.NewGuid().ToString("N"), Code = "I-4" });
+            try
+            {
+                var handler = ImportHandlerFactory.GetImportHandler(taskId, Dto.Enum.TemplateTypes.BankKaiHu);
+                var importNo = Guid.NewGuid().ToString();
+                var log = new StringBuilder();
+                var rows = handler.Convert(file, importNo, ref log).Cast<OpenAccountDataDto>().OrderBy(r => r.Account).ToList();
+
+                Assert.Equal(new[] { "个人", "单位" }, rows.Select(r => r.OpenAccountType));
+                Assert.Equal(new DateTime(2021, 5, 6), rows[1].OpenAccountDate);
+                Assert.Contains("账号和卡号为空", log.ToString());
+                handler.Import(importNo, rows.Cast<ImportBase>().ToList());
+                Assert.Equal(2, handler.Commit(importNo).InsertCount);
+            }
+            finally
+            {
+                DeleteAccounts(service, "6222" + stamp, "6223" + stamp);
+                service.DeleteSurveyArchive(taskId);
+            }
+        }
+
+        /// <summary>
+        /// A WeChat bill: direction from the 借贷 column (true for money out, as for bank
+        /// statements), a row without money refused and logged by its line in the sheet, the rest
+        /// stored and counted for the account as the WeChat screens count it.
+        /// </summary>
+        [Fact]
+        public void WeChatBillWorkbookIsImportedIntoTheCase()
+        {
+            var path = Workbook(
+                new[] { "交易账号", "借贷类型", "交易金额", "交易时间", "对方账号" },
+                new[] { "wxid_import01", "出", "88.5", "2024-06-01 10:00:00", "wxid_import02" },
+                new[] { "wxid_import01", "入", "20", "2024-06-02 11:00:00", "wxid_import03" },
+                new[] { "wxid_import01", "入", "0", "2024-06-03 12:00:00", "wxid_import03" });
+            var template = Template(Dto.Enum.TemplateTypes.WXBill, ("AccountId", "交易账号"), ("TradeMoney", "交易金额"), ("OrginalTradeDate", "交易时间"), ("OtherAccountNumber", "对方账号"));
+            template.Extend = new BankFlowMapExtend
+            {
+                InMap = new BankFlowDirectionMap { Header = "借贷类型", Operate = OperatorTypes.等于.ToString(), Rule = "入" },
+                OutMap = new BankFlowDirectionMap { Header = "借贷类型", Operate = OperatorTypes.等于.ToString(), Rule = "出" }
+            };
+            var service = ScreenService();
+            var file = OpenFile(path, "(交易账号)|(交易金额)", template);
+            var taskId = service.SaveSurveyArchive(new SurveyArchiveDto { Name = "导入 " + Guid.NewGuid().ToString("N"), Code = "I-5" });
+            try
+            {
+                var handler = ImportHandlerFactory.GetImportHandler(taskId, Dto.Enum.TemplateTypes.WXBill);
+                var importNo = Guid.NewGuid().ToString();
+                var log = new StringBuilder();
+                var rows = handler.Convert(file, importNo, ref log).Cast<WXBillDto>().OrderBy(r => r.TradeDate).ToList();
+
+                Assert.Equal(new[] { true, false }, rows.Select(r => r.TradeDirection));
+                Assert.Equal(88.5, rows[0].TradeMoney);
+                Assert.Contains("数据行5无交易金额", log.ToString());
+                handler.Import(importNo, rows.Cast<ImportBase>().ToList());
+                Assert.Equal(2, handler.Commit(importNo).InsertCount);
+                Assert.Equal(2, service.GetWXBillsCount(taskId, "wxid_import01"));
+            }
+            finally
+            {
+                service.DeleteSurveyArchive(taskId);
+            }
         }
     }
 }

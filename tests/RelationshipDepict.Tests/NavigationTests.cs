@@ -25,7 +25,7 @@ namespace RelationshipDepict.Tests
     {
         public WpfFactAttribute()
         {
-            if (Type.GetType("Mono.Runtime") != null) Skip = "HViewModelBase needs PresentationFramework, which Mono lacks";
+            if (Type.GetType("Mono.Runtime") != null) Skip = "RegisterPage keeps data templates in Application.Current.Resources, which needs the real PresentationFramework";
         }
     }
 

@@ -46,13 +46,6 @@ namespace RelationshipDepict
             Container.Init(typeof(App).Assembly);
             SystemContext.ProxyFactory = new ProxyFactory();
             RegisterNavigation.RegisterPage(typeof(App).Assembly);
-            // 登录：登录窗口关闭时未登录则退出
-            new NavigationService(null).OpenWindow<RsMessageWindow>(new Uri("tortavio://UserLoginViewModel"));
-            if (string.IsNullOrEmpty(SystemContext.User?.AccessToken))
-            {
-                ExitApplication();
-                return;
-            }
             NavigationService.OpenRootWindow<NoResizeWindow>(new Uri($"tortavio://analysis/home?name=探踪"), OpenCallback);
         }
 

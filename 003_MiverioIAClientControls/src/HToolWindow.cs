@@ -17,7 +17,7 @@ namespace Miverio.IA.Client.Controls
         static HToolWindow()
         {
             ResourceDictionary dic = new ResourceDictionary();
-            dic.Source = new Uri("/Miverio.IA.Client.Controls;component/Windows/HToolWindow.xaml", UriKind.RelativeOrAbsolute);
+            dic.Source = new Uri("/RelationshipDepict;component/003_MiverioIAClientControls/src/Windows/HToolWindow.xaml", UriKind.RelativeOrAbsolute);
             Application.Current.Resources.MergedDictionaries.Add(dic);
             Style style = Application.Current.TryFindResource("HToolWindowStyle") as Style;
             if (style != null)

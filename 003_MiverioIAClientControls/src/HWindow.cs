@@ -22,7 +22,7 @@ namespace Miverio.IA.Client.Controls
         static HWindow()
         {
             ResourceDictionary resource = new ResourceDictionary();
-            resource.Source = new Uri("/Miverio.IA.Client.Controls;component/Windows/HWindow.xaml", UriKind.RelativeOrAbsolute);
+            resource.Source = new Uri("/RelationshipDepict;component/003_MiverioIAClientControls/src/Windows/HWindow.xaml", UriKind.RelativeOrAbsolute);
             Application.Current.Resources.MergedDictionaries.Add(resource);
             // Points the default style key at HWindow so the template from the merged dictionary
             // is applied instead of the plain Window style.

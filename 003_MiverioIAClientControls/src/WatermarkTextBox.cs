@@ -14,7 +14,7 @@ namespace Miverio.IA.Client.Controls
         static WatermarkTextBox()
         {
             ResourceDictionary dic = new ResourceDictionary();
-            dic.Source = new Uri("/Miverio.IA.Client.Controls;component/WatermarkTextBox/WatermarkTextBoxStyle.xaml", UriKind.RelativeOrAbsolute);
+            dic.Source = new Uri("/RelationshipDepict;component/003_MiverioIAClientControls/src/WatermarkTextBox/WatermarkTextBoxStyle.xaml", UriKind.RelativeOrAbsolute);
             Application.Current.Resources.MergedDictionaries.Add(dic);
             DefaultStyleKeyProperty.OverrideMetadata(typeof(WatermarkTextBox), new FrameworkPropertyMetadata(typeof(WatermarkTextBox)));
         }

@@ -24,18 +24,18 @@ namespace Miverio.IA.Client.Themes
             LocalizationManager.Manager = new ThemeLocalizationManager();
 
             //加载皮肤资源
-            var rd = new ResourceDictionary { Source = new Uri(string.Format("pack://application:,,,/Miverio.IA.Client.Themes;component/{0}/Styles/Generic.xaml", themeName), UriKind.Absolute) };
+            var rd = new ResourceDictionary { Source = new Uri(string.Format("pack://application:,,,/RelationshipDepict;component/006_MiverioIAClientThemes/src/{0}/Styles/Generic.xaml", themeName), UriKind.Absolute) };
             // themeName becomes a folder name, so each ThemeTypes value needs a matching
             // {name}/Styles/Generic.xaml.
             app.Resources.MergedDictionaries.Add(rd);
 
             //加载telerik控件皮肤
-            var rdTelerik = new ResourceDictionary { Source = new Uri("pack://application:,,,/Miverio.IA.Client.Controls;component/Themes/TelerikRadGridView.xaml", UriKind.Absolute) };
+            var rdTelerik = new ResourceDictionary { Source = new Uri("pack://application:,,,/RelationshipDepict;component/003_MiverioIAClientControls/src/Themes/TelerikRadGridView.xaml", UriKind.Absolute) };
             app.Resources.MergedDictionaries.Add(rdTelerik);
 
             // Relative Uri resolves against the application's own assembly, so these styles come
             // from the app, not from this library.
-            var rd4 = new ResourceDictionary { Source = new Uri("/Themes/Generic.xaml", UriKind.Relative) };
+            var rd4 = new ResourceDictionary { Source = new Uri("/RelationshipDepict;component/014_RelationshipDepict/src/Themes/Generic.xaml", UriKind.Relative) };
             app.Resources.MergedDictionaries.Add(rd4);
 
             // FindResource throws if the key is missing, so the three Generic.xaml dictionaries

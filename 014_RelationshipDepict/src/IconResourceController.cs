@@ -29,7 +29,7 @@ namespace RelationshipDepict
         public static void Init()
         {
             ResourceDictionary dictionary = new ResourceDictionary();
-            dictionary.Source = new Uri($"/RelationshipDepict.IconResource;component/Resources/IconResource.xaml", UriKind.RelativeOrAbsolute);
+            dictionary.Source = new Uri($"/RelationshipDepict;component/014_RelationshipDepict/src/Resources/IconResource.xaml", UriKind.RelativeOrAbsolute);
             Miverio.IA.Client.Common.SystemContext.IconResource.MergedDictionaries.Add(dictionary);
 
             var amPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UserSetting/IconConfigToAddMod.xml");

@@ -1905,7 +1905,7 @@ namespace RelationshipDepict.Diagram
                                 if (string.IsNullOrEmpty(file_Phone))
                                 {
                                     SvgViewbox svg = new SvgViewbox();
-                                    svg.Source = new Uri("pack://application:,,,/Miverio.IA.Client.RelationshipDepict.Diagram;component\\Resources\\Phone.svg");
+                                    svg.Source = new Uri("pack://application:,,,/RelationshipDepict;component/015_RelationshipDepictDiagram/src/Resources/Phone.svg");
                                     file_Phone = BitmapImageHelper.ToPictureFile(svg, 30, 30);
                                 }
                                 if (!string.IsNullOrEmpty(file_Phone))
@@ -1923,7 +1923,7 @@ namespace RelationshipDepict.Diagram
                                 if (string.IsNullOrEmpty(file_Tel))
                                 {
                                     SvgViewbox svg = new SvgViewbox();
-                                    svg.Source = new Uri("pack://application:,,,/Miverio.IA.Client.RelationshipDepict.Diagram;component\\Resources\\Tel.svg");
+                                    svg.Source = new Uri("pack://application:,,,/RelationshipDepict;component/015_RelationshipDepictDiagram/src/Resources/Tel.svg");
                                     file_Tel = BitmapImageHelper.ToPictureFile(svg, 30, 30);
                                 }
                                 if (!string.IsNullOrEmpty(file_Tel))
@@ -1941,7 +1941,7 @@ namespace RelationshipDepict.Diagram
                                 if (string.IsNullOrEmpty(file_SpecialNumber))
                                 {
                                     SvgViewbox svg = new SvgViewbox();
-                                    svg.Source = new Uri("pack://application:,,,/Miverio.IA.Client.RelationshipDepict.Diagram;component\\Resources\\SpecialNumber.svg");
+                                    svg.Source = new Uri("pack://application:,,,/RelationshipDepict;component/015_RelationshipDepictDiagram/src/Resources/SpecialNumber.svg");
                                     file_SpecialNumber = BitmapImageHelper.ToPictureFile(svg, 30, 30);
                                 }
                                 if (!string.IsNullOrEmpty(file_SpecialNumber))

@@ -28,7 +28,7 @@ namespace RelationshipDepict.Diagram
         static SvgContentPresenter()
         {
             resources = new ResourceDictionary();
-            resources.Source = new System.Uri("/RelationshipDepict.Diagram;component/Themes/IconDictionary.xaml", System.UriKind.RelativeOrAbsolute);
+            resources.Source = new System.Uri("/RelationshipDepict;component/015_RelationshipDepictDiagram/src/Themes/IconDictionary.xaml", System.UriKind.RelativeOrAbsolute);
             IconResources = SystemContext.IconResource;
         }
 

@@ -439,7 +439,7 @@ namespace RelationshipDepict.Import.Controls
                 Desktop.FolderPath = Desktop.Path = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
                 Desktop.Image = System.Windows.Application.Current.Resources["desktop"] as BitmapImage;
                 ImageSourceConverter converter = new ImageSourceConverter();
-                Desktop.Image = (ImageSource)converter.ConvertFromString("pack://application:,,,/Miverio.IA.Client.Themes;component/DefaultTheme/Images/Import/Desktop.png");
+                Desktop.Image = (ImageSource)converter.ConvertFromString("pack://application:,,,/RelationshipDepict;component/006_MiverioIAClientThemes/src/DefaultTheme/Images/Import/Desktop.png");
                 MyDocuments = new ExplorerItem()
                 {
                     IsRoot = true,
@@ -456,7 +456,7 @@ namespace RelationshipDepict.Import.Controls
                     CanExpaned = true
                 };
                 LogicalDrives.Image = System.Windows.Application.Current.Resources["computer"] as BitmapImage;
-                LogicalDrives.Image = (ImageSource)converter.ConvertFromString("pack://application:,,,/Miverio.IA.Client.Themes;component/DefaultTheme/Images/Import/Computer.png");
+                LogicalDrives.Image = (ImageSource)converter.ConvertFromString("pack://application:,,,/RelationshipDepict;component/006_MiverioIAClientThemes/src/DefaultTheme/Images/Import/Computer.png");
                 string[] drives = Environment.GetLogicalDrives();
                 foreach (var diskDrive in drives)
                 {

@@ -1366,7 +1366,7 @@ namespace RelationshipDepict.Analysis.View
                                if (string.IsNullOrEmpty(file_Phone))
                                {
                                    var svg = new SharpVectors.Converters.SvgViewbox();
-                                   svg.Source = new Uri("pack://application:,,,/Miverio.IA.Client.Themes;component/DefaultTheme/Svg/Phone.svg");
+                                   svg.Source = new Uri("pack://application:,,,/RelationshipDepict;component/006_MiverioIAClientThemes/src/DefaultTheme/Svg/Phone.svg");
                                    file_Phone = BitmapImageHelper.ToPictureFile(svg, 30, 30);
                                }
                                if (!string.IsNullOrEmpty(file_Phone))
@@ -1384,7 +1384,7 @@ namespace RelationshipDepict.Analysis.View
                                if (string.IsNullOrEmpty(file_Tel))
                                {
                                    var svg = new SharpVectors.Converters.SvgViewbox();
-                                   svg.Source = new Uri("pack://application:,,,/Miverio.IA.Client.Themes;component/DefaultTheme/Svg/Tel.svg");
+                                   svg.Source = new Uri("pack://application:,,,/RelationshipDepict;component/006_MiverioIAClientThemes/src/DefaultTheme/Svg/Tel.svg");
                                    file_Tel = BitmapImageHelper.ToPictureFile(svg, 30, 30);
                                }
                                if (!string.IsNullOrEmpty(file_Tel))
@@ -1402,7 +1402,7 @@ namespace RelationshipDepict.Analysis.View
                                if (string.IsNullOrEmpty(file_SpecialNumber))
                                {
                                    var svg = new SharpVectors.Converters.SvgViewbox();
-                                   svg.Source = new Uri("pack://application:,,,/Miverio.IA.Client.Themes;component/DefaultTheme/Svg/SpecialNumber.svg");
+                                   svg.Source = new Uri("pack://application:,,,/RelationshipDepict;component/006_MiverioIAClientThemes/src/DefaultTheme/Svg/SpecialNumber.svg");
                                    file_SpecialNumber = BitmapImageHelper.ToPictureFile(svg, 30, 30);
                                }
                                if (!string.IsNullOrEmpty(file_SpecialNumber))

@@ -103,7 +103,7 @@ namespace RelationshipDepict.Community.Controls
                 {
                     // Built-in default avatar, used unless a cached copy of the user's avatar
                     // exists.
-                    string AvatarPath = $"pack://application:,,,/Miverio.IA.Client.Themes;component/DefaultTheme/Images/Relationship/img_user_login.png";
+                    string AvatarPath = $"pack://application:,,,/RelationshipDepict;component/006_MiverioIAClientThemes/src/DefaultTheme/Images/Relationship/img_user_login.png";
                     if (!string.IsNullOrWhiteSpace(diagramModel.Avatar))
                     {
                         if (!Directory.Exists(NameConstants.CommunityDownLoadPath))

@@ -134,6 +134,12 @@ namespace RelationshipDepict.Business
 
             // 设置当前导入批次的相同交易重复项
             _cacheBill.UpdateBankBillIsReapt(taskId, TSDic.Keys.ToList(), 1);
+            // The table carries the same flag, so the counts read from SQL (ISREPEAT=0) agree with
+            // the bills read from the cache.
+            if (TSDic.Count > 0)
+            {
+                _dbContext.SqlDapper.ExecuteCommand("update t_rs_bankcarddetails set ISREPEAT=1 where TASKID=@taskId and ID in @ids", new { taskId, ids = TSDic.Keys.ToList() });
+            }
 
             return repeatIds;
         }

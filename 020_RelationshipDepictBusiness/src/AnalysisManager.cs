@@ -2299,6 +2299,11 @@ namespace RelationshipDepict.Business
         {
             WXAccountStaticDto dto = new WXAccountStaticDto { TaskId = taskId, AccountNumber = account };
             var bills = GetWXBillListByFilter(new WXBillSearchDto { TaskId = taskId, AccountList = new List<string> { account } });
+            // The other account's record of a transfer the account's own bills hold (same
+            // counterpart and money, opposite direction, within a minute) is the same transfer.
+            var own = bills.Where(t => t.AccountNumber == account).ToList();
+            bills = bills.Where(t => t.AccountNumber == account || !own.Any(o => o.OtherAccountNumber == t.AccountNumber && o.TradeMoney == t.TradeMoney
+                && o.TradeDirection != t.TradeDirection && Math.Abs((o.TradeDate - t.TradeDate).TotalSeconds) <= 60)).ToList();
             if (bills.Count > 0)
             {
                 dto.FirstTradeDate = bills.Min(t => t.TradeDate);

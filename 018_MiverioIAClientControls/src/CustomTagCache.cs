@@ -46,6 +46,13 @@ namespace Miverio.IA.Client.Controls
 
             TagTypeDic.Add(CustomTagCommon.RecordRowsTag, new List<string> { ((int)EnumOnDataTitleType.RecordRowsTag).ToString()});
             TagTypeDic.Add(((int)EnumOnDataTitleType.RecordRowsTag).ToString(), new List<string> { ((int)EnumOnDataTitleType.RecordRowsTag).ToString() });
+
+            // Title types of the analysis screens beyond these (WeChat person rows, phone
+            // counterparts, phone records) each form a group of their own.
+            foreach (var own in new[] { (int)RelationshipDepict.Diagram.TagTypeEnum.IdCard, (int)RelationshipDepict.Analysis.TitleType.手动标签, (int)RelationshipDepict.Analysis.TitleType.BigBlackList })
+            {
+                TagTypeDic.Add(own.ToString(), new List<string> { own.ToString() });
+            }
         }
 
         /// <summary>

@@ -254,6 +254,9 @@ namespace RelationshipDepict.Diagram
             MessageEventBus.Instance.UnSubscribe(MessageTokens.RefreshurFromImportData, PhoneDetailChanged);
             MessageEventBus.Instance.UnSubscribe(MessageTokens.CustomImportData, OnCustomImport);
             MessageEventBus.Instance.UnSubscribe(MessageTokens.StartAnalysis, StartAnalysis);
+            MessageEventBus.Instance.UnSubscribe(MessageTokens.DataToMap, OnDataToMap);
+            MessageEventBus.Instance.UnSubscribe(MessageTokens.AddTargetEvent, OnAddTarget);
+            MessageEventBus.Instance.UnSubscribe(MessageTokens.TagRedoUndoEvent, OnTagRedoUndo);
 
             TargetObjectModel.InitTargetEvent();
 
@@ -289,6 +292,7 @@ namespace RelationshipDepict.Diagram
             CommandManager.RegisterClassCommandBinding(typeof(MetroWindow), showPersonInfoBinding);
             CommandBinding showOpenAccountInfoBinding = new CommandBinding(GlobalCommands.ShowOpenAccountCommand, OnShowOpenAccountCommandExecute);
             CommandManager.RegisterClassCommandBinding(typeof(MetroWindow), showOpenAccountInfoBinding);
+            HUndoRedoService.AllowOperater.Add(CreateOrUpdateTags);
         }
 
         private void InitDataAnalysisCommand()
@@ -778,6 +782,72 @@ namespace RelationshipDepict.Diagram
                 }
             });
         }
+
+        /// <summary>
+        /// 数据上图：资金分析所选账号及其间的资金往来画入当前图表
+        /// </summary>
+        private void OnDataToMap(object sender, MessageEventArgs args)
+        {
+            var accounts = (args?.Argument as List<string>)?.Where(T => !string.IsNullOrEmpty(T)).Distinct().ToList();
+            if (accounts == null || accounts.Count == 0 || SelectedItem?.DiagramViewModel == null)
+                return;
+            SelectedItem.DiagramViewModel.BankRelationAnalysis(new BankRelationSearchDto { TaskId = TaskId, BankCodeList = accounts });
+        }
+
+        /// <summary>
+        /// 设为目标：Argument 为 {"BankCard"/"Phone", 号码}，各图表中该号码的节点标为目标
+        /// </summary>
+        private void OnAddTarget(object sender, MessageEventArgs args)
+        {
+            object[] data = args?.Argument as object[];
+            if (data == null || data.Length < 2)
+                return;
+            foreach (ChartItem item in DiagramList)
+            {
+                item.DiagramViewModel?.SetTarget(data[0]?.ToString(), data[1]?.ToString());
+            }
+        }
+
+        /// <summary>
+        /// 标签撤销重做：分析界面选定的标签写入，作为当前图表中可撤销的一步（撤销时恢复原有标签）
+        /// </summary>
+        private void OnTagRedoUndo(object sender, MessageEventArgs args)
+        {
+            var data = sender as Dictionary<string, object>;
+            var models = data?["tagApplyModels"] as List<ModifyApplyCustomTagModel>;
+            var oldDic = data?["oldDic"] as Dictionary<string, List<string>>;
+            var titles = data?["titlesObject"] as List<string>;
+            if (models == null || titles == null)
+                return;
+            Action<Func<ModifyApplyCustomTagModel, List<string>>> apply = names =>
+            {
+                models.ForEach(T => T.TitleNames = names(T));
+                try
+                {
+                    CustomTagClient.Instance.CreateOrUpdateTags(models, TaskId);
+                }
+                catch (Exception ex)
+                {
+                    ExceptionHelper.CatchAndLog(ex);
+                }
+            };
+            var command = new Telerik.Windows.Diagrams.Core.UndoableDelegateCommand(CreateOrUpdateTags, redo => apply(T => titles),
+                undo => apply(T => oldDic != null && T.TagValue != null && oldDic.TryGetValue(T.TagValue, out var old) ? old : new List<string>()));
+            if (SelectedItem?.DiagramViewModel != null)
+            {
+                SelectedItem.DiagramViewModel.ExcuteCommand(command);
+            }
+            else
+            {
+                command.Execute(null);
+            }
+        }
+
+        /// <summary>
+        /// 标签写入的撤销命令名（登记在 HUndoRedoService.AllowOperater 中才记入撤销）
+        /// </summary>
+        const string CreateOrUpdateTags = "CreateOrUpdate Tags";
+
         #region 关系图Command定义
         /// <summary>
         /// 新增关系图Command
@@ -841,6 +911,9 @@ namespace RelationshipDepict.Diagram
             DropCommand = new DelegateCommand(DropCommandExecute);
             DeleteDiagramCommand = new DelegateCommand(DeleteDiagramCommandExecute);
             MessageEventBus.Instance.Subscribe(MessageTokens.StartAnalysis, StartAnalysis);
+            MessageEventBus.Instance.Subscribe(MessageTokens.DataToMap, OnDataToMap);
+            MessageEventBus.Instance.Subscribe(MessageTokens.AddTargetEvent, OnAddTarget);
+            MessageEventBus.Instance.Subscribe(MessageTokens.TagRedoUndoEvent, OnTagRedoUndo);
         }
 
         /// <summary>

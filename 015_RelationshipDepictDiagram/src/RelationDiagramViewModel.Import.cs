@@ -156,6 +156,21 @@ namespace RelationshipDepict.Diagram
         }
 
         /// <summary>
+        /// 号码设为目标后（type 为 BankCard 或 Phone）：图中该号码的节点标为目标，加入目标对象
+        /// </summary>
+        public void SetTarget(string type, string number)
+        {
+            var nodes = type == "BankCard" ? GetDiagramAllBankCards() : type == "Phone" ? GetDiagramAllPhones() : null;
+            if (nodes == null || number == null || !nodes.ContainsKey(number))
+                return;
+            foreach (var model in nodes[number].Select(T => T.Content as TargetObjectModel).Where(T => T != null))
+            {
+                model.IsFollow = 1;
+                MainViewModel.TargetObjectView?.AddTarget(model as ISynModel);
+            }
+        }
+
+        /// <summary>
         /// 自定义导入：对象加入图中，再按对象 Id 画出其间的连线
         /// </summary>
         public void AddCustomImportData(Tuple<List<IContentProperty>, List<ManualRelationLink>> data)

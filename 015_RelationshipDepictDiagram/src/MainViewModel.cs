@@ -277,6 +277,10 @@ namespace RelationshipDepict.Diagram
         public ICommand CommunicateAnalysisCommand { get; set; }
         public ICommand CommonFundAnalysisCommand { get; set; }
         public ICommand CommonCommunicateAnalysisCommand { get; set; }
+        /// <summary>
+        /// 战法分析（Diagram_MainView_rdb_BattleAnaly）：打开战法窗口，资金快进快出与资金来源去向
+        /// </summary>
+        public ICommand TacticsCommand { get; set; }
         #endregion
 
         /// <summary>
@@ -298,6 +302,7 @@ namespace RelationshipDepict.Diagram
             CommunicateAnalysisCommand = new DelegateCommand(CommunicateAnalysisCommandExecute);
             CommonFundAnalysisCommand = new DelegateCommand(CommonFundAnalysisCommandExecute);
             CommonCommunicateAnalysisCommand = new DelegateCommand(CommonCommunicateAnalysisCommandExecute);
+            TacticsCommand = new DelegateCommand(obj => NavigationService.OpenWindow<RsToolWindow>(new Uri("tortavio://TacticsManagerViewModel"), null, null, false, true));
         }
 
 

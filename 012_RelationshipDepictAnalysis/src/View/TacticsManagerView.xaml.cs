@@ -89,7 +89,7 @@ namespace RelationshipDepict.Analysis.View
         }
         private void OpenCapitalManagerCommandExecute(object obj)
         {
-            NavigationService.Navigate(new Uri("tortavio://TacticsCapitalManagerViewModel"));
+            NavigationService.Navigate(new Uri("tortavio://TacticsCapitalManagerViewModel"), "FullContent");
         }
     }
 }

@@ -88,8 +88,9 @@ namespace RelationshipDepict.Analysis.View
         }
 
         /// <summary>
-        /// Default row limits shown in the dialog. The export refuses to run while any of them is
-        /// empty.
+        /// Row limits shown in the dialog: InitParm reads the ones saved in the analysis report
+        /// settings (AnalysisReportSettingViewModel), these defaults stand where none is saved. The
+        /// export refuses to run while any of them is empty.
         /// </summary>
         private int? _rivalShowCount = 10;
         public int? RivalShowCount
@@ -238,6 +239,13 @@ namespace RelationshipDepict.Analysis.View
         /// <param name="param"></param>
         public override void InitParm(Dictionary<string, object> param = null)
         {
+            RivalShowCount = AnalysisReportSettingViewModel.ReadCount(nameof(RivalShowCount), RivalShowCount);
+            PersonShowCount = AnalysisReportSettingViewModel.ReadCount(nameof(PersonShowCount), PersonShowCount);
+            CompanyShowCount = AnalysisReportSettingViewModel.ReadCount(nameof(CompanyShowCount), CompanyShowCount);
+            ThirdPayShowCount = AnalysisReportSettingViewModel.ReadCount(nameof(ThirdPayShowCount), ThirdPayShowCount);
+            NullShowCount = AnalysisReportSettingViewModel.ReadCount(nameof(NullShowCount), NullShowCount);
+            InShowCount = AnalysisReportSettingViewModel.ReadCount(nameof(InShowCount), InShowCount);
+            OutShowCount = AnalysisReportSettingViewModel.ReadCount(nameof(OutShowCount), OutShowCount);
             // A null parameter dictionary leaves every identifier and both dates unset.
             if (param != null)
             {

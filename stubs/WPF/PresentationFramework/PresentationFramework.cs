@@ -13,6 +13,8 @@ namespace System.Windows
         public virtual double Width { get; set; }
 
         public virtual double Height { get; set; }
+
+        public object DataContext { get; set; }
     }
     public abstract class FrameworkTemplate : global::System.Windows.Threading.DispatcherObject { }
     public enum HorizontalAlignment { }
@@ -22,7 +24,13 @@ namespace System.Windows
     public class StartupEventArgs : global::System.EventArgs { }
     public class Style : global::System.Windows.Threading.DispatcherObject { }
     public abstract class TriggerAction : DependencyObject { }
-    public class Window : global::System.Windows.Controls.ContentControl { }
+    public class Window : global::System.Windows.Controls.ContentControl
+    {
+        /// <summary>No window opens here, so there is none to close.</summary>
+        public void Close() { }
+
+        public event global::System.EventHandler Closed { add { } remove { } }
+    }
 }
 
 namespace System.Windows.Controls

@@ -2,6 +2,7 @@ using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows;
 using RelationshipDepict.Diagram;
 using RelationshipDepict.Dto;
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -35,9 +36,9 @@ namespace RelationshipDepict.Analysis.View
         /// </summary>
         public TacticsSearchDto Data { get; private set; }
 
-        public System.DateTime? BeginTime { get; set; }
+        public DateTime? BeginTime { get; set; }
 
-        public System.DateTime? EndTime { get; set; }
+        public DateTime? EndTime { get; set; }
 
         public decimal? BeginDealMoney { get; set; }
 

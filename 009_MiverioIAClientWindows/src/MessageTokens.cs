@@ -10,6 +10,8 @@ namespace Miverio.IA.Client.Windows
     {
         //数据导入--更新数据模板
         public static readonly MessageToken UpdateDataTemplate = new MessageToken(Guid.NewGuid());
+        //数据导入--预览中添加列映射
+        public static readonly MessageToken AddMapHeader = new MessageToken(Guid.NewGuid());
         //公民个人信息刷新
         public static readonly MessageToken RefreshurFromImportData = new MessageToken(Guid.Parse("369c4e8e-9ab4-45d8-b73d-b3cdb3e2ec04"));
 

@@ -640,6 +640,7 @@ namespace RelationshipDepict.Import.View
             RadGridViewLoadedCommand = new DelegateCommand(RadGridViewLoadedCommandExecuted);
             RemoveSelectRowCommand = new DelegateCommand(RemoveSelectRowCommandExecuted);
             SelectHeaderMapChangedCommand = new DelegateCommand(SelectHeaderMapChangedCommandExecuted);
+            MessageEventBus.Instance.Subscribe(MessageTokens.AddMapHeader, AddMapHeaderHandler);
         }
 
         private void MapInIdentifyHandler(object sender, MessageEventArgs args)
@@ -845,6 +846,7 @@ namespace RelationshipDepict.Import.View
         }
         protected override void Dispose(bool disposing)
         {
+            MessageEventBus.Instance.UnSubscribe(MessageTokens.AddMapHeader, AddMapHeaderHandler);
             base.Dispose(disposing);
         }
     }

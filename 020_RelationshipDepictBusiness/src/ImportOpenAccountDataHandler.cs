@@ -56,6 +56,8 @@ namespace RelationshipDepict.Business
             List<OpenAccountDataDto> uniqueList = new List<OpenAccountDataDto>();
             List<OpenAccountDataDto> reopeatOpenAccountDataList = new List<OpenAccountDataDto>();
             List<OpenAccountDataDto> insertOpenedAccounts = new List<OpenAccountDataDto>();
+            //由交易流水得到的账户补上开户信息：算作新导入，不算重复
+            List<OpenAccountDataDto> mergedAccounts = new List<OpenAccountDataDto>();
 
             List<string> rsIds = new List<string>();
 
@@ -123,9 +125,32 @@ namespace RelationshipDepict.Business
                         if (userinfo.CardNo.IsNullOrEmpty())
                             userinfo.CardNo = itemData?.CardNo;
                         if (userinfo.BankName.IsNullOrEmpty()) userinfo.BankName = itemData.BankName;
+                        if (userinfo.ClientNo.IsNullOrEmpty()) userinfo.ClientNo = itemData.ClientNo;
+                        if (userinfo.BankCardNumber.IsNullOrEmpty()) userinfo.BankCardNumber = itemData.BankCardNumber;
+                        if (userinfo.BankCardType.IsNullOrEmpty()) userinfo.BankCardType = itemData.BankCardType;
+                        if (userinfo.AccountType.IsNullOrEmpty()) userinfo.AccountType = itemData.AccountType;
+                        if (userinfo.Currency.IsNullOrEmpty()) userinfo.Currency = itemData.Currency;
+                        if (userinfo.Balance == 0) userinfo.Balance = itemData.Balance;
+                        if (userinfo.UsableBalance == 0) userinfo.UsableBalance = itemData.UsableBalance;
+                        if (userinfo.AccountStatus.IsNullOrEmpty()) userinfo.AccountStatus = itemData.AccountStatus;
+                        if (userinfo.ProductType.IsNullOrEmpty()) userinfo.ProductType = itemData.ProductType;
+                        if (userinfo.Phonenumber.IsNullOrEmpty()) userinfo.Phonenumber = itemData.Phonenumber;
+                        if (userinfo.OpenAccountType.IsNullOrEmpty()) userinfo.OpenAccountType = itemData.OpenAccountType;
+                        if (userinfo.OpenAccountDate == DateTime.MinValue) userinfo.OpenAccountDate = itemData.OpenAccountDate;
+                        if (userinfo.CloseAccountDate == DateTime.MinValue) userinfo.CloseAccountDate = itemData.CloseAccountDate;
+                        if (userinfo.AgentName.IsNullOrEmpty()) userinfo.AgentName = itemData.AgentName;
+                        if (userinfo.AgentPhone.IsNullOrEmpty()) userinfo.AgentPhone = itemData.AgentPhone;
+                        if (userinfo.AgencyCardNo.IsNullOrEmpty()) userinfo.AgencyCardNo = itemData.AgencyCardNo;
+                        if (userinfo.Agentidentificationtype.IsNullOrEmpty()) userinfo.Agentidentificationtype = itemData.Agentidentificationtype;
+                        if (userinfo.Attribution.IsNullOrEmpty()) userinfo.Attribution = itemData.Attribution;
+                        if (userinfo.Remark.IsNullOrEmpty()) userinfo.Remark = itemData.Remark;
+                        // From now on the record holds the list's opening data, so a later import
+                        // of the same list finds it as an opening record (a repeat).
+                        userinfo.Source = itemData.Source;
                         if (hasOpenAccount == null)
                         {
                             insertOpenedAccounts.Add(userinfo);
+                            mergedAccounts.Add(userinfo);
                         }
                     }
                     else
@@ -264,11 +289,11 @@ namespace RelationshipDepict.Business
 
 
 
-            // The rewritten existing records are reported together with the in-upload duplicates
-            // as repeats. InsertCount counts only brand-new rows.
-            reopeatOpenAccountDataList.AddRange(insertOpenedAccounts);
+            // The rewritten opening records are reported together with the in-upload duplicates
+            // as repeats; accounts drawn from bills that got their opening data count as inserted.
+            reopeatOpenAccountDataList.AddRange(insertOpenedAccounts.Except(mergedAccounts));
 
-            result.InsertCount = uniqueList.Count;
+            result.InsertCount = uniqueList.Count + mergedAccounts.Count;
             result.RepeatCount = reopeatOpenAccountDataList.Count;
             result.RepeatList = reopeatOpenAccountDataList.Select(T => (ImportBase)(T)).ToList();
 

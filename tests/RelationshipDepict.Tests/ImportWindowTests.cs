@@ -1,0 +1,181 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Miverio.IA.Client.Common;
+using Miverio.IA.Client.Windows.Proxy;
+using Miverio.IA.Infrastructure.Core.Ioc;
+using NPOI.XSSF.UserModel;
+using RelationshipDepict.Dto;
+using RelationshipDepict.Import;
+using RelationshipDepict.Import.ImportHandlers;
+using RelationshipDepict.Import.ServiceProxy;
+using RelationshipDepict.Import.View;
+using RelationshipDepict.Interface;
+using Xunit;
+using TemplateTypes = RelationshipDepict.Dto.Enum.TemplateTypes;
+
+namespace RelationshipDepict.Tests
+{
+    /// <summary>
+    /// What the import screen does after the rows are stored: the clean-up the service runs
+    /// (HandleAfterImportCompleted, which draws the accounts out of bank bills and finds repeats),
+    /// the repeat-detail window, the account-opening merge, and template management.
+    /// </summary>
+    public class ImportWindowTests : IDisposable
+    {
+        private readonly List<string> files = new List<string>();
+        private readonly IRelationshipDepict service;
+        private readonly string taskId;
+
+        public ImportWindowTests()
+        {
+            EntryAssembly.Ensure();
+            if (Container.Current == null)
+            {
+                Container.Init(typeof(IRelationshipDepict).Assembly);
+            }
+            service = Container.Resolve<IRelationshipDepict>();
+            SystemContext.ProxyFactory = new ProxyFactory();
+            taskId = service.SaveSurveyArchive(new SurveyArchiveDto { Name = "窗口 " + Guid.NewGuid().ToString("N"), Code = "W-1" });
+        }
+
+        public void Dispose()
+        {
+            service.DeleteSurveyArchive(taskId);
+            files.ForEach(File.Delete);
+        }
+
+        /// <summary>
+        /// Reads a one-sheet workbook (header in the first row) with the template mapping each
+        /// key to the column of the same name, as ImportViewModel.CreateFile builds the entry, and
+        /// imports it as the screen does: convert, batch, commit, then the service's clean-up.
+        /// </summary>
+        private ImportState Import(TemplateTypes type, (string key, string column)[] maps, params string[][] rows)
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx");
+            var book = new XSSFWorkbook();
+            var sheet = book.CreateSheet("Sheet1");
+            for (int r = 0; r < rows.Length; r++)
+            {
+                var row = sheet.CreateRow(r);
+                for (int c = 0; c < rows[r].Length; c++)
+                {
+                    row.CreateCell(c).SetCellValue(rows[r][c]);
+                }
+            }
+            using (var stream = File.Create(path))
+            {
+                book.Write(stream);
+            }
+            files.Add(path);
+            var template = new MapTemplate
+            {
+                Id = Guid.NewGuid().ToString(),
+                TemplateType = (int)type,
+                Maps = maps.Select(m => new TableHeaderMap { MapCellName = m.column, Header = new TableHeader { key = m.key, DisplayName = m.column } }).ToList()
+            };
+            if (type == TemplateTypes.BankLiuShui)
+            {
+                template.Extend = new BankFlowMapExtend
+                {
+                    InMap = new BankFlowDirectionMap { Header = "借贷标志", Operate = OperatorTypes.等于.ToString(), Rule = "贷" },
+                    OutMap = new BankFlowDirectionMap { Header = "借贷标志", Operate = OperatorTypes.等于.ToString(), Rule = "借" }
+                };
+            }
+            var reader = FileReaderFactory.CreatFileReader(path, false);
+            var header = reader.GetTableHeader(new TableHeaderExtractRule { Rule = "(" + string.Join(")|(", rows[0]) + ")", MatchCount = 2 }).Single();
+            var file = new ImportFileViewModel { FilePath = path, FileName = Path.GetFileName(path), ComFileReader = reader, HeaderIndex = header, Sheet = header.SheetName, Template = template, TemplateType = (int)type };
+
+            var handler = ImportHandlerFactory.GetImportHandler(taskId, type);
+            var importNo = Guid.NewGuid().ToString();
+            var log = new StringBuilder();
+            handler.Import(importNo, handler.Convert(file, importNo, ref log));
+            var state = handler.Commit(importNo);
+            var after = ((IImport)ImportDataServiceProxy.Instance).HandleAfterImportCompleted(new List<string> { importNo });
+            state.RepeatList = state.RepeatList ?? after.RepeatList;
+            return state;
+        }
+
+        private static readonly (string, string)[] BankMaps = { ("AccountNumber", "账号"), ("AccountName", "户名"), ("TradeDate", "交易日期"), ("TradeMoney", "交易金额") };
+
+        /// <summary>
+        /// A bank statement imported twice: the second time every row is a repeat, and the
+        /// repeat-detail window the screen opens for it (PopupWindow("BankRepeatViewModel", ...,
+        /// repeatList), whose navigation hands the list over as "data") shows those rows.
+        /// </summary>
+        [Fact]
+        public void RepeatWindowShowsTheRowsTheImportFoundRepeated()
+        {
+            var account = "6216" + DateTime.Now.Ticks.ToString().Substring(6);
+            var rows = new[]
+            {
+                new[] { "账号", "户名", "交易日期", "交易金额", "借贷标志" },
+                new[] { account, "王五", "2024-05-01 09:00:00", "300", "借" },
+                new[] { account, "王五", "2024-05-02 10:00:00", "120.5", "贷" },
+            };
+            try
+            {
+                Assert.Equal(2, Import(TemplateTypes.BankLiuShui, BankMaps, rows).InsertCount);
+                var again = Import(TemplateTypes.BankLiuShui, BankMaps, rows);
+                Assert.Equal(2, again.RepeatCount);
+
+                var window = new BankRepeatViewModel();
+                window.InitParm(new Dictionary<string, object> { { "title", "银行重复交易流水详情" }, { "data", again.RepeatList } });
+
+                Assert.Equal("银行重复交易流水详情", window.Name);
+                Assert.Equal(new[] { 120.5, 300 }, window.ItemSource.Select(b => b.TradeMoney).OrderBy(m => m));
+                Assert.All(window.ItemSource, b => Assert.Equal(account, b.AccountNumber));
+            }
+            finally
+            {
+                DeleteAccount(account);
+            }
+        }
+
+        /// <summary>
+        /// An account first drawn from bank bills (no opening data), then the opening list
+        /// imported: the list's opening date, type and other fields fill the record, the name
+        /// from the bills stays, and the row counts as imported, not as a repeat.
+        /// </summary>
+        [Fact]
+        public void OpeningListFillsTheAccountDrawnFromBankBills()
+        {
+            var account = "6215" + DateTime.Now.Ticks.ToString().Substring(6);
+            try
+            {
+                Import(TemplateTypes.BankLiuShui, BankMaps,
+                    new[] { "账号", "户名", "交易日期", "交易金额", "借贷标志" },
+                    new[] { account, "赵六", "2024-05-01 09:00:00", "300", "借" });
+                var drawn = service.GetBankAccountInfoByAccount(account);
+                Assert.Equal(2, drawn.Source);
+                Assert.Equal(DateTime.MinValue, drawn.OpenaccountDate);
+
+                var state = Import(TemplateTypes.BankKaiHu,
+                    new[] { ("Account", "账号"), ("AccountName", "户名"), ("OpenAccountDate", "开户日期"), ("OpenAccountType", "开户方式"), ("Currency", "币种"), ("MobileBankNo", "手机号") },
+                    new[] { "账号", "户名", "开户日期", "开户方式", "币种", "手机号" },
+                    new[] { account, "赵六六", "2019-04-05", "柜面", "人民币", "13800000009" });
+
+                Assert.Equal(1, state.InsertCount);
+                Assert.Equal(0, state.RepeatCount);
+                var merged = service.GetBankAccountInfoByAccount(account);
+                Assert.Equal(new DateTime(2019, 4, 5), merged.OpenaccountDate);
+                Assert.Equal("柜面", merged.OpenaccountType);
+                Assert.Equal("人民币", merged.currency);
+                Assert.Equal("13800000009", merged.Phonenumber);
+                Assert.Equal("赵六", merged.AccountName);
+            }
+            finally
+            {
+                DeleteAccount(account);
+            }
+        }
+
+        private void DeleteAccount(string account)
+        {
+            var opened = service.GetBankAccountInfoByAccount(account);
+            if (opened != null) service.DeleteBankAccountInfo(opened.Id);
+        }
+    }
+}

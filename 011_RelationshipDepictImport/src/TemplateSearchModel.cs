@@ -74,14 +74,17 @@ namespace RelationshipDepict.Import
             this.SelectOwn = this.TemplateOwns.FirstOrDefault();
 
             var templateTypes = Enum.GetNames(typeof(TemplateTypes));
+            // The import template types this program has a default map and a handler for.
             this.TemplateTypes = new List<string> {
-                    global::RelationshipDepict.Dto.Enum.TemplateTypes.其他图谱.ToString(),
-                    global::RelationshipDepict.Dto.Enum.TemplateTypes.短信.ToString(),
-                    global::RelationshipDepict.Dto.Enum.TemplateTypes.话单.ToString(),
-                    global::RelationshipDepict.Dto.Enum.TemplateTypes.微信.ToString(),
-                    global::RelationshipDepict.Dto.Enum.TemplateTypes.qq.ToString(),
-                    global::RelationshipDepict.Dto.Enum.TemplateTypes.开房信息.ToString(),
-                    global::RelationshipDepict.Dto.Enum.TemplateTypes.淘宝.ToString(),
+                    global::RelationshipDepict.Dto.Enum.TemplateTypes.银行流水模板.ToString(),
+                    global::RelationshipDepict.Dto.Enum.TemplateTypes.开户信息模板.ToString(),
+                    global::RelationshipDepict.Dto.Enum.TemplateTypes.话单清单模板.ToString(),
+                    global::RelationshipDepict.Dto.Enum.TemplateTypes.手机资料模板.ToString(),
+                    global::RelationshipDepict.Dto.Enum.TemplateTypes.人员模板.ToString(),
+                    global::RelationshipDepict.Dto.Enum.TemplateTypes.基站码模板.ToString(),
+                    global::RelationshipDepict.Dto.Enum.TemplateTypes.特服号模板.ToString(),
+                    global::RelationshipDepict.Dto.Enum.TemplateTypes.微信流水模板.ToString(),
+                    global::RelationshipDepict.Dto.Enum.TemplateTypes.微信财付通注册模板.ToString(),
             };
             this.SelectTemplate = this.TemplateTypes.FirstOrDefault();
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Windows.Proxy;
 using Miverio.IA.Infrastructure.Core.Ioc;
@@ -169,6 +170,44 @@ namespace RelationshipDepict.Tests
             finally
             {
                 DeleteAccount(account);
+            }
+        }
+
+        /// <summary>
+        /// Template management (import/TemplateManageViewModel): picking a type from the page's
+        /// list and searching list that type's templates, the name filter finds one renamed as the
+        /// preview's CompleteCommand saves it, and one deleted as DeleteModel does is gone.
+        /// Rename and delete are done with the calls the commands make: EditCommand opens the
+        /// preview window (its set-up reads WPF resources) and DeleteCommand asks through
+        /// ToolDialog, neither of which runs without WPF.
+        /// </summary>
+        [Fact]
+        public void TemplatePageListsRenamesAndDeletesTemplates()
+        {
+            var id = Guid.NewGuid().ToString();
+            var name = "管理 " + Guid.NewGuid().ToString("N");
+            var template = new MapTemplate { Id = id, Name = name, TemplateType = (int)TemplateTypes.BankKaiHu, CreateTime = DateTime.Now, Maps = new List<TableHeaderMap> { new TableHeaderMap { MapCellName = "账号", Header = new TableHeader { key = "Account", DisplayName = "账号" } } } };
+            ImportTemplateServiceProxy.Instance.AddTemplate(ImportHelper.DataTemplateConverter(template));
+            try
+            {
+                var page = new TemplateManageViewModel();
+                page.SearchModel.SelectTemplate = page.SearchModel.TemplateTypes.Single(t => TemplateTypes.BankKaiHu.Equals(Enum.Parse(typeof(TemplateTypes), t)));
+                page.TemplateTypeChangedCommand.Execute(null);
+                Assert.True(SpinWait.SpinUntil(() => page.ItemSource?.Any(t => t.Id == id && t.Name == name) == true, 10000));
+
+                template.Name = name + " 改";
+                ImportTemplateServiceProxy.Instance.UpdateTemplate(ImportHelper.DataTemplateConverter(template));
+                page.SearchModel.TemplateName = "改";
+                page.SearchCommand.Execute(null);
+                Assert.True(SpinWait.SpinUntil(() => page.ItemSource?.Any(t => t.Id == id && t.Name == template.Name) == true && page.ItemSource.All(t => t.Name.Contains("改")), 10000));
+
+                ImportTemplateServiceProxy.Instance.DeleteTemplates(new List<string> { id });
+                page.SearchCommand.Execute(null);
+                Assert.True(SpinWait.SpinUntil(() => page.ItemSource != null && page.ItemSource.All(t => t.Id != id), 10000));
+            }
+            finally
+            {
+                service.DeleteTemplates(new List<string> { id });
             }
         }
 

@@ -76,7 +76,7 @@ namespace RelationshipDepict.Import.View
             }
         }
 
-        public override TemplateTypes CurrentTemplateType => TemplateTypes.默认模板;
+        public override TemplateTypes CurrentTemplateType => TemplateTypes.银行流水模板;
 
         protected override void AddModel()
         {

@@ -518,16 +518,17 @@ left join ( select * from t_rs_bankcarduserinfo where id in (
             {
                 id = Guid.NewGuid().ToString();
             }
-            // Attribution acts as a unique key. An existing row is found by its value, not by id.
+            // Attribution acts as a unique key: a row holding it under another id is refused below.
             t_rs_bankcardattribution model = DBContext.SqlDapper.GetModel<t_rs_bankcardattribution>("SELECT * from t_rs_bankcardattribution s where s.Attribution = @Attribution ",new { dto.Attribution });
             bool isUpdate = true;
 
             if (model == null)
             {
+                // A dto with an id edits its own row, even when its attribution changed.
+                isUpdate = !string.IsNullOrEmpty(dto.Id);
                 // The new id is written back into the dto so that the mapped entity below carries
                 // it.
                 dto.Id = id;
-                isUpdate = false;
             }
             // An existing row with the same attribution but another id is refused. This includes a
             // dto with no id, whose id is still empty here.

@@ -761,8 +761,9 @@ namespace RelationshipDepict.Business
 
             if (zt == null)
             {
+                // A dto with an id edits its own row, even when its ZT changed.
+                isAdd = !string.IsNullOrEmpty(dto.Id);
                 dto.Id = id;
-                isAdd = false;
             }
 
             if (zt != null && zt.Id != dto.Id)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
 using Miverio.IA.Client.Navigation;
+using Telerik.Windows.Controls;
 
 namespace RelationshipDepict.View
 {
@@ -25,6 +26,31 @@ namespace RelationshipDepict.View
     {
         private HViewModelBase _fullContent;
 
+        private UserViewModel _user;
+
+        public HomeViewModel()
+        {
+            NavigateCommand = new DelegateCommand(NavigateCommandExecute);
+        }
+
+        /// <summary>
+        /// 打开 CommandParameter 给出地址（tortavio://...）的页面，显示在 Content
+        /// </summary>
+        public DelegateCommand NavigateCommand { get; private set; }
+
+        /// <summary>
+        /// 用户面板：登录、用户信息、产品/版本/购买信息
+        /// </summary>
+        public UserViewModel User
+        {
+            get { return _user; }
+            set
+            {
+                _user = value;
+                OnPropertyChanged(() => User);
+            }
+        }
+
         public HViewModelBase FullContent
         {
             get { return _fullContent; }
@@ -47,6 +73,12 @@ namespace RelationshipDepict.View
         {
             base.Initialized();
             NavigationService.Navigate(new Uri("tortavio://analysis/home/SurveyArchiveManage"));
+            User = new UserViewModel();
+        }
+
+        private void NavigateCommandExecute(object obj)
+        {
+            NavigationService.Navigate(new Uri(obj.ToString()));
         }
 
         public override void Navigate(HViewModelBase content, string frame_name)

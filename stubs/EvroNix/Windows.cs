@@ -5,11 +5,13 @@ using System.Windows;
 
 namespace EvroNix.Windows
 {
-    /// <summary>A plain dialog window sized to its content.</summary>
+    /// <summary>A plain dialog window sized to its content: the view model navigation sets as its
+    /// DataContext, shown through the data template registered for it.</summary>
     public class DialogWindow : Window
     {
         public DialogWindow()
         {
+            SetBinding(ContentProperty, new System.Windows.Data.Binding());
             SizeToContent = SizeToContent.WidthAndHeight;
             WindowStartupLocation = WindowStartupLocation.CenterOwner;
             ResizeMode = ResizeMode.NoResize;

@@ -665,11 +665,6 @@ namespace RelationshipDepict.View
                     User = new UserInfo();
                 }
 
-                // 主页之前已登录（启动时的登录窗口）则保留该登录，不以本地保存的覆盖
-                if (!string.IsNullOrEmpty(SystemContext.User?.AccessToken))
-                {
-                    User.Login = SystemContext.User;
-                }
                 SystemContext.User = User.Login == null ? new AppUserInfo() : User.Login;
                 if (SystemContext.User.Data == null)
                 {

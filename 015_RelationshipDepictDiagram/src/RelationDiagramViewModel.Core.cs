@@ -24,6 +24,7 @@ namespace RelationshipDepict.Diagram
         static RelationDiagramViewModel()
         {
             RegisterUICommand();
+            RegisterOperater();
         }
 
         public RelationDiagramViewModel()
@@ -119,6 +120,27 @@ namespace RelationshipDepict.Diagram
         #endregion
 
         #region 撤销
+        /// <summary>
+        /// 登记可撤销的操作名：撤销服务只记录 AllowOperater 中的命令
+        /// </summary>
+        static void RegisterOperater()
+        {
+            foreach (var name in new[]
+            {
+                HideItems, ShowItems, UpdateItem, DeleteObject, UpdateLink, PasteItems, ExpandMembers,
+                UpdateLineStyle, AddTargets, RemoveTargets, UpdateDisplayItem, UpdateFonts, UpdateAppearance,
+                UpdateLineStyles, MergeElements, MergePersons, MiddfiyObject, ContainerCollapsed, MergeCompanies,
+                MergePlaces, MergeEvents, MergeCustoms, MergeGoods, MergeNetWorks, MergeTransports,
+                MergeVirtualAccounts, AddShape, DiagramLayout, MoveItems, AddNode, AddLink, DeleteItems,
+                TransactionScope, MergeMergeEvents, removelink,
+                // 连线编辑工具（Tool/HConnectionManipulationTool）的操作名
+                "Modify Connection Points",
+            })
+            {
+                HUndoRedoService.AllowOperater.Add(name);
+            }
+        }
+
         public HUndoRedoService GetUndoRedoService()
         {
             return DiagramSource?.UndoRedoService as HUndoRedoService;
@@ -253,11 +275,16 @@ namespace RelationshipDepict.Diagram
             string diagramData;
             List<ISynModel> updates;
             List<ISynModel> deletes;
+            List<string> objectIds;
             try
             {
                 diagramData = Serialize();
                 updates = UpdateCacheItems.ToList();
                 deletes = DeleteCacheItems.ToList();
+                // 服务按 ObjectIds 重建图表与对象的关联，打开时只留有关联的节点：图中每个节点都要在内
+                objectIds = updates.Select(T => T.Id)
+                    .Concat(DiagramSource.InternalItems.Where(T => !(T is BorderBase)).Select(T => T.Id))
+                    .Where(T => T != null).Distinct().ToList();
             }
             catch (Exception ex)
             {
@@ -276,7 +303,7 @@ namespace RelationshipDepict.Diagram
                         DiagramId = Id,
                         DiagramData = diagramData,
                         UpdateObject = updates.OfType<IModelSerialize>().Select(T => T.GetData(false)).OfType<RelationshipDtoBase>().ToList(),
-                        ObjectIds = updates.Select(T => T.Id).ToList(),
+                        ObjectIds = objectIds,
                         DeleteObjectIds = deletes.Select(T => T.Id).ToList(),
                     };
                     ((IChart)RelationshipServiceProxy.Instance).UpdateRSChartDiagram(dto);
@@ -774,7 +801,7 @@ namespace RelationshipDepict.Diagram
         {
             public static void HandleDiagramUndoRedo(Action<object> redo, Action<object> undo)
             {
-                var command = new UndoableDelegateCommand("", redo, undo);
+                var command = new UndoableDelegateCommand(HideItems, redo, undo);
                 if (ActiveObject != null)
                 {
                     ActiveObject.ExcuteCommand(command);

@@ -2,7 +2,8 @@
 // Linux); where WPF is present the real one is used. It holds the types that the program's and
 // the other stand-ins' classes derive from or keep in fields, so that their assembly loads and the
 // paths without a window run. Nothing here draws, handles input or opens a window. Enums carry no
-// members: compiled code holds their values as numbers.
+// members: compiled code holds their values as numbers. Command bindings and key gestures are only
+// kept (the relationship diagram's view model registers them when its type loads); nothing routes them.
 namespace System.Windows
 {
     public class ContentElement : DependencyObject { }
@@ -39,7 +40,39 @@ namespace System.Windows.Input
 {
     public sealed class CanExecuteRoutedEventArgs : global::System.Windows.RoutedEventArgs { }
     public delegate void CanExecuteRoutedEventHandler(object sender, CanExecuteRoutedEventArgs e);
-    public class CommandBinding { }
+    public class CommandBinding
+    {
+        public CommandBinding() { }
+
+        public CommandBinding(ICommand command, ExecutedRoutedEventHandler executed, CanExecuteRoutedEventHandler canExecute)
+        {
+            Command = command;
+            Executed += executed;
+            CanExecute += canExecute;
+        }
+
+        public ICommand Command { get; set; }
+
+#pragma warning disable CS0067 // nothing routes commands here
+        public event ExecutedRoutedEventHandler Executed;
+
+        public event CanExecuteRoutedEventHandler CanExecute;
+#pragma warning restore CS0067
+    }
+
+    public static class CommandManager
+    {
+        private static readonly global::System.Collections.Generic.List<global::System.Collections.Generic.KeyValuePair<global::System.Type, CommandBinding>> classBindings =
+            new global::System.Collections.Generic.List<global::System.Collections.Generic.KeyValuePair<global::System.Type, CommandBinding>>();
+
+        public static void RegisterClassCommandBinding(global::System.Type type, CommandBinding commandBinding)
+        {
+            lock (classBindings)
+            {
+                classBindings.Add(new global::System.Collections.Generic.KeyValuePair<global::System.Type, CommandBinding>(type, commandBinding));
+            }
+        }
+    }
     public sealed class Cursor { }
     public sealed class ExecutedRoutedEventArgs : global::System.Windows.RoutedEventArgs { }
     public delegate void ExecutedRoutedEventHandler(object sender, ExecutedRoutedEventArgs e);
@@ -58,7 +91,35 @@ namespace System.Windows.Input
     public delegate void MouseButtonEventHandler(object sender, MouseButtonEventArgs e);
     public class MouseEventArgs : InputEventArgs { }
     public delegate void MouseEventHandler(object sender, MouseEventArgs e);
-    public class RoutedCommand { }
+    public abstract class InputGesture { }
+    public sealed class InputGestureCollection
+    {
+        private readonly global::System.Collections.Generic.List<InputGesture> gestures = new global::System.Collections.Generic.List<InputGesture>();
+
+        public int Count => gestures.Count;
+
+        public int Add(InputGesture inputGesture)
+        {
+            gestures.Add(inputGesture);
+            return gestures.Count - 1;
+        }
+    }
+    public class KeyGesture : InputGesture
+    {
+        public KeyGesture(Key key, ModifierKeys modifiers)
+        {
+            Key = key;
+            Modifiers = modifiers;
+        }
+
+        public Key Key { get; }
+
+        public ModifierKeys Modifiers { get; }
+    }
+    public class RoutedCommand
+    {
+        public InputGestureCollection InputGestures { get; } = new InputGestureCollection();
+    }
     public class RoutedUICommand : RoutedCommand { }
 }
 

@@ -5,7 +5,11 @@
 // code holds their values as numbers.
 namespace System.Windows
 {
-    public class Application : global::System.Windows.Threading.DispatcherObject { }
+    public class Application : global::System.Windows.Threading.DispatcherObject
+    {
+        /// <summary>No application object runs here.</summary>
+        public static Application Current { get; private set; }
+    }
     public class DataTemplate : FrameworkTemplate { }
     public class FrameworkContentElement : ContentElement { }
     public class FrameworkElement : UIElement

@@ -477,8 +477,8 @@ namespace RelationshipDepict.Business
                         .Select(tmp => new BankRelationshipDto()
                         {
                             TradeDirection = Math.Abs(tmp.Key.方向 - 1),
-                            Source = tmp.Key.对方账号,
-                            Target = tmp.Key.本方账号,
+                            Source = tmp.Key.本方账号,
+                            Target = tmp.Key.对方账号,
                             Content = $"¥{(tmp.Sum(t => t.TradeMoney) < 10000 ? (tmp.Sum(t => t.TradeMoney)).ToString() : Math.Round(tmp.Sum(t => t.TradeMoney) / 10000.0, 2).ToString() + "万")}" +
                             $" ({tmp.Count()})",
                             Number = tmp.Count(),
@@ -487,16 +487,16 @@ namespace RelationshipDepict.Business
                         }).ToList();
                     }
 
-                    // Merges both views and sums Number and Money per (Source, Target, direction).
-                    // The output swaps ends: Source takes the group's Target and Target takes its
-                    // Source.
+                    // Merges both views and sums Number and Money per (Source, Target, direction):
+                    // each edge is seen from its Source, so a flow from the other card's side comes
+                    // out as the mirror (Target, Source, other direction) that RemoveRepeateSummary drops.
                     var summary = summaryByMasterAccount.Union(summaryByOtherAccount)
                     .GroupBy(sum => new { 本方账号 = sum.Source, 对方账号 = sum.Target, 方向 = sum.TradeDirection })
                     .Select(tmp => new BankRelationshipDto()
                     {
                         TradeDirection = tmp.Key.方向,
-                        Source = tmp.Key.对方账号,
-                        Target = tmp.Key.本方账号,
+                        Source = tmp.Key.本方账号,
+                        Target = tmp.Key.对方账号,
                         Content = $"¥{(tmp.Sum(t => t.Money) < 10000 ? (tmp.Sum(t => t.Money)).ToString() : (Math.Round(tmp.Sum(t => t.Money) / 10000, 2).ToString() + "万"))}" +
                         $" ({tmp.Sum(t => t.Number)})",
                         Number = tmp.Sum(t => t.Number),

@@ -4,6 +4,7 @@ using System.Linq;
 using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Windows.Proxy;
 using Miverio.IA.Infrastructure.Core.Ioc;
+using Miverio.IA.Infrastructure.Core.Serializer;
 using RelationshipDepict.Diagram;
 using RelationshipDepict.Diagram.Object;
 using RelationshipDepict.Dto;
@@ -15,8 +16,11 @@ namespace RelationshipDepict.Tests
     /// <summary>
     /// The relationship diagram page's jobs through RelationDiagramViewModel (it loads under Mono
     /// with the WPF stand-in): undo/redo of the diagram's steps, and a diagram saved and read back
-    /// through the service from the container, against MariaDB on 127.0.0.1.
+    /// through the service from the container, and the money relations the diagram draws from
+    /// imported bills, against MariaDB on 127.0.0.1. Bank-bill imports run in BusinessTests'
+    /// collection, as the analysis tests do.
     /// </summary>
+    [Collection("Test collection for RelationshipDepict.Tests.BusinessTests")]
     public class DiagramJobTests
     {
         private static IRelationshipDepict ScreenService()
@@ -80,6 +84,42 @@ namespace RelationshipDepict.Tests
             {
                 db.SqlDapper.ExecuteCommand("delete from t_rs_object_relation where Objectone=@Chart", new { Chart = chart });
                 service.DeleteRSChart(chart);
+                service.DeleteSurveyArchive(task);
+            }
+        }
+
+        [Fact]
+        public void Two_bills_paid_from_one_account_to_another_make_one_money_relation_in_their_direction()
+        {
+            var service = ScreenService();
+            var task = service.SaveSurveyArchive(new SurveyArchiveDto { Name = "档案 " + Guid.NewGuid().ToString("N"), Code = "D-24" });
+            var payer = "62225" + DateTime.Now.Ticks % 100000000000;
+            var payee = "62226" + DateTime.Now.Ticks % 100000000000;
+            try
+            {
+                var importNo = Guid.NewGuid().ToString();
+                var bills = new[] { 100d, 200d }.Select((money, i) => (ImportBase)new BankBillDataDto
+                {
+                    Id = Guid.NewGuid().ToString(), ImportNo = importNo, TaskId = task, CashIdentifying = "转账",
+                    AccountNumber = payer, BankCardNumber = payer, MasterAccount = payer, AccountName = "甲", OtherAccountNumber = payee, OtherAccountName = "乙",
+                    TradeMoney = money, MoneyCNY = money, TradeDirection = true, InIdentifying = "出", Currency = "CNY",
+                    TradeDate = new DateTime(2024, 6, 1 + i, 9, 0, 0), EqualHash = 2400 + i, NoTimeEqualHash = 2400 + i, CreateTime = DateTime.Now
+                }).ToList();
+                service.Import(importNo, SerializeHelp.ProtobufSerializer(bills));
+                service.ImportCommit(importNo);
+                service.HandleAfterImportCompleted(new List<string> { importNo });
+
+                var row = Assert.Single(service.GetBankBillRelationAnalysis(new BankRelationSearchDto { TaskId = task, BankCodeList = new List<string> { payer, payee } }));
+                Assert.Equal(2, row.Number);
+                Assert.Equal(300m, row.Money);
+                // each relation is seen from its Source: the payer's money out, or the payee's money in
+                Assert.True((row.Source == payer && row.Target == payee && row.TradeDirection == 1) || (row.Source == payee && row.Target == payer && row.TradeDirection == 0),
+                    $"{row.Source} -> {row.Target}, direction {row.TradeDirection}");
+            }
+            finally
+            {
+                var opened = service.GetBankAccountInfoByAccount(payer);
+                if (opened != null) service.DeleteBankAccountInfo(opened.Id);
                 service.DeleteSurveyArchive(task);
             }
         }

@@ -481,6 +481,11 @@ namespace RelationshipDepict.Diagram
 
         #region 界面命令
         /// <summary>
+        /// 筛选面板是否显示
+        /// </summary>
+        public bool IsShowFilterPanel => _IsShowFilterPanel;
+
+        /// <summary>
         /// 显示或收起筛选面板
         /// </summary>
         void FilterCommandExecute(object obj)

@@ -1,7 +1,8 @@
 // Plain stand-in for WPF's PresentationCore, copied beside the tests where WPF is absent (Mono on
 // Linux); where WPF is present the real one is used. It holds the types that the program's and
 // the other stand-ins' classes derive from or keep in fields, so that their assembly loads and the
-// paths without a window run. Nothing here draws, handles input or opens a window. Enums carry no
+// paths without a window run; colours, named brushes and colour parsing work as WPF's, as the
+// diagram and custom-import models set them up. Nothing here draws, handles input or opens a window. Enums carry no
 // members: compiled code holds their values as numbers.
 namespace System.Windows
 {
@@ -65,7 +66,96 @@ namespace System.Windows.Input
 namespace System.Windows.Media
 {
     public abstract class Brush : global::System.Windows.Media.Animation.Animatable { }
-    public struct Color { }
+    /// <summary>A colour of four channels, as WPF's; ToString gives #AARRGGBB.</summary>
+    public struct Color
+    {
+        public byte A { get; set; }
+
+        public byte R { get; set; }
+
+        public byte G { get; set; }
+
+        public byte B { get; set; }
+
+        public static Color FromArgb(byte a, byte r, byte g, byte b) => new Color { A = a, R = r, G = g, B = b };
+
+        public static Color FromRgb(byte r, byte g, byte b) => FromArgb(255, r, g, b);
+
+        public static bool operator ==(Color x, Color y) => x.A == y.A && x.R == y.R && x.G == y.G && x.B == y.B;
+
+        public static bool operator !=(Color x, Color y) => !(x == y);
+
+        public override bool Equals(object obj) => obj is Color c && c == this;
+
+        public override int GetHashCode() => (A << 24) | (R << 16) | (G << 8) | B;
+
+        public override string ToString() => string.Format("#{0:X2}{1:X2}{2:X2}{3:X2}", A, R, G, B);
+    }
+
+    /// <summary>The named colours the program uses, with WPF's values.</summary>
+    public static class Colors
+    {
+        public static Color Black => Color.FromRgb(0x00, 0x00, 0x00);
+        public static Color Blue => Color.FromRgb(0x00, 0x00, 0xFF);
+        public static Color DarkGray => Color.FromRgb(0xA9, 0xA9, 0xA9);
+        public static Color Gray => Color.FromRgb(0x80, 0x80, 0x80);
+        public static Color LightBlue => Color.FromRgb(0xAD, 0xD8, 0xE6);
+        public static Color LightGray => Color.FromRgb(0xD3, 0xD3, 0xD3);
+        public static Color LimeGreen => Color.FromRgb(0x32, 0xCD, 0x32);
+        public static Color Red => Color.FromRgb(0xFF, 0x00, 0x00);
+        public static Color Transparent => Color.FromArgb(0x00, 0xFF, 0xFF, 0xFF);
+        public static Color White => Color.FromRgb(0xFF, 0xFF, 0xFF);
+    }
+
+    /// <summary>Reads #RGB, #ARGB, #RRGGBB, #AARRGGBB and the names in Colors, as WPF's converter does.</summary>
+    public class ColorConverter
+    {
+        public static object ConvertFromString(string value)
+        {
+            if (value == null)
+            {
+                return null;
+            }
+            var text = value.Trim();
+            if (text.StartsWith("#"))
+            {
+                var hex = text.Substring(1);
+                if (hex.Length == 3 || hex.Length == 4)
+                {
+                    hex = string.Concat(global::System.Linq.Enumerable.Select(hex, ch => new string(ch, 2)));
+                }
+                if (hex.Length == 6)
+                {
+                    hex = "FF" + hex;
+                }
+                if (hex.Length == 8 && uint.TryParse(hex, global::System.Globalization.NumberStyles.HexNumber, null, out var argb))
+                {
+                    return Color.FromArgb((byte)(argb >> 24), (byte)(argb >> 16), (byte)(argb >> 8), (byte)argb);
+                }
+            }
+            else
+            {
+                var named = typeof(Colors).GetProperty(text, global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Static | global::System.Reflection.BindingFlags.IgnoreCase);
+                if (named != null)
+                {
+                    return named.GetValue(null);
+                }
+            }
+            throw new global::System.FormatException("Token is not valid.");
+        }
+    }
+
+    /// <summary>The named brushes the program uses.</summary>
+    public static class Brushes
+    {
+        public static SolidColorBrush Black => new SolidColorBrush(Colors.Black);
+        public static SolidColorBrush Gray => new SolidColorBrush(Colors.Gray);
+        public static SolidColorBrush LightGray => new SolidColorBrush(Colors.LightGray);
+        public static SolidColorBrush LimeGreen => new SolidColorBrush(Colors.LimeGreen);
+        public static SolidColorBrush Red => new SolidColorBrush(Colors.Red);
+        public static SolidColorBrush Transparent => new SolidColorBrush(Colors.Transparent);
+        public static SolidColorBrush White => new SolidColorBrush(Colors.White);
+    }
     public abstract class CompositionTarget : global::System.Windows.Threading.DispatcherObject { }
     public class ContainerVisual : Visual { }
     public abstract class DrawingContext : global::System.Windows.Threading.DispatcherObject { }
@@ -97,6 +187,17 @@ namespace System.Windows.Media
     }
     public sealed class SolidColorBrush : Brush
     {
+        public SolidColorBrush()
+        {
+        }
+
+        public SolidColorBrush(Color color)
+        {
+            Color = color;
+        }
+
+        public Color Color { get; set; }
+
         protected override global::System.Windows.Freezable CreateInstanceCore() => new SolidColorBrush();
     }
     public abstract class Transform : GeneralTransform { }

@@ -37,7 +37,10 @@ namespace System.Windows.Controls
         public virtual object Content { get; set; }
     }
     public class ContextMenu : global::System.Windows.Controls.Primitives.MenuBase { }
-    public class Control : global::System.Windows.FrameworkElement { }
+    public class Control : global::System.Windows.FrameworkElement
+    {
+        public global::System.Windows.Media.Brush Foreground { get; set; }
+    }
     public class ControlTemplate : global::System.Windows.FrameworkTemplate { }
     public class DataTemplateSelector { }
     public class Decorator : global::System.Windows.FrameworkElement { }

@@ -156,7 +156,7 @@ namespace RelationshipDepict.Diagram
 
             // The custom panel view model arrives through the navigation callback and is exposed
             // for binding.
-            NavigationService.Navigate(new Uri("tortavio://CustomPanelViewModel"), (HViewModelBase obj) => CustomImportContent = obj);
+            NavigationService.Navigate(new Uri("tortavio://CustomPanelViewModel?taskId=" + TaskId), (HViewModelBase obj) => CustomImportContent = obj);
         }
 
         /// <summary>

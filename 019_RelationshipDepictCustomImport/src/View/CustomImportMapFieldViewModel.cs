@@ -16,6 +16,7 @@ using static Miverio.IA.Client.Controls.HCombobox;
 
 namespace RelationshipDepict.CustomImport.View
 {
+    [RegisterViewModelUrl(typeof(CustomImportMapFieldView))]
     public class CustomImportMapFieldViewModel : HViewModelBase
     {
         private string _fileName;

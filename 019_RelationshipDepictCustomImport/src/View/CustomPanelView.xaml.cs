@@ -77,6 +77,15 @@ namespace RelationshipDepict.CustomImport.View
             this.TemplateSource = GetCustomData();
         }
 
+        public override void InitParm(Dictionary<string, object> param = null)
+        {
+            base.InitParm(param);
+            if (param != null && param.ContainsKey("taskid"))
+            {
+                this.TaskId = param["taskid"]?.ToString();
+            }
+        }
+
         private void OnCustomTemplateExcute(object sender, MessageEventArgs args)
         {
             try

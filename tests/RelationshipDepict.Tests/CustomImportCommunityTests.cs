@@ -17,9 +17,8 @@ using Xunit;
 
 namespace RelationshipDepict.Tests
 {
-    // The reading of a file (ExcelReader's rules ask the service through SystemContext) and the
-    // conversion into diagram objects (ManualRelationLink and the node models hold WPF colours)
-    // can't run under Mono: these tests start from the table as CustomImportFileReader gives it.
+    // These tests start from the table as CustomImportFileReader gives it; CustomImportWizardTests
+    // reads a workbook and converts it into diagram objects.
     public class CustomImportTests
     {
         [Fact]

@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Miverio.IA.Client.Common;
+using Miverio.IA.Client.Navigation;
+using Miverio.IA.Client.Windows;
+using Miverio.IA.Client.Windows.Proxy;
+using Miverio.IA.Infrastructure.Core.Ioc;
+using Miverio.IA.Infrastructure.Core.Serializer;
+using NPOI.XSSF.UserModel;
+using RelationshipDepict.CustomImport;
+using RelationshipDepict.CustomImport.View;
+using RelationshipDepict.Diagram;
+using RelationshipDepict.Diagram.Object;
+using RelationshipDepict.Import;
+using RelationshipDepict.Interface;
+using Xunit;
+
+namespace RelationshipDepict.Tests
+{
+    /// <summary>
+    /// The custom-import wizard as the diagram page and the panel open it (behind the panel's
+    /// licence check): a workbook read, a one-to-one model picked, its names mapped, the rows
+    /// handed on CustomImportData, the template kept and read back as the panel reads it. The
+    /// mapping dialogs open windows, which Mono can't: the names are mapped through the property
+    /// list's value command instead.
+    /// </summary>
+    public class CustomImportWizardTests
+    {
+        [Fact]
+        public void WorkbookIsImportedThroughTheWizardAndItsTemplateIsKeptForThePanel()
+        {
+            EntryAssembly.Ensure();
+            if (Container.Current == null)
+            {
+                Container.Init(typeof(IRelationshipDepict).Assembly);
+            }
+            SystemContext.ProxyFactory = new ProxyFactory();
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx");
+            var book = new XSSFWorkbook();
+            var sheet = book.CreateSheet("Sheet1");
+            var rows = new[] { new[] { "姓名", "单位" }, new[] { "张三", "甲公司" }, new[] { "李四", "甲公司" }, new[] { "王五", "乙公司" }, new[] { "", "乙公司" }, new[] { "张三", "丙公司" } };
+            for (int r = 0; r < rows.Length; r++)
+            {
+                var row = sheet.CreateRow(r);
+                for (int c = 0; c < 2; c++)
+                {
+                    if (rows[r][c] != "") row.CreateCell(c).SetCellValue(rows[r][c]);
+                }
+            }
+            using (var stream = File.Create(path))
+            {
+                book.Write(stream);
+            }
+            string templateId = null;
+            Tuple<List<IContentProperty>, List<ManualRelationLink>> published = null;
+            MessageEventHandler take = (s, e) => published = e.Argument as Tuple<List<IContentProperty>, List<ManualRelationLink>>;
+            MessageEventBus.Instance.Subscribe(MessageTokens.CustomImportData, take);
+            try
+            {
+                var wizard = new CustomImportViewModel();
+                wizard.InitParm(new Dictionary<string, object> { { "taskid", "t1" }, { "data", path } });
+                wizard.SelectModelViewModel.SelectedModel = wizard.SelectModelViewModel.ModelList.Single(m => m.ModelType == CustomModelType.OneToOne);
+                wizard.NextCommand.Execute(null);
+                var map = Assert.IsType<CustomImportMapFieldViewModel>(wizard.Content);
+                foreach (var (key, column) in new[] { ("Source", "姓名"), ("Target", "单位") })
+                {
+                    map.SelectedDiagramItem = map.DiagramSource.InternalItems.Single(n => n.RuleKey == key);
+                    var name = map.PropertyList.Single(p => p.IsRequired);
+                    name.Value = column;
+                    map.MultiPropertyValueChangedCommand.Execute(name);
+                }
+                wizard.ImportCommand.Execute(null);
+
+                // The row without a name gives neither a node nor a link; 张三's two rows one node.
+                string[] names = { "张三", "李四", "王五", "甲公司", "乙公司", "丙公司" };
+                Assert.Equal(names.OrderBy(n => n), published.Item1.Select(n => n.Name).OrderBy(n => n));
+                Assert.All(published.Item1, n => Assert.IsType<GoodsInfoModel>(n));
+                var pairs = published.Item2.Select(l => published.Item1.Single(n => n.Id == l.SourceId).Name + ">" + published.Item1.Single(n => n.Id == l.TargetId).Name);
+                Assert.Equal(new[] { "张三>丙公司", "张三>甲公司", "李四>甲公司", "王五>乙公司" }.OrderBy(p => p), pairs.OrderBy(p => p));
+
+                // Kept as the save dialog's confirm keeps it; the panel lists it and applies it.
+                var panel = new CustomPanelViewModel();
+                wizard.SaveTemplate("自定义 " + Guid.NewGuid().ToString("N"));
+                templateId = panel.TemplateSource.Last().Dto.Id;
+                var stored = panel.GetCustomData().Single(t => t.Dto.Id == templateId);
+                var objs = SerializeHelp.BinaryDeserialize<List<object>>(stored.Dto.Content, new TmplateSerializationBinder());
+                var template = Assert.IsType<CustomImportTemplate>(objs[0]);
+                Assert.Equal(new[] { "姓名", "单位" }, template.HeaderTitleList);
+                var reader = new CustomImportFileReader(path);
+                var again = CustomImportTemplateConverter.Convert(reader.GetDataTable(reader.GetSheets()[0], 0, 0, -1, true), template);
+                Assert.Equal(names.OrderBy(n => n), again.Item1.Select(n => n.Name).OrderBy(n => n));
+                Assert.Equal(4, again.Item2.Count);
+            }
+            finally
+            {
+                MessageEventBus.Instance.UnSubscribe(MessageTokens.CustomImportData, take);
+                if (templateId != null)
+                {
+                    Container.Resolve<IRelationshipDepict>().DeleteTemplates(new List<string> { templateId });
+                }
+                File.Delete(path);
+            }
+        }
+    }
+}

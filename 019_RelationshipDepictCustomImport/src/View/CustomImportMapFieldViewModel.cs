@@ -221,7 +221,7 @@ namespace RelationshipDepict.CustomImport.View
             this._radGridView = obj as RadGridView;
             if (_radGridView.Columns.Count > 0)
             {
-                if (_radGridView.FindResource("FrontHeaderCellStyle") is Style style)
+                if (_radGridView.TryFindResource("FrontHeaderCellStyle") is Style style)
                 {
                     _radGridView.Columns[0].HeaderCellStyle = style;
                 }

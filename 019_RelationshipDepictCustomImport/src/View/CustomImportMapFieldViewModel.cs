@@ -16,6 +16,7 @@ using static Miverio.IA.Client.Controls.HCombobox;
 
 namespace RelationshipDepict.CustomImport.View
 {
+    [RegisterViewModelUrl(typeof(CustomImportMapFieldView))]
     public class CustomImportMapFieldViewModel : HViewModelBase
     {
         private string _fileName;
@@ -220,7 +221,7 @@ namespace RelationshipDepict.CustomImport.View
             this._radGridView = obj as RadGridView;
             if (_radGridView.Columns.Count > 0)
             {
-                if (_radGridView.FindResource("FrontHeaderCellStyle") is Style style)
+                if (_radGridView.TryFindResource("FrontHeaderCellStyle") is Style style)
                 {
                     _radGridView.Columns[0].HeaderCellStyle = style;
                 }

@@ -671,7 +671,9 @@ namespace RelationshipDepict.Import.View
                 {
                     return;
                 }
-                DataTable dataTable = gridView.ItemsSource as DataTable;
+                // The grid is bound to Data and lists its rows as DataRowView items.
+                DataTable dataTable = Data;
+                var selectedRows = gridView.SelectedItems.Select(t => (t as DataRowView)?.Row ?? (DataRow)t).ToList();
                 DataTable dtNew;
                 // Deleted rows are copied into the per-file table before they leave the grid's
                 // table; ToList takes a snapshot so removing rows does not change the set being
@@ -679,7 +681,7 @@ namespace RelationshipDepict.Import.View
                 if (!DeleteItems.TryGetValue(File.Id, out dtNew))
                 {
                     dtNew = dataTable.Clone();
-                    foreach (DataRow item in gridView.SelectedItems.ToList())
+                    foreach (DataRow item in selectedRows)
                     {
                         dtNew.Rows.Add(item.ItemArray);
                         dataTable.Rows.Remove(item);
@@ -688,7 +690,7 @@ namespace RelationshipDepict.Import.View
                 }
                 else
                 {
-                    foreach (DataRow item in gridView.SelectedItems.ToList())
+                    foreach (DataRow item in selectedRows)
                     {
                         dtNew.Rows.Add(item.ItemArray);
                         dataTable.Rows.Remove(item);

@@ -30,8 +30,8 @@ namespace Miverio.IA.Client.Controls.Attachment
             try
             {
                 string parameterValue = parameter.ToString();
-                // When unchecked, returns null rather than the parameter, so only the checked
-                // option writes back.
+                // When unchecked, returns Binding.DoNothing rather than the parameter, so only the
+                // checked option writes back.
                 if ((bool)value)
                 {
                     return parameterValue;
@@ -39,7 +39,7 @@ namespace Miverio.IA.Client.Controls.Attachment
 
             }
             catch { }
-            return null;
+            return Binding.DoNothing;
         }
     }
 

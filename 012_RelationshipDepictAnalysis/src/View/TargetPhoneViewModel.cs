@@ -16,7 +16,7 @@ using RelationshipDepict.Diagram;
 
 namespace RelationshipDepict.Analysis.View
 {
-    [RegisterViewModelUrl(typeof(TargetPersonView), "TargetPhoneViewModel", false)]
+    [RegisterViewModelUrl(typeof(TargetPhoneView), "TargetPhoneViewModel", false)]
     public class TargetPhoneViewModel : HViewModelBase
     {
         /// <summary>

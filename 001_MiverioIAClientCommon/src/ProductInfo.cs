@@ -24,7 +24,7 @@ namespace Miverio.IA.Client.Common
         /// <summary>
         /// 已经安装的版本
         /// </summary>
-        public System.Version InstalledVersion { get; set; }
+        public System.Version InstalledVersion { get; set; } = typeof(ProductInfo).Assembly.GetName().Version;
 
         /// <summary>
         /// 是否已经安装

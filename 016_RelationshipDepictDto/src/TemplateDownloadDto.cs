@@ -124,5 +124,10 @@ namespace RelationshipDepict.Dto
         /// oss Url 超时时间
         /// </summary>
         public DateTime UrlTimeOut { get; set; }
+
+        /// <summary>
+        /// 模板名称
+        /// </summary>
+        public string TemplateName { get; set; }
     }
 }

@@ -111,6 +111,7 @@ namespace RelationshipDepict.Import.View
                 {
                     var type = (int)templateType.Value;
                     var request = ImportTemplateServiceProxy.Instance.GetTemplateRequestData(type);
+                    request.TemplateType = type.ToString();
                     var results = WebApiClient.Post<List<TemplateDownloadResultDto>>(WebApiUrl.WPFDowanloadDataList, null, request);
                     if (results != null && results.Count > 0)
                     {
@@ -122,6 +123,7 @@ namespace RelationshipDepict.Import.View
                             UrlTime = T.UrlTime,
                             UrlTimeOut = T.UrlTimeOut,
                             CloudVersionTime = T.CloudVersionTime,
+                            TemplateName = T.TemplateName,
                             DownloadStatue = (int)TemplateImport.未下载
                         }).ToList(), type);
                     }

@@ -1,8 +1,13 @@
+using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows;
+using Miverio.IA.WebApiClient;
+using RelationshipDepict.Dto;
+using RelationshipDepict.Dto.Enum;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading.Tasks;
 using Telerik.Windows.Controls;
 
 namespace RelationshipDepict.Import.View
@@ -78,13 +83,41 @@ namespace RelationshipDepict.Import.View
         }
 
         /// <summary>
-        /// 云端没有收取模板文件的接口，提交总是以失败告知，文件恢复为可再次提交
+        /// 取得存储的临时授权，把文件传入存储，再把它提交给云端；失败时告知原因，文件恢复为可再次提交
         /// </summary>
         private void ConfirmCommandExecute(object obj)
         {
             StartUploadAct?.Invoke(LocalFilePath);
-            ShowFailAct?.Invoke(LocalFilePath, "模板提交服务不可用，请稍后再试");
             Windowbase.Close();
+            Task.Run(() =>
+            {
+                try
+                {
+                    var headers = new Dictionary<string, string> { { "Authorization", AuthenticationHeader.CreateAuthenticationHeader(SystemContext.User?.AccessToken) } };
+                    var sts = WebApiClient.Request<OssStsClientDto>(WebApiUrl.QueryOSSInfo, new Dictionary<string, object>(), headers);
+                    var oss = new OSSManager(sts.AccessKeyId, sts.AccessKeySecret, sts.SecurityToken, sts.EndPoint, sts.BucketName, sts.DeadlineTime);
+                    var file = new FileInfo(LocalFilePath);
+                    var uploaded = oss.StartUpload(file.FullName, oss.UpLoadDir(new List<string> { "templates", Guid.NewGuid().ToString("N") }) + file.Name);
+                    WebApiClient.Post<string>(WebApiUrl.SubmitMySampleData, null, new SubmitTemplateSampleDto
+                    {
+                        Version = SystemContext.Product.Version,
+                        AccountId = SystemContext.User?.UserID,
+                        FileName = file.Name,
+                        FileSize = file.Length.ToString(),
+                        FileExtention = file.Extension,
+                        OSSEtag = uploaded.Item1,
+                        OSSPath = uploaded.Item2,
+                        TemplateType = ((int)(TemplateTypes)Enum.Parse(typeof(TemplateTypes), DataType, true)).ToString(),
+                        ClientSampleId = Guid.NewGuid().ToString(),
+                    }, headers);
+                    FinishAct?.Invoke("模板已提交");
+                }
+                catch (Exception ex)
+                {
+                    ex.CatchAndLog("模板提交失败");
+                    ShowFailAct?.Invoke(LocalFilePath, "模板提交失败：" + ex.Message);
+                }
+            });
         }
     }
 }

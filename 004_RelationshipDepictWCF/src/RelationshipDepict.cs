@@ -521,6 +521,11 @@ namespace RelationshipDepict.WCF
             return surveyArchiveManager.CommunityExportSurveyArchive(chartId, path);
         }
 
+        public string CommunityImportSurveyArchive(string path)
+        {
+            return surveyArchiveManager.CommunityImportSurveyArchive(path);
+        }
+
         /// <summary>
         /// 添加关系图
         /// </summary>

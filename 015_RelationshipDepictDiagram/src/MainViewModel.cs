@@ -251,6 +251,7 @@ namespace RelationshipDepict.Diagram
         {
             HClipboard.Clear("Node");
             SystemContext.AppClosingEvent -= AppClosing;
+            MessageEventBus.Instance.UnSubscribe(MessageTokens.CommunityDiagramPDFExportStart, CommunityDiagramPDFExport);
             MessageEventBus.Instance.UnSubscribe(MessageTokens.RefreshurFromImportData, PhoneDetailChanged);
             MessageEventBus.Instance.UnSubscribe(MessageTokens.CustomImportData, OnCustomImport);
             MessageEventBus.Instance.UnSubscribe(MessageTokens.StartAnalysis, StartAnalysis);
@@ -795,6 +796,10 @@ namespace RelationshipDepict.Diagram
         /// 重命名关系图Command
         /// </summary>
         public ICommand RenameDiagramCommand { get; set; }
+        /// <summary>
+        /// 发布当前关系图到社区Command
+        /// </summary>
+        public ICommand PublishCommunityCommand { get; set; }
         #endregion
 
         /// <summary>
@@ -840,7 +845,59 @@ namespace RelationshipDepict.Diagram
             AddDiagramCommand = new DelegateCommand(AddDiagramCommandExecute);
             DropCommand = new DelegateCommand(DropCommandExecute);
             DeleteDiagramCommand = new DelegateCommand(DeleteDiagramCommandExecute);
+            PublishCommunityCommand = new DelegateCommand(PublishCommunityCommandExecute);
             MessageEventBus.Instance.Subscribe(MessageTokens.StartAnalysis, StartAnalysis);
+            MessageEventBus.Instance.Subscribe(MessageTokens.CommunityDiagramPDFExportStart, CommunityDiagramPDFExport);
+        }
+
+        /// <summary>
+        /// 发布当前关系图到社区：未登录先登录；图表先保存，再以其缩略图打开发布窗口
+        /// </summary>
+        private void PublishCommunityCommandExecute(object obj)
+        {
+            var chart = SelectedItem;
+            var diagram = chart?.DiagramViewModel?.DiagramSource?.Diagram;
+            if (diagram == null)
+            {
+                return;
+            }
+            if (string.IsNullOrWhiteSpace(SystemContext.User?.AccessToken))
+            {
+                NavigationService.OpenWindow<RsMessageWindow>(new Uri("tortavio://UserLoginViewModel"));
+                return;
+            }
+            if (chart.DiagramViewModel.IsNeedSave())
+            {
+                chart.DiagramViewModel.Save().AsyncWaitHandle.WaitOne();
+            }
+            var cover = Miverio.IA.Client.Windows.ImageThumbnail.GetJpgImage(diagram, System.Windows.Media.Brushes.White, new Rect(diagram.RenderSize), 400, 300, 90);
+            NavigationService.OpenWindow<RsToolWindow>(new Uri("tortavio://StartPublicViewModel?taskid=" + TaskId + "&diagramid=" + chart.Id + "&diagramtype=关系"), null, cover);
+        }
+
+        /// <summary>
+        /// 发布窗口要所发布图表的高清内容（发送者为图表 Id，参数为 PDF 路径）：把该图表画成 PDF，以（异常，路径）回复
+        /// </summary>
+        private void CommunityDiagramPDFExport(object sender, MessageEventArgs args)
+        {
+            var chart = DiagramList.FirstOrDefault(t => t.Id == sender as string);
+            if (chart == null)
+            {
+                return;
+            }
+            ViewModelBase.InvokeOnUIThread(() =>
+            {
+                Tuple<Exception, string> result;
+                try
+                {
+                    RelationshipDepict.ThinkingMap.ExportFileExtension.ExportPDF(chart.DiagramViewModel.DiagramSource.Diagram, false, (string)args.Argument, chart.Name, SystemContext.User?.UserName, DateTime.Now.ToString("yyyy-MM-dd"));
+                    result = Tuple.Create<Exception, string>(null, (string)args.Argument);
+                }
+                catch (Exception ex)
+                {
+                    result = Tuple.Create<Exception, string>(ex, null);
+                }
+                MessageEventBus.Instance.Publish(MessageTokens.CommunityDiagramPDFExportFinish, chart.Id, new MessageEventArgs { Argument = result });
+            });
         }
 
         /// <summary>

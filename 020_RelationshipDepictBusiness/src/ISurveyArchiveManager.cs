@@ -77,6 +77,12 @@ namespace RelationshipDepict.Business
         /// CSV files into path.
         /// </summary>
         bool CommunityExportSurveyArchive(string chartId, string path);
+
+        /// <summary>
+        /// Stores what CommunityExportSurveyArchive wrote into path as a new archive, with new ids,
+        /// and returns the new archive's id.
+        /// </summary>
+        string CommunityImportSurveyArchive(string path);
        
     }
 }

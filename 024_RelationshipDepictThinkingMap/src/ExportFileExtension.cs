@@ -27,7 +27,7 @@ namespace RelationshipDepict.ThinkingMap
             }
         }
 
-        public static void ExportPDF(OrgChartDiagram diagram, bool isFinalDoc, string fileName, string title, string author, string createDate)
+        public static void ExportPDF(FrameworkElement diagram, bool isFinalDoc, string fileName, string title, string author, string createDate)
         {
             var bitmap = Render(diagram, isFinalDoc, title, author, createDate);
             byte[] jpeg;

@@ -18,5 +18,6 @@ namespace RelationshipDepict.Interface
         bool CheckPassword(string taskId, string password);
         bool UpdatePassword(string taskId, string password);
         bool CommunityExportSurveyArchive(string chartId, string path);
+        string CommunityImportSurveyArchive(string path);
     }
 }

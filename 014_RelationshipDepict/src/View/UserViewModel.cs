@@ -394,6 +394,7 @@ namespace RelationshipDepict.View
         private void Init()
         {
             downloadManager.AllFinishAct += HandleReceiveData;
+            communityMsgManager.AllFinishAct += HandleCommunityRemind;
 
             Task.Run(() =>
             {
@@ -450,6 +451,7 @@ namespace RelationshipDepict.View
                                       { "systemDigit", "1"}
                     };
                     TemplateDownloadStart();
+                    communityMsgManager.Start();
 
                     #endregion
 
@@ -1018,6 +1020,24 @@ namespace RelationshipDepict.View
                     desktopAlertManager.ShowAlert(alert, true);
 
                 });
+            }
+        }
+        #endregion
+
+        #region 社区提醒
+        /// <summary>
+        /// 社区提醒（他人对本人所发布图谱的点赞与使用）
+        /// </summary>
+        private RelationshipDepict.Community.Model.CommunityMsgManager communityMsgManager = new RelationshipDepict.Community.Model.CommunityMsgManager();
+
+        /// <summary>
+        /// 有提醒时在桌面提醒条数
+        /// </summary>
+        private void HandleCommunityRemind(object obj)
+        {
+            if (obj is List<RelationshipDepict.Dto.Community.WPFNotifyRemindOutputDto> reminders)
+            {
+                ViewModelBase.InvokeOnUIThread(() => desktopAlertManager.ShowAlert(new RadDesktopAlert { Header = "图谱社区", Content = $"您发布的图谱有{reminders.Count}条新动态" }, true));
             }
         }
         #endregion

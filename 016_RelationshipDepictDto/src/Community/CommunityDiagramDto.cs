@@ -31,5 +31,10 @@ namespace RelationshipDepict.Dto.Community
         public int TotalDoLikeCount { get; set; }
 
         public int TotalUseCount { get; set; }
+
+        /// <summary>
+        /// 图谱数据包的下载地址
+        /// </summary>
+        public string DataZipUrl { get; set; }
     }
 }

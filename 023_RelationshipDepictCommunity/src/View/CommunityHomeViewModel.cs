@@ -5,6 +5,8 @@ using Miverio.IA.Client.Windows;
 using Miverio.IA.LogService.LogLocal;
 using Miverio.IA.WebApiClient;
 using RelationshipDepict.Community.Model;
+using RelationshipDepict.Community.Utils;
+using RelationshipDepict.Diagram;
 using RelationshipDepict.Dto.Community;
 using System;
 using System.Collections.Generic;
@@ -44,11 +46,13 @@ namespace RelationshipDepict.Community.View
             this.PreviewDiagramCommand = new HCommand(PreviewDiagramCommandExecute, "图谱社区 主页 【查看详情】");
             this.LaudDiagramCommand = new DelegateCommand(LaudDiagramCommandExecute);
             this.ChangePageCommand = new DelegateCommand(ChangePageCommandExecute);
+            this.ApplyDiagramCommand = new DelegateCommand(ApplyDiagramCommandExecute);
             NavigationService.Navigate(new Uri("tortavio://PreviewDiagramViewModel"), obj =>
             {
                 PreviewDiagramVM = obj as PreviewDiagramViewModel;
                 PreviewDiagramVM.ClosePreviewCommand = new DelegateCommand(ClosePreviewCommandExecute);
                 PreviewDiagramVM.LaudDiagramCommand = new DelegateCommand(LaudDiagramCommandExecute);
+                PreviewDiagramVM.ApplyDiagramCommand = ApplyDiagramCommand;
             }, null);
         }
 
@@ -344,6 +348,11 @@ namespace RelationshipDepict.Community.View
 
         public ICommand PreviewDiagramCommand { get; set; }
 
+        /// <summary>
+        /// 使用图谱：下载其数据包，存为一个新案件
+        /// </summary>
+        public DelegateCommand ApplyDiagramCommand { get; set; }
+
         #endregion
 
         /// <summary>
@@ -604,6 +613,7 @@ namespace RelationshipDepict.Community.View
                                     ImgPath = item.CoverImageUrl,
                                     ClientModuleCategory = item.ClientModuleCategory,
                                     ImgTag = item.coverImageTag,
+                                    ZipPath = item.DataZipUrl,
                                     IsLaud = diagramsId.Any(T => T == item.DiagramId),
                                 });
                             }
@@ -743,6 +753,41 @@ namespace RelationshipDepict.Community.View
                 {
                     ExceptionHelper.CatchAndLog(ex);
                 }
+            }
+        }
+
+        /// <summary>
+        /// 下载图谱的数据包（网站记一次使用），解开后由服务存为新案件，再通知案件列表刷新
+        /// </summary>
+        private void ApplyDiagramCommandExecute(object obj)
+        {
+            if (obj is DiagramModel diagram && !string.IsNullOrWhiteSpace(diagram.ZipPath))
+            {
+                IsBusy = true;
+                BusyContent = "正在把图谱存为新案件，请稍后";
+                Task.Factory.StartNew(() =>
+                {
+                    try
+                    {
+                        byte[] data;
+                        using (var client = new System.Net.WebClient())
+                        {
+                            data = client.DownloadData(diagram.ZipPath);
+                        }
+                        RelationshipServiceProxy.Instance.CommunityImportSurveyArchive(new CommunityExport().ImportCommunityFile(data));
+                        diagram.UseNum += 1;
+                        // With no archive id as its argument, the case list reloads its first page, where the new case shows.
+                        MessageEventBus.Instance.Publish(MessageTokens.RefreshurveyArchiveManage, this, new MessageEventArgs());
+                    }
+                    catch (Exception ex)
+                    {
+                        ExceptionHelper.CatchAndLog(ex, "使用图谱失败");
+                    }
+                    finally
+                    {
+                        IsBusy = false;
+                    }
+                });
             }
         }
 

@@ -21,7 +21,7 @@ namespace RelationshipDepict.Community.View
 
     /// <summary>
     /// Shows one shared diagram of the community home page. The home page sets the model and the
-    /// close and like commands.
+    /// close, like and use commands.
     /// </summary>
     [RegisterViewModelUrl(typeof(PreviewDiagramView), "PreviewDiagramViewModel")]
     public class PreviewDiagramViewModel : HViewModelBase
@@ -29,6 +29,8 @@ namespace RelationshipDepict.Community.View
         public DelegateCommand ClosePreviewCommand { get; set; }
 
         public DelegateCommand LaudDiagramCommand { get; set; }
+
+        public DelegateCommand ApplyDiagramCommand { get; set; }
 
         private DiagramModel _previewDiagramModel;
         public DiagramModel PreviewDiagramModel

@@ -49,7 +49,7 @@ namespace Telerik.Windows.Controls
             }
             else
             {
-                dispatcher.Invoke(action);
+                dispatcher.Invoke(action, new object[0]);
             }
         }
 

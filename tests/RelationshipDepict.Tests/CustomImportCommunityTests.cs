@@ -105,6 +105,7 @@ namespace RelationshipDepict.Tests
         }
     }
 
+    [Collection("Community archive folders")]
     public class CommunityTests
     {
         // Packs a folder as CommunityExport.ExportTask packs the upload file: a zip with the

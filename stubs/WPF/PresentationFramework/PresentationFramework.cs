@@ -5,7 +5,11 @@
 // code holds their values as numbers.
 namespace System.Windows
 {
-    public class Application : global::System.Windows.Threading.DispatcherObject { }
+    public class Application : global::System.Windows.Threading.DispatcherObject
+    {
+        /// <summary>No application runs here: work meant for the UI thread runs on the caller's dispatcher.</summary>
+        public static Application Current => null;
+    }
     public class DataTemplate : FrameworkTemplate { }
     public class FrameworkContentElement : ContentElement { }
     public class FrameworkElement : UIElement
@@ -13,6 +17,8 @@ namespace System.Windows
         public virtual double Width { get; set; }
 
         public virtual double Height { get; set; }
+
+        public object DataContext { get; set; }
     }
     public abstract class FrameworkTemplate : global::System.Windows.Threading.DispatcherObject { }
     public enum HorizontalAlignment { }
@@ -22,7 +28,10 @@ namespace System.Windows
     public class StartupEventArgs : global::System.EventArgs { }
     public class Style : global::System.Windows.Threading.DispatcherObject { }
     public abstract class TriggerAction : DependencyObject { }
-    public class Window : global::System.Windows.Controls.ContentControl { }
+    public class Window : global::System.Windows.Controls.ContentControl
+    {
+        public void Close() { }
+    }
 }
 
 namespace System.Windows.Controls
@@ -55,7 +64,10 @@ namespace System.Windows.Controls
     public sealed class PasswordBox : Control { }
     public class ProgressBar : global::System.Windows.Controls.Primitives.RangeBase { }
     public class RadioButton : global::System.Windows.Controls.Primitives.ToggleButton { }
-    public class ScrollViewer : ContentControl { }
+    public class ScrollViewer : ContentControl
+    {
+        public void ScrollToTop() { }
+    }
     public class SelectionChangedEventArgs : global::System.Windows.RoutedEventArgs { }
     public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
     public enum SelectionMode { }

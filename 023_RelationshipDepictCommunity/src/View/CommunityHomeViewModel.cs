@@ -781,7 +781,7 @@ namespace RelationshipDepict.Community.View
                     }
                     catch (Exception ex)
                     {
-                        ExceptionHelper.CatchAndLog(ex, "使用图谱失败");
+                        ExceptionHelper.Show(ex, "使用图谱失败。");
                     }
                     finally
                     {

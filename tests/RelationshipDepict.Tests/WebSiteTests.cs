@@ -162,13 +162,6 @@ namespace RelationshipDepict.Tests
             var service = site.Service;
             var name = "社区 " + Guid.NewGuid().ToString("N");
             var taskId = service.SaveSurveyArchive(new SurveyArchiveDto { Name = name, Code = "S-1" });
-            var chartId = service.AddRelationshipChart(new RelationshipChartDto { TaskId = taskId, Name = "关系图1", DiagramData = "{\"Nodes\":[]}" });
-            var person = new PersonDto { Id = Guid.NewGuid().ToString(), TaskId = taskId, Name = "张三", DisplayIconList = new List<AttachDto>() };
-            service.UpdateRSChartDiagram(new UpdateDiagramDto
-            {
-                TaskId = taskId, DiagramId = chartId, DiagramData = "{\"Nodes\":[{\"Id\":\"" + person.Id + "\"}]}",
-                UpdateObject = new List<RelationshipDtoBase> { person }, ObjectIds = new List<string> { person.Id }, DeleteObjectIds = new List<string>()
-            });
             // The diagram view answers the publish window's call for the PDF.
             MessageEventHandler pdf = (sender, args) =>
             {
@@ -179,6 +172,13 @@ namespace RelationshipDepict.Tests
             string newTaskId = null;
             try
             {
+                var chartId = service.AddRelationshipChart(new RelationshipChartDto { TaskId = taskId, Name = "关系图1", DiagramData = "{\"Nodes\":[]}" });
+                var person = new PersonDto { Id = Guid.NewGuid().ToString(), TaskId = taskId, Name = "张三", DisplayIconList = new List<AttachDto>() };
+                service.UpdateRSChartDiagram(new UpdateDiagramDto
+                {
+                    TaskId = taskId, DiagramId = chartId, DiagramData = "{\"Nodes\":[{\"Id\":\"" + person.Id + "\"}]}",
+                    UpdateObject = new List<RelationshipDtoBase> { person }, ObjectIds = new List<string> { person.Id }, DeleteObjectIds = new List<string>()
+                });
                 var publish = new StartPublicViewModel();
                 publish.InitParm(new Dictionary<string, object> { ["taskid"] = taskId, ["diagramid"] = chartId, ["diagramtype"] = "关系", ["data"] = new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 } });
                 publish.Initialized();
@@ -272,12 +272,12 @@ namespace RelationshipDepict.Tests
         {
             var service = site.Service;
             var taskId = service.SaveSurveyArchive(new SurveyArchiveDto { Name = "附图 " + Guid.NewGuid().ToString("N"), Code = "S-2" });
-            var chartId = service.AddRelationshipChart(new RelationshipChartDto { TaskId = taskId, Name = "关系图1", DiagramData = "{\"Nodes\":[]}" });
-            var content = Guid.NewGuid().ToByteArray();
-            var md5 = BitConverter.ToString(System.Security.Cryptography.MD5.Create().ComputeHash(content)).Replace("-", "");
-            var fileId = service.CreateFile(new FileInfoDTO { Name = "现场照片", Extension = ".png", Filesize = content.Length, Md5 = md5 }, out _);
             try
             {
+                var chartId = service.AddRelationshipChart(new RelationshipChartDto { TaskId = taskId, Name = "关系图1", DiagramData = "{\"Nodes\":[]}" });
+                var content = Guid.NewGuid().ToByteArray();
+                var md5 = BitConverter.ToString(MD5.Create().ComputeHash(content)).Replace("-", "");
+                var fileId = service.CreateFile(new FileInfoDTO { Name = "现场照片", Extension = ".png", Filesize = content.Length, Md5 = md5 }, out _);
                 service.UploadFileTrunk(fileId, content, 0, content.Length);
                 var picture = service.GetFileInfo(fileId);
                 picture.DiagramId = picture.MasterDiagramId = chartId;

@@ -70,7 +70,10 @@ namespace System.Windows.Controls
     public sealed class PasswordBox : Control { }
     public class ProgressBar : global::System.Windows.Controls.Primitives.RangeBase { }
     public class RadioButton : global::System.Windows.Controls.Primitives.ToggleButton { }
-    public class ScrollViewer : ContentControl { }
+    public class ScrollViewer : ContentControl
+    {
+        public void ScrollToTop() { }
+    }
     public class SelectionChangedEventArgs : global::System.Windows.RoutedEventArgs { }
     public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
     public enum SelectionMode { }

@@ -30,16 +30,16 @@ namespace Miverio.IA.Client.Controls.Attachment
             try
             {
                 string parameterValue = parameter.ToString();
-                // When unchecked, returns null rather than the parameter, so only the checked
-                // option writes back.
+                // Only the checked option writes back, as the bound property's own type (text,
+                // number or enum name); an unchecked one leaves the value alone.
                 if ((bool)value)
                 {
-                    return parameterValue;
+                    return System.ComponentModel.TypeDescriptor.GetConverter(targetType).ConvertFromInvariantString(parameterValue);
                 }
 
             }
             catch { }
-            return null;
+            return Binding.DoNothing;
         }
     }
 

@@ -127,6 +127,11 @@ namespace RelationshipDepict.Diagram.Archives
             }
         }
 
+        /// <summary>
+        /// 已选人员列表（分析界面传入的 PersonDto 列表）
+        /// </summary>
+        public ObservableCollection<PersonDto> SelectedPersonDtoList { get; set; }
+
         private string _Keyword;
         /// <summary>
         /// 查询关键字
@@ -185,7 +190,9 @@ namespace RelationshipDepict.Diagram.Archives
                 if (param.ContainsKey("data") && param["data"] != null)
                 {
                     // The caller's list: Confirm appends the chosen people to this same instance.
-                    this.SelectedPersonList = (ObservableCollection<PersonInfoModel>)param["data"];
+                    // The analysis screens hand a list of PersonDto and read the people from it.
+                    this.SelectedPersonList = param["data"] as ObservableCollection<PersonInfoModel>;
+                    this.SelectedPersonDtoList = param["data"] as ObservableCollection<PersonDto>;
                 }
             }
             this.Name = "选择人员";
@@ -304,6 +311,11 @@ namespace RelationshipDepict.Diagram.Archives
                 {
                     // Duty is cleared on each chosen person before it joins the caller's list.
                     person.Content.Duty = string.Empty;
+                    if (this.SelectedPersonDtoList != null)
+                    {
+                        this.SelectedPersonDtoList.Add(person.Content.MapToDto());
+                        continue;
+                    }
                     this.SelectedPersonList.Add(person.Content);
                 }
             }

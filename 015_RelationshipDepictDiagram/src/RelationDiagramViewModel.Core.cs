@@ -415,7 +415,7 @@ namespace RelationshipDepict.Diagram
         }
 
         /// <summary>
-        /// 对象节点：Id 取对象的 Id，同步对象取 ModelContainer 中的一份
+        /// 对象节点：Id 取对象的 Id，同步对象取 ModelContainer 中的一份；双击打开对象的窗口
         /// </summary>
         private void AddContentConverter<T>() where T : class
         {
@@ -436,6 +436,7 @@ namespace RelationshipDepict.Diagram
                     };
                     node.Styles[FontKey] = new Font();
                     node.Styles[OutlineKey] = new Outline();
+                    node.RegisterAction(DiagramEventKeys.DoubleClickedEvent, () => NodeDoubleClickExecute(node));
                     return node;
                 }
             });

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using Telerik.Windows.Diagrams.Core;
 
 namespace RelationshipDepict.Diagram
 {
@@ -236,7 +237,7 @@ namespace RelationshipDepict.Diagram
         }
 
         /// <summary>
-        /// 节点的连线改接到人员节点（图中没有该人员时在原处加入 newAddPerson），再删去原节点
+        /// 节点的连线改接到人员节点（图中没有该人员时在原处加入 newAddPerson，保存图表时一并保存），再删去原节点
         /// </summary>
         private void MergeIntoPerson(RelationshipNode node, string personId, PersonInfoModel newAddPerson)
         {
@@ -247,6 +248,7 @@ namespace RelationshipDepict.Diagram
                 if (personNode != null)
                 {
                     personNode.Position = node.Position;
+                    ExcuteCommand(new UndoableDelegateCommand(AddNode, redo => UpdateCacheItems.Add(newAddPerson), undo => UpdateCacheItems.Remove(newAddPerson), null));
                 }
             }
             if (personNode == null || personNode == node)

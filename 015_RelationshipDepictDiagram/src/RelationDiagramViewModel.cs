@@ -24,6 +24,10 @@ using System.Collections.Concurrent;
 using SharpVectors.Converters;
 using Telerik.Windows.Controls.Diagrams;
 using Miverio.IA.Client.Cache;
+using Miverio.IA.Infrastructure.Core;
+using RelationshipDepict.Analysis;
+using RelationshipDepict.Analysis.View;
+using RelationshipDepict.Diagram.Archives;
 using DelegateCommand = Telerik.Windows.Controls.DelegateCommand;
 
 namespace RelationshipDepict.Diagram
@@ -365,6 +369,97 @@ namespace RelationshipDepict.Diagram
                 modelInfo.Id = person.Id ?? Guid.NewGuid().ToString();
                 NavigationService.OpenWindow<RsToolWindow>(new Uri($"tortavio://AddPersonCompanyMappingViewModel"), (Action<HViewModelBase>)((para) => { }), modelInfo, false, true);
             }
+        }
+
+        /// <summary>
+        /// 双击节点：银行卡打开账户画像，电话打开手机画像，人员打开人员档案（都带上图中的卡号与电话）；
+        /// 确定后把窗口交回的使用人或人员写回节点，扩展到画布的对象加入图中
+        /// </summary>
+        void NodeDoubleClickExecute(RelationshipNode node)
+        {
+            var data = new CurrentRelationDiagramModel { Data = node.Content, BankCardList = GetDiagramAllBankCards().Keys.ToList(), PhoneList = GetDiagramAllPhones().Keys.ToList() };
+            if (node.Content is BankCardInfoModel card)
+            {
+                NavigationService.OpenWindow<RsToolWindow>(new Uri($"tortavio://AccountPortraitViewModel?taskid={TaskId}&canedit=true&type=0&accountnumber={card.AccountNumber}"), para =>
+                {
+                    if (para is AccountPortraitViewModel portrait)
+                    {
+                        portrait.ConfirmComplated = result =>
+                        {
+                            var model = BankCardInfoModel.MapToModel(BankCardInfoModel.MapToDto(card));
+                            model.BankCardUser = result.BankCardUser;
+                            model.PersonID = result.PersonID;
+                            UpdateActualBankCardUser(node, model, NewPerson(result.AddPerson));
+                        };
+                        portrait.ExtendToDiagrimComplated = list => AddToDiagram(list.Select(T => BankCardInfoModel.MapToModel(BankCardStaticModel.MapToDto(T))).ToList(), new List<AccountanalysisLayoutModel>(), new List<string> { card.AccountNumber }, "扩展到画布");
+                    }
+                }, data, false, true);
+            }
+            else if (node.Content is PhoneInfoModel phone)
+            {
+                NavigationService.OpenWindow<RsToolWindow>(new Uri($"tortavio://PhonePortraitViewModel?taskid={TaskId}&canedit=true&type=0&phoneno={phone.PhoneNO}"), para =>
+                {
+                    if (para is PhonePortraitViewModel portrait)
+                    {
+                        portrait.ConfirmComplated = result =>
+                        {
+                            var model = new PhoneInfoModel();
+                            model.MapToModel(phone.MapToDto());
+                            model.PhoneUser = result.PhoneUser;
+                            model.PersonID = result.PersonID;
+                            UpdateActualPhoneInfoUser(node, model, NewPerson(result.AddPerson));
+                        };
+                        portrait.ExtendToDiagrimComplated = list =>
+                        {
+                            using (GetUndoRedoService().BeginTransaction("扩展到画布"))
+                            {
+                                var phones = GetDiagramAllPhones();
+                                var index = 0;
+                                foreach (var added in list.Where(T => !phones.ContainsKey(T.PhoneNO)).Select(T => DiagramSource.AddNodeItem(PhonePortraitInfoModel.MapToDto(T))).Where(T => T != null).ToList())
+                                {
+                                    added.Position = new Point(node.Position.X + index++ * 150, node.Position.Y - 250);
+                                }
+                                RefreshPhoneRelations(list.Select(T => T.PhoneNO).Concat(new[] { phone.PhoneNO }).ToList());
+                            }
+                        };
+                    }
+                }, data, false, true);
+            }
+            else if (node.Content is PersonInfoModel person)
+            {
+                NavigationService.OpenWindow<RsToolWindow>(new Uri($"tortavio://AddPersonArchivesViewModel?taskid={TaskId}"), para =>
+                {
+                    if (para is AddPersonArchivesViewModel archives)
+                    {
+                        // 改后的人员并入节点上的人员，可撤销，保存图表时一并保存
+                        archives.ConfirmComplated = result =>
+                        {
+                            var old = person.MapToDto();
+                            ExcuteCommand(new UndoableDelegateCommand(UpdateItem,
+                                redo => UpdateCacheItems.Add(ModelContainer.Current.UpdateObject(result)),
+                                undo =>
+                                {
+                                    var model = new PersonInfoModel();
+                                    model.MapToModel(old);
+                                    UpdateCacheItems.Remove(ModelContainer.Current.UpdateObject(model));
+                                }));
+                        };
+                    }
+                }, data, false, true);
+            }
+        }
+
+        /// <summary>
+        /// 画像中新建的使用人（未保存）转成图中新增的人员
+        /// </summary>
+        static PersonInfoModel NewPerson(UserPersonModel add)
+        {
+            if (add == null)
+                return null;
+            var person = add.MapTo<PersonInfoModel>();
+            person.Initial();
+            person.OperationType = 1;
+            return person;
         }
 
         private bool BegionDropExectue(object arg)

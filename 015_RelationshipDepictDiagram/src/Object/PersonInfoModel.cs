@@ -218,7 +218,7 @@ namespace RelationshipDepict.Diagram.Object
         /// </summary>
         public string BankAccount { get; set; }
 
-        private ObservableCollection<PersonTypeModel> _PersonTypeList;
+        private ObservableCollection<PersonTypeModel> _PersonTypeList = new ObservableCollection<PersonTypeModel>();
         /// <summary>
         /// 人员类型选项
         /// </summary>

@@ -48,9 +48,9 @@ namespace Miverio.IA.Infrastructure.Core
     public static class ValidateHelper
     {
         /// <summary>
-        /// 校验字符串长度在 range[0]..range[1] 之间；isRequired 时不能为空。通过时返回空串，否则返回提示。
+        /// 校验字符串长度在 range[0]..range[1] 之间；isRequired 时不能为空（默认可空，必填的调用方传 true）。通过时返回空串，否则返回提示。
         /// </summary>
-        public static string ValidateStringLength(string value, string name, int[] range, bool isRequired = true)
+        public static string ValidateStringLength(string value, string name, int[] range, bool isRequired = false)
         {
             if (string.IsNullOrWhiteSpace(value))
             {

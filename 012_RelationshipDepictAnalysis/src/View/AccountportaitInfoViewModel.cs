@@ -618,7 +618,7 @@ namespace RelationshipDepict.Analysis.View
         /// 
         private void ShowBankCardDetailsCommandExecute(object obj)
         {
-            NavigationService.OpenWindow<RsToolWindow>(new Uri("tortavio://ShowBankCardDetailsViewModel?type=1" + "&taskid=" + TaskId + "&personid=" + "&bankcard0=" + BankCardModel.AccountNumber + "&bankcard1="), null, null, false, true);
+            NavigationService.OpenWindow<RsToolWindow>(new Uri("tortavio://ShowBankCardDetailsViewModel?type=0" + "&taskid=" + TaskId + "&personid=" + "&bankcard0=" + BankCardModel.AccountNumber + "&bankcard1="), null, null, false, true);
         }
         /// <summary>
         /// 导入卷宗信息详情

@@ -36,6 +36,7 @@ using Miverio.IA.Client.Common;
         private PhoneInfoModel _PhoneModel;
         private BankCardInfoModel _BankCardModel;
         private CurrentRelationDiagramModel curCurrent;
+        private PersonDto personDto;
 
         public bool IsShowCaseInfo
         {
@@ -295,6 +296,15 @@ using Miverio.IA.Client.Common;
                     {
                         model = (PersonInfoModel)param["data"];
                     }
+                    else if (param["data"] is PersonDto dto)
+                    {
+                        // 画像“新增人员”传入新建的 PersonDto：新增人员档案，确定时填回该对象并存入案件
+                        personDto = dto;
+                        model = new PersonInfoModel();
+                        model.Initial();
+                        model.MapToModel(dto);
+                        model.OperationType = 1;
+                    }
                     if (model != null)
                     {
                         // The JSON round trip gives the window its own copy of the person, so
@@ -492,6 +502,11 @@ using Miverio.IA.Client.Common;
                     }
                     // IsInvolved follows whether the case section is shown.
                     this.PersonModel.IsInvolved = IsShowCaseInfo ? 1 : 0;
+                    if (personDto != null)
+                    {
+                        this.PersonModel.MapToDto().MapToValue(personDto);
+                        RelationshipServiceProxy.Instance.SavePerson(personDto);
+                    }
                     // The caller gets the model first, then the refresh message is published, and
                     // the window closes last.
                     this.ConfirmComplated?.Invoke(this.PersonModel);

@@ -2,7 +2,7 @@
 // Linux); where WPF is present the real one is used. It holds the types that the program's and
 // the other stand-ins' classes derive from or keep in fields, so that their assembly loads and the
 // paths without a window run; colours, named brushes and colour parsing work as WPF's, as the
-// diagram and custom-import models set them up. Nothing here draws, handles input or opens a window.
+// diagram and custom-import models set them up, and the diagram's node font takes its defaults. Nothing here draws, handles input or opens a window.
 // Enums carry no members: compiled code holds their values as numbers. Command bindings and key
 // gestures are only kept (the relationship diagram's view model registers them when its type
 // loads); nothing routes them.
@@ -12,7 +12,17 @@ namespace System.Windows
     public enum DragDropEffects { }
     public sealed class DragEventArgs : RoutedEventArgs { }
     public struct FontStyle { }
+    /// <summary>The font style the diagram's node font starts with.</summary>
+    public static class FontStyles
+    {
+        public static FontStyle Normal => default(FontStyle);
+    }
     public struct FontWeight { }
+    /// <summary>The font weight the diagram's node font starts with.</summary>
+    public static class FontWeights
+    {
+        public static FontWeight Normal => default(FontWeight);
+    }
     public class FreezableCollection<T> : global::System.Windows.Media.Animation.Animatable
     {
         protected override global::System.Windows.Freezable CreateInstanceCore() => new FreezableCollection<T>();
@@ -28,6 +38,7 @@ namespace System.Windows
     public class RoutedEventArgs : global::System.EventArgs { }
     public delegate void RoutedEventHandler(object sender, RoutedEventArgs e);
     public class SizeChangedInfo { }
+    public enum SizeToContent { }
     public enum TextTrimming { }
     public class UIElement : global::System.Windows.Media.Visual { }
     public enum Visibility { }
@@ -221,7 +232,18 @@ namespace System.Windows.Media
     public abstract class CompositionTarget : global::System.Windows.Threading.DispatcherObject { }
     public class ContainerVisual : Visual { }
     public abstract class DrawingContext : global::System.Windows.Threading.DispatcherObject { }
-    public class FontFamily { }
+    /// <summary>A font family by name, as the diagram's node font names one.</summary>
+    public class FontFamily
+    {
+        public FontFamily() { }
+
+        public FontFamily(string familyName)
+        {
+            Source = familyName;
+        }
+
+        public string Source { get; }
+    }
     public abstract class GeneralTransform : global::System.Windows.Media.Animation.Animatable { }
     public abstract class Geometry : global::System.Windows.Media.Animation.Animatable { }
     public enum HitTestFilterBehavior { }

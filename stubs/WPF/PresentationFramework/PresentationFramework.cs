@@ -1,14 +1,16 @@
 // Plain stand-in for WPF's PresentationFramework, copied beside the tests where WPF is absent (Mono
 // on Linux); where WPF is present the real one is used. It holds the types that the program's and
 // the other stand-ins' classes derive from or keep in fields, so that their assembly loads and the
-// paths without a window run. No window opens and nothing draws. Enums carry no members: compiled
-// code holds their values as numbers.
+// paths without a window run. No window opens and nothing draws: a window is only kept, and
+// showing it returns at once. Enums carry no members: compiled code holds their values as numbers.
 namespace System.Windows
 {
     public class Application : global::System.Windows.Threading.DispatcherObject
     {
         /// <summary>No application object runs here.</summary>
         public static Application Current { get; private set; }
+
+        public Window MainWindow { get; set; }
     }
     public class DataTemplate : FrameworkTemplate { }
     public class FrameworkContentElement : ContentElement { }
@@ -19,6 +21,10 @@ namespace System.Windows
         public virtual double Height { get; set; }
 
         public object DataContext { get; set; }
+
+        public object Tag { get; set; }
+
+        public event RoutedEventHandler Loaded { add { } remove { } }
     }
     public abstract class FrameworkTemplate : global::System.Windows.Threading.DispatcherObject { }
     public enum HorizontalAlignment { }
@@ -26,6 +32,11 @@ namespace System.Windows
     public class ResourceDictionary { }
     public class RoutedPropertyChangedEventArgs<T> : RoutedEventArgs { }
     public class StartupEventArgs : global::System.EventArgs { }
+    /// <summary>No screen here: the work area of a 1920 by 1080 screen less a 40-high task bar.</summary>
+    public static class SystemParameters
+    {
+        public static Rect WorkArea => new Rect(0, 0, 1920, 1040);
+    }
     public class Style : global::System.Windows.Threading.DispatcherObject { }
     public abstract class TriggerAction : DependencyObject { }
     public class Window : global::System.Windows.Controls.ContentControl
@@ -34,7 +45,21 @@ namespace System.Windows
         public void Close() { }
 
         public event global::System.EventHandler Closed { add { } remove { } }
+
+        public SizeToContent SizeToContent { get; set; }
+
+        public WindowState WindowState { get; set; }
+
+        public Window Owner { get; set; }
+
+        public bool Topmost { get; set; }
+
+        /// <summary>No window opens here: showing returns at once, as a window closed unanswered.</summary>
+        public bool? ShowDialog() => null;
+
+        public void Show() { }
     }
+    public enum WindowState { }
 }
 
 namespace System.Windows.Controls

@@ -372,8 +372,8 @@ namespace RelationshipDepict.Diagram
         }
 
         /// <summary>
-        /// 双击节点：银行卡打开账户画像，电话打开手机画像，人员打开人员档案（都带上图中的卡号与电话）；
-        /// 确定后把窗口交回的使用人或人员写回节点，扩展到画布的对象加入图中
+        /// 双击节点：银行卡打开账户画像，电话打开手机画像，人员打开人员档案（都带上图中的卡号与电话），
+        /// 单位、网络打开其档案；确定后把窗口交回的使用人或对象写回节点，扩展到画布的对象加入图中
         /// </summary>
         void NodeDoubleClickExecute(RelationshipNode node)
         {
@@ -431,22 +431,42 @@ namespace RelationshipDepict.Diagram
                 {
                     if (para is AddPersonArchivesViewModel archives)
                     {
-                        // 改后的人员并入节点上的人员，可撤销，保存图表时一并保存
-                        archives.ConfirmComplated = result =>
-                        {
-                            var old = person.MapToDto();
-                            ExcuteCommand(new UndoableDelegateCommand(UpdateItem,
-                                redo => UpdateCacheItems.Add(ModelContainer.Current.UpdateObject(result)),
-                                undo =>
-                                {
-                                    var model = new PersonInfoModel();
-                                    model.MapToModel(old);
-                                    UpdateCacheItems.Remove(ModelContainer.Current.UpdateObject(model));
-                                }));
-                        };
+                        archives.ConfirmComplated = result => UpdateNodeObject(person, result);
                     }
                 }, data, false, true);
             }
+            else if (node.Content is CompanyInfoModel company)
+            {
+                NavigationService.OpenWindow<RsToolWindow>(new Uri($"tortavio://AddCompanyArchivesViewModel?taskid={TaskId}"), para =>
+                {
+                    if (para is AddCompanyArchivesViewModel archives)
+                    {
+                        archives.ConfirmComplated = result => UpdateNodeObject(company, result);
+                    }
+                }, company, false, true);
+            }
+            else if (node.Content is NetworkInfoModel network)
+            {
+                // 网络窗口直接改节点上的对象：确定后图表待保存
+                NavigationService.OpenWindow<RsToolWindow>(new Uri($"tortavio://AddNetworkArchivesViewModel?taskid={TaskId}"), para =>
+                {
+                    if (para is AddNetworkArchivesViewModel archives)
+                    {
+                        archives.ConfirmComplated = result => GetUndoRedoService().IsUndoRedoChanged = true;
+                    }
+                }, network, false, true);
+            }
+        }
+
+        /// <summary>
+        /// 档案窗口改后的对象并入节点上的对象（可撤销），保存图表时一并保存
+        /// </summary>
+        void UpdateNodeObject<T>(T current, T result) where T : class, ISynModel
+        {
+            var old = JsonConvert.SerializeObject(current);
+            ExcuteCommand(new UndoableDelegateCommand(UpdateItem,
+                redo => UpdateCacheItems.Add(ModelContainer.Current.UpdateObject(result)),
+                undo => UpdateCacheItems.Remove(ModelContainer.Current.UpdateObject(JsonConvert.DeserializeObject<T>(old)))));
         }
 
         /// <summary>

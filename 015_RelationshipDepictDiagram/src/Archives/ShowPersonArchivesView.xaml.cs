@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows;
 using RelationshipDepict.Diagram.Object;
+using RelationshipDepict.Dto;
 using Telerik.Windows.Controls;
 
 namespace RelationshipDepict.Diagram.Archives
@@ -51,13 +52,41 @@ namespace RelationshipDepict.Diagram.Archives
         {
             if (param != null && param.ContainsKey("personid"))
             {
-                var dto = RelationshipServiceProxy.Instance.GetPerson(param["personid"]?.ToString());
-                if (dto != null)
-                {
-                    var model = new PersonInfoModel();
-                    model.MapToModel(dto);
-                    this.PersonModel = model;
-                }
+                this.ShowPerson(RelationshipServiceProxy.Instance.GetPerson(param["personid"]?.ToString()));
+            }
+        }
+
+        protected void ShowPerson(PersonDto dto)
+        {
+            if (dto != null)
+            {
+                var model = new PersonInfoModel();
+                model.MapToModel(dto);
+                this.PersonModel = model;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Shows the person of the case that the diagram page names (taskid, name), as the service
+    /// finds it by name, in the same view as the person archive.
+    /// </summary>
+    [RegisterViewModelUrl(typeof(ShowPersonArchivesView), "ShowPersonInfoViewModel")]
+    public class ShowPersonInfoViewModel : ShowPersonArchivesViewModel
+    {
+        public ShowPersonInfoViewModel()
+        {
+            this.Name = "人员详情";
+        }
+
+        public string TaskId { get; set; }
+
+        public override void InitParm(Dictionary<string, object> param = null)
+        {
+            if (param != null && param.ContainsKey("taskid") && param.ContainsKey("name"))
+            {
+                this.TaskId = param["taskid"]?.ToString();
+                this.ShowPerson(RelationshipServiceProxy.Instance.GetPersonByName(this.TaskId, param["name"]?.ToString()));
             }
         }
     }

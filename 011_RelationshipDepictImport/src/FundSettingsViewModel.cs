@@ -564,7 +564,7 @@ namespace RelationshipDepict.Import
         /// </summary>
         private void LoadTemplateFileMatchRule()
         {
-            this.FlowTemplate = ImportHelper.GetDefaultMap(RelationshipDepict.Dto.Enum.TemplateTypes.流水);
+            this.FlowTemplate = ImportHelper.GetDefaultMap(RelationshipDepict.Dto.Enum.TemplateTypes.银行流水模板);
             this.flowMinMatch = FlowTemplate.MinMatch;
             // The fields are set directly, so no change notice is raised for the rule and
             // min-match values.
@@ -572,7 +572,7 @@ namespace RelationshipDepict.Import
             this.flowOtherAccountRule = FlowTemplate.ContentRule.Split(new string[] { ")|(" }, StringSplitOptions.None)[1].TrimStart('(').TrimEnd(')');
             this.flowTradeTimeRule = FlowTemplate.ContentRule.Split(new string[] { ")|(" }, StringSplitOptions.None)[2].TrimStart('(').TrimEnd(')');
             this.flowTradeMoneyRule = FlowTemplate.ContentRule.Split(new string[] { ")|(" }, StringSplitOptions.None)[3].TrimStart('(').TrimEnd(')');
-            this.OpenAccountTemplate = ImportHelper.GetDefaultMap(RelationshipDepict.Dto.Enum.TemplateTypes.开户信息);
+            this.OpenAccountTemplate = ImportHelper.GetDefaultMap(RelationshipDepict.Dto.Enum.TemplateTypes.开户信息模板);
             this.openAccountMinMacth = OpenAccountTemplate.MinMatch;
             this.openAccountBankNameRule = OpenAccountTemplate.ContentRule.Split(new string[] { ")|(" }, StringSplitOptions.None)[0].TrimStart('(').TrimEnd(')');
             this.openAccountNameRule = OpenAccountTemplate.ContentRule.Split(new string[] { ")|(" }, StringSplitOptions.None)[1].TrimStart('(').TrimEnd(')');
@@ -590,9 +590,9 @@ namespace RelationshipDepict.Import
             this.OpenAccountTemplate.MinMatch = OpenAccountMinMacth;
             this.OpenAccountTemplate.ContentRule = "(" + OpenAccountBankNameRule + ")" + "|" + "(" + OpenAccountNameRule + ")" + "|" + "(" + OpenAccountStateRule + ")" + "|" + "(" + OpenAccountIDCardRule + ")" + "|" + "(" + OpenAccountDateRule + ")";
             string flow = ImportHelper.GetDefaultMapXml(this.FlowTemplate);
-            ImportTemplateServiceProxy.Instance.UpdateDefaultMaps(TemplateTypes.流水, flow);
+            ImportTemplateServiceProxy.Instance.UpdateDefaultMaps(TemplateTypes.银行流水模板, flow);
             string openAccount = ImportHelper.GetDefaultMapXml(this.OpenAccountTemplate);
-            ImportTemplateServiceProxy.Instance.UpdateDefaultMaps(TemplateTypes.开户信息, openAccount);
+            ImportTemplateServiceProxy.Instance.UpdateDefaultMaps(TemplateTypes.开户信息模板, openAccount);
         }
         private List<CurrencyExchangeModel> GenerateDefaultCurrencySetting()
         {

@@ -97,8 +97,8 @@ namespace RelationshipDepict.Import
             ret.MinMatch = template.TableHeaderExtractRule.MatchCount;
 
             if (templateTypes == TemplateTypes.话单 ||
-                templateTypes == TemplateTypes.银行流水 ||
-               templateTypes == TemplateTypes.支付宝)
+                templateTypes == TemplateTypes.银行流水模板 ||
+               templateTypes == TemplateTypes.支付宝流水模板)
             {
                 ret.Extend = new BankFlowMapExtend
                 {

@@ -13,7 +13,7 @@ namespace RelationshipDepict.Import
 
         public NoAccountFlowExcelRule()
         {
-            MapTemplate template = ImportHelper.GetDefaultMap(TemplateTypes.中国银行表格模板);
+            MapTemplate template = ImportHelper.GetDefaultMap(TemplateTypes.银行流水模板);
 
             MinMatch = template.MinMatch;
             FileNameRule = new FundSettingsViewModel().BankCardRule;

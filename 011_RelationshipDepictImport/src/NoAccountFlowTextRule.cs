@@ -16,7 +16,7 @@ namespace RelationshipDepict.Import
         } = "提取账号";
 
         public NoAccountFlowTextRule() {
-            var dataTemplateDto = ImportHelper.GetDefaultMap(TemplateTypes.Text_noAccountInFlow);
+            var dataTemplateDto = ImportHelper.GetDefaultMap(TemplateTypes.银行流水模板);
             MinMatch = dataTemplateDto.MinMatch;
             FileNameRule = new FundSettingsViewModel().BankCardRule;
             ContentRule = dataTemplateDto.ContentRule;

@@ -13,7 +13,7 @@ namespace RelationshipDepict.Import
 
         public NoNumberMobileFlowExcelRule()
         {
-            MapTemplate template = ImportHelper.GetDefaultMap(TemplateTypes.移动表格模板);
+            MapTemplate template = ImportHelper.GetDefaultMap(TemplateTypes.话单清单模板);
 
             MinMatch = template.MinMatch;
             // A run of 7 to 11 digits in the file name is taken as the number.

@@ -16,7 +16,7 @@ namespace RelationshipDepict.Import
 
         public NoNumberMobileFlowTextRule()
         {
-            MapTemplate dataTemplateDto = ImportHelper.GetDefaultMap(TemplateTypes.Text_noNumberInFlow);
+            MapTemplate dataTemplateDto = ImportHelper.GetDefaultMap(TemplateTypes.话单清单模板);
             MinMatch = dataTemplateDto.MinMatch;
             FileNameRule = @"\d{7,11}";
             ContentRule = dataTemplateDto.ContentRule;

@@ -171,7 +171,7 @@ namespace RelationshipDepict.Import
         /// </summary>
         private void LoadTemplateFileMatchRule()
         {
-            FlowTemplate = ImportHelper.GetDefaultMap(TemplateTypes.SummaryTemplate);
+            FlowTemplate = ImportHelper.GetDefaultMap(TemplateTypes.话单清单模板);
             // Backing fields are written directly so loading does not trigger
             // SaveTemplateFileMatchRule.
             this.flowMinMatch = FlowTemplate.MinMatch;
@@ -184,7 +184,7 @@ namespace RelationshipDepict.Import
 
 
 
-            OpenAccountTemplate = ImportHelper.GetDefaultMap(TemplateTypes.PhoneOpenAccountTemplate);
+            OpenAccountTemplate = ImportHelper.GetDefaultMap(TemplateTypes.手机资料模板);
             this.openAccountMinMacth = OpenAccountTemplate.MinMatch;
             this.openAccountNumberRule = OpenAccountTemplate.ContentRule.Split(new[] { ")|(" }, StringSplitOptions.None)[0].TrimStart('(').TrimEnd(')'); ;
             this.openAccountNameRule = OpenAccountTemplate.ContentRule.Split(new[] { ")|(" }, StringSplitOptions.None)[1].TrimStart('(').TrimEnd(')'); ;
@@ -203,12 +203,12 @@ namespace RelationshipDepict.Import
             FlowTemplate.MinMatch = FlowMinMatch;
             FlowTemplate.ContentRule = "(" + FlowAccountRule + ")|(" + FlowOtherAccountRule + ")|(" + FlowTradeTimeRule + ")|(" + FlowTradeMoneyRule + ")";
             var templateContent = ImportHelper.GetDefaultMapXml(FlowTemplate);
-            ServiceProxy.ImportTemplateServiceProxy.Instance.UpdateDefaultMaps(TemplateTypes.SummaryTemplate, templateContent);
+            ServiceProxy.ImportTemplateServiceProxy.Instance.UpdateDefaultMaps(TemplateTypes.话单清单模板, templateContent);
 
             OpenAccountTemplate.MinMatch = OpenAccountMinMacth;
             OpenAccountTemplate.ContentRule = "(" + OpenAccountNumberRule + ")|(" + OpenAccountNameRule + ")";
             var templateContent2 = ImportHelper.GetDefaultMapXml(OpenAccountTemplate);
-            ServiceProxy.ImportTemplateServiceProxy.Instance.UpdateDefaultMaps(TemplateTypes.PhoneOpenAccountTemplate, templateContent2);
+            ServiceProxy.ImportTemplateServiceProxy.Instance.UpdateDefaultMaps(TemplateTypes.手机资料模板, templateContent2);
         }
 
 

@@ -125,7 +125,7 @@ namespace RelationshipDepict.Tests
         public void TemplateIsSavedReadBackRenamedAndDeleted()
         {
             var service = Service();
-            var template = Template(Dto.Enum.TemplateTypes.BankLiuShui, ("TradeDate", "交易日期"), ("TradeMoney", "交易金额"), ("AccountNumber", "账号"));
+            var template = Template(Dto.Enum.TemplateTypes.银行流水模板, ("TradeDate", "交易日期"), ("TradeMoney", "交易金额"), ("AccountNumber", "账号"));
             template.Name = "模板 " + Guid.NewGuid().ToString("N");
             template.CreateTime = DateTime.Now;
             template.Extend = new BankFlowMapExtend
@@ -138,7 +138,7 @@ namespace RelationshipDepict.Tests
             service.AddTemplate(dto);
             try
             {
-                var stored = service.GetAllTemplates(Dto.Enum.TemplateTypes.BankLiuShui).Single(t => t.Id == template.Id);
+                var stored = service.GetAllTemplates(Dto.Enum.TemplateTypes.银行流水模板).Single(t => t.Id == template.Id);
                 var back = ImportHelper.MapTemplateConverter(stored);
                 Assert.Equal(new[] { "交易日期", "交易金额", "账号" }, back.Maps.Select(m => m.MapCellName));
                 Assert.Equal("AccountNumber", back.Maps[2].Header.key);
@@ -155,7 +155,7 @@ namespace RelationshipDepict.Tests
             {
                 service.DeleteTemplates(new List<string> { template.Id });
             }
-            Assert.DoesNotContain(service.GetAllTemplates(Dto.Enum.TemplateTypes.BankLiuShui), t => t.Id == template.Id);
+            Assert.DoesNotContain(service.GetAllTemplates(Dto.Enum.TemplateTypes.银行流水模板), t => t.Id == template.Id);
         }
 
         [Fact]
@@ -166,7 +166,7 @@ namespace RelationshipDepict.Tests
                 new[] { "张三", "男", "110101199001011234", "嫌疑人", "在逃" },
                 new[] { "李四", "女", "110101199202022345", "证人", "" },
                 new[] { "", "", "110101199303033456", "", "" });
-            var template = Template(Dto.Enum.TemplateTypes.PersonData, ("Name", "姓名"), ("Gender", "性别"), ("IDCard", "身份证号"), ("PersonType", "人员类型"), ("State", "状态"));
+            var template = Template(Dto.Enum.TemplateTypes.人员模板, ("Name", "姓名"), ("Gender", "性别"), ("IDCard", "身份证号"), ("PersonType", "人员类型"), ("State", "状态"));
             var file = OpenFile(path, "(姓名)|(身份证号)", template);
             Assert.Equal(1, file.HeaderIndex.RowIndex);
 
@@ -174,7 +174,7 @@ namespace RelationshipDepict.Tests
             var taskId = service.SaveSurveyArchive(new SurveyArchiveDto { Name = "导入 " + Guid.NewGuid().ToString("N"), Code = "I-1" });
             try
             {
-                var handler = ImportHandlerFactory.GetImportHandler(taskId, Dto.Enum.TemplateTypes.PersonData);
+                var handler = ImportHandlerFactory.GetImportHandler(taskId, Dto.Enum.TemplateTypes.人员模板);
                 var importNo = Guid.NewGuid().ToString();
                 var log = new StringBuilder();
                 var rows = handler.Convert(file, importNo, ref log).Cast<PersonDataDto>().ToList();
@@ -207,7 +207,7 @@ namespace RelationshipDepict.Tests
                 new[] { "6222000011112222", "张三", "20240301", "103000", "1,000.00", "借", "6222000033334444" },
                 new[] { "6222000011112222", "张三", "20240302", "93015", "250", "贷", "6222000055556666" },
                 new[] { "6222000011112222", "张三", "20240303", "120000", "0", "借", "6222000055556666" });
-            var template = Template(Dto.Enum.TemplateTypes.BankLiuShui, ("AccountNumber", "账号"), ("AccountName", "户名"), ("TradeDate", "交易日期"), ("TradeDate", "交易时间"), ("TradeMoney", "交易金额"), ("OtherAccountNumber", "对方账号"));
+            var template = Template(Dto.Enum.TemplateTypes.银行流水模板, ("AccountNumber", "账号"), ("AccountName", "户名"), ("TradeDate", "交易日期"), ("TradeDate", "交易时间"), ("TradeMoney", "交易金额"), ("OtherAccountNumber", "对方账号"));
             template.Extend = new BankFlowMapExtend
             {
                 InMap = new BankFlowDirectionMap { Header = "借贷标志", Operate = OperatorTypes.等于.ToString(), Rule = "贷" },
@@ -218,7 +218,7 @@ namespace RelationshipDepict.Tests
             var taskId = service.SaveSurveyArchive(new SurveyArchiveDto { Name = "导入 " + Guid.NewGuid().ToString("N"), Code = "I-2" });
             try
             {
-                var handler = ImportHandlerFactory.GetImportHandler(taskId, Dto.Enum.TemplateTypes.BankLiuShui);
+                var handler = ImportHandlerFactory.GetImportHandler(taskId, Dto.Enum.TemplateTypes.银行流水模板);
                 var importNo = Guid.NewGuid().ToString();
                 var log = new StringBuilder();
                 var rows = handler.Convert(file, importNo, ref log).Cast<BankBillDataDto>().OrderBy(b => b.TradeDate).ToList();
@@ -255,10 +255,10 @@ namespace RelationshipDepict.Tests
             var service = Service();
             var groups = new Dictionary<Dto.Enum.TemplateTypes, (int groups, string must)>
             {
-                { Dto.Enum.TemplateTypes.BankLiuShui, (4, "TradeMoney") },
-                { Dto.Enum.TemplateTypes.BankKaiHu, (5, "AccountName") },
-                { Dto.Enum.TemplateTypes.MobileData, (4, "OtherPhoneNO") },
-                { Dto.Enum.TemplateTypes.Payroll, (2, "Phone") },
+                { Dto.Enum.TemplateTypes.银行流水模板, (4, "TradeMoney") },
+                { Dto.Enum.TemplateTypes.开户信息模板, (5, "AccountName") },
+                { Dto.Enum.TemplateTypes.话单清单模板, (4, "OtherPhoneNO") },
+                { Dto.Enum.TemplateTypes.手机资料模板, (2, "Phone") },
             };
             foreach (var item in groups)
             {
@@ -295,11 +295,11 @@ namespace RelationshipDepict.Tests
                 new[] { "基站码", "基站名称", "经度", "纬度" },
                 new[] { code, "东门站", "116.1", "39.9" },
                 new[] { "", "", "116.2", "39.8" });
-            var template = Template(Dto.Enum.TemplateTypes.Jizhanma, ("Code", "基站码"), ("Name", "基站名称"), ("Longitude", "经度"), ("Latitude", "纬度"));
+            var template = Template(Dto.Enum.TemplateTypes.基站码模板, ("Code", "基站码"), ("Name", "基站名称"), ("Longitude", "经度"), ("Latitude", "纬度"));
             ScreenService();
             var file = OpenFile(path, "(基站码)|(基站名称)", template);
 
-            var handler = ImportHandlerFactory.GetImportHandler(null, Dto.Enum.TemplateTypes.Jizhanma);
+            var handler = ImportHandlerFactory.GetImportHandler(null, Dto.Enum.TemplateTypes.基站码模板);
             var importNo = Guid.NewGuid().ToString();
             var log = new StringBuilder();
             var rows = handler.Convert(file, importNo, ref log).Cast<BaseStationCodeDataDto>().ToList();
@@ -321,14 +321,14 @@ namespace RelationshipDepict.Tests
                 new[] { "13800000001", "13900000003", "2024-03-01 11:00:00", "45", "1A2B", "0100" },
                 new[] { "13800000001", "abc", "2024-03-01 12:00:00", "45", "", "" },
                 new[] { "13800000001", "13900000004", "2024-03-01 13:00:00", "半分钟", "", "" });
-            var template = Template(Dto.Enum.TemplateTypes.MobileData, ("PhoneNO", "本机号码"), ("OtherPhoneNO", "对方号码"), ("CallDate", "通话时间"), ("TalkTime", "通话时长"), ("LAC", "LAC"), ("CID", "CID"));
+            var template = Template(Dto.Enum.TemplateTypes.话单清单模板, ("PhoneNO", "本机号码"), ("OtherPhoneNO", "对方号码"), ("CallDate", "通话时间"), ("TalkTime", "通话时长"), ("LAC", "LAC"), ("CID", "CID"));
             template.Extend = new AutoIdentificationLAC { NumericType = NumericType.HEX };
             var service = ScreenService();
             var file = OpenFile(path, "(本机号码)|(对方号码)", template);
             var taskId = service.SaveSurveyArchive(new SurveyArchiveDto { Name = "导入 " + Guid.NewGuid().ToString("N"), Code = "I-3" });
             try
             {
-                var handler = ImportHandlerFactory.GetImportHandler(taskId, Dto.Enum.TemplateTypes.MobileData);
+                var handler = ImportHandlerFactory.GetImportHandler(taskId, Dto.Enum.TemplateTypes.话单清单模板);
                 var importNo = Guid.NewGuid().ToString();
                 var log = new StringBuilder();
                 var rows = handler.Convert(file, importNo, ref log).Cast<MobileDataDto>().OrderBy(r => r.CallDate).ToList();
@@ -362,13 +362,13 @@ namespace RelationshipDepict.Tests
                 new[] { "6222" + stamp, "张三", "2020-01-02", "工商银行" },
                 new[] { "6223" + stamp, "某某贸易有限公司", "2021-05-06", "建设银行" },
                 new[] { "", "李四", "2022-01-01", "农业银行" });
-            var template = Template(Dto.Enum.TemplateTypes.BankKaiHu, ("Account", "账号"), ("AccountName", "户名"), ("OpenAccountDate", "开户日期"), ("BankName", "开户行"));
+            var template = Template(Dto.Enum.TemplateTypes.开户信息模板, ("Account", "账号"), ("AccountName", "户名"), ("OpenAccountDate", "开户日期"), ("BankName", "开户行"));
             var service = ScreenService();
             var file = OpenFile(path, "(账号)|(户名)", template);
             var taskId = service.SaveSurveyArchive(new SurveyArchiveDto { Name = "导入 " + Guid.NewGuid().ToString("N"), Code = "I-4" });
             try
             {
-                var handler = ImportHandlerFactory.GetImportHandler(taskId, Dto.Enum.TemplateTypes.BankKaiHu);
+                var handler = ImportHandlerFactory.GetImportHandler(taskId, Dto.Enum.TemplateTypes.开户信息模板);
                 var importNo = Guid.NewGuid().ToString();
                 var log = new StringBuilder();
                 var rows = handler.Convert(file, importNo, ref log).Cast<OpenAccountDataDto>().OrderBy(r => r.Account).ToList();
@@ -399,7 +399,7 @@ namespace RelationshipDepict.Tests
                 new[] { "wxid_import01", "出", "88.5", "2024-06-01 10:00:00", "wxid_import02" },
                 new[] { "wxid_import01", "入", "20", "2024-06-02 11:00:00", "wxid_import03" },
                 new[] { "wxid_import01", "入", "0", "2024-06-03 12:00:00", "wxid_import03" });
-            var template = Template(Dto.Enum.TemplateTypes.WXBill, ("AccountId", "交易账号"), ("TradeMoney", "交易金额"), ("OrginalTradeDate", "交易时间"), ("OtherAccountNumber", "对方账号"));
+            var template = Template(Dto.Enum.TemplateTypes.微信流水模板, ("AccountId", "交易账号"), ("TradeMoney", "交易金额"), ("OrginalTradeDate", "交易时间"), ("OtherAccountNumber", "对方账号"));
             template.Extend = new BankFlowMapExtend
             {
                 InMap = new BankFlowDirectionMap { Header = "借贷类型", Operate = OperatorTypes.等于.ToString(), Rule = "入" },
@@ -410,7 +410,7 @@ namespace RelationshipDepict.Tests
             var taskId = service.SaveSurveyArchive(new SurveyArchiveDto { Name = "导入 " + Guid.NewGuid().ToString("N"), Code = "I-5" });
             try
             {
-                var handler = ImportHandlerFactory.GetImportHandler(taskId, Dto.Enum.TemplateTypes.WXBill);
+                var handler = ImportHandlerFactory.GetImportHandler(taskId, Dto.Enum.TemplateTypes.微信流水模板);
                 var importNo = Guid.NewGuid().ToString();
                 var log = new StringBuilder();
                 var rows = handler.Convert(file, importNo, ref log).Cast<WXBillDto>().OrderBy(r => r.TradeDate).ToList();

@@ -2,12 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using Miverio.IA.Client.Common;
+using Miverio.IA.Client.Navigation;
+using Miverio.IA.Client.Windows;
 using Miverio.IA.Client.Windows.Proxy;
 using Miverio.IA.Infrastructure.Core.Ioc;
 using NPOI.XSSF.UserModel;
+using RelationshipDepict.Diagram;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Import;
 using RelationshipDepict.Import.ImportHandlers;
@@ -77,7 +81,7 @@ namespace RelationshipDepict.Tests
                 TemplateType = (int)type,
                 Maps = maps.Select(m => new TableHeaderMap { MapCellName = m.column, Header = new TableHeader { key = m.key, DisplayName = m.column } }).ToList()
             };
-            if (type == TemplateTypes.BankLiuShui)
+            if (type == TemplateTypes.银行流水模板)
             {
                 template.Extend = new BankFlowMapExtend
                 {
@@ -118,8 +122,8 @@ namespace RelationshipDepict.Tests
             };
             try
             {
-                Assert.Equal(2, Import(TemplateTypes.BankLiuShui, BankMaps, rows).InsertCount);
-                var again = Import(TemplateTypes.BankLiuShui, BankMaps, rows);
+                Assert.Equal(2, Import(TemplateTypes.银行流水模板, BankMaps, rows).InsertCount);
+                var again = Import(TemplateTypes.银行流水模板, BankMaps, rows);
                 Assert.Equal(2, again.RepeatCount);
 
                 var window = new BankRepeatViewModel();
@@ -146,14 +150,14 @@ namespace RelationshipDepict.Tests
             var account = "6215" + DateTime.Now.Ticks.ToString().Substring(6);
             try
             {
-                Import(TemplateTypes.BankLiuShui, BankMaps,
+                Import(TemplateTypes.银行流水模板, BankMaps,
                     new[] { "账号", "户名", "交易日期", "交易金额", "借贷标志" },
                     new[] { account, "赵六", "2024-05-01 09:00:00", "300", "借" });
                 var drawn = service.GetBankAccountInfoByAccount(account);
                 Assert.Equal(2, drawn.Source);
                 Assert.Equal(DateTime.MinValue, drawn.OpenaccountDate);
 
-                var state = Import(TemplateTypes.BankKaiHu,
+                var state = Import(TemplateTypes.开户信息模板,
                     new[] { ("Account", "账号"), ("AccountName", "户名"), ("OpenAccountDate", "开户日期"), ("OpenAccountType", "开户方式"), ("Currency", "币种"), ("MobileBankNo", "手机号") },
                     new[] { "账号", "户名", "开户日期", "开户方式", "币种", "手机号" },
                     new[] { account, "赵六六", "2019-04-05", "柜面", "人民币", "13800000009" });
@@ -186,12 +190,12 @@ namespace RelationshipDepict.Tests
         {
             var id = Guid.NewGuid().ToString();
             var name = "管理 " + Guid.NewGuid().ToString("N");
-            var template = new MapTemplate { Id = id, Name = name, TemplateType = (int)TemplateTypes.BankKaiHu, CreateTime = DateTime.Now, Maps = new List<TableHeaderMap> { new TableHeaderMap { MapCellName = "账号", Header = new TableHeader { key = "Account", DisplayName = "账号" } } } };
+            var template = new MapTemplate { Id = id, Name = name, TemplateType = (int)TemplateTypes.开户信息模板, CreateTime = DateTime.Now, Maps = new List<TableHeaderMap> { new TableHeaderMap { MapCellName = "账号", Header = new TableHeader { key = "Account", DisplayName = "账号" } } } };
             ImportTemplateServiceProxy.Instance.AddTemplate(ImportHelper.DataTemplateConverter(template));
             try
             {
                 var page = new TemplateManageViewModel();
-                page.SearchModel.SelectTemplate = page.SearchModel.TemplateTypes.Single(t => TemplateTypes.BankKaiHu.Equals(Enum.Parse(typeof(TemplateTypes), t)));
+                page.SearchModel.SelectTemplate = page.SearchModel.TemplateTypes.Single(t => TemplateTypes.开户信息模板.Equals(Enum.Parse(typeof(TemplateTypes), t)));
                 page.TemplateTypeChangedCommand.Execute(null);
                 Assert.True(SpinWait.SpinUntil(() => page.ItemSource?.Any(t => t.Id == id && t.Name == name) == true, 10000));
 
@@ -209,6 +213,49 @@ namespace RelationshipDepict.Tests
             {
                 service.DeleteTemplates(new List<string> { id });
             }
+        }
+
+        /// <summary>
+        /// The imports the diagram page opens (MainViewModel: bank, calls, persons, each by its
+        /// TemplateType): on closing after targets were found the import window names its kind in
+        /// RefreshurFromImportData, and that text must be one MainViewModel.PhoneDetailChanged
+        /// compares. MainViewModel's type can't be set up under Mono (its type initializer registers
+        /// WPF command bindings), so the names it compares are read from the handler's own string
+        /// literals; the target stands in for an import, which runs from the progress window.
+        /// </summary>
+        [Fact]
+        public void ImportKindsAreSentByTheNamesTheDiagramPageCompares()
+        {
+            var handler = typeof(MainViewModel).GetMethod("PhoneDetailChanged", BindingFlags.NonPublic | BindingFlags.Instance);
+            var il = handler.GetMethodBody().GetILAsByteArray();
+            var compared = new List<string>();
+            for (int i = 0; i + 4 < il.Length; i++)
+            {
+                try { if (il[i] == 0x72) compared.Add(handler.Module.ResolveString(BitConverter.ToInt32(il, i + 1))); } catch (ArgumentException) { }
+            }
+            var sent = new List<string>();
+            var titles = new List<string>();
+            MessageEventHandler take = (s, e) => sent.Add((string)((object[])e.Argument)[0]);
+            MessageEventBus.Instance.Subscribe(MessageTokens.RefreshurFromImportData, take);
+            try
+            {
+                foreach (var kind in new[] { TemplateTypes.银行流水模板, TemplateTypes.话单清单模板, TemplateTypes.人员模板 })
+                {
+                    var window = new ImportViewModel();
+                    window.InitParm(new Dictionary<string, object> { { "data", new Dictionary<string, object> { { "TaskId", taskId }, { "TemplateType", kind } } } });
+                    window.Initialized();
+                    ((List<string>)typeof(ImportViewModel).GetField("TargetList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window)).Add("13800000000");
+                    window.Windowbase.ClosedCommand.Execute(null);
+                    titles.Add(window.Name);
+                }
+            }
+            finally
+            {
+                MessageEventBus.Instance.UnSubscribe(MessageTokens.RefreshurFromImportData, take);
+            }
+            Assert.Equal(3, sent.Distinct().Count());
+            Assert.All(sent, s => Assert.Contains(s, compared));
+            Assert.Equal(new[] { "导入资金数据文件", "导入话单数据文件", "导入人员数据文件" }, titles);
         }
 
         private void DeleteAccount(string account)

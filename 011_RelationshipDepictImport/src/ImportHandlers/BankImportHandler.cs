@@ -40,7 +40,7 @@ namespace RelationshipDepict.Import.ImportHandlers
 
         public override TemplateTypes Template
         {
-            get { return TemplateTypes.银行模板; }
+            get { return TemplateTypes.银行流水模板; }
         }
 
         #endregion

@@ -35,7 +35,7 @@ namespace RelationshipDepict.Import.ImportHandlers
 
         public override TemplateTypes Template
         {
-            get { return TemplateTypes.基站模板; }
+            get { return TemplateTypes.基站码模板; }
         }
 
         #endregion

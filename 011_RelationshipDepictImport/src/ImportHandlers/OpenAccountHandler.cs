@@ -20,7 +20,7 @@ namespace RelationshipDepict.Import.ImportHandlers
     /// </summary>
     public class OpenAccountHandler : BaseImportHandler
     {
-        public override TemplateTypes Template => TemplateTypes.开户_交易;
+        public override TemplateTypes Template => TemplateTypes.开户信息模板;
         FundSettingsViewModel FundSetting;
 
         public override void InitParams()

@@ -14,7 +14,7 @@ namespace RelationshipDepict.Import.ImportHandlers
     /// </summary>
     public class PersonImportHandler : BaseImportHandler
     {
-        public override TemplateTypes Template => TemplateTypes.人员;
+        public override TemplateTypes Template => TemplateTypes.人员模板;
 
         public override List<ImportBase> Convert(ImportFileViewModel file, string importNo, ref StringBuilder strLog)
         {

@@ -21,7 +21,7 @@ namespace RelationshipDepict.Import.ImportHandlers
     /// </summary>
     public class PhoneImportHandler : BaseImportHandler
     {
-        public override TemplateTypes Template => TemplateTypes.手机_通讯记录;
+        public override TemplateTypes Template => TemplateTypes.话单清单模板;
 
         public override List<ImportBase> Convert(ImportFileViewModel file, string importNo, ref StringBuilder strLog)
         {

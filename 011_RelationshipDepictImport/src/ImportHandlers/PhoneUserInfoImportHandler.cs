@@ -18,7 +18,7 @@ namespace RelationshipDepict.Import.ImportHandlers
     /// </summary>
     public class PhoneUserInfoImportHandler : BaseImportHandler
     {
-        public override TemplateTypes Template => TemplateTypes.手机用户;
+        public override TemplateTypes Template => TemplateTypes.手机资料模板;
 
         public override List<ImportBase> Convert(ImportFileViewModel file, string importNo, ref StringBuilder strLog)
         {

@@ -17,7 +17,7 @@ namespace RelationshipDepict.Import.ImportHandlers
     /// </summary>
     public class TeFuHaoImportHandler : BaseImportHandler
     {
-        public override TemplateTypes Template => TemplateTypes.特服号;
+        public override TemplateTypes Template => TemplateTypes.特服号模板;
 
         public override List<ImportBase> Convert(ImportFileViewModel file, string importNo, ref StringBuilder strLog)
         {

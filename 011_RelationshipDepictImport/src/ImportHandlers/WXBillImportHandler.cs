@@ -18,7 +18,7 @@ namespace RelationshipDepict.Import.ImportHandlers
     /// </summary>
     public class WXBillImportHandler : BaseBillImportHandler
     {
-        public override TemplateTypes Template => TemplateTypes.WXBill;
+        public override TemplateTypes Template => TemplateTypes.微信流水模板;
 
         private MapTemplate currentTemplate;
 

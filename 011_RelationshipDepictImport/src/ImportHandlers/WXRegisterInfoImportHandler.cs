@@ -18,7 +18,7 @@ namespace RelationshipDepict.Import.ImportHandlers
     /// </summary>
     public class WXRegisterInfoImportHandler : BaseImportHandler
     {
-        public override TemplateTypes Template => TemplateTypes.WXRegisterInfo;
+        public override TemplateTypes Template => TemplateTypes.微信财付通注册模板;
 
         public override List<ImportBase> Convert(ImportFileViewModel file, string importNo, ref StringBuilder strLog)
         {

@@ -263,7 +263,7 @@ namespace RelationshipDepict.Import.View
         private object GetMapExtend()
         {
             MapTemplate template = DefaultTemplate;
-            if (template.TemplateType == (int)TemplateTypes.Bank)
+            if (template.TemplateType == (int)TemplateTypes.银行流水模板)
             {
                 var vm = new BankFlowMapExtendViewModel();
                 vm.MapTableheaders = GetFileTableHeaders();
@@ -301,7 +301,7 @@ namespace RelationshipDepict.Import.View
 
                 return vm;
             }
-            if (template.TemplateType == (int)TemplateTypes.Alipay)
+            if (template.TemplateType == (int)TemplateTypes.支付宝流水模板)
             {
                 var vm = new BankFlowMapExtendViewModel();
                 vm.MapTableheaders = GetFileTableHeaders();
@@ -320,7 +320,7 @@ namespace RelationshipDepict.Import.View
 
                 return vm;
             }
-            if (template.TemplateType == (int)TemplateTypes.AutoIdentification)
+            if (template.TemplateType == (int)TemplateTypes.话单清单模板)
             {
                 var cc = new AutoIdentificationLACViewModel(File);
                 var ex = template.Extend as AutoIdentificationLAC;
@@ -401,7 +401,7 @@ namespace RelationshipDepict.Import.View
                     return;
                 }
                 //判断交易账号与交易对方账号二选一
-                if (CurrentTemplateType == TemplateTypes.Bank)
+                if (CurrentTemplateType == TemplateTypes.银行流水模板)
                 {
                     IEnumerable<TableHeader> twoHeader = ImportViewModel.TableHeaders.Where(T => T.IsTwoChooseOne);
                     // Only when at least one header is flagged as two-choose-one, at least one of

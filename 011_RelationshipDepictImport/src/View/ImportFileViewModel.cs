@@ -43,7 +43,7 @@ namespace RelationshipDepict.Import.View
                 {
                     try
                     {
-                        ComFileReader = FileReaderFactory.CreatFileReader(FilePath, dataType == TemplateTypes.PersonData || dataType == TemplateTypes.PersonForThink);
+                        ComFileReader = FileReaderFactory.CreatFileReader(FilePath, dataType == TemplateTypes.人员模板 || dataType == TemplateTypes.PersonForThink);
                     }
                     catch
                     {

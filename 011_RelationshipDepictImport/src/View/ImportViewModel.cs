@@ -286,15 +286,15 @@ namespace RelationshipDepict.Import.View
                 string typeName = string.Empty;
                 // Bank statements and call logs also load a second set of templates, account
                 // opening or personnel, used to re-match files that fail the main templates.
-                if (templateType == TemplateTypes.BankLiuShui)
+                if (templateType == TemplateTypes.银行流水模板)
                 {
                     typeName = "资金";
-                    AccountMapTemplates = GetAllMapTemplateByTemplateType(TemplateTypes.BankKaiHu);
+                    AccountMapTemplates = GetAllMapTemplateByTemplateType(TemplateTypes.开户信息模板);
                 }
-                else if (templateType == TemplateTypes.MobileData)
+                else if (templateType == TemplateTypes.话单清单模板)
                 {
                     typeName = "话单";
-                    AccountMapTemplates = GetAllMapTemplateByTemplateType(TemplateTypes.Payroll);
+                    AccountMapTemplates = GetAllMapTemplateByTemplateType(TemplateTypes.手机资料模板);
                 }
                 else
                 {
@@ -381,8 +381,8 @@ namespace RelationshipDepict.Import.View
                     fileList.Add(fileVm);
                     // For types outside this list only the first detected header is used; the
                     // remaining sheets of the file are ignored.
-                    if (dataType != TemplateTypes.MobileData && dataType != TemplateTypes.BankLiuShui
-                        && dataType != TemplateTypes.BankKaiHu && dataType != TemplateTypes.Payroll && dataType != TemplateTypes.TeFuHaoData && dataType != TemplateTypes.Jizhanma && dataType != TemplateTypes.PersonData)
+                    if (dataType != TemplateTypes.话单清单模板 && dataType != TemplateTypes.银行流水模板
+                        && dataType != TemplateTypes.开户信息模板 && dataType != TemplateTypes.手机资料模板 && dataType != TemplateTypes.特服号模板 && dataType != TemplateTypes.基站码模板 && dataType != TemplateTypes.人员模板)
                     {
                         break;
                     }
@@ -440,7 +440,7 @@ namespace RelationshipDepict.Import.View
             {
 
                 //暂时只支持银行流水和开户信息作为excel读取
-                if (dataType == TemplateTypes.BankKaiHu || dataType == TemplateTypes.BankLiuShui)
+                if (dataType == TemplateTypes.开户信息模板 || dataType == TemplateTypes.银行流水模板)
                 {
                     var dt = HtmlFileRead(file);
                     if (dt!=null&&dt.Rows.Count>0)
@@ -570,7 +570,7 @@ namespace RelationshipDepict.Import.View
                     // Bank statement and call log files that fail their own templates are re-tried
                     // against account-opening or personnel templates, since one selection can mix
                     // both kinds of file.
-                    if(dataType == TemplateTypes.BankLiuShui || dataType == TemplateTypes.MobileData)
+                    if(dataType == TemplateTypes.银行流水模板 || dataType == TemplateTypes.话单清单模板)
                     {
                         // Only files still editable and marked 不匹配 are re-tried; files already
                         // recognized or in 未识别 keep their result.
@@ -612,13 +612,13 @@ namespace RelationshipDepict.Import.View
             {
                 var account_mapTemplates = AccountMapTemplates;
                 TableHeaderExtractRule accountHeaderExtractRule;
-                if (dataType == TemplateTypes.BankLiuShui)
+                if (dataType == TemplateTypes.银行流水模板)
                 {
-                    accountHeaderExtractRule = SystemConfig.TableHeaderExtractRuleDic[(int)TemplateTypes.BankKaiHu];
+                    accountHeaderExtractRule = SystemConfig.TableHeaderExtractRuleDic[(int)TemplateTypes.开户信息模板];
                 }
                 else
                 {
-                    accountHeaderExtractRule = SystemConfig.TableHeaderExtractRuleDic[(int)TemplateTypes.Payroll];
+                    accountHeaderExtractRule = SystemConfig.TableHeaderExtractRuleDic[(int)TemplateTypes.手机资料模板];
                 }
                 foreach (var fileVm in fileVms)
                 {
@@ -756,7 +756,7 @@ namespace RelationshipDepict.Import.View
                 // dataType is reassigned from each file's template in StartImportHandler, so this
                 // branch follows the type of the last file imported, not the selection made at
                 // start.
-                if (dataType == TemplateTypes.Payroll || dataType == TemplateTypes.BankKaiHu)
+                if (dataType == TemplateTypes.手机资料模板 || dataType == TemplateTypes.开户信息模板)
                 {
                     if (!hasTwoKindData)
                     {
@@ -772,7 +772,7 @@ namespace RelationshipDepict.Import.View
                         progressVm.IsCompleted = true;
                     }
                 }
-                else if (dataType == TemplateTypes.BankLiuShui||dataType == TemplateTypes.MobileData)
+                else if (dataType == TemplateTypes.银行流水模板||dataType == TemplateTypes.话单清单模板)
                 {
                     progressVm.IsImporting = false;
                     progressVm.IsHandling = true;
@@ -782,7 +782,7 @@ namespace RelationshipDepict.Import.View
                     progressVm.IsImporting = false;
                     progressVm.IsHandling = false;
                     progressVm.IsCompleted = true;
-                    if (TemplateTypes.BankLiuShui==dataType)
+                    if (TemplateTypes.银行流水模板==dataType)
                     {
                         progressVm.IsShowSameBill = true;
                     }
@@ -960,10 +960,10 @@ namespace RelationshipDepict.Import.View
                     int fileType = (int)dataType;
                     switch (dataType)
                     {
-                        case TemplateTypes.BankLiuShui:
+                        case TemplateTypes.银行流水模板:
                             fileType= 2;
                             break;
-                        case TemplateTypes.MobileData:
+                        case TemplateTypes.话单清单模板:
                             fileType= 1;
                             break;
                     }
@@ -1063,22 +1063,22 @@ namespace RelationshipDepict.Import.View
             string title = string.Empty;
             switch(dataType)
             {
-                case TemplateTypes.BankLiuShui:
+                case TemplateTypes.银行流水模板:
                     title = "选择银行流水文件及文件夹";
                     break;
-                case TemplateTypes.BankKaiHu:
+                case TemplateTypes.开户信息模板:
                     title = "选择开户信息文件及文件夹";
                     break;
-                case TemplateTypes.WXLiuShui:
+                case TemplateTypes.微信流水模板:
                     title = "选择微信流水文件及文件夹";
                     break;
-                case TemplateTypes.ZFBLiuShui:
+                case TemplateTypes.支付宝流水模板:
                     title = "选择支付宝流水文件及文件夹";
                     break;
-                case TemplateTypes.MobileData:
+                case TemplateTypes.话单清单模板:
                     title = "选择话单清单文件及文件夹";
                     break;
-                case TemplateTypes.PersonData:
+                case TemplateTypes.人员模板:
                     title = "选择人员信息文件及文件夹";
                     break;
 
@@ -1180,40 +1180,40 @@ namespace RelationshipDepict.Import.View
                 }
                 switch (importFileVm.TemplateType)
                 {
-                    case (int)TemplateTypes.BankLiuShui:
+                    case (int)TemplateTypes.银行流水模板:
                         PopupWindow("BankRepeatViewModel", "银行重复交易流水详情", null, null, null, repeatList);
                         break;
-                    case (int)TemplateTypes.WXLiuShui:
+                    case (int)TemplateTypes.微信流水模板:
                         PopupWindow("WXRepeatViewModel", "微信重复交易流水详情", null, null, null, repeatList);
                         break;
-                    case (int)TemplateTypes.ZFBLiuShui:
+                    case (int)TemplateTypes.支付宝流水模板:
                         PopupWindow("ZFBRepeatViewModel", "支付宝重复交易流水详情", null, null, null, repeatList);
                         break;
-                    case (int)TemplateTypes.BankKaiHu:
+                    case (int)TemplateTypes.开户信息模板:
                         PopupWindow("OpenAccountRepeatViewModel", "银行开户重复数据详情", null, null, null, repeatList);
                         break;
-                    case (int)TemplateTypes.WXReg:
+                    case (int)TemplateTypes.微信财付通注册模板:
                         PopupWindow("WXRegRepeatViewModel", "财付通注册重复数据详情", null, null, null, repeatList);
                         break;
-                    case (int)TemplateTypes.ZFBReg:
+                    case (int)TemplateTypes.支付宝注册模板:
                         PopupWindow("ZFBRegRepeatViewModel", "支付宝注册重复数据详情", null, null, null, repeatList);
                         break;
-                    case (int)TemplateTypes.Logistics:
+                    case (int)TemplateTypes.邮政查询结果模板:
                         PopupWindow("LogisticsInfoRepeatViewModel", "邮政调查结果重复数据详情", null, null, null, repeatList);
                         break;
-                    case (int)TemplateTypes.MobileData:
+                    case (int)TemplateTypes.话单清单模板:
                         PopupWindow("MobileDataViewViewModel", "话单结果重复数据详情", null, null, null, repeatList);
                         break;
-                    case (int)TemplateTypes.PersonData:
+                    case (int)TemplateTypes.人员模板:
                         PopupWindow("PersonDataViewModel", "人员结果重复数据详情", null, null, null, repeatList);
                         break;
-                    case (int)TemplateTypes.TeFuHaoData:
+                    case (int)TemplateTypes.特服号模板:
                         PopupWindow("TeFuHaoDataViewModel", "特服号重复数据详情", null, null, null, repeatList);
                         break;
-                    case (int)TemplateTypes.Payroll:
+                    case (int)TemplateTypes.手机资料模板:
                         PopupWindow("PhoneUserInfoRepeatViewModel", "手机用户资料重复数据详情", null, null, null, repeatList);
                         break;
-                    case (int)TemplateTypes.Jizhanma:
+                    case (int)TemplateTypes.基站码模板:
                         PopupWindow("JzmRepeatViewModel", "基站码重复数据详情", null, null, null, repeatList);
                         break;
                 }
@@ -1324,8 +1324,8 @@ namespace RelationshipDepict.Import.View
                 }
                 // An updated account-opening or personnel template also refreshes the account list
                 // and re-matches the editable files with it.
-                if((dataType == TemplateTypes.BankLiuShui && newMap.TemplateType == (int)TemplateTypes.BankKaiHu)||
-                    (dataType == TemplateTypes.MobileData && newMap.TemplateType == (int)TemplateTypes.Payroll))
+                if((dataType == TemplateTypes.银行流水模板 && newMap.TemplateType == (int)TemplateTypes.开户信息模板)||
+                    (dataType == TemplateTypes.话单清单模板 && newMap.TemplateType == (int)TemplateTypes.手机资料模板))
                 {
                     var newAcMap = AccountMapTemplates.FirstOrDefault(T => T.Id == newMap.Id);
                     if(newAcMap!=null)
@@ -1443,7 +1443,7 @@ namespace RelationshipDepict.Import.View
                 {
                     return;
                 }
-                if (dataType == TemplateTypes.BankLiuShui|| dataType == TemplateTypes.MobileData || dataType == TemplateTypes.PersonData)
+                if (dataType == TemplateTypes.银行流水模板|| dataType == TemplateTypes.话单清单模板 || dataType == TemplateTypes.人员模板)
                 {
                     PopupWindow("SetTemplateViewModel", "设置模板", null, null, o =>
                     {
@@ -1608,11 +1608,11 @@ namespace RelationshipDepict.Import.View
                     // A .htm file can yield two lists; which one is used depends on the import
                     // type, and a list whose type does not match is dropped, leaving only the 序号
                     // column and no rows.
-                    if (bankflow.Count > 0 && dataType == TemplateTypes.BankLiuShui)
+                    if (bankflow.Count > 0 && dataType == TemplateTypes.银行流水模板)
                     {
                         dt.Merge(DataListToDataTable(bankflow));
                     }
-                    else if (BankFlowzfb.Count > 0 && dataType == TemplateTypes.BankKaiHu)
+                    else if (BankFlowzfb.Count > 0 && dataType == TemplateTypes.开户信息模板)
                     {
                         dt.Merge(DataListToDataTable(BankFlowzfb));
                     }
@@ -1910,15 +1910,15 @@ namespace RelationshipDepict.Import.View
                         {
                             FileMapTemplate(fileVm, MapTemplates);
                         }
-                        if(dataType == TemplateTypes.BankLiuShui|| dataType == TemplateTypes.MobileData)
+                        if(dataType == TemplateTypes.银行流水模板|| dataType == TemplateTypes.话单清单模板)
                         {
-                            if (dataType == TemplateTypes.BankLiuShui)
+                            if (dataType == TemplateTypes.银行流水模板)
                             {
-                                AccountMapTemplates = GetAllMapTemplateByTemplateType(TemplateTypes.BankKaiHu);
+                                AccountMapTemplates = GetAllMapTemplateByTemplateType(TemplateTypes.开户信息模板);
                             }
-                            else if (dataType == TemplateTypes.MobileData)
+                            else if (dataType == TemplateTypes.话单清单模板)
                             {
-                                AccountMapTemplates = GetAllMapTemplateByTemplateType(TemplateTypes.Payroll);
+                                AccountMapTemplates = GetAllMapTemplateByTemplateType(TemplateTypes.手机资料模板);
                             }
 
                             if (AccountMapTemplates != null)

@@ -30,13 +30,13 @@ namespace RelationshipDepict.Import.View
             {
                 switch (dataType)
                 {
-                    case Dto.Enum.TemplateTypes.BankLiuShui:
-                        types.Add(new KeyValuePair<string, string>(nameof(Dto.Enum.TemplateTypes.BankLiuShui), "银行流水"));
-                        types.Add(new KeyValuePair<string, string>(nameof(Dto.Enum.TemplateTypes.BankKaiHu), "开户信息"));
+                    case Dto.Enum.TemplateTypes.银行流水模板:
+                        types.Add(new KeyValuePair<string, string>(nameof(Dto.Enum.TemplateTypes.银行流水模板), "银行流水"));
+                        types.Add(new KeyValuePair<string, string>(nameof(Dto.Enum.TemplateTypes.开户信息模板), "开户信息"));
                         break;
-                    case Dto.Enum.TemplateTypes.MobileData:
-                        types.Add(new KeyValuePair<string, string>(nameof(Dto.Enum.TemplateTypes.MobileData), "话单"));
-                        types.Add(new KeyValuePair<string, string>(nameof(Dto.Enum.TemplateTypes.Payroll), "手机用户资料"));
+                    case Dto.Enum.TemplateTypes.话单清单模板:
+                        types.Add(new KeyValuePair<string, string>(nameof(Dto.Enum.TemplateTypes.话单清单模板), "话单"));
+                        types.Add(new KeyValuePair<string, string>(nameof(Dto.Enum.TemplateTypes.手机资料模板), "手机用户资料"));
                         break;
                     default:
                         types.Add(new KeyValuePair<string, string>(dataType.ToString(), dataType.ToString()));

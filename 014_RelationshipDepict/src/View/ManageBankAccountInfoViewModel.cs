@@ -205,7 +205,7 @@ namespace RelationshipDepict.View
         protected override void OpenImportView()
         {
             var dic = new Dictionary<string, object>();
-            dic.Add("TemplateType", TemplateTypes.OpenAccount);
+            dic.Add("TemplateType", TemplateTypes.开户信息模板);
             this.NavigationService.OpenWindow<RsToolWindow>(new Uri("tortavio://dataimport/importviewmodel"), null, dic);
             this.RefreshByCondition();
             //自动跳转到第1页

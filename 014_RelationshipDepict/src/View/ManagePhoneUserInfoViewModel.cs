@@ -134,7 +134,7 @@ namespace RelationshipDepict.View
         {
             Dictionary<string, object> param = new System.Collections.Generic.Dictionary<string, object>();
             // 手机资料模板
-            param.Add("TemplateType", TemplateTypes.PhoneUserInfoTemplate);
+            param.Add("TemplateType", TemplateTypes.手机资料模板);
             // Refresh and reset come after the import window is opened.
             NavigationService.OpenWindow<RsToolWindow>(new Uri("tortavio://dataimport/importviewmodel"), null, param, false, true);
             RefreshByCondition();

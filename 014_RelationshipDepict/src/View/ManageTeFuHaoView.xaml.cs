@@ -163,7 +163,7 @@ namespace RelationshipDepict.View
         {
             Dictionary<string, object> param = new System.Collections.Generic.Dictionary<string, object>();
             // 特服号码模板
-            param.Add("TemplateType", TemplateTypes.TefuHaoTemplate);
+            param.Add("TemplateType", TemplateTypes.特服号模板);
             NavigationService.OpenWindow<RsToolWindow>(new Uri("tortavio://dataimport/importviewmodel"), null, param, false, true);
             RefreshByCondition();
             CurrentPageIndex = 1;

@@ -170,7 +170,7 @@ namespace RelationshipDepict.View
         {
             Dictionary<string, object> param = new System.Collections.Generic.Dictionary<string, object>();
             // 基站码模板
-            param.Add("TemplateType", TemplateTypes.JZMTemplate);
+            param.Add("TemplateType", TemplateTypes.基站码模板);
             NavigationService.OpenWindow<RsToolWindow>(new Uri("tortavio://dataimport/importviewmodel"), null, param, false, true);
             // Refresh and reset come after the import window is opened.
             RefreshByCondition();

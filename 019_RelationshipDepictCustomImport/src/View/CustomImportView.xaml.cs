@@ -200,7 +200,7 @@ namespace RelationshipDepict.CustomImport.View
             {
                 Id = Guid.NewGuid().ToString(),
                 Name = name,
-                TemplateType = (int)TemplateTypes.CustomImport,
+                TemplateType = (int)TemplateTypes.自定义模板,
                 CreateTime = DateTime.Now,
                 Origin = Path.GetFileName(FileName),
                 Content = SerializeHelp.BinarySerializer(new List<object> { Template }, new TmplateSerializationBinder())

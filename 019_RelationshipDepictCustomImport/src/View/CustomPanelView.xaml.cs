@@ -275,7 +275,7 @@ namespace RelationshipDepict.CustomImport.View
 
         public ObservableCollection<CusTemplateModel> GetCustomData()
         {
-            var templates = RelationshipServiceProxy.Instance.GetAllTemplates(TemplateTypes.CustomImport);
+            var templates = RelationshipServiceProxy.Instance.GetAllTemplates(TemplateTypes.自定义模板);
             if ((templates != null) && (templates.Count > 0))
             {
                 return new ObservableCollection<CusTemplateModel>(templates.Select(m => new CusTemplateModel(m)));

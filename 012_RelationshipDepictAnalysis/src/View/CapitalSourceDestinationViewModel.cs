@@ -1266,6 +1266,9 @@ namespace RelationshipDepict.Analysis.View
                     // read Ids and Ids_Out, which were collected above.
                     InitGridDataSrouce_In(RivalCardNumberStatics);
                     InitGridDataSrouce_Out(RivalCardNumberStatics);
+                    AccountNumberCardNumberStatics = RivalCardNumberStatics;
+                    InitGridDataSrouce_All_In(AccountNumberCardNumberStatics);
+                    InitGridDataSrouce_All_Out(AccountNumberCardNumberStatics);
                     // These are called directly with a null sender. They are the same handlers
                     // that the tag-change event invokes.
                     RefreshTagFilter(null, new MessageEventArgs());

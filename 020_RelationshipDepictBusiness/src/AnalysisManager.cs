@@ -2181,16 +2181,12 @@ namespace RelationshipDepict.Business
                 bills = bills.Where(t => t.TradeDate <= search.LastCallDate);
             }
             var list = bills.ToList();
-            Func<BankCardDetailsDto, string> thisNo = t => cardNos.Contains(t.MasterAccount) ? t.MasterAccount : t.OtherAccountNumber;
-            Func<BankCardDetailsDto, string> otherNo = t => cardNos.Contains(t.MasterAccount) ? t.OtherAccountNumber : t.MasterAccount;
-            var ins = list.Where(t => IsIncome(t, thisNo(t))).ToList();
-            var outs = list.Where(t => !IsIncome(t, thisNo(t))).ToList();
 
             var result = new FastInOutTacticsDto { StaticList = new List<BankCardStaticDto>(), Childs = new Dictionary<string, List<BankCardDetailsDto>>() };
-            Action<BankCardDetailsDto> addBill = bill =>
+            Action<BankCardDetailsDto, string> addBill = (bill, thisNo) =>
             {
-                var other = otherNo(bill);
-                if (string.IsNullOrEmpty(other) || cardNos.Contains(other))
+                var other = bill.MasterAccount == thisNo ? bill.OtherAccountNumber : bill.MasterAccount;
+                if (string.IsNullOrEmpty(other))
                 {
                     return;
                 }
@@ -2201,7 +2197,7 @@ namespace RelationshipDepict.Business
                     result.Childs.Add(other, children);
                     var card = this.ConvertToBankCardDto(search.taskId, other);
                     var dto = card == null ? new BankCardStaticDto { TaskId = search.taskId, AccountNumber = other } : AutoMapperHelper.MapTo<BankCardStaticDto>(card);
-                    dto.ThisNo = thisNo(bill);
+                    dto.ThisNo = thisNo;
                     result.StaticList.Add(dto);
                 }
                 if (!children.Contains(bill))
@@ -2209,16 +2205,21 @@ namespace RelationshipDepict.Business
                     children.Add(bill);
                 }
             };
-            foreach (var income in ins)
+            // Each picked card is judged on its own bills (either end), whatever else is picked.
+            foreach (var cardNo in cardNos.Distinct())
             {
-                var matched = outs.Where(t => thisNo(t) == thisNo(income)
-                    && t.TradeDate >= income.TradeDate
-                    && (t.TradeDate - income.TradeDate).Value.TotalHours <= hours
-                    && Math.Abs(income.TradeMoney - t.TradeMoney) <= income.TradeMoney * percent / 100).ToList();
-                if (matched.Count > 0)
+                var own = list.Where(t => t.MasterAccount == cardNo || t.OtherAccountNumber == cardNo).ToList();
+                var outs = own.Where(t => !IsIncome(t, cardNo)).ToList();
+                foreach (var income in own.Where(t => IsIncome(t, cardNo)))
                 {
-                    addBill(income);
-                    matched.ForEach(addBill);
+                    var matched = outs.Where(t => t.TradeDate >= income.TradeDate
+                        && (t.TradeDate - income.TradeDate).Value.TotalHours <= hours
+                        && Math.Abs(income.TradeMoney - t.TradeMoney) <= income.TradeMoney * percent / 100).ToList();
+                    if (matched.Count > 0)
+                    {
+                        addBill(income, cardNo);
+                        matched.ForEach(t => addBill(t, cardNo));
+                    }
                 }
             }
             return result;

@@ -27,6 +27,11 @@ namespace RelationshipDepict.Analysis.View
 
         private void SelectableTextBlock_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
+            var model = DataContext as AccountportaitInfoViewModel;
+            if (e.ClickCount == 2 && model != null)
+            {
+                model.AccountNumberDoubleClickCommand.Execute(model);
+            }
         }
         private void TextBlock_MouseEnter(object sender, MouseEventArgs e)
         {

@@ -164,9 +164,8 @@ namespace RelationshipDepict.Analysis.Controls
                 var objectTags = Miverio.IA.Client.Controls.CustomTagClient.Instance.GetTagsByTagValues(taskId, tagValues);
                 foreach (var tagModel in objectTags)
                 {
-                    // Matching is by TagValue, which is set only for records that had tags when
-                    // the source was loaded.
-                    items.FirstOrDefault(t => t.TagValue == tagModel.tagValue).TagObject = new TagsModel() { Tags = new ObservableCollection<CustomTagModel>(tagModel.Tags) };
+                    // Matching is by Id, the value the tags were asked for.
+                    items.FirstOrDefault(t => t.Id == tagModel.tagValue).TagObject = new TagsModel() { Tags = new ObservableCollection<CustomTagModel>(tagModel.Tags) };
                 }
             }
 
@@ -227,8 +226,7 @@ namespace RelationshipDepict.Analysis.Controls
                                         var objectTag = objectTags.FirstOrDefault(t => t.tagValue == model.Id);
                                         if (objectTag != null)
                                         {
-                                            // TagValue is copied from Id here, and the export
-                                            // handler later matches tags by TagValue.
+                                            // TagValue is copied from Id here.
                                             model.TagValue = model.Id;
                                             model.TagObject = new TagsModel { Tags = new ObservableCollection<Miverio.IA.Client.Controls.CustomTagModel>(objectTag.Tags) };
                                         }

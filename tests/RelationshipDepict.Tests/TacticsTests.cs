@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows.Proxy;
@@ -14,6 +16,20 @@ using Xunit;
 
 namespace RelationshipDepict.Tests
 {
+    /// <summary>
+    /// The opening-information window as navigation makes it from its URL, kept for the test.
+    /// </summary>
+    public class OpenAccountProbe : ShowOpenAccountViewModel
+    {
+        public static OpenAccountProbe Opened;
+
+        public override void InitParm(Dictionary<string, object> param = null)
+        {
+            Opened = this;
+            base.InitParm(param);
+        }
+    }
+
     /// <summary>
     /// The tactics screens and the windows written for them (012), through their view models'
     /// own methods with the service reached as the screens reach it (SystemContext.ProxyFactory
@@ -35,15 +51,41 @@ namespace RelationshipDepict.Tests
             return Container.Resolve<IRelationshipDepict>();
         }
 
-        private static BankBillDataDto Bill(string other, double money, bool inward, DateTime date, int hash)
+        private static BankBillDataDto Bill(string account, string other, double money, bool inward, DateTime date, int hash)
         {
             return new BankBillDataDto
             {
-                AccountNumber = A, BankCardNumber = A, MasterAccount = A, AccountName = "周八",
+                AccountNumber = account, BankCardNumber = account, MasterAccount = account, AccountName = "周八",
                 OtherAccountNumber = other, OtherAccountName = "吴九",
                 TradeMoney = money, MoneyCNY = money, TradeDirection = !inward, InIdentifying = inward ? "进" : "出",
                 TradeDate = date, EqualHash = hash, NoTimeEqualHash = hash, Currency = "CNY", CreateTime = DateTime.Now
             };
+        }
+
+        /// <summary>
+        /// A new case holding the bills, opened as the screens see it.
+        /// </summary>
+        private static string NewCase(IRelationshipDepict service, params ImportBase[] bills)
+        {
+            var taskId = service.SaveSurveyArchive(new SurveyArchiveDto { Name = "战法 " + Guid.NewGuid().ToString("N"), Code = "T-1" });
+            var rows = bills.ToList();
+            var importNo = Guid.NewGuid().ToString();
+            rows.ForEach(r => { r.Id = Guid.NewGuid().ToString(); r.ImportNo = importNo; r.TaskId = taskId; });
+            service.Import(importNo, SerializeHelp.ProtobufSerializer(rows));
+            service.ImportCommit(importNo);
+            service.HandleAfterImportCompleted(new List<string> { importNo });
+            SystemContext.CurrentOpenedTaskId = taskId;
+            return taskId;
+        }
+
+        private static void DropCase(IRelationshipDepict service, string taskId)
+        {
+            foreach (var account in new[] { A, B })
+            {
+                var opened = service.GetBankAccountInfoByAccount(account);
+                if (opened != null) service.DeleteBankAccountInfo(opened.Id);
+            }
+            service.DeleteSurveyArchive(taskId);
         }
 
         /// <summary>
@@ -76,18 +118,11 @@ namespace RelationshipDepict.Tests
         public void PickedAccountsAndConditionsRunTheFastInOutAnalysis()
         {
             var service = Service();
-            var taskId = service.SaveSurveyArchive(new SurveyArchiveDto { Name = "战法 " + Guid.NewGuid().ToString("N"), Code = "T-1" });
+            var day = new DateTime(2024, 6, 3, 9, 0, 0);
+            var taskId = NewCase(service, Bill(A, B, 1000, true, day, 5101), Bill(A, C, 950, false, day.AddMinutes(30), 5102));
             try
             {
-                var day = new DateTime(2024, 6, 3, 9, 0, 0);
-                var rows = new List<ImportBase> { Bill(B, 1000, true, day, 5101), Bill(C, 950, false, day.AddMinutes(30), 5102) };
-                var importNo = Guid.NewGuid().ToString();
-                rows.ForEach(r => { r.Id = Guid.NewGuid().ToString(); r.ImportNo = importNo; r.TaskId = taskId; });
-                service.Import(importNo, SerializeHelp.ProtobufSerializer(rows));
-                service.ImportCommit(importNo);
-                service.HandleAfterImportCompleted(new List<string> { importNo });
                 service.SetToTargetBankAccount(taskId, A);
-                SystemContext.CurrentOpenedTaskId = taskId;
 
                 var dto = new TacticsSearchDto();
                 var pick = new SelectTargetAccountNumberViewModel();
@@ -109,9 +144,52 @@ namespace RelationshipDepict.Tests
             }
             finally
             {
-                var opened = service.GetBankAccountInfoByAccount(A);
-                if (opened != null) service.DeleteBankAccountInfo(opened.Id);
-                service.DeleteSurveyArchive(taskId);
+                DropCase(service, taskId);
+            }
+        }
+
+        /// <summary>
+        /// A→B 7800 in A's statement, B→C 7700 forty minutes later: with A and B picked, B's own
+        /// in and out is found as when B is picked alone.
+        /// </summary>
+        [Fact]
+        public void FastInOutJudgesEachPickedCardOnItsOwnBills()
+        {
+            var service = Service();
+            var day = new DateTime(2024, 6, 4, 9, 0, 0);
+            var taskId = NewCase(service, Bill(A, B, 7800, false, day, 5201), Bill(B, C, 7700, false, day.AddMinutes(40), 5202));
+            try
+            {
+                var fast = new CapitalFastInOutViewModel { CodeList = new List<string> { A, B }, InOutBlanceParcent = 10, InOutTimeSpan = 1, LowFilterMoney = 100 };
+                fast.InitData();
+                Assert.Equal(new[] { A, C }, fast.PersonRivalStaticList.Select(r => r.AccountNumber).OrderBy(r => r));
+                Assert.Equal(7700m, fast.PersonRivalStaticList.Single(r => r.AccountNumber == C).TrandInMoney);
+            }
+            finally
+            {
+                DropCase(service, taskId);
+            }
+        }
+
+        /// <summary>
+        /// The source/destination page lists the picked card's counterparts in its two lists.
+        /// </summary>
+        [Fact]
+        public void SourceDestinationListsEveryCounterpart()
+        {
+            var service = Service();
+            var day = new DateTime(2024, 6, 5, 9, 0, 0);
+            var taskId = NewCase(service, Bill(A, B, 1000, true, day, 5301), Bill(A, C, 300, false, day.AddDays(1), 5302));
+            try
+            {
+                var page = new CapitalSourceDestinationViewModel { CodeList = new List<string> { A } };
+                page.InitData();
+                Assert.Equal(1000m, page.In_AllTypeStaticList.Single(r => r.AccountNumber == B).TrandInMoney);
+                Assert.Equal(300m, page.Out_AllTypeStaticList.Single(r => r.AccountNumber == C).TrandOutMoney);
+            }
+            finally
+            {
+                DropCase(service, taskId);
             }
         }
 
@@ -149,10 +227,11 @@ namespace RelationshipDepict.Tests
         }
 
         /// <summary>
-        /// The opening-information window reads the account's record through the service.
+        /// The account portrait's account number (double click) opens the opening-information
+        /// window, which reads the account's record through the service.
         /// </summary>
         [Fact]
-        public void OpenAccountWindowReadsTheAccountsOpeningRecord()
+        public void AccountPortraitOpensTheAccountsOpeningRecord()
         {
             var service = Service();
             const string account = "6222300077778888";
@@ -161,15 +240,21 @@ namespace RelationshipDepict.Tests
                 Account = account, BankCardNumber = account, AccountName = "郑十", BankName = "测试银行",
                 OpenaccountDate = new DateTime(2020, 1, 2), CloseAccountDate = new DateTime(2030, 1, 2)
             });
+            NavigationService.RegisterModel("ShowOpenAccountViewModel", typeof(OpenAccountProbe));
             try
             {
-                var window = new ShowOpenAccountViewModel();
-                window.InitParm(new Dictionary<string, object> { { "account", account } });
+                // The portrait's constructor freezes chart brushes, which Mono can't: its command's
+                // handler is run as the command runs it, with the portrait as parameter.
+                var portrait = (AccountportaitInfoViewModel)FormatterServices.GetUninitializedObject(typeof(AccountportaitInfoViewModel));
+                portrait.BankCardModel = new BankCardStaticModel { AccountNumber = account };
+                typeof(AccountportaitInfoViewModel).GetMethod("AccountNumberDoubleClickCommandExecute", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(portrait, new object[] { portrait });
+                var window = OpenAccountProbe.Opened;
                 Assert.Equal("郑十", window.AccountInfo.AccountName);
                 Assert.Equal("测试银行", window.AccountInfo.BankName);
             }
             finally
             {
+                NavigationService.RegisterModel("ShowOpenAccountViewModel", typeof(ShowOpenAccountViewModel));
                 service.DeleteBankAccountInfo(id);
             }
         }

@@ -252,7 +252,7 @@ namespace RelationshipDepict.Diagram
 
         #region 连线
         /// <summary>
-        /// 资金关系（账号到账号）转成节点之间的连线；同一对节点的多条关系合为一条
+        /// 资金关系（账号到账号）转成节点之间的连线：连线由付款方指向收款方，同一对节点同一方向的多条关系合为一条
         /// </summary>
         public List<BankRelationLink> ConverterBankRelationToLink(List<BankRelationLink> relations, Dictionary<string, Dictionary<RelationshipNode, bool>> idNodeRelations)
         {
@@ -261,16 +261,22 @@ namespace RelationshipDepict.Diagram
             {
                 foreach (var pair in NodePairs(item, idNodeRelations))
                 {
-                    var key = pair.Item1.Id + "|" + pair.Item2.Id;
+                    // TradeDirection 1：起点转出；0：起点转入
+                    var payer = item.TradeDirection == 0 ? pair.Item2 : pair.Item1;
+                    var payee = item.TradeDirection == 0 ? pair.Item1 : pair.Item2;
+                    var key = payer.Id + "|" + payee.Id;
                     if (result.TryGetValue(key, out var link))
                     {
                         link.Number += item.Number;
                         link.Money += item.Money;
                         link.Relation.Add(item);
+                        link.Content = string.Format("¥{0} ({1})", link.Money < 10000 ? link.Money.ToString() : Math.Round(link.Money / 10000, 2) + "万", link.Number);
                     }
                     else
                     {
-                        result.Add(key, CraeteBankReationLink(pair.Item1.Id, pair.Item2.Id, item));
+                        link = CraeteBankReationLink(payer.Id, payee.Id, item);
+                        link.CapDirection = nameof(CapDirection.SourceToTarget);
+                        result.Add(key, link);
                     }
                 }
             }

@@ -42,6 +42,57 @@ namespace RelationshipDepict.Tests
             return node;
         }
 
+        private static void Import(IRelationshipDepict service, string task, IEnumerable<ImportBase> rows)
+        {
+            var importNo = Guid.NewGuid().ToString();
+            var list = rows.ToList();
+            list.ForEach(T => { T.Id = T.Id ?? Guid.NewGuid().ToString(); T.ImportNo = importNo; T.TaskId = task; });
+            service.Import(importNo, SerializeHelp.ProtobufSerializer(list));
+            service.ImportCommit(importNo);
+            service.HandleAfterImportCompleted(new List<string> { importNo });
+        }
+
+        /// <summary>
+        /// A case with 张一, 李二, 王三 (a phone and a card each; phones[3] and [4] are nobody's); calls 张一→李二 ×2, 李二→王三,
+        /// 王三→phones[3]; transfers 张一→李二 500 and 700, 李二→张一 300. Its chart is opened on the diagram's model.
+        /// </summary>
+        private static RelationDiagramViewModel PersonsCase(IRelationshipDepict service, out string[] phones, out string[] cards)
+        {
+            var task = service.SaveSurveyArchive(new SurveyArchiveDto { Name = "档案 " + Guid.NewGuid().ToString("N"), Code = "D-29" });
+            var n = DateTime.Now.Ticks % 10000000;
+            var p = phones = Enumerable.Range(1, 5).Select(i => "13" + i + (n + 10000000)).ToArray();
+            var c0 = cards = Enumerable.Range(1, 3).Select(i => "62229" + i + (n + 10000000)).ToArray();
+            var names = new[] { "张一", "李二", "王三" };
+            for (var i = 0; i < 3; i++)
+            {
+                service.SavePerson(new PersonDto
+                {
+                    Id = Guid.NewGuid().ToString(), TaskId = task, Name = names[i], DisplayIconList = new List<AttachDto>(),
+                    ElementList = new List<ElementDto> { new ElementDto { EType = "PHONE", ETypeID = Constant.PHONE_ELEMENT_ETypeID, EValue = p[i] }, new ElementDto { EType = "ACCOUNT", ETypeID = Constant.ACCOUNT_ELEMENT_ETypeID, EValue = c0[i] } }
+                });
+            }
+            Import(service, task, new[] { (0, 1), (0, 1), (1, 2), (2, 3) }.Select((c, i) => (ImportBase)new MobileDataDto
+            {
+                PhoneNO = p[c.Item1], OtherPhoneNO = p[c.Item2], CallDirection = "主叫", CallDate = new DateTime(2024, 6, 1, 9, i, 0), TalkTime = 60, EqualHash = 2900 + i
+            }));
+            Import(service, task, new[] { 500d, 700d, -300d }.Select((money, i) => (ImportBase)new BankBillDataDto
+            {
+                AccountNumber = c0[0], BankCardNumber = c0[0], MasterAccount = c0[0], AccountName = "张一", OtherAccountNumber = c0[1], OtherAccountName = "李二",
+                TradeMoney = Math.Abs(money), MoneyCNY = Math.Abs(money), TradeDirection = money > 0, InIdentifying = money > 0 ? "出" : "进", Currency = "CNY", CashIdentifying = "转账",
+                TradeDate = new DateTime(2024, 6, 2, 9, i, 0), EqualHash = 2910 + i, NoTimeEqualHash = 2910 + i, CreateTime = DateTime.Now
+            }));
+            var model = new RelationDiagramViewModel { TaskId = task, Id = service.AddRelationshipChart(new RelationshipChartDto { TaskId = task, Name = "关系图", DiagramData = "" }) };
+            model.GetRSChart(model.Id);
+            return model;
+        }
+
+        /// <summary>The diagram's links as "source-target label arrow", with the nodes' names.</summary>
+        private static string[] Links(RelationDiagramViewModel model)
+        {
+            return model.DiagramSource.InternalLinks.Select(L => ((PersonInfoModel)L.Source.Content).Name + "-" + ((PersonInfoModel)L.Target.Content).Name + " "
+                + ((RelationLinkBase)L.Content).Content + " " + ((RelationLinkBase)L.Content).CapDirection).OrderBy(T => T, StringComparer.Ordinal).ToArray();
+        }
+
         [Fact]
         public void A_link_drawn_on_the_diagram_is_undone_redone_and_leaves_the_page_asking_to_save()
         {
@@ -121,6 +172,23 @@ namespace RelationshipDepict.Tests
                 var opened = service.GetBankAccountInfoByAccount(payer);
                 if (opened != null) service.DeleteBankAccountInfo(opened.Id);
                 service.DeleteSurveyArchive(task);
+            }
+        }
+
+        [Fact]
+        public void Fund_analysis_draws_each_direction_with_its_own_count_amount_and_arrow()
+        {
+            var service = ScreenService();
+            var model = PersonsCase(service, out _, out var cards);
+            try
+            {
+                model.BankRelationAnalysis(new BankRelationSearchDto { TaskId = model.TaskId, BankCodeList = cards.Take(2).ToList() });
+                Assert.Equal(new[] { "张一-李二 ¥1200 (2) SourceToTarget", "李二-张一 ¥300 (1) SourceToTarget" }, Links(model));
+            }
+            finally
+            {
+                service.DeleteRSChart(model.Id);
+                service.DeleteSurveyArchive(model.TaskId);
             }
         }
     }

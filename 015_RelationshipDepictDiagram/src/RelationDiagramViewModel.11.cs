@@ -1,4 +1,4 @@
-using Miverio.IA.Client.Navigation;
+﻿using Miverio.IA.Client.Navigation;
 using RelationshipDepict.Diagram.Object;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Interface;
@@ -331,14 +331,14 @@ namespace RelationshipDepict.Diagram
                 using (GetUndoRedoService().BeginTransaction(""))
                 {
                     Dictionary<string, List<RelationshipNode>> bankNodes = GetDiagramAllBankCards();
-                    if (bankNodes.Count() == 0)
+                    // Relations are fetched for every card on the canvas, its own node or a person's
+                    // card, then reduced to those touching the requested cards, so links between two
+                    // untouched cards are not rebuilt.
+                    List<string> idFilter = bankNodes.Keys.Union(GetDiagramPersonElements(personBanks)).ToList();
+                    if (idFilter.Count() == 0)
                     {
                         return;
                     }
-                    // Relations are fetched for every card on the canvas, then reduced to those
-                    // touching the requested cards, so links between two untouched cards are not
-                    // rebuilt.
-                    List<string> idFilter = bankNodes.Keys.ToList();
                     BankRelationSearchDto search = new BankRelationSearchDto();
                     search.TaskId = TaskId;
                     search.BankCodeList = idFilter;
@@ -380,11 +380,12 @@ namespace RelationshipDepict.Diagram
                 using (GetUndoRedoService().BeginTransaction(""))
                 {
                     Dictionary<string, List<RelationshipNode>> phoneNodes = GetDiagramAllPhones();
-                    if (phoneNodes.Count() == 0)
+                    // 图中的号码：号码节点与人员名下的号码
+                    List<string> phoneFilter = phoneNodes.Keys.Union(GetDiagramPersonElements(personPhones)).ToList();
+                    if (phoneFilter.Count() == 0)
                     {
                         return;
                     }
-                    List<string> phoneFilter = phoneNodes.Keys.ToList();
                     //获取数据库数据
                     PhoneRelationSearchDto search = new PhoneRelationSearchDto();
                     search.TaskId = TaskId;

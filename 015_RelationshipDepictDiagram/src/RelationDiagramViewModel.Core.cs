@@ -649,6 +649,15 @@ namespace RelationshipDepict.Diagram
         }
 
         /// <summary>
+        /// 图中人员名下的号码或账号（elements 为 personPhones 或 personBanks）
+        /// </summary>
+        List<string> GetDiagramPersonElements(Dictionary<string, List<ElementModel>> elements)
+        {
+            var ids = DiagramSource.InternalItems.Select(T => (T.Content as PersonInfoModel)?.Id).Where(T => T != null).ToList();
+            return elements.Where(T => ids.Contains(T.Key)).SelectMany(T => T.Value).Select(T => T.EValue).Where(T => !string.IsNullOrEmpty(T)).ToList();
+        }
+
+        /// <summary>
         /// 关系中出现的全部节点（节点 Id 对应节点）
         /// </summary>
         Dictionary<string, RelationshipNode> GetRelationNodeDic(Dictionary<string, Dictionary<RelationshipNode, bool>> idNodeRelations)

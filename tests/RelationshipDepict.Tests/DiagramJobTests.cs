@@ -176,6 +176,23 @@ namespace RelationshipDepict.Tests
         }
 
         [Fact]
+        public void Person_analysis_draws_the_calls_and_the_money_between_the_persons()
+        {
+            var service = ScreenService();
+            var model = PersonsCase(service, out _, out _);
+            try
+            {
+                model.PersonRelationAnalysis(service.GetPersonList(model.TaskId).Select(T => T.Id).ToList());
+                Assert.Equal(new[] { "张一-李二 2 None", "张一-李二 ¥1200 (2) SourceToTarget", "李二-张一 ¥300 (1) SourceToTarget", "李二-王三 1 None" }, Links(model));
+            }
+            finally
+            {
+                service.DeleteRSChart(model.Id);
+                service.DeleteSurveyArchive(model.TaskId);
+            }
+        }
+
+        [Fact]
         public void Fund_analysis_draws_each_direction_with_its_own_count_amount_and_arrow()
         {
             var service = ScreenService();

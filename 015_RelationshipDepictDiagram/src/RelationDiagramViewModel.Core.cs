@@ -595,12 +595,12 @@ namespace RelationshipDepict.Diagram
 
         #region 查询
         /// <summary>
-        /// 读出案件人员及其电话、银行账户要素
+        /// 读出案件人员及其电话、银行账户要素；imported 为导入而尚未保存的人员，替代案件中的同一人员
         /// </summary>
-        void GetCurrentTaskElements()
+        void GetCurrentTaskElements(List<PersonDto> imported = null)
         {
-            var persons = ((IPerson)RelationshipServiceProxy.Instance).GetPersonList(TaskId) ?? new List<PersonDto>();
-            personsDic = persons.Where(p => p.Id != null).GroupBy(p => p.Id).ToDictionary(g => g.Key, g => g.First());
+            var persons = (((IPerson)RelationshipServiceProxy.Instance).GetPersonList(TaskId) ?? new List<PersonDto>()).Concat(imported ?? new List<PersonDto>());
+            personsDic = persons.Where(p => p.Id != null).GroupBy(p => p.Id).ToDictionary(g => g.Key, g => g.Last());
             personPhones = new Dictionary<string, List<ElementModel>>();
             personBanks = new Dictionary<string, List<ElementModel>>();
             foreach (var person in personsDic.Values)

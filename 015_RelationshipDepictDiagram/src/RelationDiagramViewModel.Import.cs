@@ -53,14 +53,24 @@ namespace RelationshipDepict.Diagram
         }
 
         /// <summary>
-        /// 人员导入完成：图中已有的人员换成导入后的数据
+        /// 人员导入完成：导入的人员（只在导入的合并结果中，尚未保存）不在图中的加入图中并画出其关系，
+        /// 图中已有的换成导入后的数据；都随图表保存
         /// </summary>
         public void AddImportPerson(List<PersonDto> persons, bool canAdd)
         {
-            GetCurrentTaskElements();
+            GetCurrentTaskElements(persons);
             if (!canAdd || persons == null)
                 return;
-            UpdatePersons(persons);
+            var ids = persons.Where(T => T?.Id != null).Select(T => T.Id).ToList();
+            using (GetUndoRedoService().BeginTransaction(""))
+            {
+                PersonRelationAnalysis(ids);
+                UpdatePersons(persons);
+                foreach (var person in DiagramSource.InternalItems.Select(T => T.Content as PersonInfoModel).Where(T => T != null && ids.Contains(T.Id)).Distinct().ToList())
+                {
+                    ExcuteCommand(new UndoableDelegateCommand(AddNode, redo => UpdateCacheItems.Add(person), undo => UpdateCacheItems.Remove(person), null));
+                }
+            }
         }
 
         /// <summary>

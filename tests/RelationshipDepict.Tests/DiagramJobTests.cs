@@ -208,5 +208,30 @@ namespace RelationshipDepict.Tests
                 service.DeleteSurveyArchive(model.TaskId);
             }
         }
+
+        [Fact]
+        public async System.Threading.Tasks.Task A_person_import_adds_the_new_persons_with_their_relations_and_the_chart_saves_them()
+        {
+            var service = ScreenService();
+            var model = PersonsCase(service, out var phones, out _);
+            try
+            {
+                var wang = service.GetPersonList(model.TaskId).Single(T => T.Name == "王三");
+                Import(service, model.TaskId, new[] { new PersonDataDto { Name = "赵六", Extend3 = phones[3] }, new PersonDataDto { Name = "王三", Extend3 = phones[4] } }
+                    .Select(T => { T.Passport = T.Extend1 = T.Extend2 = ""; return (ImportBase)T; }));
+                // what MainViewModel's 人员模板 branch does on the import's finish
+                model.AddImportPerson(service.GetMergePerson(), true);
+                Assert.Equal(new[] { "王三-赵六 1 None" }, Links(model));
+
+                await (System.Threading.Tasks.Task)model.Save();
+                Assert.Contains(service.GetPersonList(model.TaskId), T => T.Name == "赵六");
+                Assert.Contains(service.GetPerson(wang.Id).ElementList, T => T.EValue == phones[4]);
+            }
+            finally
+            {
+                service.DeleteRSChart(model.Id);
+                service.DeleteSurveyArchive(model.TaskId);
+            }
+        }
     }
 }

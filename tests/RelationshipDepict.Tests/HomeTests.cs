@@ -133,5 +133,14 @@ namespace RelationshipDepict.Tests
             // making some of the pages needs the real WPF
             Assert.All(urls, url => Assert.Contains((new Uri(url).Host + new Uri(url).AbsolutePath).ToLower().Trim('/'), pages));
         }
+
+        [Fact]
+        public void BackFromAnOpenCaseShowsTheCaseListAgain()
+        {
+            var home = new HomeViewModel { FullContent = new HViewModelBase() };
+            // what the diagram page's 返回 (MainViewModel.GoBackCommand) calls; MainViewModel can't be made under Mono
+            SystemContext.GoBackHome();
+            Assert.Null(home.FullContent);
+        }
     }
 }

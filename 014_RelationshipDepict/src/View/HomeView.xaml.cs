@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
+using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Navigation;
 using Telerik.Windows.Controls;
 
@@ -19,7 +20,7 @@ namespace RelationshipDepict.View
 
     /// <summary>
     /// 主窗口的页面：打开时显示档案列表；导航到 "FullContent" 的页面（如打开的档案）盖在上面，
-    /// 其余页面显示在 Content。
+    /// 其余页面显示在 Content。返回首页（SystemContext.GoBackHome）时移去 FullContent，重新显示档案列表。
     /// </summary>
     [RegisterViewModelUrl(typeof(HomeView), "analysis/home")]
     public class HomeViewModel : HViewModelBase
@@ -31,6 +32,7 @@ namespace RelationshipDepict.View
         public HomeViewModel()
         {
             NavigateCommand = new DelegateCommand(NavigateCommandExecute);
+            SystemContext.GoBackHomeEvent = () => FullContent = null;
         }
 
         /// <summary>

@@ -13,9 +13,7 @@ namespace RelationshipDepict.Analysis
     /// </summary>
     public enum ObjectType
     {
-        Account = ObjectTypes.银行账号,
         BankCard = ObjectTypes.银行账号,
-        OtherAccounts = ObjectTypes.银行账号,
         Person = ObjectTypes.人员,
         BigBlackList = 9,
         通联人 = 10
@@ -37,7 +35,6 @@ namespace RelationshipDepict.Analysis
     public enum TagType
     {
         AccountManualTag = TagTypeEnum.BankAccount,
-        OtherLabel = TagTypeEnum.BankAccount,
         FundPersonTag = TagTypeEnum.Person
     }
 

@@ -11,6 +11,5 @@ namespace RelationshipDepict.Diagram
         WeChatAccount = 4,
         Company = 5,
         IdCard = 6,
-        WeChatTransfer = Detail,
     }
 }

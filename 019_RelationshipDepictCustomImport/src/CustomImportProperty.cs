@@ -425,7 +425,7 @@ namespace RelationshipDepict.CustomImport
                 DisplayName = "连线方式",
                 IsRequired = false,
                 Name = "ConnectionMode",
-                MapType = PropertyMapType.FixedValue,
+                MapType = PropertyMapType.Fixed,
                 Value = "单一的"
             };
 
@@ -435,7 +435,7 @@ namespace RelationshipDepict.CustomImport
                 DisplayName = "连线描述",
                 IsRequired = true,
                 Name = "Content",
-                MapType = PropertyMapType.MultiCol,
+                MapType = PropertyMapType.LinkRemark,
                 Value = "(空白)"
             };
             items.Add(citem);
@@ -456,7 +456,7 @@ namespace RelationshipDepict.CustomImport
                 DisplayName = "线型",
                 IsRequired = false,
                 Name = "ConnectionType",
-                MapType = PropertyMapType.FixedValue
+                MapType = PropertyMapType.Fixed
             };
             items.Add(citem);
 
@@ -467,7 +467,7 @@ namespace RelationshipDepict.CustomImport
                 IsRequired = false,
                 Value="1",
                 Name = "StrokeThickness",
-                MapType = PropertyMapType.FixedValue
+                MapType = PropertyMapType.Fixed
             };
             items.Add(citem);
 
@@ -478,7 +478,7 @@ namespace RelationshipDepict.CustomImport
                 Value= (Color)ColorConverter.ConvertFromString("#c00000"),
 
                 Name = "StrokeColor",
-                MapType = PropertyMapType.FixedValue
+                MapType = PropertyMapType.Fixed
             };
             items.Add(citem);
 

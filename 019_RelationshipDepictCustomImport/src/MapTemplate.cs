@@ -309,7 +309,7 @@ namespace RelationshipDepict.CustomImport
         [JsonProperty(Order = 7)]
         public string FixedValueOnEmpty { get; set; }
 
-        public override PropertyMapType MapType { get; set; } = PropertyMapType.DynamicMap;
+        public override PropertyMapType MapType { get; set; } = PropertyMapType.Dynamic;
     }
 
 
@@ -319,7 +319,7 @@ namespace RelationshipDepict.CustomImport
         [JsonProperty(Order = 3)]
         public string FixedValue { get; set; }
 
-        public override PropertyMapType MapType { get; set; } = PropertyMapType.FixedValue;
+        public override PropertyMapType MapType { get; set; } = PropertyMapType.Fixed;
     }
 
     [Serializable]
@@ -404,10 +404,10 @@ namespace RelationshipDepict.CustomImport
         public bool ShouldSerializeValue() => LinkRemarkType == LinkRemarkType.Text || LinkRemarkType == LinkRemarkType.MultiColumn;
 
         /// <summary>
-        /// The default map type here is MultiCol, which is a separate value from the MultiColumn
+        /// The default map type here is LinkRemark, which is a separate value from the MultiColumn
         /// used by MultiColumnFieldRule.
         /// </summary>
-        public override PropertyMapType MapType { get; set; } = PropertyMapType.MultiCol;
+        public override PropertyMapType MapType { get; set; } = PropertyMapType.LinkRemark;
     }
 
     [Serializable]

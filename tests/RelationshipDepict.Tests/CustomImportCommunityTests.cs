@@ -35,7 +35,7 @@ namespace RelationshipDepict.Tests
             CustomImportFileReader.AddTitleAsFirstRow(dt);
 
             var direction = new LinkDirectionRule { PropertyName = "CapDirection", IsFixedDirection = false, ColumnName = "方向" };
-            direction.DirectionDict[CapDirection.Right].Add("右");
+            direction.DirectionDict[CapDirection.SourceToTarget].Add("右");
             var template = new CustomImportTemplate
             {
                 HeaderTitleList = CustomImportFileReader.GetHeaderListFromColumnName(dt),
@@ -60,7 +60,7 @@ namespace RelationshipDepict.Tests
             Assert.Equal("姓名", source.ColumnName);
             Assert.False(source.IgnoreEmpty);
             Assert.Equal("未知", source.FixedValueOnEmpty);
-            Assert.Equal(PropertyMapType.DynamicColumn, source.MapType);
+            Assert.Equal(PropertyMapType.Dynamic, source.MapType);
             var remark = Assert.IsType<LinkRemarkRule>(back.RuleDict["Link"][0]);
             Assert.Equal(LinkRemarkType.MultiColumn, remark.LinkRemarkType);
             var dir = Assert.IsType<LinkDirectionRule>(back.RuleDict["Link"][2]);

@@ -253,7 +253,7 @@ namespace RelationshipDepict.Tests
             WaitUntil(() => download.TemplateImportStatue != TemplateImportForShow.更新检查中);
             Assert.Equal(TemplateImportForShow.NeedDownload, download.TemplateImportStatue);
             download.StartUpdateCommand.Execute(null);
-            WaitUntil(() => download.TemplateImportStatue != TemplateImportForShow.Downloading);
+            WaitUntil(() => download.TemplateImportStatue != TemplateImportForShow.下载中);
             Assert.Equal(TemplateImportForShow.下载完成, download.TemplateImportStatue);
             var saved = service.GetAllTemplates(type).Where(t => t.Name == name).ToList();
             try

@@ -1776,7 +1776,7 @@ namespace RelationshipDepict.Import.View
                         }
                         break;
                     //IDLE状态
-                    case TemplateImportForShow.Idle:
+                    case TemplateImportForShow.未开始:
                         this.DownloadInit();
                         break;
                     //暂不需要下载
@@ -1784,11 +1784,11 @@ namespace RelationshipDepict.Import.View
                         this.ReMapTemplate();
                         break;
                     //下载失败
-                    case TemplateImportForShow.DownLoadFail:
+                    case TemplateImportForShow.下载失败:
                         this.TemplateManager.ReDownloadFailTemplates();
                         break;
                     //模板正在下载
-                    case TemplateImportForShow.Downloading:
+                    case TemplateImportForShow.下载中:
                         break;
                     default:
                         break;

@@ -23,7 +23,7 @@ namespace RelationshipDepict.Import.View
 
         private readonly TemplateSourceEnum source;
         private TemplateTypes? templateType;
-        private TemplateImportForShow templateImportStatue = TemplateImportForShow.Idle;
+        private TemplateImportForShow templateImportStatue = TemplateImportForShow.未开始;
         private List<TemplateDownloadDto> needDownloads = new List<TemplateDownloadDto>();
 
         /// <summary>
@@ -159,7 +159,7 @@ namespace RelationshipDepict.Import.View
             {
                 return;
             }
-            TemplateImportStatue = TemplateImportForShow.Downloading;
+            TemplateImportStatue = TemplateImportForShow.下载中;
             Task.Run(() =>
             {
                 var done = new List<TemplateDownloadDto>();
@@ -185,7 +185,7 @@ namespace RelationshipDepict.Import.View
                 needDownloads = needDownloads.Where(T => !done.Any(D => D.Id == T.Id)).ToList();
                 if (failed > 0)
                 {
-                    TemplateImportStatue = TemplateImportForShow.DownLoadFail;
+                    TemplateImportStatue = TemplateImportForShow.下载失败;
                     ShowFailAct?.Invoke($"有{failed}个模板下载失败，是否重新下载？");
                 }
                 else

@@ -61,8 +61,8 @@ namespace RelationshipDepict.Analysis.View
                     ModifyApplyCustomTagModel tagApplyModel = new ModifyApplyCustomTagModel();
                     tagApplyModel.TagValue = bankCardFormDetailsModel.Id;
                     tagApplyModel.TitleNames = new List<string>();
-                    tagApplyModel.TitleType = ((int)TagType.OtherLabel).ToString();
-                    tagApplyModel.ObjectType = (int)ObjectType.OtherAccounts;
+                    tagApplyModel.TitleType = ((int)TagType.AccountManualTag).ToString();
+                    tagApplyModel.ObjectType = (int)ObjectType.BankCard;
                     TagApplyModels.Add(tagApplyModel);
                     List<string> v_Tag = bankCardFormDetailsModel.TagObject?.Tags?.Select(t => t.Title).ToList();
                     // The first existing tag list seen for each TagValue is kept and later
@@ -80,7 +80,7 @@ namespace RelationshipDepict.Analysis.View
                     tagApplyModel.TagValue = bankCardFormPersonModel.Id;
                     tagApplyModel.TitleNames = new List<string>();
                     tagApplyModel.TitleType = ((int)TagType.AccountManualTag).ToString();
-                    tagApplyModel.ObjectType = (int)ObjectType.Account;
+                    tagApplyModel.ObjectType = (int)ObjectType.BankCard;
                     TagApplyModels.Add(tagApplyModel);
                     List<string> v_Tag = bankCardFormPersonModel.TagObject?.Tags?.Select(t => t.Title).ToList();
                     if (!string.IsNullOrEmpty(bankCardFormPersonModel.TagValue) && v_Tag != null && !TagAllOfPerson.ContainsKey(bankCardFormPersonModel.TagValue))

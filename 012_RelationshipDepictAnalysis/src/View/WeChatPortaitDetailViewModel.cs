@@ -55,7 +55,7 @@ namespace RelationshipDepict.Analysis.View
                     ModifyApplyCustomTagModel Id = new ModifyApplyCustomTagModel();
                     Id.TagValue = wxData.Id;
                     Id.TitleNames = new List<string>();
-                    Id.TitleType = ((int)TagTypeEnum.WeChatTransfer).ToString();
+                    Id.TitleType = ((int)TagTypeEnum.Detail).ToString();
                     Id.ObjectType = 1;
                     TagApplyModels.Add(Id);
                     // Null when the item has no TagObject or no Tags, in which case no entry is

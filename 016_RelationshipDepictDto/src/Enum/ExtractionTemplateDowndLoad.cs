@@ -159,11 +159,6 @@ namespace RelationshipDepict.Dto.Enum
         [EnumMember]
         下载失败,
 
-        // The import screen (011) names the same states in English; the last three are states of
-        // their own.
-        Idle = 未开始,
-        Downloading = 下载中,
-        DownLoadFail = 下载失败,
         [EnumMember]
         CheckForUpdateComplete = 7,
         [EnumMember]

@@ -3,8 +3,7 @@ using System;
 namespace RelationshipDepict.Diagram
 {
     /// <summary>
-    /// 连线方向. Flags: two directions combined with | give Both. Right, Left and TwoWay (and the
-    /// *DirectedCap names) are the same values under the names the dialogs use.
+    /// 连线方向. Flags: two directions combined with | give Both.
     /// </summary>
     [Flags]
     public enum CapDirection
@@ -28,14 +27,5 @@ namespace RelationshipDepict.Diagram
         /// 双向
         /// </summary>
         Both = SourceToTarget | TargetToSource,
-
-        Right = SourceToTarget,
-        Left = TargetToSource,
-        TwoWay = Both,
-
-        NoDirectedCap = None,
-        ForwardDirectedCap = SourceToTarget,
-        BackwardDirectedCap = TargetToSource,
-        TwowayDirectedCap = Both,
     }
 }

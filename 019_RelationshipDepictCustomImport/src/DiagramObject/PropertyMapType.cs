@@ -50,15 +50,5 @@ namespace RelationshipDepict.Diagram
         Reserved3 = 8,
         Reserved4 = 9,
         Reserved5 = 10,
-
-        /// <summary>
-        /// The names the custom import uses for the same values.
-        /// </summary>
-        StaticColumn = SingleColumn,
-        FixedValue = Fixed,
-        FixedColumn = Fixed,
-        DynamicMap = Dynamic,
-        DynamicColumn = Dynamic,
-        MultiCol = LinkRemark,
     }
 }

@@ -576,7 +576,7 @@ namespace RelationshipDepict.CustomImport.View
                                 // without the user touching them.
                                 if(CustomImportPropertyFactory.FindIconType(s.IconKey) == "company")
                                 {
-                                    var ppts = s.PropertyList.Where(t => t.MapType == PropertyMapType.FixedColumn);
+                                    var ppts = s.PropertyList.Where(t => t.MapType == PropertyMapType.Fixed);
                                     foreach (var t in ppts)
                                     {
                                         this.BuildNodeRule(s.RuleKey, t);
@@ -922,9 +922,9 @@ namespace RelationshipDepict.CustomImport.View
                                         // DirectionDict must already hold all four CapDirection
                                         // keys, or this indexer throws.
                                         vm.NullValue = string.Join("，", dr.DirectionDict[CapDirection.None]);
-                                        vm.RightValue = string.Join("，", dr.DirectionDict[CapDirection.Right]);
-                                        vm.LeftValue = string.Join("，", dr.DirectionDict[CapDirection.Left]);
-                                        vm.TwoWayValue = string.Join("，", dr.DirectionDict[CapDirection.TwoWay]);
+                                        vm.RightValue = string.Join("，", dr.DirectionDict[CapDirection.SourceToTarget]);
+                                        vm.LeftValue = string.Join("，", dr.DirectionDict[CapDirection.TargetToSource]);
+                                        vm.TwoWayValue = string.Join("，", dr.DirectionDict[CapDirection.Both]);
                                     }
                                 }
 
@@ -1191,7 +1191,7 @@ namespace RelationshipDepict.CustomImport.View
         /// </summary>
         private void BuildNodeRule(string ruleKey,CustomImportProperty ppt)
         {
-            if (ppt.MapType == PropertyMapType.DynamicColumn)
+            if (ppt.MapType == PropertyMapType.Dynamic)
             {
                 DynamicMapRule dr;
                 var dynamicRule = RuleDict[ruleKey].Find(t => t is DynamicMapRule) as DynamicMapRule;
@@ -1231,7 +1231,7 @@ namespace RelationshipDepict.CustomImport.View
                 Console.WriteLine("【3】" + string.Join(",", mulRule.ColumnList));
                 
             }
-            else if (ppt.MapType == PropertyMapType.StaticColumn)
+            else if (ppt.MapType == PropertyMapType.SingleColumn)
             {
                 var scolRule = this.RuleDict[ruleKey].Find(t => t is SingleColumnFieldRule && ((SingleColumnFieldRule)t).PropertyName == ppt.Name) as SingleColumnFieldRule;
                 if(scolRule == null)
@@ -1242,7 +1242,7 @@ namespace RelationshipDepict.CustomImport.View
                 scolRule.PropertyName = ppt.Name;
                 scolRule.ColumnName = ppt.Value?.ToString();
             }
-            else if (ppt.MapType == PropertyMapType.FixedColumn)
+            else if (ppt.MapType == PropertyMapType.Fixed)
             {
                 var fixRule = this.RuleDict[ruleKey].Find(t => t is FixedValueRule && ((FixedValueRule)t).PropertyName == ppt.Name) as FixedValueRule;
                 if (fixRule == null)
@@ -1409,22 +1409,22 @@ namespace RelationshipDepict.CustomImport.View
                         if (!string.IsNullOrEmpty(vm.LeftValue))
                         {
                             li.AddRange(vm.LeftValue.Split(new char[] { ',', '，' }, StringSplitOptions.RemoveEmptyEntries));
-                            linkDirectionRule.DirectionDict[CapDirection.Left] =
-                                linkDirectionRule.DirectionDict[CapDirection.Left].Union(li).Distinct().ToList();
+                            linkDirectionRule.DirectionDict[CapDirection.TargetToSource] =
+                                linkDirectionRule.DirectionDict[CapDirection.TargetToSource].Union(li).Distinct().ToList();
                         }
                         li = new List<string>();
                         if (!string.IsNullOrEmpty(vm.RightValue))
                         {
                             li.AddRange(vm.RightValue.Split(new char[] { ',', '，' }, StringSplitOptions.RemoveEmptyEntries));
-                            linkDirectionRule.DirectionDict[CapDirection.Right] =
-                                linkDirectionRule.DirectionDict[CapDirection.Right].Union(li).Distinct().ToList();
+                            linkDirectionRule.DirectionDict[CapDirection.SourceToTarget] =
+                                linkDirectionRule.DirectionDict[CapDirection.SourceToTarget].Union(li).Distinct().ToList();
                         }
                         li = new List<string>();
                         if (!string.IsNullOrEmpty(vm.TwoWayValue))
                         {
                             li.AddRange(vm.TwoWayValue.Split(new char[] { ',', '，' }, StringSplitOptions.RemoveEmptyEntries));
-                            linkDirectionRule.DirectionDict[CapDirection.TwoWay] =
-                                linkDirectionRule.DirectionDict[CapDirection.TwoWay].Union(li).Distinct().ToList();
+                            linkDirectionRule.DirectionDict[CapDirection.Both] =
+                                linkDirectionRule.DirectionDict[CapDirection.Both].Union(li).Distinct().ToList();
                         }
 
                     }
@@ -1441,7 +1441,7 @@ namespace RelationshipDepict.CustomImport.View
             // The lookup matches by property name alone and then casts. If a rule of another type
             // already uses that name, the cast yields null and a second rule is added for the same
             // property.
-            if (ppt.MapType == PropertyMapType.FixedColumn)
+            if (ppt.MapType == PropertyMapType.Fixed)
             {
                 var fixedRule = this.RuleDict["Link"].Find(t => (t.PropertyName == ppt.Name)) as FixedValueRule;
                 if(fixedRule == null)

@@ -87,13 +87,13 @@ namespace RelationshipDepict.CustomImport.View.Dialogs
             get
             {
                 if (_selectedFixedDirection == "左")
-                    return CapDirection.BackwardDirectedCap;
+                    return CapDirection.TargetToSource;
                 else if (_selectedFixedDirection == "右")
-                    return CapDirection.ForwardDirectedCap;
+                    return CapDirection.SourceToTarget;
                 else if (_selectedFixedDirection == "双")
-                    return CapDirection.TwowayDirectedCap;
+                    return CapDirection.Both;
                 else
-                    return CapDirection.NoDirectedCap;
+                    return CapDirection.None;
             }
         }
         private ObservableCollection<string> _columnList = new ObservableCollection<string>();

@@ -152,15 +152,16 @@ namespace RelationshipDepict.Business
         }
 
         /// <summary>
-        /// 取任务下图表(0关系图，其他组织架构图)节点上附加的文件
+        /// 取任务下人员的图片及图表(0关系图，其他组织架构图)节点上附加的文件
         /// </summary>
         public List<FileInfoDTO> GetFilesByTaskId(string taskId, int chartType)
         {
             var chartTable = chartType == 0 ? "t_rs_relationshipchart" : "t_rs_organizationchart";
             var sql = @"select distinct f.* from t_rs_file f
                         inner join t_rs_system_attach a on a.FILE_ID=f.id
-                        inner join " + chartTable + @" c on (a.`OWNER`=c.id or a.OWNER2=c.id)
-                        where c.taskid=@TaskId";
+                        left join " + chartTable + @" c on (a.`OWNER`=c.id or a.OWNER2=c.id)
+                        left join t_rs_person p on a.`OWNER`=p.id
+                        where c.taskid=@TaskId or p.taskid=@TaskId";
             return AutoMapperHelper.MapToList<FileInfoDTO>(DBContext.SqlDapper.GetModelList<t_rs_file>(sql, new { TaskId = taskId }));
         }
 

@@ -157,7 +157,7 @@ namespace RelationshipDepict.Tests
         }
 
         [Fact]
-        public void PublishedDiagramIsListedViewedLikedAndTakenIntoANewCase()
+        public void PublishedDiagramIsListedViewedLikedAndTakenWithItsPicturesIntoANewCase()
         {
             var service = site.Service;
             var name = "社区 " + Guid.NewGuid().ToString("N");
@@ -173,10 +173,15 @@ namespace RelationshipDepict.Tests
             try
             {
                 var chartId = service.AddRelationshipChart(new RelationshipChartDto { TaskId = taskId, Name = "关系图1", DiagramData = "{\"Nodes\":[]}" });
-                var person = new PersonDto { Id = Guid.NewGuid().ToString(), TaskId = taskId, Name = "张三", DisplayIconList = new List<AttachDto>() };
+                var content = Guid.NewGuid().ToByteArray();
+                var md5 = BitConverter.ToString(MD5.Create().ComputeHash(content)).Replace("-", "");
+                var fileId = service.CreateFile(new FileInfoDTO { Name = "照片", Extension = ".png", Filesize = content.Length, Md5 = md5 }, out _).ToString();
+                service.UploadFileTrunk(Guid.Parse(fileId), content, 0, content.Length);
+                var person = new PersonDto { Id = Guid.NewGuid().ToString(), TaskId = taskId, Name = "张三", DisplayIconList = new List<AttachDto> { new AttachDto { FileID = fileId, FileName = "照片", Extension = ".png", FileSize = content.Length } } };
+                var data = "{\"Nodes\":[{\"Id\":\"" + person.Id + "\",\"DisplayIconList\":[{\"FileID\":\"" + fileId + "\"}]}]}";
                 service.UpdateRSChartDiagram(new UpdateDiagramDto
                 {
-                    TaskId = taskId, DiagramId = chartId, DiagramData = "{\"Nodes\":[{\"Id\":\"" + person.Id + "\"}]}",
+                    TaskId = taskId, DiagramId = chartId, DiagramData = data,
                     UpdateObject = new List<RelationshipDtoBase> { person }, ObjectIds = new List<string> { person.Id }, DeleteObjectIds = new List<string>()
                 });
                 var publish = new StartPublicViewModel();
@@ -210,13 +215,16 @@ namespace RelationshipDepict.Tests
                 Assert.Equal(new[] { 1, 1, 1 }, new[] { listed.Browse, listed.Laud, listed.UseNum });
                 Assert.True(listed.IsLaud);
 
-                // The new case holds the chart and the person under new ids.
+                // The new case holds the chart, the person and its picture under new ids.
                 newTaskId = service.GetSurveyArchiveList(0, 1000).Single(a => a.Name == name + "(1)").Id;
                 var newPerson = Assert.Single(service.GetPersonList(newTaskId));
                 Assert.Equal("张三", newPerson.Name);
                 Assert.NotEqual(person.Id, newPerson.Id);
+                var newFileId = Assert.Single(newPerson.DisplayIconList).FileID;
+                Assert.NotEqual(fileId, newFileId);
+                Assert.Equal(content, service.GetFileContent(Guid.Parse(newFileId)));
                 var newChart = Assert.Single(service.GetRSChartList(newTaskId, true));
-                Assert.Equal("{\"Nodes\":[{\"Id\":\"" + newPerson.Id + "\"}]}", newChart.DiagramData);
+                Assert.Equal(data.Replace(person.Id, newPerson.Id).Replace(fileId, newFileId), newChart.DiagramData);
             }
             finally
             {

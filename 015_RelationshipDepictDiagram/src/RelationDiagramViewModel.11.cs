@@ -1,4 +1,4 @@
-﻿using Miverio.IA.Client.Navigation;
+using Miverio.IA.Client.Navigation;
 using RelationshipDepict.Diagram.Object;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Interface;

@@ -184,6 +184,13 @@ namespace RelationshipDepict.Tests
                     TaskId = taskId, DiagramId = chartId, DiagramData = data,
                     UpdateObject = new List<RelationshipDtoBase> { person }, ObjectIds = new List<string> { person.Id }, DeleteObjectIds = new List<string>()
                 });
+                // A note on the chart: the community carries pictures only.
+                var text = Guid.NewGuid().ToByteArray();
+                var noteId = service.CreateFile(new FileInfoDTO { Name = "询问笔录", Extension = ".txt", Filesize = text.Length, Md5 = BitConverter.ToString(MD5.Create().ComputeHash(text)).Replace("-", "") }, out _);
+                service.UploadFileTrunk(noteId, text, 0, text.Length);
+                var note = service.GetFileInfo(noteId);
+                note.DiagramId = note.MasterDiagramId = chartId;
+                service.AddAttachFile(note);
                 var publish = new StartPublicViewModel();
                 publish.InitParm(new Dictionary<string, object> { ["taskid"] = taskId, ["diagramid"] = chartId, ["diagramtype"] = "关系", ["data"] = new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 } });
                 publish.Initialized();
@@ -225,6 +232,7 @@ namespace RelationshipDepict.Tests
                 Assert.Equal(content, service.GetFileContent(Guid.Parse(newFileId)));
                 var newChart = Assert.Single(service.GetRSChartList(newTaskId, true));
                 Assert.Equal(data.Replace(person.Id, newPerson.Id).Replace(fileId, newFileId), newChart.DiagramData);
+                Assert.Empty(service.GetAttachFilesByMasterId(newChart.Id, true));
             }
             finally
             {

@@ -1384,6 +1384,15 @@ INSERT IGNORE INTO `t_rs_person_elementtype` (`Id`, `Paretn_id`, `Depth`, `Name`
 ('85449cfb-30a7-11eb-bb11-309c236fc0be', NULL, 1, '护照号', 'PASSPORT', 0, NULL),
 ('b8f002c9-2641-43c4-aeb5-dfb1d3c93071', NULL, 1, '微信账号', 'WECHAT', 1, NULL);
 
+-- Account kinds CacheTagsStartable applies by fixed id (016 Enum/TagTileId.cs, title type 1 as it
+-- writes them) and the analyses read back by Title: base data of business type 0 (users' own titles are 1).
+INSERT IGNORE INTO `t_rs_tag_tile` (`Id`, `Title`, `Titletype`, `Bustype`) VALUES
+('200859ec-d3cd-11eb-89dd-6c4b901b54b2', '个人', 1, 0),
+('2e7919e7-064c-421f-a27d-b68f61a00da0', '公司', 1, 0),
+('8f3cadd8-d35e-4e36-8b54-6fe254c3daba', '第三方支付', 1, 0),
+('fcea0ff9-d3cc-11eb-89dd-6c4b901b54b2', '其他', 1, 0),
+('c1669aed-ea8c-11eb-902b-002324eecd67', '空', 1, 0);
+
 -- t_rs_wxbilldetails: class t_rs_wxbilldetails (t_rs_wx.cs)
 CREATE TABLE IF NOT EXISTS `t_rs_wxbilldetails` (
   `Id` varchar(64) NOT NULL,

@@ -113,7 +113,8 @@ namespace RelationshipDepict.Analysis.View
                 IsBusy = true;
 
                 // Type picks the search: 0 for one card, 1 for person to person, 2 for person to
-                // card, 3 for card to card. No other value loads any rows.
+                // card, 3 for card to card, 4 for the money into or out of some cards. No other
+                // value loads any rows.
                 if (Type == 0)
                 {
                     // The single card search sends no date, amount or direction filter even when
@@ -191,24 +192,57 @@ namespace RelationshipDepict.Analysis.View
                     // MasterAccount and OtherAccountNumber on the service rows.
                     var list = RelationshipServiceProxy.Instance.GetBankCardDetailsByFilter(dto);
 
-                    // Only type 3 filters by direction, and it does so after the service call, so
+                    // Types 3 and 4 filter by direction, and do so after the service call, so
                     // the filter works on the full list the service returns.
                     if (Direction != null)
                     {
                         if (Direction == 1)
                         {
-                            // Direction 1 keeps rows where money flows into BankCardNO_0, seen
+                            // Direction 1 keeps rows where money flows out of BankCardNO_0, seen
                             // from either side. Example: a row with MasterAccount = BankCardNO_1,
                             // TradeDirection 0 and OtherAccountNumber = BankCardNO_0 is kept here.
                             list = list.Where(t => (t.TradeDirection == 1 && t.MasterAccount == BankCardNO_0) || (t.TradeDirection == 0 && t.OtherAccountNumber == BankCardNO_0)).ToList();
                         }
                         else if (Direction == 0)
                         {
-                            // Direction 0 keeps rows where money flows out of BankCardNO_0: its
-                            // own outgoing rows plus rows recorded on the other side as incoming
-                            // from it.
+                            // Direction 0 keeps rows where money flows into BankCardNO_0: its
+                            // own incoming rows plus rows recorded on the other side as outgoing
+                            // to it.
                             list = list.Where(t =>(t.TradeDirection==0&& t.MasterAccount == BankCardNO_0)||( t.TradeDirection == 1 && t.OtherAccountNumber == BankCardNO_0)).ToList();
                         }
+                    }
+
+                    var dataList = AutoMapperHelper.MapToList<BankCardFormDetailsModel>(list.OrderBy(t => t.TradeDate));
+                    BankCardDetailsList = new ObservableCollection<BankCardFormDetailsModel>(dataList);
+                }
+                if (Type == 4)
+                {
+                    // BankCardNO_0 holds the cards of a merged row comma-joined; BankCardNO_1, when
+                    // given, is the counterpart.
+                    var sourceCardList = BankCardNO_0.Split(',').ToList();
+                    var targetCardList = string.IsNullOrEmpty(BankCardNO_1) ? new List<string>() : new List<string> { BankCardNO_1 };
+
+                    var dto = new BankCardDetailsSearchDto
+                    {
+                        TaskId = TaskId,
+                        AccountList = sourceCardList,
+                        OtherNumberList = targetCardList,
+                        BeginDate = BeginDate,
+                        EndDate = EndDate,
+                        StartMoney = StartMoney,
+                        EndMoney = EndMoney
+                    };
+                    var list = RelationshipServiceProxy.Instance.GetBankCardDetailsByFilter(dto);
+
+                    // Direction 0 keeps the money into the cards, 1 the money out of them, seen
+                    // from either side (TradeDirection 1 is 出账 of MasterAccount).
+                    if (Direction == 0)
+                    {
+                        list = list.Where(t => (t.TradeDirection == 0 && sourceCardList.Contains(t.MasterAccount)) || (t.TradeDirection == 1 && sourceCardList.Contains(t.OtherAccountNumber))).ToList();
+                    }
+                    else if (Direction == 1)
+                    {
+                        list = list.Where(t => (t.TradeDirection == 1 && sourceCardList.Contains(t.MasterAccount)) || (t.TradeDirection == 0 && sourceCardList.Contains(t.OtherAccountNumber))).ToList();
                     }
 
                     var dataList = AutoMapperHelper.MapToList<BankCardFormDetailsModel>(list.OrderBy(t => t.TradeDate));

@@ -31,6 +31,20 @@ namespace RelationshipDepict.Tests
     }
 
     /// <summary>
+    /// The detail window as navigation makes it from its URL, kept for the test.
+    /// </summary>
+    public class BankCardDetailsProbe : ShowBankCardDetailsViewModel
+    {
+        public static BankCardDetailsProbe Opened;
+
+        public override void InitParm(Dictionary<string, object> param = null)
+        {
+            Opened = this;
+            base.InitParm(param);
+        }
+    }
+
+    /// <summary>
     /// The tactics screens and the windows written for them (012), through their view models'
     /// own methods with the service reached as the screens reach it (SystemContext.ProxyFactory
     /// over the container). Windows themselves don't open under Mono, so a test does what the
@@ -189,6 +203,61 @@ namespace RelationshipDepict.Tests
             }
             finally
             {
+                DropCase(service, taskId);
+            }
+        }
+
+        /// <summary>
+        /// The bank import tags each account with its holder's kind, so the page lists a
+        /// company-named counterpart under 公司 and a person-named one under 个人.
+        /// </summary>
+        [Fact]
+        public void SourceDestinationListsCounterpartsByKind()
+        {
+            var service = Service();
+            var day = new DateTime(2024, 6, 6, 9, 0, 0);
+            var company = Bill(A, C, 500, true, day.AddDays(1), 5402);
+            company.OtherAccountName = "东海贸易有限公司";
+            var taskId = NewCase(service, Bill(A, B, 1000, true, day, 5401), company);
+            try
+            {
+                var page = new CapitalSourceDestinationViewModel { CodeList = new List<string> { A } };
+                page.InitData();
+                Assert.Equal(new[] { B }, page.In_PersonTypeStaticList.Select(r => r.AccountNumber));
+                Assert.Equal(new[] { C }, page.In_CompanyTypeStaticList.Select(r => r.AccountNumber));
+            }
+            finally
+            {
+                DropCase(service, taskId);
+            }
+        }
+
+        /// <summary>
+        /// A row's 传入明细 opens the detail window on the money into the picked card from that
+        /// counterpart; a card's 传出明细 on all money out of it, also as B's statement records it.
+        /// </summary>
+        [Fact]
+        public void SourceDestinationDetailsListTheMoneyInAndOut()
+        {
+            var service = Service();
+            var day = new DateTime(2024, 6, 7, 9, 0, 0);
+            var taskId = NewCase(service, Bill(A, B, 1000, true, day, 5501), Bill(A, C, 300, false, day.AddDays(1), 5502), Bill(B, A, 200, true, day.AddDays(2), 5503));
+            NavigationService.RegisterModel("ShowBankCardDetailsViewModel", typeof(BankCardDetailsProbe));
+            try
+            {
+                var page = new CapitalSourceDestinationViewModel { CodeList = new List<string> { A } };
+                page.InitData();
+                page.ShowOtherBankCardDetailsDirectionInCommand.Execute(page.In_AllTypeStaticList.Single(r => r.AccountNumber == B));
+                BankCardDetailsProbe.Opened.Initialized();
+                Assert.Equal(new[] { 1000d }, BankCardDetailsProbe.Opened.BankCardDetailsList.Select(r => r.TradeMoney));
+
+                page.ShowBankCardDetailsDirectionOutCommand.Execute(A);
+                BankCardDetailsProbe.Opened.Initialized();
+                Assert.Equal(new[] { 300d, 200d }, BankCardDetailsProbe.Opened.BankCardDetailsList.Select(r => r.TradeMoney));
+            }
+            finally
+            {
+                NavigationService.RegisterModel("ShowBankCardDetailsViewModel", typeof(ShowBankCardDetailsViewModel));
                 DropCase(service, taskId);
             }
         }

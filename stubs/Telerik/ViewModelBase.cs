@@ -1,4 +1,4 @@
-// Stands in for Telerik.Windows.Controls.ViewModelBase (Telerik UI for WPF): property-change notification, UI-thread helpers, dispose.
+// Stands in for Telerik.Windows.Controls.ViewModelBase (Telerik UI for WPF): property-change notification, UI-thread helpers, dispose; serializable (its event left out), as records derived from it are written with BinaryFormatter.
 using System;
 using System.ComponentModel;
 using System.Linq.Expressions;
@@ -7,8 +7,10 @@ using System.Windows.Threading;
 
 namespace Telerik.Windows.Controls
 {
+    [Serializable]
     public abstract class ViewModelBase : INotifyPropertyChanged, IDisposable
     {
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
 
         protected virtual void OnPropertyChanged(PropertyChangedEventArgs args)

@@ -10,6 +10,7 @@ using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows;
 using Miverio.IA.Client.Windows.Proxy;
 using Miverio.IA.Infrastructure.Core.Ioc;
+using Miverio.IA.Infrastructure.Core.Serializer;
 using NPOI.XSSF.UserModel;
 using RelationshipDepict.Diagram;
 using RelationshipDepict.Dto;
@@ -20,6 +21,7 @@ using RelationshipDepict.Import.View;
 using RelationshipDepict.Interface;
 using Xunit;
 using TemplateTypes = RelationshipDepict.Dto.Enum.TemplateTypes;
+using TemplateModel = RelationshipDepict.Import.TemplateModel;
 
 namespace RelationshipDepict.Tests
 {
@@ -208,6 +210,51 @@ namespace RelationshipDepict.Tests
                 ImportTemplateServiceProxy.Instance.DeleteTemplates(new List<string> { id });
                 page.SearchCommand.Execute(null);
                 Assert.True(SpinWait.SpinUntil(() => page.ItemSource != null && page.ItemSource.All(t => t.Id != id), 10000));
+            }
+            finally
+            {
+                service.DeleteTemplates(new List<string> { id });
+            }
+        }
+
+        /// <summary>
+        /// The template page's 导出 then 导入 (.map): a listed template written as
+        /// ExportGridViewDataExecute writes it, deleted, then read back and added as OpenImportView
+        /// does, is listed again with its maps. The steps after the folder and file dialogs are run
+        /// as the commands run them; the dialogs need a desktop.
+        /// </summary>
+        [Fact]
+        public void TemplateExportedAndImportedAgainIsListedWithItsMaps()
+        {
+            var id = Guid.NewGuid().ToString();
+            var name = "导出 " + Guid.NewGuid().ToString("N");
+            var template = new MapTemplate { Id = id, Name = name, TemplateType = (int)TemplateTypes.开户信息模板, CreateTime = DateTime.Now, Maps = new List<TableHeaderMap> { new TableHeaderMap { MapCellName = "账号", Header = new TableHeader { key = "Account", DisplayName = "账号" } }, new TableHeaderMap { MapCellName = "户名", Header = new TableHeader { key = "AccountName", DisplayName = "户名" } } } };
+            ImportTemplateServiceProxy.Instance.AddTemplate(ImportHelper.DataTemplateConverter(template));
+            var path = Path.Combine(Path.GetTempPath(), name + ".map");
+            files.Add(path);
+            var model = typeof(TemplateModel).GetProperty("Model", BindingFlags.NonPublic | BindingFlags.Instance);
+            try
+            {
+                var page = new TemplateManageViewModel();
+                page.SearchModel.SelectTemplate = TemplateTypes.开户信息模板.ToString();
+                page.TemplateTypeChangedCommand.Execute(null);
+                Assert.True(SpinWait.SpinUntil(() => page.ItemSource?.Any(t => t.Id == id) == true, 10000));
+
+                var exported = new TemplateModel((DataTemplateDto)model.GetValue(page.ItemSource.Single(t => t.Id == id))) { Id = "", CreateTime = DateTime.MinValue, Creator = "" };
+                ((DataTemplateDto)model.GetValue(exported)).Id = "";
+                File.WriteAllBytes(path, SerializeHelp.BinarySerializer(exported, new TmplateSerializationBinder()));
+                ImportTemplateServiceProxy.Instance.DeleteTemplates(new List<string> { id });
+
+                var imported = SerializeHelp.BinaryDeserialize<TemplateModel>(File.ReadAllBytes(path), new TmplateSerializationBinder());
+                id = imported.Id = Guid.NewGuid().ToString();
+                var dto = (DataTemplateDto)model.GetValue(imported);
+                dto.Id = id;
+                Assert.Equal(page.SearchModel.SelectTemplate, imported.TemplateType);
+                ImportTemplateServiceProxy.Instance.AddTemplate(dto);
+                page.RefreshByCondition();
+                Assert.True(SpinWait.SpinUntil(() => page.ItemSource?.Any(t => t.Id == id && t.Name == name) == true, 10000));
+                var listed = ImportHelper.MapTemplateConverter((DataTemplateDto)model.GetValue(page.ItemSource.Single(t => t.Id == id)));
+                Assert.Equal(new[] { "Account:账号", "AccountName:户名" }, listed.Maps.Select(m => m.Header.key + ":" + m.MapCellName));
             }
             finally
             {

@@ -206,6 +206,7 @@ namespace RelationshipDepict.Diagram
                     if (link.SourceId != null && link.TargetId != null && nodes.ContainsKey(link.SourceId) && nodes.ContainsKey(link.TargetId))
                     {
                         link.TaskId = TaskId;
+                        link.CapDirection = link.CapDir.ToString();
                         DiagramSource.AddLinkItem(link, nodes[link.SourceId], nodes[link.TargetId]);
                     }
                 }

@@ -13,6 +13,7 @@ using RelationshipDepict.CustomImport;
 using RelationshipDepict.CustomImport.View;
 using RelationshipDepict.Diagram;
 using RelationshipDepict.Diagram.Object;
+using RelationshipDepict.Dto;
 using RelationshipDepict.Import;
 using RelationshipDepict.Interface;
 using Xunit;
@@ -102,6 +103,94 @@ namespace RelationshipDepict.Tests
                 }
                 File.Delete(path);
             }
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task A_links_direction_colour_and_width_set_in_the_wizard_are_drawn_on_the_chart_and_kept_by_its_save()
+        {
+            EntryAssembly.Ensure();
+            if (Container.Current == null)
+            {
+                Container.Init(typeof(IRelationshipDepict).Assembly);
+            }
+            SystemContext.ProxyFactory = new ProxyFactory();
+            var service = Container.Resolve<IRelationshipDepict>();
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx");
+            var book = new XSSFWorkbook();
+            var sheet = book.CreateSheet("Sheet1");
+            var rows = new[] { new[] { "姓名", "单位", "方向" }, new[] { "张三", "甲公司", "右" }, new[] { "李四", "乙公司", "左" }, new[] { "王五", "丙公司", "双" } };
+            for (int r = 0; r < rows.Length; r++)
+            {
+                var row = sheet.CreateRow(r);
+                for (int c = 0; c < 3; c++) row.CreateCell(c).SetCellValue(rows[r][c]);
+            }
+            using (var stream = File.Create(path))
+            {
+                book.Write(stream);
+            }
+            Tuple<List<IContentProperty>, List<ManualRelationLink>> published = null;
+            MessageEventHandler take = (s, e) => published = e.Argument as Tuple<List<IContentProperty>, List<ManualRelationLink>>;
+            MessageEventBus.Instance.Subscribe(MessageTokens.CustomImportData, take);
+            var task = service.SaveSurveyArchive(new SurveyArchiveDto { Name = "档案 " + Guid.NewGuid().ToString("N"), Code = "D-34" });
+            var chart = service.AddRelationshipChart(new RelationshipChartDto { TaskId = task, Name = "关系图", DiagramData = "" });
+            try
+            {
+                var wizard = new CustomImportViewModel();
+                wizard.InitParm(new Dictionary<string, object> { { "taskid", task }, { "data", path } });
+                wizard.SelectModelViewModel.SelectedModel = wizard.SelectModelViewModel.ModelList.Single(m => m.ModelType == CustomModelType.OneToOne);
+                wizard.NextCommand.Execute(null);
+                var map = Assert.IsType<CustomImportMapFieldViewModel>(wizard.Content);
+                foreach (var (key, column) in new[] { ("Source", "姓名"), ("Target", "单位") })
+                {
+                    map.SelectedDiagramItem = map.DiagramSource.InternalItems.Single(n => n.RuleKey == key);
+                    var name = map.PropertyList.Single(p => p.IsRequired);
+                    name.Value = column;
+                    map.MultiPropertyValueChangedCommand.Execute(name);
+                }
+                // the link's 颜色 and 线宽 pickers: the pick lands in Value (two-way), then runs the command
+                map.SelectedDiagramItem = map.DiagramSource.InternalLinks.Single();
+                var colour = map.PropertyList.Single(p => p.DisplayName == "颜色");
+                colour.Value = System.Windows.Media.Color.FromRgb(0x00, 0xB0, 0x50);
+                map.SelectStrokeColorCommand.Execute(colour.Value);
+                var width = map.PropertyList.Single(p => p.DisplayName == "线宽");
+                width.Value = "3";
+                map.SelectStrokeThicknessCommand.Execute(width.Value);
+                // the direction as the direction dialog (a window) leaves it for 动态连线方向 on the 方向 column
+                var direction = map.RuleDict["Link"].OfType<LinkDirectionRule>().Single();
+                direction.IsFixedDirection = false;
+                direction.ColumnName = "方向";
+                direction.DirectionDict[CapDirection.SourceToTarget].Add("右");
+                direction.DirectionDict[CapDirection.TargetToSource].Add("左");
+                direction.DirectionDict[CapDirection.Both].Add("双");
+                wizard.ImportCommand.Execute(null);
+
+                var drawn = new RelationDiagramViewModel { TaskId = task, Id = chart };
+                // it ends laying the chart out, which needs the page's drawn diagram control (not made under Mono)
+                Assert.IsType<NullReferenceException>(Record.Exception(() => drawn.AddCustomImportData(published)));
+                var expected = new[] { "张三>甲公司 SourceToTarget #FF00B050 3", "李四>乙公司 TargetToSource #FF00B050 3", "王五>丙公司 Both #FF00B050 3" };
+                Assert.Equal(expected, LinkStyles(drawn.DiagramSource.InternalLinks.Select(L => ((ManualRelationLink)L.Content, (LineStyles)L.Styles["LineStyle"]))));
+                await (System.Threading.Tasks.Task)drawn.Save();
+                Assert.False(drawn.IsSaveError);
+
+                // read back as reopening reads it; each saved link is drawn with its saved line style
+                var reopened = new RelationDiagramViewModel();
+                reopened.Deserialize(service.GetRSChart(chart).DiagramData);
+                Assert.Equal(expected, LinkStyles(reopened.Info.Links.Select(L => ((ManualRelationLink)L.GetContent(), L.LineStyle))));
+            }
+            finally
+            {
+                MessageEventBus.Instance.UnSubscribe(MessageTokens.CustomImportData, take);
+                service.DeleteRSChart(chart);
+                service.DeleteSurveyArchive(task);
+                File.Delete(path);
+            }
+        }
+
+        /// <summary>Links as "source>target arrow colour width", as their line style draws them.</summary>
+        private static string[] LinkStyles(IEnumerable<(ManualRelationLink Link, LineStyles Style)> links)
+        {
+            return links.Select(T => $"{T.Link.SourceName}>{T.Link.TargetName} {T.Style.CapType} {T.Style.Stroke} {T.Style.StrokeThickness}")
+                .OrderBy(T => T, StringComparer.Ordinal).ToArray();
         }
     }
 }

@@ -339,15 +339,21 @@ namespace RelationshipDepict.Diagram
         }
 
         /// <summary>
-        /// 画出连线（两端都须在 allRelations 中）
+        /// 画出连线（两端都须在 allRelations 中）；两节点之间已画的 T 类连线先移去，由这次的连线代替
         /// </summary>
         public List<RelationshipLink> AddRelationAnalysisLinks<T>(Dictionary<string, RelationshipNode> allRelations, List<T> links, Action<RelationshipLink> added) where T : RelationLinkBase
         {
             var result = new List<RelationshipLink>();
+            var drawn = DiagramSource.InternalLinks.Where(L => L.Content is T).ToList();
             foreach (var item in links)
             {
                 if (!allRelations.TryGetValue(item.SourceId, out var source) || !allRelations.TryGetValue(item.TargetId, out var target))
                     continue;
+                foreach (var old in drawn.Where(L => (L.Source == source && L.Target == target) || (L.Source == target && L.Target == source)).ToList())
+                {
+                    drawn.Remove(old);
+                    DiagramSource.RemoveLink(old);
+                }
                 item.TaskId = TaskId;
                 var link = DiagramSource.AddLinkItem(item, source, target);
                 added?.Invoke(link);

@@ -65,7 +65,8 @@ namespace RelationshipDepict.Diagram
             using (GetUndoRedoService().BeginTransaction(""))
             {
                 PersonRelationAnalysis(ids);
-                UpdatePersons(persons);
+                var before = DiagramSource.InternalItems.Select(T => T.Content as PersonInfoModel).Where(T => T != null && ids.Contains(T.Id)).Distinct().Select(T => T.MapToDto()).ToList();
+                ExcuteCommand(new UndoableDelegateCommand(AddNode, redo => UpdatePersons(persons), undo => UpdatePersons(before), null));
                 foreach (var person in DiagramSource.InternalItems.Select(T => T.Content as PersonInfoModel).Where(T => T != null && ids.Contains(T.Id)).Distinct().ToList())
                 {
                     ExcuteCommand(new UndoableDelegateCommand(AddNode, redo => UpdateCacheItems.Add(person), undo => UpdateCacheItems.Remove(person), null));
@@ -302,7 +303,7 @@ namespace RelationshipDepict.Diagram
                     var node = DiagramSource.AddNodeItem(card);
                     if (node == null)
                         continue;
-                    var layout = layouts.FirstOrDefault(T => T.AccountId == card.AccountNumber && !T.IsLayout);
+                    var layout = layouts.FirstOrDefault(T => T.AccountId == card.Id && !T.IsLayout);
                     var side = layout?.LayoutStr ?? "LayoutTop";
                     offsets.TryGetValue(side, out var index);
                     offsets[side] = index + 1;

@@ -415,7 +415,7 @@ namespace RelationshipDepict.Diagram
         }
 
         /// <summary>
-        /// 对象节点：Id 取对象的 Id，同步对象取 ModelContainer 中的一份；双击打开对象的窗口
+        /// 对象节点：Id 取对象的 Id，同步对象取 ModelContainer 中的一份；双击打开对象的窗口；银行卡节点的右键菜单有快进快出分析
         /// </summary>
         private void AddContentConverter<T>() where T : class
         {
@@ -437,6 +437,12 @@ namespace RelationshipDepict.Diagram
                     node.Styles[FontKey] = new Font();
                     node.Styles[OutlineKey] = new Outline();
                     node.RegisterAction(DiagramEventKeys.DoubleClickedEvent, () => NodeDoubleClickExecute(node));
+                    if (content is BankCardInfoModel card)
+                    {
+                        card.BankBillFastInOutAnalysisCommand = new DelegateCommand(obj => NavigationService.OpenWindow<RsToolWindow>(new Uri("tortavio://AccountFastInOutFilterViewModel"), CreateFastInOutFilterInitializer(new List<string> { card.AccountNumber }), null, false, true));
+                        node.IsContextMenuEnabled = true;
+                        node.ContextMenu.Add(new Miverio.IA.Client.Controls.ContextMenuItem { Header = "快进快出分析", ClickedCommand = card.BankBillFastInOutAnalysisCommand });
+                    }
                     return node;
                 }
             });

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Miverio.IA.Client.Common;
+using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows.Proxy;
 using Miverio.IA.Infrastructure.Core.Ioc;
 using Miverio.IA.Infrastructure.Core.Serializer;
@@ -13,6 +15,21 @@ using Xunit;
 
 namespace RelationshipDepict.Tests
 {
+    /// <summary>
+    /// The fast in/out filter as navigation makes it from its URL, kept so that the test sees it. Under Mono
+    /// the window (RsToolWindow) can't be made, so the open callback that wires ConfirmComplated does not run.
+    /// </summary>
+    public class AccountFastInOutFilterProbe : AccountFastInOutFilterViewModel
+    {
+        public static AccountFastInOutFilterProbe Opened;
+
+        public override void InitParm(Dictionary<string, object> param = null)
+        {
+            Opened = this;
+            base.InitParm(param);
+        }
+    }
+
     /// <summary>
     /// The relationship diagram page's jobs through RelationDiagramViewModel (it loads under Mono
     /// with the WPF stand-in): undo/redo of the diagram's steps, and a diagram saved and read back
@@ -231,6 +248,97 @@ namespace RelationshipDepict.Tests
             {
                 service.DeleteRSChart(model.Id);
                 service.DeleteSurveyArchive(model.TaskId);
+            }
+        }
+
+        [Fact]
+        public void Analyses_run_twice_and_in_either_order_keep_one_link_per_pair_kind_and_direction()
+        {
+            var service = ScreenService();
+            var model = PersonsCase(service, out var phones, out var cards);
+            try
+            {
+                model.PersonRelationAnalysis(service.GetPersonList(model.TaskId).Select(T => T.Id).ToList());
+                Action phone = () => model.PhoneRelationAnalysis(new PhoneRelationSearchDto { TaskId = model.TaskId, PhoneList = phones.Take(2).ToList() });
+                Action bank = () => model.BankRelationAnalysis(new BankRelationSearchDto { TaskId = model.TaskId, BankCodeList = cards.Take(2).ToList() });
+                phone(); bank(); bank(); phone();
+                Assert.Equal(new[] { "张一-李二 2 None", "张一-李二 ¥1200 (2) SourceToTarget", "李二-张一 ¥300 (1) SourceToTarget", "李二-王三 1 None" }, Links(model));
+            }
+            finally
+            {
+                service.DeleteRSChart(model.Id);
+                service.DeleteSurveyArchive(model.TaskId);
+            }
+        }
+
+        [Fact]
+        public void Undoing_a_person_import_gives_back_the_nodes_person_and_redo_applies_it_again()
+        {
+            var service = ScreenService();
+            var model = PersonsCase(service, out var phones, out _);
+            try
+            {
+                model.PersonRelationAnalysis(service.GetPersonList(model.TaskId).Select(T => T.Id).ToList());
+                Import(service, model.TaskId, new[] { new PersonDataDto { Name = "赵六", Extend3 = phones[3] }, new PersonDataDto { Name = "王三", Extend3 = phones[4] } }
+                    .Select(T => { T.Passport = T.Extend1 = T.Extend2 = ""; return (ImportBase)T; }));
+                model.AddImportPerson(service.GetMergePerson(), true);
+                var wang = model.DiagramSource.InternalItems.Select(T => T.Content).OfType<PersonInfoModel>().Single(T => T.Name == "王三");
+                Assert.Contains(wang.ElementList, T => T.EValue == phones[4]);
+
+                model.GetUndoRedoService().Undo();
+                Assert.DoesNotContain(wang.ElementList, T => T.EValue == phones[4]);
+                Assert.Contains(wang.ElementList, T => T.EValue == phones[2]);
+                model.GetUndoRedoService().Redo();
+                Assert.Contains(wang.ElementList, T => T.EValue == phones[4]);
+            }
+            finally
+            {
+                service.DeleteRSChart(model.Id);
+                service.DeleteSurveyArchive(model.TaskId);
+            }
+        }
+
+        [Fact]
+        public void Fast_in_out_from_a_cards_menu_draws_the_payer_left_and_the_payee_right()
+        {
+            var service = ScreenService();
+            var task = service.SaveSurveyArchive(new SurveyArchiveDto { Name = "档案 " + Guid.NewGuid().ToString("N"), Code = "D-37" });
+            var n = DateTime.Now.Ticks % 10000000 + 10000000;
+            string c = "62237" + n, g = "62238" + n, f = "62239" + n;
+            NavigationService.RegisterModel("AccountFastInOutFilterViewModel", typeof(AccountFastInOutFilterProbe));
+            try
+            {
+                Import(service, task, new[] { (g, 8000d, false, 0), (f, 7800d, true, 40) }.Select((b, i) => (ImportBase)new BankBillDataDto
+                {
+                    AccountNumber = c, BankCardNumber = c, MasterAccount = c, AccountName = "丙", OtherAccountNumber = b.Item1, OtherAccountName = "丁" + i,
+                    TradeMoney = b.Item2, MoneyCNY = b.Item2, TradeDirection = b.Item3, InIdentifying = b.Item3 ? "出" : "进", Currency = "CNY", CashIdentifying = "转账",
+                    TradeDate = new DateTime(2024, 6, 3, 9, b.Item4, 0), EqualHash = 3700 + i, NoTimeEqualHash = 3700 + i, CreateTime = DateTime.Now
+                }));
+                var model = new RelationDiagramViewModel { TaskId = task };
+                var node = model.DiagramSource.AddNodeItem(new BankCardInfoModel { Id = Guid.NewGuid().ToString(), TaskId = task, AccountNumber = c });
+                node.ContextMenu.Single(T => T.Header == "快进快出分析").ClickedCommand.Execute(null);
+
+                // what the window's open callback does, then 确定 with 进出差额 1000, 间隔 24 h, 最低金额 100
+                var filter = AccountFastInOutFilterProbe.Opened;
+                ((Action<HViewModelBase>)typeof(RelationDiagramViewModel).GetMethod("CreateFastInOutFilterInitializer", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(model, new object[] { new List<string> { c } }))(filter);
+                filter.InOutblance = 1000; filter.InOutTimeSpan = 24; filter.LowFilterMoney = 100;
+                filter.ConfirmCommand.Execute(null);
+
+                // Position is a WPF Point, whose assembly the tests don't reference
+                var x = model.DiagramSource.InternalItems.Select(T => (T, typeof(RelationshipNode).GetProperty("Position").GetValue(T)))
+                    .ToDictionary(T => ((BankCardInfoModel)T.Item1.Content).AccountNumber, T => (double)T.Item2.GetType().GetProperty("X").GetValue(T.Item2));
+                Assert.True(x[g] < x[c] && x[c] < x[f], $"{x[g]} {x[c]} {x[f]}");
+                Assert.Equal(new[] { g + "-" + c + " ¥8000 (1)", c + "-" + f + " ¥7800 (1)" }.OrderBy(T => T, StringComparer.Ordinal), model.DiagramSource.InternalLinks
+                    .Select(L => ((BankCardInfoModel)L.Source.Content).AccountNumber + "-" + ((BankCardInfoModel)L.Target.Content).AccountNumber + " " + ((RelationLinkBase)L.Content).Content).OrderBy(T => T, StringComparer.Ordinal));
+                model.GetUndoRedoService().Undo();
+                Assert.Equal(new[] { node }, model.DiagramSource.InternalItems);
+                Assert.Empty(model.DiagramSource.InternalLinks);
+            }
+            finally
+            {
+                NavigationService.RegisterModel("AccountFastInOutFilterViewModel", typeof(AccountFastInOutFilterViewModel));
+                service.DeleteSurveyArchive(task);
             }
         }
     }

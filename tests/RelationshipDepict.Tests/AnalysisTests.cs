@@ -1,8 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Miverio.IA.Client.Common;
+using Miverio.IA.Client.Navigation;
+using Miverio.IA.Client.Windows.Proxy;
 using Miverio.IA.Infrastructure.Core.Ioc;
 using Miverio.IA.Infrastructure.Core.Serializer;
+using RelationshipDepict.Analysis;
+using RelationshipDepict.Analysis.View;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Interface;
 using Xunit;
@@ -318,6 +323,80 @@ namespace RelationshipDepict.Tests
                 Assert.Equal(2, service.GetPhoneStatistics(search).Count);
                 search.StartTime = Day.Date.AddHours(20);
                 Assert.Equal(PhoneC, service.GetPhoneStatistics(search).Single().PhoneNo);
+            }
+            finally
+            {
+                service.DeleteSurveyArchive(taskId);
+            }
+        }
+
+        /// <summary>
+        /// The account portrait's counterpart tab: 查询 with a lowest amount narrows the list, 重置
+        /// brings every counterpart back. The query writes its dates into the SQL in the current
+        /// culture, so the test runs in the Chinese culture the program is made for.
+        /// </summary>
+        [Fact]
+        public void CounterpartTabSearchNarrowsAndResetRestores()
+        {
+            var service = Service();
+            SystemContext.ProxyFactory = new ProxyFactory();
+            var taskId = NewArchive(service);
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("zh-CN");
+            try
+            {
+                Import(service, taskId, new List<ImportBase>
+                {
+                    Bill(CardX, CardY, 1000, true, Day, 111),
+                    Bill(CardX, CardZ, 50, true, Day.AddDays(1), 112),
+                });
+                var rival = new AccountportaitRivalViewModel();
+                rival.InitParm(new Dictionary<string, object> { { "taskid", taskId }, { "accountnumber", CardX } });
+                rival.Initialized();
+                Assert.Equal(new[] { CardY, CardZ }, rival.BankCardInfoModelList.Select(t => t.AccountNumber).OrderBy(t => t));
+
+                rival.BillMoneyStart = 100;
+                rival.SearchBillAccountObjectCommand.Execute(null);
+                Assert.Equal(new[] { CardY }, rival.BankCardInfoModelList.Select(t => t.AccountNumber));
+
+                rival.ResetBillAccountObjectCommand.Execute(null);
+                Assert.Null(rival.BillMoneyStart);
+                Assert.Equal(new[] { CardY, CardZ }, rival.BankCardInfoModelList.Select(t => t.AccountNumber).OrderBy(t => t));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+                service.DeleteSurveyArchive(taskId);
+            }
+        }
+
+        /// <summary>
+        /// 扩展到画布 on the phone portrait: its counterpart tab opened, one counterpart ticked, the
+        /// button hands that counterpart's phone to the callback the diagram sets.
+        /// </summary>
+        [Fact]
+        public void ExtendToCanvasHandsTheTickedCounterpartsToTheDiagram()
+        {
+            var service = Service();
+            SystemContext.ProxyFactory = new ProxyFactory();
+            NavigationService.RegisterModel(nameof(PhoneportaitRivalViewModel), typeof(PhoneportaitRivalViewModel));
+            var taskId = NewArchive(service);
+            try
+            {
+                Import(service, taskId, new List<ImportBase> { Call(PhoneA, PhoneB, Day, 121), Call(PhoneA, PhoneC, Day, 122) });
+                var portrait = new PhonePortraitViewModel();
+                portrait.NavigationService.SetModel(portrait);
+                portrait.InitParm(new Dictionary<string, object> { { "taskid", taskId }, { "canedit", "true" }, { "phoneno", PhoneA } });
+                portrait.NaviAccountportaitRivalCommand.Execute(null);
+                Assert.True(portrait.IsShowExtendToDiagrimButton);
+                var rival = Assert.IsType<PhoneportaitRivalViewModel>(portrait.ClientContent);
+                rival.PhoneInfoModelList.Single(t => t.PhoneNO == PhoneC).IsChecked = true;
+
+                List<PhonePortraitInfoModel> extended = null;
+                portrait.ExtendToDiagrimComplated = list => extended = list;
+                portrait.ConfirmCommand.Execute(null);
+
+                Assert.Equal(new[] { PhoneC }, extended.Select(t => t.PhoneNO));
             }
             finally
             {

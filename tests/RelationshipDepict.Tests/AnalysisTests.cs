@@ -15,9 +15,10 @@ using Xunit;
 namespace RelationshipDepict.Tests
 {
     /// <summary>
-    /// The analysis screens (012): their view models all derive from WPF window bases and read
-    /// SystemContext, so these tests run the service queries those view models call, through
-    /// IRelationshipDepict from the program's container, on bills a test imported. Bank-bill
+    /// The analysis screens (012): most tests run the service queries their view models call,
+    /// through IRelationshipDepict from the program's container, on bills a test imported; the
+    /// portraits' counterpart tabs run the view models themselves (SystemContext.ProxyFactory
+    /// over the container), as the window's navigation would. Bank-bill
     /// imports side by side disturb each other's after-import work, so this class runs in
     /// BusinessTests' collection.
     /// </summary>

@@ -172,10 +172,12 @@ namespace RelationshipDepict.Analysis.View
                     var list = AutoMapperHelper.MapToList<BankCardFormDetailsModel>(RelationshipServiceProxy.Instance.GetBankCardDetailsByFilter(dto).OrderBy(t => t.TradeDate));
                     BankCardDetailsList = new ObservableCollection<BankCardFormDetailsModel>(list);
                 }
-                if (Type == 3)
+                if (Type == 3 || Type == 4)
                 {
-                    var sourceCardList = new List<string> { BankCardNO_0 };
-                    var targetCardList = new List<string> { BankCardNO_1 };
+                    // Type 4: BankCardNO_0 holds the cards of a merged row comma-joined, and
+                    // BankCardNO_1, when given, is the counterpart.
+                    var sourceCardList = BankCardNO_0.Split(',').ToList();
+                    var targetCardList = Type == 4 && string.IsNullOrEmpty(BankCardNO_1) ? new List<string>() : new List<string> { BankCardNO_1 };
 
                     var dto = new BankCardDetailsSearchDto
                     {
@@ -198,51 +200,18 @@ namespace RelationshipDepict.Analysis.View
                     {
                         if (Direction == 1)
                         {
-                            // Direction 1 keeps rows where money flows out of BankCardNO_0, seen
+                            // Direction 1 keeps rows where money flows out of the BankCardNO_0 cards, seen
                             // from either side. Example: a row with MasterAccount = BankCardNO_1,
                             // TradeDirection 0 and OtherAccountNumber = BankCardNO_0 is kept here.
-                            list = list.Where(t => (t.TradeDirection == 1 && t.MasterAccount == BankCardNO_0) || (t.TradeDirection == 0 && t.OtherAccountNumber == BankCardNO_0)).ToList();
+                            list = list.Where(t => (t.TradeDirection == 1 && sourceCardList.Contains(t.MasterAccount)) || (t.TradeDirection == 0 && sourceCardList.Contains(t.OtherAccountNumber))).ToList();
                         }
                         else if (Direction == 0)
                         {
-                            // Direction 0 keeps rows where money flows into BankCardNO_0: its
+                            // Direction 0 keeps rows where money flows into the BankCardNO_0 cards: their
                             // own incoming rows plus rows recorded on the other side as outgoing
-                            // to it.
-                            list = list.Where(t =>(t.TradeDirection==0&& t.MasterAccount == BankCardNO_0)||( t.TradeDirection == 1 && t.OtherAccountNumber == BankCardNO_0)).ToList();
+                            // to them.
+                            list = list.Where(t =>(t.TradeDirection==0&& sourceCardList.Contains(t.MasterAccount))||( t.TradeDirection == 1 && sourceCardList.Contains(t.OtherAccountNumber))).ToList();
                         }
-                    }
-
-                    var dataList = AutoMapperHelper.MapToList<BankCardFormDetailsModel>(list.OrderBy(t => t.TradeDate));
-                    BankCardDetailsList = new ObservableCollection<BankCardFormDetailsModel>(dataList);
-                }
-                if (Type == 4)
-                {
-                    // BankCardNO_0 holds the cards of a merged row comma-joined; BankCardNO_1, when
-                    // given, is the counterpart.
-                    var sourceCardList = BankCardNO_0.Split(',').ToList();
-                    var targetCardList = string.IsNullOrEmpty(BankCardNO_1) ? new List<string>() : new List<string> { BankCardNO_1 };
-
-                    var dto = new BankCardDetailsSearchDto
-                    {
-                        TaskId = TaskId,
-                        AccountList = sourceCardList,
-                        OtherNumberList = targetCardList,
-                        BeginDate = BeginDate,
-                        EndDate = EndDate,
-                        StartMoney = StartMoney,
-                        EndMoney = EndMoney
-                    };
-                    var list = RelationshipServiceProxy.Instance.GetBankCardDetailsByFilter(dto);
-
-                    // Direction 0 keeps the money into the cards, 1 the money out of them, seen
-                    // from either side (TradeDirection 1 is 出账 of MasterAccount).
-                    if (Direction == 0)
-                    {
-                        list = list.Where(t => (t.TradeDirection == 0 && sourceCardList.Contains(t.MasterAccount)) || (t.TradeDirection == 1 && sourceCardList.Contains(t.OtherAccountNumber))).ToList();
-                    }
-                    else if (Direction == 1)
-                    {
-                        list = list.Where(t => (t.TradeDirection == 1 && sourceCardList.Contains(t.MasterAccount)) || (t.TradeDirection == 0 && sourceCardList.Contains(t.OtherAccountNumber))).ToList();
                     }
 
                     var dataList = AutoMapperHelper.MapToList<BankCardFormDetailsModel>(list.OrderBy(t => t.TradeDate));

@@ -45,6 +45,10 @@ namespace RelationshipDepict.Tests
             }
             service = Container.Resolve<IRelationshipDepict>();
             SystemContext.ProxyFactory = new ProxyFactory();
+            // The reader's rules read the default maps once, at its first use, into SystemConfig's plain
+            // dictionary; a template page loads them too, in the background. That first use is made here,
+            // before a page of these tests opens, so the two never write the dictionary at once.
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ExcelReader).TypeHandle);
             taskId = service.SaveSurveyArchive(new SurveyArchiveDto { Name = "窗口 " + Guid.NewGuid().ToString("N"), Code = "W-1" });
         }
 

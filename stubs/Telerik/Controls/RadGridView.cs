@@ -96,7 +96,7 @@ namespace Telerik.Windows.Controls
             GenerateColumns();
         }
 
-        /// <summary>With AutoGenerateColumns, makes one column per public property of the first item (AutoGeneratingColumn may cancel each).</summary>
+        /// <summary>With AutoGenerateColumns, makes one column per public property of the first item after the declared columns (AutoGeneratingColumn may cancel each).</summary>
         private void GenerateColumns()
         {
             if (!AutoGenerateColumns)
@@ -108,7 +108,7 @@ namespace Telerik.Windows.Controls
                 Columns.Remove(old);
             }
             var first = base.Items.Count > 0 ? base.Items[0] : null;
-            if (first == null || Columns.Count > 0)
+            if (first == null)
             {
                 return;
             }

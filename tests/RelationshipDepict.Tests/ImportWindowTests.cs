@@ -45,10 +45,6 @@ namespace RelationshipDepict.Tests
             }
             service = Container.Resolve<IRelationshipDepict>();
             SystemContext.ProxyFactory = new ProxyFactory();
-            // The reader's rules read the default maps once, at its first use, into SystemConfig's plain
-            // dictionary; a template page loads them too, in the background. That first use is made here,
-            // before a page of these tests opens, so the two never write the dictionary at once.
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ExcelReader).TypeHandle);
             taskId = service.SaveSurveyArchive(new SurveyArchiveDto { Name = "窗口 " + Guid.NewGuid().ToString("N"), Code = "W-1" });
         }
 
@@ -200,9 +196,7 @@ namespace RelationshipDepict.Tests
             ImportTemplateServiceProxy.Instance.AddTemplate(ImportHelper.DataTemplateConverter(template));
             try
             {
-                var page = new TemplateManageViewModel();
-                page.SearchModel.SelectTemplate = page.SearchModel.TemplateTypes.Single(t => TemplateTypes.开户信息模板.Equals(Enum.Parse(typeof(TemplateTypes), t)));
-                page.TemplateTypeChangedCommand.Execute(null);
+                var page = OpenTemplatePage(TemplateTypes.开户信息模板);
                 Assert.True(SpinWait.SpinUntil(() => page.ItemSource?.Any(t => t.Id == id && t.Name == name) == true, 10000));
 
                 template.Name = name + " 改";
@@ -219,6 +213,33 @@ namespace RelationshipDepict.Tests
             {
                 service.DeleteTemplates(new List<string> { id });
             }
+        }
+
+        /// <summary>
+        /// Opens the template page on a kind as a user does. On opening the page lists its default
+        /// kind and loads its default map in the background, and the kind picked then lists in the
+        /// background too; here those loads run one after another on this thread, so an earlier list
+        /// never lands over a later one, nor a default map beside another test's reader.
+        /// </summary>
+        private static TemplateManageViewModel OpenTemplatePage(TemplateTypes type)
+        {
+            return System.Threading.Tasks.Task.Factory.StartNew(() =>
+            {
+                var page = new TemplateManageViewModel();
+                page.SearchModel.SelectTemplate = type.ToString();
+                page.TemplateTypeChangedCommand.Execute(null);
+                return page;
+            }, CancellationToken.None, System.Threading.Tasks.TaskCreationOptions.None, new InlineScheduler()).Result;
+        }
+
+        /// <summary>Runs each task where it is started, at once.</summary>
+        private sealed class InlineScheduler : System.Threading.Tasks.TaskScheduler
+        {
+            protected override void QueueTask(System.Threading.Tasks.Task task) => TryExecuteTask(task);
+
+            protected override bool TryExecuteTaskInline(System.Threading.Tasks.Task task, bool taskWasPreviouslyQueued) => TryExecuteTask(task);
+
+            protected override IEnumerable<System.Threading.Tasks.Task> GetScheduledTasks() => Enumerable.Empty<System.Threading.Tasks.Task>();
         }
 
         /// <summary>
@@ -239,9 +260,7 @@ namespace RelationshipDepict.Tests
             var model = typeof(TemplateModel).GetProperty("Model", BindingFlags.NonPublic | BindingFlags.Instance);
             try
             {
-                var page = new TemplateManageViewModel();
-                page.SearchModel.SelectTemplate = TemplateTypes.开户信息模板.ToString();
-                page.TemplateTypeChangedCommand.Execute(null);
+                var page = OpenTemplatePage(TemplateTypes.开户信息模板);
                 Assert.True(SpinWait.SpinUntil(() => page.ItemSource?.Any(t => t.Id == id) == true, 10000));
 
                 var exported = new TemplateModel((DataTemplateDto)model.GetValue(page.ItemSource.Single(t => t.Id == id))) { Id = "", CreateTime = DateTime.MinValue, Creator = "" };

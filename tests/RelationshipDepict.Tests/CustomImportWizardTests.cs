@@ -29,8 +29,7 @@ namespace RelationshipDepict.Tests
     /// </summary>
     public class CustomImportWizardTests
     {
-        [Fact]
-        public void WorkbookIsImportedThroughTheWizardAndItsTemplateIsKeptForThePanel()
+        public CustomImportWizardTests()
         {
             EntryAssembly.Ensure();
             if (Container.Current == null)
@@ -38,14 +37,18 @@ namespace RelationshipDepict.Tests
                 Container.Init(typeof(IRelationshipDepict).Assembly);
             }
             SystemContext.ProxyFactory = new ProxyFactory();
+        }
+
+        /// <summary>Writes a one-sheet workbook of the rows (the first the titles), leaving empty values' cells out.</summary>
+        private static string WriteWorkbook(params string[][] rows)
+        {
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx");
             var book = new XSSFWorkbook();
             var sheet = book.CreateSheet("Sheet1");
-            var rows = new[] { new[] { "姓名", "单位" }, new[] { "张三", "甲公司" }, new[] { "李四", "甲公司" }, new[] { "王五", "乙公司" }, new[] { "", "乙公司" }, new[] { "张三", "丙公司" } };
             for (int r = 0; r < rows.Length; r++)
             {
                 var row = sheet.CreateRow(r);
-                for (int c = 0; c < 2; c++)
+                for (int c = 0; c < rows[r].Length; c++)
                 {
                     if (rows[r][c] != "") row.CreateCell(c).SetCellValue(rows[r][c]);
                 }
@@ -54,6 +57,33 @@ namespace RelationshipDepict.Tests
             {
                 book.Write(stream);
             }
+            return path;
+        }
+
+        /// <summary>
+        /// Opens the wizard on the workbook for the case, picks the one-to-one model and maps the
+        /// source's name to 姓名 and the target's to 单位; returns the mapping step.
+        /// </summary>
+        private static CustomImportMapFieldViewModel MapNamesToUnits(CustomImportViewModel wizard, string taskId, string path)
+        {
+            wizard.InitParm(new Dictionary<string, object> { { "taskid", taskId }, { "data", path } });
+            wizard.SelectModelViewModel.SelectedModel = wizard.SelectModelViewModel.ModelList.Single(m => m.ModelType == CustomModelType.OneToOne);
+            wizard.NextCommand.Execute(null);
+            var map = Assert.IsType<CustomImportMapFieldViewModel>(wizard.Content);
+            foreach (var (key, column) in new[] { ("Source", "姓名"), ("Target", "单位") })
+            {
+                map.SelectedDiagramItem = map.DiagramSource.InternalItems.Single(n => n.RuleKey == key);
+                var name = map.PropertyList.Single(p => p.IsRequired);
+                name.Value = column;
+                map.MultiPropertyValueChangedCommand.Execute(name);
+            }
+            return map;
+        }
+
+        [Fact]
+        public void WorkbookIsImportedThroughTheWizardAndItsTemplateIsKeptForThePanel()
+        {
+            var path = WriteWorkbook(new[] { "姓名", "单位" }, new[] { "张三", "甲公司" }, new[] { "李四", "甲公司" }, new[] { "王五", "乙公司" }, new[] { "", "乙公司" }, new[] { "张三", "丙公司" });
             string templateId = null;
             Tuple<List<IContentProperty>, List<ManualRelationLink>> published = null;
             MessageEventHandler take = (s, e) => published = e.Argument as Tuple<List<IContentProperty>, List<ManualRelationLink>>;
@@ -61,17 +91,7 @@ namespace RelationshipDepict.Tests
             try
             {
                 var wizard = new CustomImportViewModel();
-                wizard.InitParm(new Dictionary<string, object> { { "taskid", "t1" }, { "data", path } });
-                wizard.SelectModelViewModel.SelectedModel = wizard.SelectModelViewModel.ModelList.Single(m => m.ModelType == CustomModelType.OneToOne);
-                wizard.NextCommand.Execute(null);
-                var map = Assert.IsType<CustomImportMapFieldViewModel>(wizard.Content);
-                foreach (var (key, column) in new[] { ("Source", "姓名"), ("Target", "单位") })
-                {
-                    map.SelectedDiagramItem = map.DiagramSource.InternalItems.Single(n => n.RuleKey == key);
-                    var name = map.PropertyList.Single(p => p.IsRequired);
-                    name.Value = column;
-                    map.MultiPropertyValueChangedCommand.Execute(name);
-                }
+                MapNamesToUnits(wizard, "t1", path);
                 wizard.ImportCommand.Execute(null);
 
                 // The row without a name gives neither a node nor a link; 张三's two rows one node.
@@ -108,26 +128,8 @@ namespace RelationshipDepict.Tests
         [Fact]
         public async System.Threading.Tasks.Task A_links_direction_colour_and_width_set_in_the_wizard_are_drawn_on_the_chart_and_kept_by_its_save()
         {
-            EntryAssembly.Ensure();
-            if (Container.Current == null)
-            {
-                Container.Init(typeof(IRelationshipDepict).Assembly);
-            }
-            SystemContext.ProxyFactory = new ProxyFactory();
             var service = Container.Resolve<IRelationshipDepict>();
-            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx");
-            var book = new XSSFWorkbook();
-            var sheet = book.CreateSheet("Sheet1");
-            var rows = new[] { new[] { "姓名", "单位", "方向" }, new[] { "张三", "甲公司", "右" }, new[] { "李四", "乙公司", "左" }, new[] { "王五", "丙公司", "双" } };
-            for (int r = 0; r < rows.Length; r++)
-            {
-                var row = sheet.CreateRow(r);
-                for (int c = 0; c < 3; c++) row.CreateCell(c).SetCellValue(rows[r][c]);
-            }
-            using (var stream = File.Create(path))
-            {
-                book.Write(stream);
-            }
+            var path = WriteWorkbook(new[] { "姓名", "单位", "方向" }, new[] { "张三", "甲公司", "右" }, new[] { "李四", "乙公司", "左" }, new[] { "王五", "丙公司", "双" });
             Tuple<List<IContentProperty>, List<ManualRelationLink>> published = null;
             MessageEventHandler take = (s, e) => published = e.Argument as Tuple<List<IContentProperty>, List<ManualRelationLink>>;
             MessageEventBus.Instance.Subscribe(MessageTokens.CustomImportData, take);
@@ -136,17 +138,7 @@ namespace RelationshipDepict.Tests
             try
             {
                 var wizard = new CustomImportViewModel();
-                wizard.InitParm(new Dictionary<string, object> { { "taskid", task }, { "data", path } });
-                wizard.SelectModelViewModel.SelectedModel = wizard.SelectModelViewModel.ModelList.Single(m => m.ModelType == CustomModelType.OneToOne);
-                wizard.NextCommand.Execute(null);
-                var map = Assert.IsType<CustomImportMapFieldViewModel>(wizard.Content);
-                foreach (var (key, column) in new[] { ("Source", "姓名"), ("Target", "单位") })
-                {
-                    map.SelectedDiagramItem = map.DiagramSource.InternalItems.Single(n => n.RuleKey == key);
-                    var name = map.PropertyList.Single(p => p.IsRequired);
-                    name.Value = column;
-                    map.MultiPropertyValueChangedCommand.Execute(name);
-                }
+                var map = MapNamesToUnits(wizard, task, path);
                 // the link's 颜色 and 线宽 pickers: the pick lands in Value (two-way), then runs the command
                 map.SelectedDiagramItem = map.DiagramSource.InternalLinks.Single();
                 var colour = map.PropertyList.Single(p => p.DisplayName == "颜色");

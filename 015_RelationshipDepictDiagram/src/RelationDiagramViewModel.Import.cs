@@ -65,9 +65,10 @@ namespace RelationshipDepict.Diagram
             using (GetUndoRedoService().BeginTransaction(""))
             {
                 PersonRelationAnalysis(ids);
-                var before = DiagramSource.InternalItems.Select(T => T.Content as PersonInfoModel).Where(T => T != null && ids.Contains(T.Id)).Distinct().Select(T => T.MapToDto()).ToList();
+                var onChart = DiagramSource.InternalItems.Select(T => T.Content as PersonInfoModel).Where(T => T != null && ids.Contains(T.Id)).Distinct().ToList();
+                var before = onChart.Select(T => T.MapToDto()).ToList();
                 ExcuteCommand(new UndoableDelegateCommand(AddNode, redo => UpdatePersons(persons), undo => UpdatePersons(before), null));
-                foreach (var person in DiagramSource.InternalItems.Select(T => T.Content as PersonInfoModel).Where(T => T != null && ids.Contains(T.Id)).Distinct().ToList())
+                foreach (var person in onChart)
                 {
                     ExcuteCommand(new UndoableDelegateCommand(AddNode, redo => UpdateCacheItems.Add(person), undo => UpdateCacheItems.Remove(person), null));
                 }

@@ -701,13 +701,14 @@ namespace Miverio.IA.Client.Navigation
                 }
 
 
-                // On close, the window's whole subtree is force-disposed and the node is unlinked
-                // from its parent.
+                // On close, the window's whole subtree is force-disposed, a stationary model leaves
+                // its cache, and the node is unlinked from its parent.
                 view.Closed += delegate(object e, EventArgs i) {
                     Node thisNode = _BaseNodes.FirstOrDefault(T => T.Model == model);
                     if (thisNode != null)
                     {
                         DisposeAllChild(thisNode, true);
+                        if (model.IsStationary) DisposeStationaryModel(model);
                         if (thisNode.Parent != null && thisNode.Parent.Children != null)
                         {
                             thisNode.Parent.Children.Remove(thisNode);

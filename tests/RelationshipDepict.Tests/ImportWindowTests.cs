@@ -26,6 +26,18 @@ using TemplateModel = RelationshipDepict.Import.TemplateModel;
 namespace RelationshipDepict.Tests
 {
     /// <summary>
+    /// The import window's view model as navigation makes it from its URL. Under Mono its disposal
+    /// stops at its last steps, where TableMapComboBoxBehavior reads WPF resources; what runs before stays.
+    /// </summary>
+    public class ImportWindowProbe : ImportViewModel
+    {
+        protected override void Dispose(bool disposing)
+        {
+            try { base.Dispose(disposing); } catch (TypeInitializationException) { }
+        }
+    }
+
+    /// <summary>
     /// What the import screen does after the rows are stored: the clean-up the service runs
     /// (HandleAfterImportCompleted, which draws the accounts out of bank bills and finds repeats),
     /// the repeat-detail window, the account-opening merge, and template management.
@@ -326,6 +338,33 @@ namespace RelationshipDepict.Tests
             Assert.Equal(3, sent.Distinct().Count());
             Assert.All(sent, s => Assert.Contains(s, compared));
             Assert.Equal(new[] { "导入资金数据文件", "导入话单数据文件", "导入人员数据文件" }, titles);
+        }
+
+        /// <summary>
+        /// 批量导入 on 开户信息, the window closed, then 批量导入 on 机主资料: each page opens the
+        /// import window by its URL with its TemplateType (a plain Window here; RsToolWindow needs
+        /// the real WPF), and the second window is of the second kind.
+        /// </summary>
+        [Fact]
+        public void ImportWindowOpenedAgainAfterClosingIsOfTheNewKind()
+        {
+            NavigationService.RegisterModel("dataimport/importviewmodel", typeof(ImportWindowProbe));
+            var titles = new List<string>();
+            try
+            {
+                foreach (var kind in new[] { TemplateTypes.开户信息模板, TemplateTypes.手机资料模板 })
+                {
+                    HViewModelBase window = null;
+                    new NavigationService(Guid.NewGuid().ToString()).OpenWindow<System.Windows.Window>(new Uri("tortavio://dataimport/importviewmodel"), m => window = m, new Dictionary<string, object> { { "TemplateType", kind } });
+                    titles.Add(window.Name);
+                    window.Windowbase.Close();
+                }
+            }
+            finally
+            {
+                NavigationService.RegisterModel("dataimport/importviewmodel", typeof(ImportViewModel));
+            }
+            Assert.Equal(new[] { "导入开户信息数据文件", "导入手机资料数据文件" }, titles);
         }
 
         private void DeleteAccount(string account)

@@ -41,10 +41,10 @@ namespace System.Windows
     public abstract class TriggerAction : DependencyObject { }
     public class Window : global::System.Windows.Controls.ContentControl
     {
-        /// <summary>No window opens here, so there is none to close.</summary>
-        public void Close() { }
+        /// <summary>No window opens here; closing raises Closed, as a window's closing does.</summary>
+        public void Close() => Closed?.Invoke(this, global::System.EventArgs.Empty);
 
-        public event global::System.EventHandler Closed { add { } remove { } }
+        public event global::System.EventHandler Closed;
 
         public SizeToContent SizeToContent { get; set; }
 

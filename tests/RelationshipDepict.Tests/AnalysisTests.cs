@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows.Proxy;
@@ -367,6 +369,37 @@ namespace RelationshipDepict.Tests
             finally
             {
                 System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+                service.DeleteSurveyArchive(taskId);
+            }
+        }
+
+        /// <summary>
+        /// 交易明细 on the account portrait's info page opens the detail window on all the account's
+        /// bills. The page's constructor freezes chart brushes, which Mono can't: the page is loaded
+        /// as navigation loads it and its command's handler run as the command runs it.
+        /// </summary>
+        [Fact]
+        public void AccountInfoPageDetailsListTheAccountsBills()
+        {
+            var service = Service();
+            SystemContext.ProxyFactory = new ProxyFactory();
+            NavigationService.RegisterModel("ShowBankCardDetailsViewModel", typeof(BankCardDetailsProbe));
+            BankCardDetailsProbe.Opened = null;
+            var taskId = NewArchive(service);
+            try
+            {
+                Import(service, taskId, Enumerable.Range(0, 6).Select(i => (ImportBase)Bill(CardX, CardY, 100 + i, i % 2 == 0, Day.AddHours(i), 131 + i)));
+                var info = (AccountportaitInfoViewModel)FormatterServices.GetUninitializedObject(typeof(AccountportaitInfoViewModel));
+                info.InitParm(new Dictionary<string, object> { { "taskid", taskId }, { "accountnumber", CardX } });
+                Assert.True(info.CanShowPhoneDetails);
+
+                typeof(AccountportaitInfoViewModel).GetMethod("ShowBankCardDetailsCommandExecute", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(info, new object[] { null });
+                BankCardDetailsProbe.Opened.Initialized();
+                Assert.Equal(new[] { 100d, 101d, 102d, 103d, 104d, 105d }, BankCardDetailsProbe.Opened.BankCardDetailsList.Select(t => t.TradeMoney));
+            }
+            finally
+            {
+                NavigationService.RegisterModel("ShowBankCardDetailsViewModel", typeof(ShowBankCardDetailsViewModel));
                 service.DeleteSurveyArchive(taskId);
             }
         }

@@ -7,6 +7,25 @@ namespace Telerik.Windows.Controls
 {
     public class RadNumericUpDown : TextBox
     {
+        public static readonly DependencyProperty ValueProperty =
+            DependencyProperty.Register("Value", typeof(double?), typeof(RadNumericUpDown), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => { if (!Equals(((RadNumericUpDown)d).TextValue(), e.NewValue)) ((TextBox)d).Text = System.Convert.ToString(e.NewValue); }));
+
+        public RadNumericUpDown()
+        {
+            TextChanged += (s, e) => Value = TextValue();
+        }
+
+        public double? Value
+        {
+            get { return (double?)GetValue(ValueProperty); }
+            set { SetValue(ValueProperty, value); }
+        }
+
+        private double? TextValue()
+        {
+            double value;
+            return double.TryParse(Text, out value) ? value : (double?)null;
+        }
     }
 
     public class RadMaskedTextInput : TextBox

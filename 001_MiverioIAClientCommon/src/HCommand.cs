@@ -57,8 +57,14 @@ namespace Miverio.IA.Client.Common
                 // fails.
                 MessageEventBus.Instance.Publish(MessageTokens.ByryingPoint, this, new MessageEventArgs() { Argument = executedLog });
             }
-            ExecuteAction(parameter);
-            executind = false;
+            try
+            {
+                ExecuteAction(parameter);
+            }
+            finally
+            {
+                executind = false;
+            }
         }
 
         protected virtual void OnCanExecuteChanged()

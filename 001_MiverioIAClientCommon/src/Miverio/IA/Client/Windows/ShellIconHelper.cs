@@ -349,6 +349,9 @@ namespace Miverio.IA.Client.Windows
             ref SHFILEINFO sfi,
             uint cbFileInfo,
             uint uFlags);
+
+        [DllImport("user32.dll", SetLastError = true)]
+        private static extern bool DestroyIcon(IntPtr hIcon);
         #endregion
 
         public static System.Windows.Media.ImageSource GetDefaultIcon(string path)
@@ -373,10 +376,17 @@ namespace Miverio.IA.Client.Windows
                     return null;
 
                 System.Drawing.Icon fileIcon = System.Drawing.Icon.FromHandle(shinfo.hIcon);
-                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHIcon(
-                    fileIcon.Handle,
-                    System.Windows.Int32Rect.Empty,
-                    System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                try
+                {
+                    return System.Windows.Interop.Imaging.CreateBitmapSourceFromHIcon(
+                        fileIcon.Handle,
+                        System.Windows.Int32Rect.Empty,
+                        System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                }
+                finally
+                {
+                    DestroyIcon(shinfo.hIcon);
+                }
                 }
             catch (Exception )
             {

@@ -99,15 +99,16 @@ namespace Miverio.IA.Client.Controls.Attachment
         public static Task<Guid> BeginUploadFileRetrunFullName(string path, Action<AttachModel, bool, bool, bool> fileOkAction = null)
         {
             bool isFaulted = false;
-            // A missing file only marks the upload as failed here. The next line still builds a
-            // FileInfo, and Length throws for a file that does not exist.
+            // A missing file only marks the upload as failed here, and its length is taken as
+            // zero.
             if (!File.Exists(path))
             {
                 isFaulted = true;
                 LogLocalFactory.LogInfo("本地文件找不到");
             }
             FileInfo info = new FileInfo(path);
-            if (info.Length == 0)
+            long length = isFaulted ? 0 : info.Length;
+            if (!isFaulted && length == 0)
             {
                 isFaulted = true;
                 LogLocalFactory.LogInfo("不允许上传空文件");
@@ -116,7 +117,7 @@ namespace Miverio.IA.Client.Controls.Attachment
             {
                 Id = Guid.NewGuid().ToString(),
                 FileName = info.Name,
-                FileSize = info.Length,
+                FileSize = length,
                 Extension = info.Extension,
                 FileFullName = path,
                 IsSuccess = false
@@ -317,12 +318,24 @@ namespace Miverio.IA.Client.Controls.Attachment
             }
 
             AttachFileHandle handle = null;
+            bool isNew = false;
             lock (_attach_handles)
             {
-                _attach_handles.TryGetValue(guid, out handle);
+                // Registered before downloading, so a concurrent call for the same id waits on
+                // FileOK instead of downloading again.
+                if (!_attach_handles.TryGetValue(guid, out handle))
+                {
+                    handle = new AttachFileHandle()
+                    {
+                        GUID = guid,
+                        FileName = fileName
+                    };
+                    _attach_handles[guid] = handle;
+                    isNew = true;
+                }
             }
 
-            if (handle != null)
+            if (!isNew)
             {
                 //已下载并缓存
                 Task task;
@@ -386,17 +399,6 @@ namespace Miverio.IA.Client.Controls.Attachment
             {
                 Task task = new Task(() =>
                 {
-                    // Registered before downloading, so a concurrent call for the same id waits on
-                    // FileOK instead of downloading again.
-                    handle = new AttachFileHandle()
-                    {
-                        GUID = guid,
-                        FileName = fileName
-                    };
-                    lock (_attach_handles)
-                    {
-                        _attach_handles[guid] = handle;
-                    }
                     try
                     {
                         FileInfoWithoutMD5Dto file = NewFileServiceProxy.Instance.GetFileInfo(guid);
@@ -513,6 +515,10 @@ namespace Miverio.IA.Client.Controls.Attachment
                         string dir = Path.Combine(TempPath, handle.GUID.ToString());
                         if (Directory.Exists(dir))
                         {
+                            foreach (string f in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
+                            {
+                                File.SetAttributes(f, FileAttributes.Normal);
+                            }
                             Directory.Delete(dir, true);
                         }
                         handle.File = null;
@@ -543,6 +549,10 @@ namespace Miverio.IA.Client.Controls.Attachment
             {
                 try
                 {
+                    foreach (string f in Directory.GetFiles(path, "*", SearchOption.AllDirectories))
+                    {
+                        File.SetAttributes(f, FileAttributes.Normal);
+                    }
                     Directory.Delete(path, true);
                 }
                 catch (Exception ex)

@@ -105,7 +105,7 @@ namespace Miverio.IA.Client.Controls.Attachment
             FileInfo fi = new FileInfo(path);
             using (Stream stream = new BufferedStream(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read, UPLOAD_TRUNK_SIZE, FileOptions.SequentialScan), 4 * 1024 * 1024))
             {
-                md5 = _md5.ComputeHash(stream);
+                lock (_md5) { md5 = _md5.ComputeHash(stream); }
             }
             // The name sent is without extension, e.g. "a/b/report.pdf" becomes Name "report" and
             // Extension ".pdf".
@@ -165,7 +165,7 @@ namespace Miverio.IA.Client.Controls.Attachment
             bool exist = false;
             using (Stream stream = new BufferedStream(new MemoryStream(fileData)))
             {
-                md5 = _md5.ComputeHash(stream);
+                lock (_md5) { md5 = _md5.ComputeHash(stream); }
             }
             var guid = _server.CreateFile(new RelationshipDepict.Dto.FileInfoDTO
             {

@@ -146,12 +146,14 @@ namespace Miverio.IA.Client.Controls.Attachment
                 ViewModelBase.InvokeOnUIThread(() => { BeginLoadingAction(); });
 
 
-                // A null or empty array uploads nothing and leaves the loading state begun. A null
+                // An array with no file to upload ends loading after the loop. A null
                 // array throws, and the catch below reports the error and ends loading.
+                var anyUploadStarted = false;
                 foreach (var item in fileFullPaths)
                 {
                     //判断文件路径 是否包含‘.' 字符
                     if (item.Contains(".") == false) continue;
+                    anyUploadStarted = true;
 
                     // The callback may run off the UI thread, so list changes and alerts are
                     // marshalled with InvokeOnUIThread.
@@ -233,6 +235,13 @@ namespace Miverio.IA.Client.Controls.Attachment
                                 if (EndLoadingAction != null) EndLoadingAction();
                             });
                         }
+                    });
+                }
+                if (!anyUploadStarted)
+                {
+                    ViewModelBase.InvokeOnUIThread(() =>
+                    {
+                        if (EndLoadingAction != null) EndLoadingAction();
                     });
                 }
             }

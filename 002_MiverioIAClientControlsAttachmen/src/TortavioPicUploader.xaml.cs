@@ -74,8 +74,8 @@ namespace Miverio.IA.Client.Controls.Attachment
 
 
         /// <summary>
-        /// The default collection is created once in this metadata, so every instance that never
-        /// assigns IconPathList shares it. The callback runs only when the property gets a new
+        /// The default collection is created once in this metadata; each instance sets its own
+        /// collection in the constructor. The callback runs only when the property gets a new
         /// collection, not when items are added or removed.
         /// </summary>
         public static readonly DependencyProperty IconPathListProperty =
@@ -89,6 +89,7 @@ namespace Miverio.IA.Client.Controls.Attachment
         public TortavioPicUploader()
         {
             this.InitializeComponent();
+            this.SetCurrentValue(IconPathListProperty, new ObservableCollection<FileInfoModel>());
         }
          
 
@@ -290,7 +291,7 @@ namespace Miverio.IA.Client.Controls.Attachment
             sp_ThumbnailList.Children.Add(r);
 
             // Added right after the panel child, in the same order as IconPathList;
-            // Show_RadioButton relies on that order.
+            // Show_RadioButton looks buttons up by FileID.
             dicRB.Add(pic.FileID, r);
 
 
@@ -331,11 +332,10 @@ namespace Miverio.IA.Client.Controls.Attachment
                 //再只显示指定的
                 for (int i = this.DisplayIndex; i < Math.Min(this.DisplayIndex + this._showIconCount, this.IconPathList.Count); i++)
                 {
-                    // Buttons are looked up by position in dicRB.Values and matched to positions
-                    // in IconPathList, so both must hold the same pictures in the same order. A
-                    // count mismatch lands in the catch and is only logged. Example: DisplayIndex
-                    // 2, 3 shown, 5 pictures shows positions 2 to 4.
-                    this.dicRB.Values.ToList()[i].Visibility = Visibility.Visible;
+                    // Buttons are looked up in dicRB by the FileID at each position in
+                    // IconPathList. A missing button lands in the catch and is only logged.
+                    // Example: DisplayIndex 2, 3 shown, 5 pictures shows positions 2 to 4.
+                    this.dicRB[this.IconPathList[i].FileID].Visibility = Visibility.Visible;
                 }
             }
             catch (Exception e)

@@ -127,6 +127,7 @@ namespace Miverio.IA.Client.Controls
             if (dispatcher == null)
             {
                 dispatcher = UIDispatcher.RunNew();
+                Size renderSize = RenderSize;
 
                 dispatcher.Invoke(() =>
                 {
@@ -135,7 +136,7 @@ namespace Miverio.IA.Client.Controls
                         visualTarget = new VisualTargetPresentationSource(hostVisual);
                         Grid grid = new Grid() { Background = System.Windows.Media.Brushes.Transparent };
                         // Arranged to this control's RenderSize at the first call only.
-                        grid.Arrange(new Rect(new Point(), RenderSize));
+                        grid.Arrange(new Rect(new Point(), renderSize));
                         Grid sp = new Grid() { HorizontalAlignment = System.Windows.HorizontalAlignment.Center, VerticalAlignment = System.Windows.VerticalAlignment.Center};
                         RadProgressBar pb = new RadProgressBar()
                         {

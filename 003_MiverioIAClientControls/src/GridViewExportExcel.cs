@@ -83,7 +83,7 @@ namespace Miverio.IA.Client.Controls
                             option.ShowGroupFooters = true;
                             option.Encoding = Encoding.Unicode;
 
-                            radGridView.ExportToXlsx(stream);
+                            radGridView.Export(stream, option);
                         }
                     }
 
@@ -206,7 +206,7 @@ namespace Miverio.IA.Client.Controls
                         // Only the last non-empty piece after splitting on the marker is shown:
                         // "x@vtahrst@y" shows "y".
                         var vals = value.ToString().Split(new string[] { "@vtahrst@" }, StringSplitOptions.RemoveEmptyEntries);
-                        cellSelection.SetValueAsText(vals.LastOrDefault().ToString());
+                        cellSelection.SetValueAsText(vals.LastOrDefault() ?? "");
                     }
 
                     cellSelection.SetIsWrapped(true);

@@ -21,7 +21,11 @@ namespace Miverio.IA.Client.Controls
                 "Text", typeof(string),
                 typeof(HCopyButton), new PropertyMetadata(""));
 
-        public string Text { get; set; }
+        public string Text
+        {
+            get { return (string)GetValue(TextProperty); }
+            set { SetValue(TextProperty, value); }
+        }
 
         /// <summary>
         /// 构造方法

@@ -115,8 +115,7 @@ namespace Miverio.IA.Client.Controls
     public static class TextBlockHighLight
     {
         /// <summary>
-        /// Keywords go into the pattern unescaped, so regex metacharacters in a keyword change what
-        /// matches.
+        /// Keywords are matched as literal text, ignoring case.
         /// </summary>
         public static List<object> HightLight(this TextBlock textBlock, List<string> keyWords)
         {
@@ -125,7 +124,7 @@ namespace Miverio.IA.Client.Controls
             StringBuilder sb = new StringBuilder();
             foreach (var keyword in keyWords)
             {
-                sb.AppendFormat("({0})|", keyword);
+                sb.AppendFormat("({0})|", System.Text.RegularExpressions.Regex.Escape(keyword));
             }
             // Each keyword is a capture group, which makes Split keep the matched pieces; for
             // example "abcab" with keyword "b" splits into a, b, c, a, b.
@@ -164,7 +163,7 @@ namespace Miverio.IA.Client.Controls
             StringBuilder sb = new StringBuilder();
             foreach (var keyword in keyWords)
             {
-                sb.AppendFormat("({0})|", keyword);
+                sb.AppendFormat("({0})|", System.Text.RegularExpressions.Regex.Escape(keyword));
             }
             System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(sb.ToString().TrimEnd('|'), System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 

@@ -145,8 +145,7 @@ namespace Miverio.IA.Client.Controls
             //设置 字体颜色
             if (_defaultForeground == null)
             {
-                // Same key as _darkBrush, so the two colors match until ControlLoaded records a
-                // custom foreground.
+                // Same key as _darkBrush, so the two colors match.
                 _defaultForeground = Application.Current.Resources["Tortavio_Brush_Text_Default"] as SolidColorBrush;
             }
 
@@ -648,7 +647,8 @@ namespace Miverio.IA.Client.Controls
         /// </summary>
         private void ControlLoaded()
         {
-            // 字体颜色为黑色时，设置为默认字体颜色，否则记录输入颜色为默认色
+            // 字体颜色为黑色时，设置为默认字体颜色，否则保留输入颜色
+            SolidColorBrush customForeground = null;
             if (((SolidColorBrush)this.Foreground).Color == new SolidColorBrush(Colors.Black).Color)
             {
                 //设置字体颜色
@@ -656,13 +656,17 @@ namespace Miverio.IA.Client.Controls
             }
             else
             {
-                // The cast requires a SolidColorBrush foreground. _defaultForeground is static, so
-                // this color then applies to every VText styled after this one.
-                _defaultForeground = (SolidColorBrush)this.Foreground;
+                // The cast requires a SolidColorBrush foreground. The color is kept for this
+                // VText only.
+                customForeground = (SolidColorBrush)this.Foreground;
             }
 
             //根据设置得内置样式 设置字体大小 字样
             SetBuiltInStyle();
+            if (customForeground != null)
+            {
+                this.Foreground = customForeground;
+            }
 
             //设置字体提示
             SetToolTip();

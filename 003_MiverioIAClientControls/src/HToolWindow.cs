@@ -22,10 +22,9 @@ namespace Miverio.IA.Client.Controls
             Style style = Application.Current.TryFindResource("HToolWindowStyle") as Style;
             if (style != null)
             {
-                // This overrides the style metadata for MetroWindow, not HToolWindow, and it skips
-                // the default-style-key override whenever the style is found.
-                StyleProperty.OverrideMetadata(typeof(MetroWindow), new FrameworkPropertyMetadata(style));
-                return;
+                // This overrides the style metadata for HToolWindow; the default style key is
+                // overridden below as well.
+                StyleProperty.OverrideMetadata(typeof(HToolWindow), new FrameworkPropertyMetadata(style));
             }
             DefaultStyleKeyProperty.OverrideMetadata(typeof(HToolWindow), new FrameworkPropertyMetadata(typeof(HToolWindow)));
         }

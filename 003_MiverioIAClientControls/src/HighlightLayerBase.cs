@@ -92,7 +92,8 @@ namespace Miverio.IA.Client.Controls
             {
                 // A box that starts with the inline marker takes its type from the layout box that
                 // follows it.
-                charType = GetCharTypeByBox(((RadLinkedListNode<LayoutBox>)((LayoutBox)box).Node).Next.Value as SpanLayoutBox);
+                var nextNode = ((RadLinkedListNode<LayoutBox>)((LayoutBox)box).Node).Next;
+                charType = GetCharTypeByBox(nextNode == null ? null : nextNode.Value as SpanLayoutBox);
             }
             //输入为数字!!!!
             else if (reNumber.IsMatch(str))

@@ -81,6 +81,7 @@ namespace Miverio.IA.Client.Controls
             if (!GetIsUpdating(passwordBox))
             {
                 passwordBox.Password = e.NewValue as string;
+                SetPasswordLength(passwordBox, passwordBox.Password.Length);
             }
             passwordBox.PasswordChanged += PasswordChanged;
         }

@@ -43,7 +43,8 @@ namespace Miverio.IA.Client.Controls
             wheelArgs2.Source = this.AssociatedObject;
 
             // A plain element always forwards. A ScrollViewer forwards only when it sits at its
-            // top or bottom, whatever the wheel direction.
+            // top and the wheel scrolls up, or at its bottom (or has nothing to scroll) and the
+            // wheel scrolls down.
             if (this.AssociatedObject as ScrollViewer == null)
             {
                 FrameworkElement frame = AssociatedObject;
@@ -56,7 +57,7 @@ namespace Miverio.IA.Client.Controls
             else
             {
                 ScrollViewer scv = this.AssociatedObject as ScrollViewer;
-                if (this.IsVerticalScrollBarAtButtom(scv) || this.IsVerticalScrollBarAtTop(scv))
+                if ((wheelArgs.Delta < 0 && (scv.ScrollableHeight == 0 || this.IsVerticalScrollBarAtButtom(scv))) || (wheelArgs.Delta > 0 && this.IsVerticalScrollBarAtTop(scv)))
                 {
                     ScrollViewer parentScv = GetParentObject<ScrollViewer>(scv, TargetScrollViewerName);
                     if (parentScv != null)

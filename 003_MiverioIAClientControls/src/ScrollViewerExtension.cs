@@ -113,6 +113,7 @@ namespace Miverio.IA.Client.Controls
                 else
                 {
                     scroll.RaiseEvent(wheelArgs);
+                    e.Handled = true;
                 }
             }
             catch (Exception ex)

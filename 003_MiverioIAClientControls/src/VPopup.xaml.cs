@@ -20,11 +20,15 @@ namespace Miverio.IA.Client.Controls
         [DllImport("user32.dll", EntryPoint = "SetActiveWindow")]
         private static extern IntPtr SetActiveWindow(IntPtr hWnd);
 
-        public VPopup()
+        static VPopup()
         {
             // Passing true makes the handler run even for focus events already marked handled.
             EventManager.RegisterClassHandler(typeof(VPopup), UIElement.PreviewGotKeyboardFocusEvent,
-                new KeyboardFocusChangedEventHandler(OnPreviewGotKeyboardFocus), true);
+                new KeyboardFocusChangedEventHandler((s, e) => ((VPopup)s).OnPreviewGotKeyboardFocus(s, e)), true);
+        }
+
+        public VPopup()
+        {
             this.Loaded += VPopup_Loaded;
         }
 

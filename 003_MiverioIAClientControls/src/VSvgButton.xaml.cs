@@ -176,7 +176,7 @@ namespace Miverio.IA.Client.Controls
             Polygon polygon = svgGrid.Children[1] as Polygon;
             // Polygon is hidden unless it has points and Path has no data. In that one case Path
             // is hidden instead, so Path wins when both are set.
-            if ((path.Data != null && polygon.Points != null) || polygon.Points == null)
+            if (path.Data != null)
             {
                 polygon.Visibility = Visibility.Collapsed;
             }

@@ -191,7 +191,7 @@ namespace Miverio.IA.Client.Controls
         /// <summary>
         /// 默认输入框引导词
         /// </summary>
-        private static string _defaultGuideWord = "请输入";
+        private const string _defaultGuideWord = "请输入";
 
         /// <summary>
         /// 输入框引导词
@@ -618,6 +618,11 @@ namespace Miverio.IA.Client.Controls
             {
                 return;
             }
+            if (string.IsNullOrWhiteSpace(this.Text) && !IsNecessary) //非必填验证
+            {
+                IsValidated = true;
+                return;
+            }
             var number = 0.0;
             var firstValid = IdentityCard_Text.Text.Length == 6 && double.TryParse(IdentityCard_Text.Text, out number);
             var secondValid = IdentityCard_Text2.Text.Length == 8 && double.TryParse(IdentityCard_Text2.Text, out number);
@@ -718,6 +723,11 @@ namespace Miverio.IA.Client.Controls
             this.Text = Mobile_Text.Text + Mobile_Text2.Text + Mobile_Text3.Text;
             if (!NecessaryValidated()) //必填验证
             {
+                return;
+            }
+            if (string.IsNullOrWhiteSpace(this.Text) && !IsNecessary) //非必填验证
+            {
+                IsValidated = true;
                 return;
             }
 

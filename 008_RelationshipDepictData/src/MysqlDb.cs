@@ -118,6 +118,7 @@ namespace RelationshipDepict.Data
             // Only the unique file name comes from GetTempFileName. The CSV is written under the
             // common application data folder with that name.
             var csvPath = Path.GetTempFileName();
+            File.Delete(csvPath);
             csvPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), Path.GetFileName(csvPath));
             // The CSV must match the loader settings below: a header row, comma-separated fields
             // quoted with double quotes, and rows ended by the custom terminator.

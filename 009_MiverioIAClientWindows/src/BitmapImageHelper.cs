@@ -268,7 +268,10 @@ namespace Miverio.IA.Client.Windows
                 stream = new MemoryStream(Bytes);
                 // Null input throws ArgumentNullException, and data that is not an image throws
                 // ArgumentException from Bitmap.
-                return new Bitmap((Stream)stream);
+                using (Bitmap temp = new Bitmap((Stream)stream))
+                {
+                    return new Bitmap(temp);
+                }
             }
             catch (ArgumentNullException ex)
             {
@@ -297,7 +300,10 @@ namespace Miverio.IA.Client.Windows
                 BmpBitmapEncoder enc = new BmpBitmapEncoder();
                 enc.Frames.Add(BitmapFrame.Create(bs));
                 enc.Save(stream);
-                DstBitmap = new Bitmap(stream);
+                using (Bitmap temp = new Bitmap(stream))
+                {
+                    DstBitmap = new Bitmap(temp);
+                }
             }
             return DstBitmap;
         }

@@ -72,7 +72,19 @@ namespace Miverio.IA.Client.Windows
                 case "W"://指定宽，高按比例   
                     // E.g. 1000×500 at width 200 gives 200×100. Multiplying before dividing keeps
                     // small results from truncating to zero.
-                    toheight = originalImage.Height * width / originalImage.Width;
+                    if (width == 0 && height == 0)
+                    {
+                        towidth = originalImage.Width;
+                        toheight = originalImage.Height;
+                    }
+                    else if (width == 0)
+                    {
+                        towidth = originalImage.Width * height / originalImage.Height;
+                    }
+                    else
+                    {
+                        toheight = originalImage.Height * width / originalImage.Width;
+                    }
                     break;
                 case "H"://指定高，宽按比例
                     towidth = originalImage.Width * height / originalImage.Height;

@@ -26,6 +26,8 @@ namespace Miverio.IA.Client.Windows.PipeService
 
         private bool isDispose;
 
+        private readonly ManualResetEvent stopEvent = new ManualResetEvent(false);
+
         /// <summary>
         /// 内存映射文件——打开的文件名必须是完整的带后缀的名字
         /// 如报表：打开Reports.db，打开的文件名必现是"Reports.db"
@@ -75,7 +77,7 @@ namespace Miverio.IA.Client.Windows.PipeService
             {
                 ReadTask = Task.Factory.StartNew(() =>
                 {
-                    while (mappedEvent.WaitOne())
+                    while (WaitHandle.WaitAny(new WaitHandle[] { mappedEvent, stopEvent }) == 0)
                     {
                         if (isDispose)
                         {
@@ -108,6 +110,12 @@ namespace Miverio.IA.Client.Windows.PipeService
         /// </summary>
         public void Dispose()
         {
+            isDispose = true;
+            stopEvent.Set();
+            if (ReadTask != null && Task.CurrentId != ReadTask.Id)
+            {
+                Task.WaitAny(ReadTask);
+            }
             if (memoryFile != null)
             {
                 memoryFile.Dispose();
@@ -121,8 +129,7 @@ namespace Miverio.IA.Client.Windows.PipeService
                 mappedEvent.Dispose();
             }
             ReadAsynchronousEvent = null;
-            isDispose = true;
-            if (ReadTask != null)
+            if (ReadTask != null && ReadTask.IsCompleted)
             {
                 ReadTask.Dispose();
             }

@@ -57,7 +57,7 @@ namespace Miverio.IA.Client.Navigation
                     catch (Exception exp)
                     {
                         exceptMessage = "Url参数异常。";
-                        ex = new Exception(exceptMessage + uri.OriginalString, exp.InnerException);
+                        ex = new Exception(exceptMessage + uri.OriginalString, exp);
 
                         throw ex;
                     }
@@ -87,7 +87,7 @@ namespace Miverio.IA.Client.Navigation
                     catch (Exception exp)
                     {
                         exceptMessage = "初始化参数出错。";
-                        ex = new Exception(exceptMessage + uri.OriginalString, exp.InnerException);
+                        ex = new Exception(exceptMessage + uri.OriginalString, exp);
 
                         throw ex;
                     }
@@ -118,7 +118,7 @@ namespace Miverio.IA.Client.Navigation
                 }
                 if (ex == null)
                 {
-                    ex =  exp.InnerException;
+                    ex =  exp;
                 }
                 throw new Exception(exceptMessage, ex);
             }
@@ -195,7 +195,7 @@ namespace Miverio.IA.Client.Navigation
                     result[1] = new Uri(mainUrl + url.Query);
                 }
             }
-            return new Uri[2];
+            return result;
         }
     }
 }

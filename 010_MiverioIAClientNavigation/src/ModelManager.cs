@@ -44,9 +44,9 @@ namespace Miverio.IA.Client.Navigation
         public virtual HViewModelBase RealUri(Uri uri, object data, out Uri newuri, out Action initializedAction, HViewModelBase parentmodel = null)
         {
             var relativepath = uri.OriginalString.Split('?')[0].ToLower();
-            // Values are lower-cased together with keys, so a string property set from the query
-            // gets lower-case text.
-            var pathparames = Uri.UnescapeDataString(uri.Query).Split('?', '&').Skip(1).ToDictionary(T => T.Substring(0, T.IndexOf('=')).ToLower(), T => (object)T.Substring(T.IndexOf('=') + 1).ToLower());
+            // Keys are lower-cased; values keep their original case, so a string property set from
+            // the query gets the text as given.
+            var pathparames = Uri.UnescapeDataString(uri.Query).Split('?', '&').Skip(1).ToDictionary(T => T.Substring(0, T.IndexOf('=')).ToLower(), T => (object)T.Substring(T.IndexOf('=') + 1));
 
             if (_BaseModelTypes.ContainsKey(relativepath))
             {

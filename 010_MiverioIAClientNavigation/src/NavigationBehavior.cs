@@ -26,7 +26,7 @@ namespace Miverio.IA.Client.Navigation
         /// <returns>bool值</returns>
         public virtual bool Confirm(string title, string msg)
         {
-            var result = System.Windows.MessageBox.Show(msg, title);
+            var result = System.Windows.MessageBox.Show(msg, title, MessageBoxButton.OKCancel);
             return result == MessageBoxResult.OK;
         }
 

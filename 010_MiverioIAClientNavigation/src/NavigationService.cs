@@ -910,6 +910,7 @@ namespace Miverio.IA.Client.Navigation
         /// <param name="e"></param>
         private static void process_Exited(object sender, EventArgs e)
         {
+            ViewModelBase.InvokeOnUIThread(() => {
             foreach (Uri key in _OutAppList.Keys)
             {
                 // Removing inside the foreach is allowed only because the method returns right
@@ -922,6 +923,7 @@ namespace Miverio.IA.Client.Navigation
                     return;
                 }
             }
+            });
         }
     }
 }

@@ -49,10 +49,10 @@ namespace Miverio.IA.Client.Navigation
                 {
                     try
                     {
-                        // The query is unescaped before splitting, so an escaped '&' or '=' in a
-                        // value splits wrongly. A piece without '=' throws and is reported as a
-                        // parameter error.
-                        p = System.Uri.UnescapeDataString(uri.Query).Split('?', '&').Skip(1).ToDictionary(str => str.Substring(0, str.IndexOf('=')).ToLower(), str => (object)str.Substring(str.IndexOf('=') + 1));
+                        // The query is split before each key and value is unescaped, so an escaped
+                        // '&' or '=' stays inside its value. A piece without '=' throws and is
+                        // reported as a parameter error.
+                        p = uri.Query.Split('?', '&').Skip(1).ToDictionary(str => System.Uri.UnescapeDataString(str.Substring(0, str.IndexOf('='))).ToLower(), str => (object)System.Uri.UnescapeDataString(str.Substring(str.IndexOf('=') + 1)));
                     }
                     catch (Exception exp)
                     {

@@ -18,7 +18,7 @@ namespace Miverio.IA.Client.Navigation
         public override HViewModelBase RealUri(Uri uri, object data, out Uri newuri, out Action initializedAction, HViewModelBase parentmodel = null)
         {
             var modelkeyname = uri.Host.ToLower() + uri.AbsolutePath.ToLower();
-            var pathparames = Uri.UnescapeDataString(uri.Query).Split('?', '&').Skip(1).ToDictionary(T => T.Substring(0, T.IndexOf('=')).ToLower(), T => (object)T.Substring(T.IndexOf('=') + 1).ToLower());
+            var pathparames = uri.Query.Split('?', '&').Skip(1).ToDictionary(T => Uri.UnescapeDataString(T.Substring(0, T.IndexOf('='))).ToLower(), T => (object)Uri.UnescapeDataString(T.Substring(T.IndexOf('=') + 1)));
 
             var model = _stationaryModels.Find(T => T.Key == modelkeyname);
             if (model == null)

@@ -82,25 +82,32 @@ namespace RelationshipDepict.Import
         {
             DataTable dataTable2 = new DataTable();
             new List<string>();
+            List<int> headerIndexes = new List<int>();
             foreach (DataRow row in dataTable.Rows)
             {
                 if (UserRule.All((string T) => row.ItemArray.Contains(T)))
                 {
-                    // Empty header cells are dropped, so data cells are later cut to the count of
-                    // non-empty headers and must line up with them from the left.
+                    // Empty header cells are dropped; data rows take the cells under the named
+                    // header cells.
+                    headerIndexes = Enumerable.Range(0, row.ItemArray.Length).Where(hc => row[hc].ToString() != "").ToList();
                     dataTable2.Columns.AddRange((from T in row.ItemArray
                                                  where T.ToString() != ""
                                                  select new DataColumn(T.ToString())).ToArray());
                 }
                 else
                 {
+                    if (dataTable2.Columns.Count == 0)
+                    {
+                        continue;
+                    }
+
                     // The holder block ends at the first fully blank row.
                     if (row.ItemArray.All((object T) => T.ToString() == ""))
                     {
                         break;
                     }
 
-                    dataTable2.Rows.Add(row.ItemArray.Take(dataTable2.Columns.Count).ToArray());
+                    dataTable2.Rows.Add(headerIndexes.Select(hc => row[hc]).ToArray());
                 }
             }
 
@@ -112,12 +119,14 @@ namespace RelationshipDepict.Import
             DataTable dataTable2 = new DataTable();
             new List<string>();
             bool flag = false;
+            List<int> headerIndexes = new List<int>();
             foreach (DataRow row in dataTable.Rows)
             {
                 if (AccountRule.All((string T) => row.ItemArray.Contains(T)))
                 {
                     if (dataTable2.Columns.Count == 0)
                     {
+                        headerIndexes = Enumerable.Range(0, row.ItemArray.Length).Where(hc => row[hc].ToString() != "").ToList();
                         dataTable2.Columns.AddRange((from T in row.ItemArray
                                                      where T.ToString() != ""
                                                      select new DataColumn(T.ToString())).ToArray());
@@ -136,7 +145,7 @@ namespace RelationshipDepict.Import
                     }
                     else if (!flag)
                     {
-                        dataTable2.Rows.Add(row.ItemArray.Take(dataTable2.Columns.Count).ToArray());
+                        dataTable2.Rows.Add(headerIndexes.Select(hc => row[hc]).ToArray());
                     }
                 }
                 else if (row.ItemArray.All((object T) => T.ToString() == ""))
@@ -168,6 +177,7 @@ namespace RelationshipDepict.Import
             new List<string>();
             bool flag = false;
             string text = string.Empty;
+            List<int> headerIndexes = new List<int>();
             foreach (DataRow row in dataTable.Rows)
             {
                 // An account header row marks that the next non-empty row, before any transaction
@@ -182,6 +192,7 @@ namespace RelationshipDepict.Import
                 {
                     if (dataTable3.Columns.Count == 0)
                     {
+                        headerIndexes = Enumerable.Range(0, row.ItemArray.Length).Where(hc => row[hc].ToString() != "").ToList();
                         dataTable3.Columns.AddRange((from T in row.ItemArray
                                                      where T.ToString() != ""
                                                      select new DataColumn(T.ToString())).ToArray());
@@ -200,7 +211,7 @@ namespace RelationshipDepict.Import
                     }
                     else if (dataTable3.Columns.Count > 0)
                     {
-                        dataTable3.Rows.Add(row.ItemArray.Take(dataTable3.Columns.Count).ToArray());
+                        dataTable3.Rows.Add(headerIndexes.Select(hc => row[hc]).ToArray());
                     }
                 }
                 else

@@ -42,7 +42,7 @@ namespace RelationshipDepict.Import
                 // all spaces are removed, including spaces inside names. A line that splits into
                 // more than twenty fields makes Rows.Add throw, while fewer leave the remaining
                 // columns empty.
-                var datains = item.Replace("|!|!|!", "").Replace(" ", "").Split(new string[] { "|!" }, StringSplitOptions.None);
+                var datains = (item.EndsWith("|!|!|!", StringComparison.Ordinal) ? item.Substring(0, item.Length - 6) : item).Replace(" ", "").Split(new string[] { "|!" }, StringSplitOptions.None);
                 dt.Rows.Add(datains);
             }
             return dt;

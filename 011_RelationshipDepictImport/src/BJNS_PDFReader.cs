@@ -164,6 +164,11 @@ namespace RelationshipDepict.Import
 
             public string GetResultantText()
             {
+                if (isDataRow && rowTxt.Length > 0)
+                {
+                    strLine.Add(rowTxt);
+                    rowTxt = string.Empty;
+                }
 
                 result.AppendLine(string.Join(",", strLine));
                 return result.ToString();
@@ -219,22 +224,22 @@ namespace RelationshipDepict.Import
                 rowTxt += text;
 
                 rowTxt = rowTxt.Replace(",", "");
-                // "序号" begins the header; the added space is the character cut off by the
-                // Substring below.
+                // "序号" begins the header; the Substring below cuts nothing from it.
                 if (rowTxt.Contains("序号"))
                 {
                     isHeadRow = true;
                     newCell = true;
                     lastCellRectangle = newCellRectangle;
                     rowY = newCellRectangle.GetBottom();
-                    rowTxt = "序号 ";
+                    rowTxt = "序号";
                     text = "";
                 }
+                int textLength = text.Replace(",", "").Length;
 
                 if (isHeadRow && newCell)
                 {
                     cellRect.Add(lastCellRectangle);
-                    strLine.Add(rowTxt.Substring(0, rowTxt.Length - 1));
+                    strLine.Add(rowTxt.Substring(0, rowTxt.Length - textLength));
 
                     rowTxt = text;
                 }
@@ -247,21 +252,20 @@ namespace RelationshipDepict.Import
                     }
                     int lastPostion = GetCellPosition(lastCellRectangle);
 
-                    // Unlike the other readers, a -1 index from GetCellPosition is not excluded
-                    // here.
-                    if (strLine.Count > lastPostion && strLine[lastPostion] == "")
+                    // A -1 index from GetCellPosition is never used as a list index here.
+                    if (lastPostion >= 0 && strLine.Count > lastPostion && strLine[lastPostion] == "")
                     {
-                        // Every cell drops exactly one trailing character of rowTxt, whatever the
-                        // length of the glyph that opened the next cell.
-                        strLine[lastPostion] = rowTxt.Substring(0, rowTxt.Length - 1);
+                        // Every cell drops the trailing text of the glyph run that opened the
+                        // next cell.
+                        strLine[lastPostion] = rowTxt.Substring(0, rowTxt.Length - textLength);
                     }
                     else if (position - lastPostion > 1)
                     {
-                        strLine[lastPostion + 1] = rowTxt.Substring(0, rowTxt.Length - 1);
+                        strLine[lastPostion + 1] = rowTxt.Substring(0, rowTxt.Length - textLength);
                     }
-                    else
+                    else if (position >= 0)
                     {
-                        strLine[position] = rowTxt.Substring(0, rowTxt.Length - 1);
+                        strLine[position] = rowTxt.Substring(0, rowTxt.Length - textLength);
                     }
 
                     rowTxt = text;

@@ -110,6 +110,7 @@ namespace RelationshipDepict.Import
         {
             DataTable dataTable2 = new DataTable();
             DataTable dataTable3 = new DataTable();
+            object[] headerCells = null;
             new List<string>();
             foreach (DataRow row in dataTable.Rows)
             {
@@ -138,6 +139,7 @@ namespace RelationshipDepict.Import
                 }
                 else if (FlowRules.All((string T) => row.ItemArray.Contains(T)) && dataTable3.Columns.Count == 4)
                 {
+                    headerCells = row.ItemArray;
                     dataTable3.Columns.AddRange((from T in row.ItemArray
                                                  where T.ToString() != ""
                                                  select new DataColumn(T.ToString())).ToArray());
@@ -147,8 +149,10 @@ namespace RelationshipDepict.Import
                 {
                     DataRow dataRow = dataTable3.NewRow();
                     // The first four cells keep the account defaults and the sheet cells follow,
-                    // cut to the column count; dropped empty headers shift later cells left.
-                    dataRow.ItemArray = dataRow.ItemArray.Take(4).Concat(row.ItemArray).Take(dataTable3.Columns.Count)
+                    // cut to the column count; cells under empty header cells are skipped.
+                    dataRow.ItemArray = dataRow.ItemArray.Take(4)
+                        .Concat(row.ItemArray.Where((object T, int i) => headerCells[i].ToString() != ""))
+                        .Take(dataTable3.Columns.Count)
                         .ToArray();
                     dataTable3.Rows.Add(dataRow);
                 }

@@ -115,6 +115,7 @@ namespace RelationshipDepict.Import
             DataTable dataTable2 = new DataTable();
             DataTable dataTable3 = new DataTable();
             new List<string>();
+            List<int> headerCells = new List<int>();
             foreach (DataRow row in dataTable.Rows)
             {
                 string text = string.Join(" ", row.ItemArray);
@@ -142,6 +143,8 @@ namespace RelationshipDepict.Import
                 }
                 else if (FlowRules.All((string T) => row.ItemArray.Contains(T)) && dataTable3.Columns.Count == 4)
                 {
+                    headerCells = Enumerable.Range(0, row.ItemArray.Length)
+                        .Where(n => row.ItemArray[n].ToString() != "").ToList();
                     dataTable3.Columns.AddRange((from T in row.ItemArray
                                                  where T.ToString() != ""
                                                  select new DataColumn(T.ToString())).ToArray());
@@ -150,9 +153,11 @@ namespace RelationshipDepict.Import
                          !Regex.IsMatch(text, MultipleSpLinRule) && !Regex.IsMatch(text, SingleSpLinRule))
                 {
                     DataRow dataRow = dataTable3.NewRow();
-                    // The first four cells keep the account defaults and the sheet cells follow,
-                    // cut to the column count; dropped empty headers shift later cells left.
-                    dataRow.ItemArray = dataRow.ItemArray.Take(4).Concat(row.ItemArray).Take(dataTable3.Columns.Count)
+                    // The first four cells keep the account defaults and the sheet cells under
+                    // non-empty headers follow, cut to the column count.
+                    dataRow.ItemArray = dataRow.ItemArray.Take(4)
+                        .Concat(headerCells.Select(n => n < row.ItemArray.Length ? row.ItemArray[n] : null))
+                        .Take(dataTable3.Columns.Count)
                         .ToArray();
                     dataTable3.Rows.Add(dataRow);
                 }

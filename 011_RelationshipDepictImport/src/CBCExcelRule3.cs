@@ -94,6 +94,7 @@ namespace RelationshipDepict.Import
         {
             List<string> flowColumns = new List<string>();
             System.Data.DataTable flowTable = new System.Data.DataTable();
+            List<int> headerCells = new List<int>();
             System.Data.DataTable excelData = new System.Data.DataTable();
             foreach (System.Data.DataRow dr in dataTable.Rows)
             {
@@ -110,17 +111,19 @@ namespace RelationshipDepict.Import
                 //匹配表头
                 else if (FlowRules.All(T => dr.ItemArray.Contains(T)) && excelData.Columns.Count == 4)
                 {
-                    // Empty header cells are dropped, so data cells map to columns by position
-                    // only if blanks occur at the end of the header row.
+                    // Empty header cells are dropped; the positions of the named cells are kept
+                    // so data cells map to the matching columns.
+                    headerCells = Enumerable.Range(0, dr.ItemArray.Length).Where(i => dr.ItemArray[i].ToString() != "").ToList();
                     excelData.Columns.AddRange(dr.ItemArray.Where(T => T.ToString() != "").Select(T => new System.Data.DataColumn(T.ToString())).ToArray());
                 }
                 else if (dr.ItemArray.Any(T => T.ToString() != "") && excelData.Columns.Count > 4 && !System.Text.RegularExpressions.Regex.IsMatch(rowStr, MultipleSpLinRule) && !System.Text.RegularExpressions.Regex.IsMatch(rowStr, SingleSpLinRule)) //匹配数据
                 {
                     System.Data.DataRow newrow = excelData.NewRow();
-                    // Keeps the four default account values and appends the sheet cells after
-                    // them, trimmed to the column count; e.g. 4 account columns plus 15 headers
-                    // give 19 values.
-                    newrow.ItemArray = newrow.ItemArray.Take(4).Concat(dr.ItemArray).Take(excelData.Columns.Count).ToArray();
+                    // Keeps the four default account values and appends the sheet cells under
+                    // named headers after them, trimmed to the column count; e.g. 4 account
+                    // columns plus 15 headers give 19 values.
+                    var cells = dr.ItemArray;
+                    newrow.ItemArray = newrow.ItemArray.Take(4).Concat(headerCells.Where(i => i < cells.Length).Select(i => cells[i])).Take(excelData.Columns.Count).ToArray();
                     excelData.Rows.Add(newrow);
                 }
                 else if (System.Text.RegularExpressions.Regex.IsMatch(rowStr, MultipleSpLinRule) && excelData.Columns.Count > 0)

@@ -64,6 +64,7 @@ namespace RelationshipDepict.Import
                 // skipped because no columns exist yet.
                 if (FlowRules.All(T => dr.ItemArray.Contains(T))&& dr.ItemArray.Length==10)
                 {
+                    if (flowTable.Columns.Count > 0) continue;
                     flowTable.Columns.Add("帐户名称");
                     for (int i = 0; i < dr.ItemArray.Length; i++)
                     {

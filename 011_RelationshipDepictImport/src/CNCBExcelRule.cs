@@ -50,6 +50,8 @@ namespace RelationshipDepict.Import
             List<string> flowColumns = new List<string>();
             string account = string.Empty;
             string userName = string.Empty;
+            bool accountTaken = false;
+            List<int> headerIndexes = new List<int>();
             foreach (System.Data.DataRow dr in dataTable.Rows)
             {
                 //匹配表头
@@ -57,15 +59,16 @@ namespace RelationshipDepict.Import
                 {
                     if (excelData.Columns.Count == 0)
                     {
+                        headerIndexes = Enumerable.Range(0, dr.ItemArray.Length).Where(hc => dr[hc].ToString() != "").ToList();
                         excelData.Columns.AddRange(dr.ItemArray.Where(T => T.ToString() != "").Select(T => new System.Data.DataColumn(T.ToString())).ToArray());
                     }
                 }
                 else if (dr.ItemArray.Any(T => T.ToString() != ""))//匹配数据
                 {
-                    // Before the header, the first non-empty row is taken as the account line:
-                    // after the full-width colon, the leading Chinese characters are the name and
-                    // the rest is the account number.
-                    if (excelData.Columns.Count == 0)
+                    // Before the header, the first row that splits into name and number is taken
+                    // as the account line: after the full-width colon, the leading Chinese
+                    // characters are the name and the rest is the account number.
+                    if (excelData.Columns.Count == 0 && !accountTaken)
                     {
                         var rowAccount = dr[0].ToString().Substring(dr[0].ToString().IndexOf('：') + 1);
                         for (int i = 0; i < rowAccount.Length; i++)
@@ -76,13 +79,14 @@ namespace RelationshipDepict.Import
                             {
                                 account = rowAccount.Substring(i);
                                 userName = rowAccount.Substring(0, i);
+                                accountTaken = true;
                                 break;
                             }
                         }
                     }
                     else if (excelData.Columns.Count > 0)
                     {
-                        excelData.Rows.Add(dr.ItemArray.Take(excelData.Columns.Count).ToArray());
+                        excelData.Rows.Add(headerIndexes.Select(hc => dr[hc]).ToArray());
                     }
                 }
                 else if (dr.ItemArray.All(T => T.ToString() == "") && excelData.Columns.Count > 0)
@@ -92,6 +96,7 @@ namespace RelationshipDepict.Import
                     //按照分页合并
                     flowTable.Merge(excelData);
                     excelData = new System.Data.DataTable();
+                    accountTaken = false;
                 }
             }
             excelData.Columns.Add(new System.Data.DataColumn("账号") { DefaultValue = account });
@@ -102,9 +107,9 @@ namespace RelationshipDepict.Import
 
         private bool isChinese(char ch)
         {
-            // The bounds are exclusive, so the first and last characters of the range are not
+            // The bounds are inclusive, so the first and last characters of the range are
             // treated as Chinese.
-            if (ch > 0x4E00 && ch < 0x9FA5)
+            if (ch >= 0x4E00 && ch <= 0x9FA5)
             {
                 return true;
             }

@@ -64,6 +64,7 @@ namespace RelationshipDepict.Import
             string acountCodeNoCol = string.Empty;
             string acountTypeCol = string.Empty;
             bool IstRow= false;
+            List<int> headerIndexes = new List<int>();
             foreach (DataRow dr in dataTable.Rows)
             {
                 // The row after the holder header holds the values. The stored column indexes are
@@ -95,8 +96,9 @@ namespace RelationshipDepict.Import
                 {
                     if (flowTable.Columns.Count == 0)
                     {
-                        // Empty header cells are dropped. Data rows are still added at full width,
-                        // so any blank headers must come at the end of the row.
+                        // Empty header cells are dropped. Data rows take the cells under the
+                        // named header cells.
+                        headerIndexes = Enumerable.Range(0, dr.ItemArray.Length).Where(hc => dr[hc].ToString() != "").ToList();
                         flowTable.Columns.AddRange(dr.ItemArray.Where(T=>T.ToString()!="").Select
                             (T => new DataColumn(T.ToString())).ToArray());
                       
@@ -105,7 +107,7 @@ namespace RelationshipDepict.Import
                 else if (dr.ItemArray.Any(T => T.ToString() != "")
                     && flowTable.Columns.Count > 0)
                 {
-                    flowTable.Rows.Add(dr.ItemArray);
+                    flowTable.Rows.Add(headerIndexes.Select(hc => dr[hc]).ToArray());
                 }
             }
             // Holder details go on every row as column defaults. The last holder block found

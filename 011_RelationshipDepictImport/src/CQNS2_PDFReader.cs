@@ -104,11 +104,11 @@ namespace RelationshipDepict.Import
                 foreach (string lineitem in item.Split(Environment.NewLine.ToArray(), StringSplitOptions.RemoveEmptyEntries))
                 {
                     //表头除第一页其他删除
-                    if (lineitem.Contains("账号") && head)
+                    if (lineitem.StartsWith("账户名称,证件号码,证件类型") && head)
                         continue;
                     if (!string.IsNullOrEmpty(lineitem))
                     {
-                        // Once any line has been kept, later lines containing the header word are
+                        // Once any line has been kept, later lines starting with the header titles are
                         // skipped, so only the first page's header survives.
                         head = true;
                         PageLine.Add(lineitem.TrimEnd(','));
@@ -150,6 +150,18 @@ namespace RelationshipDepict.Import
             {
                 // The row still pending at the end of the page is flushed here, prefixed with the
                 // holder fields in the same order as the data rows.
+                if (isDataRow && rowTxt != "")
+                {
+                    int position = GetCellPosition(lastCellRectangle);
+                    if (position >= 0 && strLine.Count > position && strLine[position] == "")
+                    {
+                        strLine[position] = rowTxt;
+                    }
+                    else
+                    {
+                        strLine.Add(rowTxt);
+                    }
+                }
                 strLine.Insert(0, cardType ?? "");
                 strLine.Insert(0, card ?? "");
                 strLine.Insert(0, name ?? "");

@@ -138,6 +138,18 @@ namespace RelationshipDepict.Import
 
             public string GetResultantText()
             {
+                if (isDataRow && rowTxt.Trim().Length > 0)
+                {
+                    int position = GetCellPosition(lastCellRectangle);
+                    if (position >= 0 && strLine.Count > position && strLine[position] == "")
+                    {
+                        strLine[position] = rowTxt;
+                    }
+                    else
+                    {
+                        strLine.Add(rowTxt);
+                    }
+                }
                 strLine.Insert(0, name ?? "");
                 strLine.Insert(0, account ?? "");
                 result.AppendLine(string.Join(",", strLine));
@@ -237,9 +249,9 @@ namespace RelationshipDepict.Import
                 {
                     cellRect.Add(lastCellRectangle);
 
-                    // Drops one character; for the first header cell this is the padding space set
-                    // just above.
-                    strLine.Add(rowTxt.Substring(0, rowTxt.Length - (1)));
+                    // Drops the new chunk, or one character when there is none; for the first header
+                    // cell this is the padding space set just above.
+                    strLine.Add(rowTxt.Substring(0, rowTxt.Length - Math.Max(1, text.Replace(",", "").Length)));
                     rowTxt = text;
                 }
                 if (isDataRow && newCell)

@@ -303,8 +303,8 @@ namespace RelationshipDepict.Import
             }
             else
             {
-                var accurateRules = ImportHelper.GetAccurateRules(rule.Rule);
-                foreach (var record in records)
+                var accurateRules = rule == null ? null : ImportHelper.GetAccurateRules(rule.Rule);
+                foreach (var record in records.Where(R => rule != null))
                 {
                     var cols = record.Value.Split(Separators, StringSplitOptions.None);
                     var columns = ArrangeContent(cols);

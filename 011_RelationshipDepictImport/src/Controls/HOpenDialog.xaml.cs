@@ -539,14 +539,14 @@ namespace RelationshipDepict.Import.Controls
 
             /// <summary>
             /// upOpenPath is cleared first, so each level is really reopened and its Children
-            /// filled. The walk then descends into the first child whose Path is a prefix of the
-            /// target, until none matches.
+            /// filled. The walk then descends into the first child whose Path is the target or
+            /// one of its parent folders, until none matches.
             /// </summary>
             private void GotoChildPath(ExplorerItem explorer, string targetPath)
             {
                 upOpenPath = string.Empty;
                 explorer.ClickedCommand.Execute(explorer);
-                var child = explorer.Children.FirstOrDefault(T => targetPath.StartsWith(T.Path));
+                var child = explorer.Children.FirstOrDefault(T => targetPath == T.Path || targetPath.StartsWith(T.Path.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar));
                 if (child != null)
                 {
                     GotoChildPath(child, targetPath);

@@ -261,7 +261,7 @@ namespace RelationshipDepict.Import
         /// </summary>
         public TableHeaderIndex GetTableHeader(string sheetName, TableHeaderExtractRule rule = null)
         {
-            var columns = contents.Tables[0].Rows[0].ItemArray.Select(T => T.ToString()).ToList();
+            var columns = contents.Tables[0].Rows.Count > 0 ? contents.Tables[0].Rows[0].ItemArray.Select(T => T.ToString()).ToList() : new List<string>();
             var headerIndex = new TableHeaderIndex()
             {
                 Header = ImportHelper.GetTableHeaders(columns),
@@ -309,8 +309,8 @@ namespace RelationshipDepict.Import
                 GetTableHeaderIndex(rule, contents.Tables[i].TableName, ref headerIndex);
                 tableHeaders.Add(headerIndex);
             }
-            // When every sheet is empty, the first sheet's default header is used, and that needs
-            // Tables[0] to have a row.
+            // When every sheet is empty, the first sheet's default header is used, which is empty
+            // when Tables[0] has no row.
             if (tableHeaders.Count == 0)
             {
                 tableHeaders.Add(GetTableHeader(""));

@@ -221,9 +221,9 @@ namespace RelationshipDepict.Import
 
         public TableHeaderIndex GetTableHeader(string sheetName, TableHeaderExtractRule rule = null)
         {
-            // The default always reads the first row of the first sheet, whatever sheetName is;
-            // both tables must have at least one row.
-            List<string> header = contents.Tables[0].Rows[0].ItemArray.Select(T => T.ToString()).ToList();
+            // The default always reads the first row of the first sheet, whatever sheetName is,
+            // and is empty when that sheet has no row; the named sheet must have one.
+            List<string> header = contents.Tables[0].Rows.Count > 0 ? contents.Tables[0].Rows[0].ItemArray.Select(T => T.ToString()).ToList() : new List<string>();
             var headerIndex = new TableHeaderIndex()
             {
                 Header = ImportHelper.GetTableHeaders(header),
@@ -264,7 +264,7 @@ namespace RelationshipDepict.Import
             if (list.Count == 0)
             {
                 // When every sheet is empty or none exists, falls back to the first-sheet header,
-                // which throws if that sheet has no rows.
+                // which is empty when that sheet has no rows.
                 list.Add(GetTableHeader(""));
             }
             return list;

@@ -126,9 +126,9 @@ namespace RelationshipDepict.Import
                     // start with it.
                     dr[0] = AccountColName;
                     resultFlowData.Columns.Clear();
-                    // Blank header cells are dropped, so data rows with blanks in those places add
-                    // more values than there are columns and the add throws.
-                    resultFlowData.Columns.AddRange(dr.ItemArray.Where(T => T.ToString() != "").Select(T => new DataColumn(T.ToString())).ToArray());
+                    // Blank header cells keep their place and get a default column name, so data
+                    // rows line up with the columns.
+                    resultFlowData.Columns.AddRange(dr.ItemArray.Select(T => new DataColumn(T.ToString())).ToArray());
                     columnFlag = true;
                 }
                 else if(columnFlag)

@@ -119,7 +119,7 @@ namespace RelationshipDepict.Import
                     // the earlier column set.
                     csvTable.Columns.Clear();
                     headers.Insert(0, 0.ToString());
-                    csvTable.Columns.AddRange(headers.Where(T => T.ToString() != "").Select(T => new DataColumn(T.ToString())).ToArray());
+                    csvTable.Columns.AddRange(headers.Select(T => new DataColumn(T.ToString())).ToArray());
                     
                     if (!csvTable.Columns.Contains(AccountColName))
                     {

@@ -61,6 +61,7 @@ namespace RelationshipDepict.Import
         {
             var result = new DataTable();
             var accountTable = new DataTable();
+            var headerIndexes = new List<int>();
 
             // Each account block is header row, data rows, then the customer-name row; the block's
             // rows are merged into the result only when that closing row is reached.
@@ -86,14 +87,16 @@ namespace RelationshipDepict.Import
                 {
                     if (accountTable.Columns.Count == 0)
                     {
-                        // Blank header cells are dropped, so data rows are cut to this many
-                        // leading cells; a blank header in the middle shifts the later values.
+                        // Blank header cells are dropped; data rows take the cells at the
+                        // positions of the labelled header cells.
+                        headerIndexes = dr.ItemArray.Select((T, idx) => new { T, idx }).Where(x => x.T.ToString() != "").Select(x => x.idx).ToList();
                         accountTable.Columns.AddRange(dr.ItemArray.Where(T => T.ToString() != "").Select(T => new DataColumn(T.ToString())).ToArray());
                     }
                 }
                 else if (dr.ItemArray.Any(T => T.ToString() != "") && accountTable.Columns.Count > 0)
                 {
-                    accountTable.Rows.Add(dr.ItemArray.Take(accountTable.Columns.Count).ToArray());
+                    var cells = dr.ItemArray;
+                    accountTable.Rows.Add(headerIndexes.Select(idx => cells[idx]).ToArray());
                 }
             }
             return result;

@@ -155,7 +155,37 @@ namespace RelationshipDepict.Import
 
             public string GetResultantText()
             {
+                // The row still being collected when the page ends is flushed the same way.
+                if (isBill && strLine.Count > 0)
+                {
+                    FlushLine();
+                }
                 return AllLines.ToString();
+            }
+
+            /// <summary>
+            /// Writes the finished row: the header row gets the name column label, data rows get
+            /// the customer name prefixed.
+            /// </summary>
+            private void FlushLine()
+            {
+                if (headerY == lineY)
+                {
+                    strLine.Insert(0, "帐户名称,");
+                }
+                else
+                {
+                    // A row whose first piece is a bare separator had an empty first cell; the
+                    // account number is filled in there.
+                    if (strLine[0] == ",")
+                    {
+                        strLine.Insert(0, account);
+                    }
+                    strLine.Insert(0, name + ",");
+                }
+                AllLines.AppendLine(string.Join("", strLine));
+                strLine = new List<string>();
+                strTemLine = new List<string>();
             }
 
             public void RenderImage(ImageRenderInfo renderInfo)
@@ -170,23 +200,7 @@ namespace RelationshipDepict.Import
                 // label, data rows get the customer name prefixed.
                 if (curLine.Y != lineY && isBill)
                 {
-                    if (headerY == lineY)
-                    {
-                        strLine.Insert(0, "帐户名称,");
-                    }
-                    else
-                    {
-                        // A row whose first piece is a bare separator had an empty first cell; the
-                        // account number is filled in there.
-                        if (strLine[0] == ",")
-                        {
-                            strLine.Insert(0, account);
-                        }
-                        strLine.Insert(0, name + ",");
-                    }
-                    AllLines.AppendLine(string.Join("", strLine));
-                    strLine = new List<string>();
-                    strTemLine = new List<string>();
+                    FlushLine();
                 }
                 ctxt = renderInfo.GetText().Replace(",", "，");
                 // Name and account lines above the table update the values prefixed to every later

@@ -60,12 +60,14 @@ namespace RelationshipDepict.Import
             var result = new DataTable();
             var account = string.Empty;
             var accountName = string.Empty;
+            var colIndexes = new List<int>();
             foreach (DataRow dr in dataTable.Rows)
             {
                 if (FlowRule.All(T => dr.ItemArray.Contains(T)))
                 {
                     if (result.Columns.Count == 0)
                     {
+                        colIndexes = Enumerable.Range(0, dr.ItemArray.Length).Where(i => dr.ItemArray[i].ToString() != "").ToList();
                         result.Columns.AddRange(dr.ItemArray.Where(T => T.ToString() != "").Select(T => new DataColumn(T.ToString())).ToArray());
                     }
                 }
@@ -89,7 +91,7 @@ namespace RelationshipDepict.Import
                     }
                     else if (result.Columns.Count > 0)
                     {
-                        result.Rows.Add(dr.ItemArray);
+                        result.Rows.Add(colIndexes.Select(i => dr.ItemArray[i]).ToArray());
                     }
                 }
             }

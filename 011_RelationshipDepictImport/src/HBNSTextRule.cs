@@ -51,6 +51,7 @@ namespace RelationshipDepict.Import
             DataTable resultTable = new DataTable();
             string userAccount = string.Empty;
             string userName = string.Empty;
+            List<int> headerCells = new List<int>();
             foreach (DataRow dr in dataTable.Rows)
             {
                 // The header row is repeated on each page of the export; its columns are taken
@@ -59,9 +60,10 @@ namespace RelationshipDepict.Import
                 {
                     if (resultTable.Columns.Count == 0)
                     {
-                        // Empty header cells are dropped, so data rows must not carry more cells
-                        // than the non-empty header count or Rows.Add throws.
-                        resultTable.Columns.AddRange(dr.ItemArray.Where(T => T.ToString() != "").Select(T => new DataColumn(T.ToString())).ToArray());
+                        // Empty header cells are dropped, and data rows keep only the cells that
+                        // sit under non-empty header cells.
+                        headerCells = dr.ItemArray.Select((T, idx) => new { T, idx }).Where(x => x.T.ToString() != "").Select(x => x.idx).ToList();
+                        resultTable.Columns.AddRange(headerCells.Select(idx => new DataColumn(dr.ItemArray[idx].ToString())).ToArray());
                     }
                     continue;
                 }
@@ -84,7 +86,7 @@ namespace RelationshipDepict.Import
                     }
                     else if (resultTable.Columns.Count > 0)
                     {
-                        resultTable.Rows.Add(dr.ItemArray);
+                        resultTable.Rows.Add(headerCells.Select(idx => dr.ItemArray[idx]).ToArray());
                     }
 
                 }

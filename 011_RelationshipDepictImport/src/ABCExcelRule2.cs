@@ -42,6 +42,7 @@ namespace RelationshipDepict.Import
         {
             DataTable tableModel = new DataTable();
             //获取数据
+            List<int> headerIndexes = new List<int>();
             foreach (DataRow dr in dataTable.Rows)
             {
                 //是否是列头
@@ -51,6 +52,7 @@ namespace RelationshipDepict.Import
                     // later pages, are skipped.
                     if (tableModel.Columns.Count == 0)
                     {
+                        headerIndexes = Enumerable.Range(0, dr.ItemArray.Length).Where(hc => dr[hc].ToString() != "").ToList();
                         tableModel.Columns.AddRange(dr.ItemArray.Where(T => T.ToString() != "").Select(T => new DataColumn(T.ToString())).ToArray());
                     }
                 }
@@ -58,9 +60,9 @@ namespace RelationshipDepict.Import
                 {
                     if (tableModel.Columns.Count > 0)
                     {
-                        // Rows before the first header are ignored, and cells past the header
-                        // width are cut off.
-                        tableModel.Rows.Add(dr.ItemArray.Take(tableModel.Columns.Count).ToArray());
+                        // Rows before the first header are ignored, and only the cells under the
+                        // named header cells are kept.
+                        tableModel.Rows.Add(headerIndexes.Select(hc => dr[hc]).ToArray());
                     }
                 }
               

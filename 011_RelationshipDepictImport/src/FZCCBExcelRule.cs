@@ -50,6 +50,7 @@ namespace RelationshipDepict.Import
             List<string> flowColumns = new List<string>();
             string account = string.Empty;
             string userName = string.Empty;
+            List<int> headerIndexes = new List<int>();
             foreach (System.Data.DataRow dr in dataTable.Rows)
             {
                 //匹配表头
@@ -57,6 +58,7 @@ namespace RelationshipDepict.Import
                 {
                     if (excelData.Columns.Count == 0)
                     {
+                        headerIndexes = Enumerable.Range(0, dr.ItemArray.Length).Where(hc => dr[hc].ToString() != "").ToList();
                         excelData.Columns.AddRange(dr.ItemArray.Where(T => T.ToString() != "").Select(T => new System.Data.DataColumn(T.ToString())).ToArray());
                     }
                 }
@@ -74,7 +76,7 @@ namespace RelationshipDepict.Import
                     }
                     else if (excelData.Columns.Count > 0)
                     {
-                        excelData.Rows.Add(dr.ItemArray.Take(excelData.Columns.Count).ToArray());
+                        excelData.Rows.Add(headerIndexes.Select(hc => dr[hc]).ToArray());
                     }
                 }
                 else if (dr.ItemArray.All(T => T.ToString() == "") && excelData.Columns.Count > 0)

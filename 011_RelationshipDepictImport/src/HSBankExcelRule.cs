@@ -192,6 +192,7 @@ namespace RelationshipDepict.Import
             // flow header, dt holds the transaction rows instead.
             DataTable dtResult = new DataTable();
             DataTable dt = new DataTable();
+            List<int> headerIndexes = new List<int>();
             foreach (DataRow dr in dataTable.Rows)
             {
                 //查询账号
@@ -278,8 +279,8 @@ namespace RelationshipDepict.Import
                 if (FlowRule.All(T => dr.ItemArray.Contains(T)))
                 {//添加列头信息
                     // Column names come from the non-empty header cells only. Data rows later take
-                    // that many cells from the left, so this lines up only when blank header cells
-                    // sit at the end.
+                    // the cells under those header cells.
+                    headerIndexes = Enumerable.Range(0, dr.ItemArray.Length).Where(hc => dr[hc].ToString() != "").ToList();
                     dt.Columns.AddRange(dr.ItemArray.Where(T => T.ToString() != "").Select(T => new DataColumn(T.ToString())).ToArray());
                     continue;
                 }
@@ -287,7 +288,7 @@ namespace RelationshipDepict.Import
                 // Blank rows, and rows before the header (while dt has no columns), are dropped.
                 if (dr.ItemArray.Any(T => T.ToString() != "") && dt.Columns.Count > 0)
                 {
-                    dt.Rows.Add(dr.ItemArray.Take(dt.Columns.Count).ToArray());
+                    dt.Rows.Add(headerIndexes.Select(hc => dr[hc]).ToArray());
                 }
             }
             // The last merge brings in the transaction rows alongside the account columns merged

@@ -57,6 +57,7 @@ namespace RelationshipDepict.Import
         public override DataTable GetFlowData(DataTable dataTable)
         {
             DataTable dtFlow = new DataTable();
+            List<int> headerIndexes = new List<int>();
 
             string cardNumber = "";
             string name = "";
@@ -68,7 +69,10 @@ namespace RelationshipDepict.Import
                 {
                     //添加列头信息
                     if (dtFlow.Columns.Count == 0)
+                    {
+                        headerIndexes = Enumerable.Range(0, dr.ItemArray.Length).Where(i => dr[i].ToString() != "").ToList();
                         dtFlow.Columns.AddRange(dr.ItemArray.Where(T => T.ToString() != "").Select(T => new DataColumn(T.ToString())).ToArray());
+                    }
                     continue;
                 }
 
@@ -93,9 +97,9 @@ namespace RelationshipDepict.Import
                 }
                 if (dr.ItemArray.Any(T => T.ToString() != "") && dtFlow.Columns.Count > 0)
                 {
-                    // Rows are cut to the header width; rows before the header are dropped because
+                    // Rows take the cells under the named header cells; rows before the header are dropped because
                     // there are no columns yet.
-                    dtFlow.Rows.Add(dr.ItemArray.Take(dtFlow.Columns.Count).ToArray());
+                    dtFlow.Rows.Add(headerIndexes.Select(i => dr[i]).ToArray());
                 }
             }
 

@@ -63,6 +63,7 @@ namespace RelationshipDepict.Import
             List<string> bankRow = new List<string>() { "开户网点：", "打印网点：" };
             List<string> coinRow = new List<string>() { "打印日期：", "币种：" };
 
+            List<int> headerIndexes = new List<int>();
             foreach (DataRow dr in dataTable.Rows)
             {
 
@@ -73,6 +74,7 @@ namespace RelationshipDepict.Import
                 {
                     if (temp.Columns.Count == 0)
                     {
+                        headerIndexes = Enumerable.Range(0, dr.ItemArray.Length).Where(hc => dr[hc].ToString() != "").ToList();
                         temp.Columns.AddRange(dr.ItemArray.Where(T => T.ToString() != "").Select(T => new DataColumn(T.ToString())).ToArray());
                     }
                 }
@@ -111,10 +113,9 @@ namespace RelationshipDepict.Import
                 }
                 else if (dr.ItemArray.Any(T => T.ToString() != "") && temp.Columns.Count > 6)
                 {
-                    // Skip(1) drops the first cell, which the header row's blank cell accounts
-                    // for, and Take keeps the row no wider than the header. If the row is shorter
-                    // than the header, the remaining columns get defaults.
-                    temp.Rows.Add(dr.ItemArray.Skip(1).Take(temp.Columns.Count).ToArray());
+                    // Only the cells under the named header cells are taken, so the first cell,
+                    // under the header row's blank cell, is dropped.
+                    temp.Rows.Add(headerIndexes.Select(hc => dr[hc]).ToArray());
                 }
             }
             // This flushes the last block when the sheet does not end in a blank row. If no header

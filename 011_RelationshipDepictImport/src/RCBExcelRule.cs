@@ -84,20 +84,21 @@ namespace RelationshipDepict.Import
         {
             DataTable dt = new DataTable();
 
+            List<int> headerIndexes = new List<int>();
             foreach (DataRow dr in dataTable.Rows)
             {
                 if (AccountRule.All(T => dr.ItemArray.Contains(T)))
                 {
                     if (dt.Columns.Count == 0)
                     {
+                        headerIndexes = Enumerable.Range(0, dr.ItemArray.Length).Where(hc => dr[hc].ToString() != "").ToList();
                         dt.Columns.AddRange(dr.ItemArray.Where(T => T.ToString() != "").Select(T => new DataColumn(T.ToString())).ToArray());
                     }
                 }
                 else if (dr.ItemArray.Any(T => T.ToString() != "") && dt.Columns.Count > 0)
                 {
-                    // Rows are taken positionally from the first cell, which assumes the header
-                    // has no blank leading cells.
-                    dt.Rows.Add(dr.ItemArray.Take(dt.Columns.Count).ToArray());
+                    // Rows take the cells under the named header cells.
+                    dt.Rows.Add(headerIndexes.Select(hc => dr[hc]).ToArray());
                 }
             }
             return dt;
@@ -106,18 +107,20 @@ namespace RelationshipDepict.Import
         {
             DataTable dt = new DataTable();
 
+            List<int> headerIndexes = new List<int>();
             foreach (DataRow dr in dataTable.Rows)
             {
                 if (FlowRule.All(T => dr.ItemArray.Contains(T)))
                 {
                     if (dt.Columns.Count == 0)
                     {
+                        headerIndexes = Enumerable.Range(0, dr.ItemArray.Length).Where(hc => dr[hc].ToString() != "").ToList();
                         dt.Columns.AddRange(dr.ItemArray.Where(T => T.ToString() != "").Select(T => new DataColumn(T.ToString())).ToArray());
                     }
                 }
                 else if (dr.ItemArray.Any(T => T.ToString() != "") && dt.Columns.Count > 0)
                 {
-                    dt.Rows.Add(dr.ItemArray.Take(dt.Columns.Count).ToArray());
+                    dt.Rows.Add(headerIndexes.Select(hc => dr[hc]).ToArray());
                 }
             }
             return dt;

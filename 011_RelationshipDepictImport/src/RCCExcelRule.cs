@@ -31,12 +31,14 @@ namespace RelationshipDepict.Import
         {
             DataTable dt = new DataTable();
             decimal currentLoanStatement = new decimal();
+            List<int> headerIndexes = new List<int>();
             foreach (DataRow dr in dataTable.Rows)
             {
                 if (FlowRule.All(T => dr.ItemArray.Contains(T)))
                 {
                     if (dt.Columns.Count == 0)
                     {
+                        headerIndexes = Enumerable.Range(0, dr.ItemArray.Length).Where(hc => dr[hc].ToString() != "").ToList();
                         dt.Columns.AddRange(dr.ItemArray.Where(T => T.ToString() != "").Select(T => new DataColumn(T.ToString())).ToArray());
                     }
                 }
@@ -74,7 +76,7 @@ namespace RelationshipDepict.Import
 
                     }
 
-                    dt.Rows.Add(dr.ItemArray.Take(dt.Columns.Count).ToArray());
+                    dt.Rows.Add(headerIndexes.Select(hc => dr[hc]).ToArray());
                     // The balance and amount cells must parse as decimals, or an exception ends
                     // the whole import, including for blank cells in an otherwise non-blank row.
                     currentLoanStatement = decimal.Parse(dr[9].ToString());

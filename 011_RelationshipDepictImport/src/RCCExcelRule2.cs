@@ -61,6 +61,7 @@ namespace RelationshipDepict.Import
         {
             DataTable table = new DataTable();
 
+            List<int> headerIndexes = new List<int>();
             foreach (DataRow dr in dataTable.Rows)
             {
 
@@ -68,9 +69,9 @@ namespace RelationshipDepict.Import
                 {
                     if (table.Columns.Count == 0)
                     {
-                        // Empty header cells are skipped, so the column count can be lower than
-                        // the row width and data cells shift if a blank header sits between
-                        // titles.
+                        // Empty header cells are skipped; data rows take the cells under the
+                        // named header cells.
+                        headerIndexes = Enumerable.Range(0, dr.ItemArray.Length).Where(hc => dr[hc].ToString() != "").ToList();
                         table.Columns.AddRange(dr.ItemArray.Where(T => T.ToString() != "")
                             .Select(T => new DataColumn(T.ToString()))
                             .ToArray());
@@ -81,7 +82,7 @@ namespace RelationshipDepict.Import
                 {
                     // Rows before the header are ignored because no columns exist yet, and any
                     // non-blank row after it is kept as data.
-                    table.Rows.Add(dr.ItemArray.Take(table.Columns.Count).ToArray());
+                    table.Rows.Add(headerIndexes.Select(hc => dr[hc]).ToArray());
                 }
             }
             return table;

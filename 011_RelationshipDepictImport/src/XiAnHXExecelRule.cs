@@ -60,6 +60,7 @@ namespace RelationshipDepict.Import
             string account = string.Empty;
             string name = string.Empty;
 
+            List<int> headerIndexes = new List<int>();
             foreach (DataRow dr in dataTable.Rows)
             {
                 string rows = string.Join(" ", dr.ItemArray);
@@ -67,6 +68,7 @@ namespace RelationshipDepict.Import
                 {
                     if (temp.Columns.Count == 0)
                     {
+                        headerIndexes = Enumerable.Range(0, dr.ItemArray.Length).Where(hc => dr[hc].ToString() != "").ToList();
                         temp.Columns.AddRange(dr.ItemArray.Where(T => T.ToString() != "").Select(T => new DataColumn(T.ToString())).ToArray());
                     }
                 }
@@ -84,9 +86,9 @@ namespace RelationshipDepict.Import
                     }
                     else if (temp.Columns.Count > 0)
                     {
-                        // Rows are copied from the first cell, and any extra cells beyond the
-                        // header width are dropped.
-                        temp.Rows.Add(dr.ItemArray.Take(temp.Columns.Count).ToArray());
+                        // Rows take the cells under the named header cells; other cells are
+                        // dropped.
+                        temp.Rows.Add(headerIndexes.Select(hc => dr[hc]).ToArray());
                     }
                 }
                 else if (dr.ItemArray.All(T => T.ToString() == "") && temp.Columns.Count > 0)

@@ -51,14 +51,16 @@ namespace RelationshipDepict.Import.Models.Import {
             string tempAccount = string.Empty;
             string tempName = string.Empty;
 
+            List<int> headerIndexes = new List<int>();
             foreach (DataRow dr in dataTable.Rows) {
                 var tempText = string.Join(" ", dr.ItemArray);
                 // A repeated header row after the first in a block is skipped, so each block keeps
                 // its first set of columns.
                 if (FlowRule.All(T => dr.ItemArray.Contains(T))) {
                     if (tempDataTable.Columns.Count == 0) {
-                        // Empty header cells are dropped, so data cells are assumed to line up
-                        // with the non-empty titles from the left.
+                        // Empty header cells are dropped; data rows take the cells under the
+                        // named titles.
+                        headerIndexes = Enumerable.Range(0, dr.ItemArray.Length).Where(hc => dr[hc].ToString() != "").ToList();
                         tempDataTable.Columns.AddRange(dr.ItemArray.Where(T => T.ToString() != "").Select(T => new DataColumn(T.ToString())).ToArray());
                         // The default is fixed when the header is read, so each data row gets the
                         // account and name seen above that header.
@@ -80,9 +82,9 @@ namespace RelationshipDepict.Import.Models.Import {
                     }
                     else if (tempDataTable.Columns.Count > 0) {
                         // The last two columns hold the account values and are filled from their
-                        // defaults, so only that many leading cells are taken. For example, 8
+                        // defaults; the cells under the titles fill the others. For example, 8
                         // titles plus 2 gives 10 columns, and 8 cells are taken.
-                        tempDataTable.Rows.Add(dr.ItemArray.ToArray().Take(tempDataTable.Columns.Count - 2).ToArray());
+                        tempDataTable.Rows.Add(headerIndexes.Select(hc => dr[hc]).ToArray());
                     }
                 }
             }

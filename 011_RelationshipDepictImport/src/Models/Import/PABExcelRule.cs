@@ -51,10 +51,12 @@ namespace RelationshipDepict.Import.Models.Import {
             string tempCard = string.Empty;
             string tempCurrency = string.Empty;
 
+            List<int> headerIndexes = new List<int>();
             foreach (DataRow dr in dataTable.Rows) {
                 //是首行
                 if (FlowRule.All(T => dr.ItemArray.Contains(T))) {
                     if (tempDataTable.Columns.Count == 0) {
+                        headerIndexes = Enumerable.Range(0, dr.ItemArray.Length).Where(hc => dr[hc].ToString() != "").ToList();
                         tempDataTable.Columns.AddRange(dr.ItemArray.Where(T => T.ToString() != "").Select(T => new DataColumn(T.ToString())).ToArray());
                     }
                     else { continue; }
@@ -74,8 +76,8 @@ namespace RelationshipDepict.Import.Models.Import {
                         }
                     }
                     else if (tempDataTable.Columns.Count > 0) {
-                        // Cells beyond the header width are dropped.
-                        tempDataTable.Rows.Add(dr.ItemArray.Take(tempDataTable.Columns.Count).ToArray());
+                        // Only the cells under the named header cells are kept.
+                        tempDataTable.Rows.Add(headerIndexes.Select(hc => dr[hc]).ToArray());
                     }
                 }
                 else if (dr.ItemArray.All(T => T.ToString() == "") && tempDataTable.Columns.Count > 0) {

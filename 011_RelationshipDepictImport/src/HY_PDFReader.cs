@@ -241,8 +241,8 @@ namespace RelationshipDepict.Import
             }
 
             /// <summary>
-            /// Maps a text box to a column index using the recorded boundaries. Index 0 is turned
-            /// into -1. With boundaries at Y 10, 50 and 90 and text spanning 55–60, the left
+            /// Maps a text box to a column index using the recorded boundaries. -1 is returned
+            /// when no boundary matches. With boundaries at Y 10, 50 and 90 and text spanning 55–60, the left
             /// boundary is index 1 and the right is index 2, so the result is 1.
             /// </summary>
             private int GetCellPosition(System.util.RectangleJ pos)
@@ -268,7 +268,7 @@ namespace RelationshipDepict.Import
                     }
                     idxLeft = r - l == 1 ? l : r - 1;
                 }
-                if (idxLeft != 0)
+                if (idxLeft >= 0)
                 {
                     return idxLeft;
                 }

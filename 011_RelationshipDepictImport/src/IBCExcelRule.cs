@@ -78,6 +78,7 @@ namespace RelationshipDepict.Import
         {
             DataTable table = new DataTable();
             DataTable temp = new DataTable();
+            List<int> headerIndexes = new List<int>();
             foreach (DataRow dr in dataTable.Rows)
             {
                 string row = string.Join(" ", dr.ItemArray);
@@ -97,6 +98,7 @@ namespace RelationshipDepict.Import
                     // Three holder columns come first, so a header is accepted only while the
                     // block has exactly those three.
                     temp.Columns.AddRange(dr.ItemArray.Where(T => T.ToString() != "").Select(T => new DataColumn(T.ToString())).ToArray());
+                    headerIndexes = Enumerable.Range(0, dr.ItemArray.Length).Where(c => dr[c].ToString() != "").ToList();
                 }
                 else if (dr.ItemArray.Any(T => T.ToString() != "")
                     && temp.Columns.Count > 3)
@@ -104,7 +106,7 @@ namespace RelationshipDepict.Import
                     DataRow row1 = temp.NewRow();
                     // The three holder defaults are kept; the sheet values fill the remaining
                     // columns, and any cells beyond the column count are discarded.
-                    row1.ItemArray = row1.ItemArray.Take(3).Concat(dr.ItemArray).Take(temp.Columns.Count).ToArray();
+                    row1.ItemArray = row1.ItemArray.Take(3).Concat(headerIndexes.Select(c => dr[c])).Take(temp.Columns.Count).ToArray();
                     temp.Rows.Add(row1);
                 }
             }

@@ -65,6 +65,7 @@ namespace RelationshipDepict.Import
         {
             DataTable table = new DataTable();
             DataTable temp = new DataTable();
+            List<int> headerIndexes = new List<int>();
             foreach (DataRow dr in dataTable.Rows)
             {
                 string row = string.Join(" ", dr.ItemArray);
@@ -83,15 +84,16 @@ namespace RelationshipDepict.Import
                 {
                     // The header is taken only while the block still has just its two holder
                     // columns, so a repeated header inside a block is treated as data.
+                    headerIndexes = Enumerable.Range(0, dr.ItemArray.Length).Where(hc => dr[hc].ToString() != "").ToList();
                     temp.Columns.AddRange(dr.ItemArray.Where(T => T.ToString() != "").Select(T => new DataColumn(T.ToString())).ToArray());
                 }
                 else if (dr.ItemArray.Any(T => T.ToString() != "")
                     && temp.Columns.Count > 2)
                 {
                     DataRow row1 = temp.NewRow();
-                    // The first two values keep the holder defaults; the sheet cells follow and
-                    // are cut to the column count, so extra cells are dropped.
-                    row1.ItemArray = row1.ItemArray.Take(2).Concat(dr.ItemArray).Take(temp.Columns.Count).ToArray();
+                    // The first two values keep the holder defaults; the sheet cells under the
+                    // named header cells follow.
+                    row1.ItemArray = row1.ItemArray.Take(2).Concat(headerIndexes.Select(hc => dr[hc])).Take(temp.Columns.Count).ToArray();
                     temp.Rows.Add(row1);
                 }
             }

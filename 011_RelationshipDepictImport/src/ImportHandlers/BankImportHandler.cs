@@ -87,7 +87,7 @@ namespace RelationshipDepict.Import.ImportHandlers
             StringBuilder log = new StringBuilder();
 
             // Rows are processed in parallel, so the order of log lines and of returned records
-            // does not follow the sheet. The shared StringBuilder is not synchronized.
+            // does not follow the sheet. Appends to the shared StringBuilder are locked.
             Parallel.ForEach(partitioner, (row) =>
             {
                 try
@@ -146,14 +146,14 @@ namespace RelationshipDepict.Import.ImportHandlers
                     if (importData.TradeDate.Equals(DateTime.MinValue))
                     {
                         // The logged row number is key + 1, so key 0 is reported as row 1.
-                        log.AppendLine(string.Format("数据行{0}交易时间不能为空，校验不通过！", int.Parse(row[0].ToString()) + 1));
+                        lock (log) log.AppendLine(string.Format("数据行{0}交易时间不能为空，校验不通过！", int.Parse(row[0].ToString()) + 1));
                         return;
                     }
                     // A row is rejected only when all three amounts are zero. Any one non-zero
                     // amount is enough to pass.
                     if (importData.TradeMoney == 0 && importData.MoneyCNY == 0 && importData.MoneyUSA == 0)
                     {
-                        log.AppendLine(string.Format("数据行{0}交易金额不能为0，校验不通过！", int.Parse(row[0].ToString()) + 1));
+                        lock (log) log.AppendLine(string.Format("数据行{0}交易金额不能为0，校验不通过！", int.Parse(row[0].ToString()) + 1));
                         return;
                     }
                     //给人民币和美元赋值，不用多个线程单独处理了，所以加上线程锁
@@ -175,7 +175,7 @@ namespace RelationshipDepict.Import.ImportHandlers
                         // rejects the row whatever the flip did.
                         if (!ch)
                         {
-                            log.AppendLine(string.Format("数据行{0}交易方向不匹配，校验不通过！", int.Parse(row[0].ToString()) + 1));
+                            lock (log) log.AppendLine(string.Format("数据行{0}交易方向不匹配，校验不通过！", int.Parse(row[0].ToString()) + 1));
                             return;
                         }
 
@@ -189,13 +189,14 @@ namespace RelationshipDepict.Import.ImportHandlers
                 }
                 catch (Exception ex)
                 {
-                    log.AppendLine(ex.Message);
+                    lock (log) log.AppendLine(ex.Message);
                 }
 
             });
 
             strLog.AppendLine(log.ToString());
             string tempLastCardNo = string.Empty;
+            HashSet<ImportBase> rejected = new HashSet<ImportBase>();
             // Sorting by row key restores sheet order, which the card fill-down below depends on.
             foreach (var m in rowDic.OrderBy(K => K.Key))
             {
@@ -212,11 +213,13 @@ namespace RelationshipDepict.Import.ImportHandlers
                 if (string.IsNullOrEmpty(m.Value.AccountNumber) && string.IsNullOrEmpty(m.Value.BankCardNumber) && string.IsNullOrEmpty(m.Value.OtherAccountNumber))
                 {
                     strLog.AppendLine(string.Format("数据行{0}不存在本方和对方账号，校验不通过！", m.Key + 1));
+                    rejected.Add(m.Value);
                     continue;
                 }
                 else if (string.IsNullOrEmpty(m.Value.AccountNumber) && string.IsNullOrEmpty(m.Value.BankCardNumber))
                 {
                     strLog.AppendLine(string.Format("数据行{0}交易账、卡号长度不符合规则，校验不通过！", m.Key + 1));
+                    rejected.Add(m.Value);
                     continue;
                 }
 
@@ -267,7 +270,7 @@ namespace RelationshipDepict.Import.ImportHandlers
                 #endregion 生成哈希值
             }
 
-            return imports.ToList();
+            return imports.Where(i => !rejected.Contains(i)).ToList();
         }
 
         #region 计算交易账卡号

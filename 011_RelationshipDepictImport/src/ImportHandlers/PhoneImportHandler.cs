@@ -83,13 +83,13 @@ namespace RelationshipDepict.Import.ImportHandlers
                             var talkTime = GetCellStringValueByTemplate(file.Template, row, "TalkTime");
                             if (importDto.CallDate == DateTime.MinValue)
                             {
-                                log.AppendLine($"数据行{row[0]}通话日期格式不正确，校验不通过！");
+                                lock (log) log.AppendLine($"数据行{row[0]}通话日期格式不正确，校验不通过！");
                                 return;
                             }
                             // Dates before 1900-01-01 are rejected.
                             if (importDto.CallDate < new DateTime(1900, 1, 1))
                             {
-                                log.AppendLine($"数据行{row[0]}通话日期格式不正确，校验不通过！");
+                                lock (log) log.AppendLine($"数据行{row[0]}通话日期格式不正确，校验不通过！");
                                 return;
                             }
 
@@ -97,12 +97,12 @@ namespace RelationshipDepict.Import.ImportHandlers
 
                             if (!StringHelper.IsMunberic(importDto.PhoneNO))
                             {
-                                log.AppendLine($"数据行{row[0]}用户号码格式不正确，校验不通过！");
+                                lock (log) log.AppendLine($"数据行{row[0]}用户号码格式不正确，校验不通过！");
                                 return;
                             }
                             if (!StringHelper.IsMunberic(importDto.OtherPhoneNO))
                             {
-                                log.AppendLine($"数据行{row[0]}对方号码格式不正确，校验不通过！");
+                                lock (log) log.AppendLine($"数据行{row[0]}对方号码格式不正确，校验不通过！");
                                 return;
                             }
                             var lac = mapExtend as AutoIdentificationLAC;
@@ -187,7 +187,7 @@ namespace RelationshipDepict.Import.ImportHandlers
                             }
                             if (!succsess)
                             {
-                                log.AppendLine($"数据行{row[0]}通话时长格式不正确，校验不通过！");
+                                lock (log) log.AppendLine($"数据行{row[0]}通话时长格式不正确，校验不通过！");
                                 return;
                             }
                             // The equality key combines the hashes of both numbers with the call
@@ -197,12 +197,12 @@ namespace RelationshipDepict.Import.ImportHandlers
                         }
                         else
                         {
-                            log.AppendLine($"数据行{row[0]}通话对象或时间为空，校验不通过！");
+                            lock (log) log.AppendLine($"数据行{row[0]}通话对象或时间为空，校验不通过！");
                         }
                     }
                     catch (System.Exception ex)
                     {
-                        log.AppendLine(ex.Message);
+                        lock (log) log.AppendLine(ex.Message);
                     }
                 });
             strLog.AppendLine(log.ToString());

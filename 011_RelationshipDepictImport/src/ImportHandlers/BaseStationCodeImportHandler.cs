@@ -81,7 +81,7 @@ namespace RelationshipDepict.Import.ImportHandlers
                     {
                         // Logs the raw column 0 value without the +1 that the bank handler adds,
                         // so the numbering can differ between the two logs.
-                        log.AppendLine(string.Format("数据行{0}基站码和名称为空，校验不通过！", row[0]));
+                        lock (log) log.AppendLine(string.Format("数据行{0}基站码和名称为空，校验不通过！", row[0]));
                         return;
                     }
                     imports.Add(importData);
@@ -90,7 +90,7 @@ namespace RelationshipDepict.Import.ImportHandlers
                 {
                     // Any per-row exception only logs its message and drops that row. The rest of
                     // the import continues.
-                    log.AppendLine(ex.Message);
+                    lock (log) log.AppendLine(ex.Message);
                 }
             });
 

@@ -111,7 +111,7 @@ namespace RelationshipDepict.Import.ImportHandlers
                         // empty. The message names the row by its first cell.
                         if (string.IsNullOrEmpty(import.Account) && string.IsNullOrEmpty(import.BankCardNumber))
                         {
-                            log.AppendLine($"数据行{row[0]}账号和卡号为空，校验不通过！");
+                            lock (log) log.AppendLine($"数据行{row[0]}账号和卡号为空，校验不通过！");
 
                             return;
                         }
@@ -120,7 +120,7 @@ namespace RelationshipDepict.Import.ImportHandlers
                     }
                     catch (Exception ex)
                     {
-                        log.AppendLine(ex.Message);
+                        lock (log) log.AppendLine(ex.Message);
                     }
                 });
             strLog.AppendLine(log.ToString());

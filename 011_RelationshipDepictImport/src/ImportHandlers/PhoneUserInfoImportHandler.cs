@@ -65,19 +65,19 @@ namespace RelationshipDepict.Import.ImportHandlers
                         // first, so a row missing both is logged only as missing the number.
                         if (string.IsNullOrEmpty(importPhoneUserinfoDto.Phone))
                         {
-                            log.AppendLine($"数据行{row[0]}号码为空，校验不通过！");
+                            lock (log) log.AppendLine($"数据行{row[0]}号码为空，校验不通过！");
                             return;
                         }
                         if (string.IsNullOrEmpty(importPhoneUserinfoDto.Name))
                         {
-                            log.AppendLine($"数据行{row[0]}名称为空，校验不通过！");
+                            lock (log) log.AppendLine($"数据行{row[0]}名称为空，校验不通过！");
                             return;
                         }
                         importPhoneUserinfos.Add(importPhoneUserinfoDto);
                     }
                     catch (Exception ex)
                     {
-                        log.AppendLine(ex.Message);
+                        lock (log) log.AppendLine(ex.Message);
                     }
                 });
             strLog.AppendLine(log.ToString());

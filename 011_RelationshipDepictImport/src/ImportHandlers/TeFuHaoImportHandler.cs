@@ -45,7 +45,7 @@ namespace RelationshipDepict.Import.ImportHandlers
                          // empty. Either one alone is enough for the row to be kept.
                          if (string.IsNullOrEmpty(importOpenAccount.Number) && string.IsNullOrEmpty(importOpenAccount.CompanyName))
                         {
-                            log.AppendLine($"数据行{row[0]}特服号和公司名称为空，校验不通过！");
+                            lock (log) log.AppendLine($"数据行{row[0]}特服号和公司名称为空，校验不通过！");
                             return;
                            
                         }
@@ -55,7 +55,7 @@ namespace RelationshipDepict.Import.ImportHandlers
                     {
                         // Per-row exceptions are logged by message and the row is skipped. The log
                         // is merged into strLog after every row has finished.
-                        log.AppendLine(ex.Message);
+                        lock (log) log.AppendLine(ex.Message);
                     }
                 });
             strLog.AppendLine(log.ToString());

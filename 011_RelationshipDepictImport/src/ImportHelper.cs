@@ -200,7 +200,7 @@ namespace RelationshipDepict.Import
                     emptyIdx++;
                     value = string.Format("Column{0}", emptyIdx);
                 }
-                else if (tableHeaders.Contains(item))
+                else if (tableHeaders.Contains(value))
                 {
                     sameIdx++;
                     value = string.Format("{0}_{1}", value, sameIdx);

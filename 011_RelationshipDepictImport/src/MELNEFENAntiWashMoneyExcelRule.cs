@@ -36,9 +36,9 @@ namespace RelationshipDepict.Import
         public MELNEFENAntiWashMoneyExcelRule()
         {
             var file = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "UserSetting/FxqRuleTitle.json");
-            // ReadJson throws if the settings file is absent; only a non-empty list replaces the
-            // built-in titles.
-            var rule = ReadJson(file);
+            // Without the settings file the built-in titles stay; only a non-empty list replaces
+            // them.
+            var rule = File.Exists(file) ? ReadJson(file) : null;
             if (rule != null && rule.Any())
             {
                 FlowRule = rule;

@@ -52,6 +52,7 @@ namespace RelationshipDepict.Import.Models.Import
             var itemTable = new DataTable();
             var accountName = string.Empty;
             var accountNumber = string.Empty;
+            List<int> headerIndexes = new List<int>();
             foreach (DataRow dr in dataTable.Rows)
             {
                 var sb = string.Join(" ", dr.ItemArray);
@@ -59,6 +60,7 @@ namespace RelationshipDepict.Import.Models.Import
                 {
                     if (itemTable.Columns.Count == 0)
                     {
+                        headerIndexes = Enumerable.Range(0, dr.ItemArray.Length).Where(hc => dr[hc].ToString() != "").ToList();
                         itemTable.Columns.AddRange(
                             dr.ItemArray.Where(T => T.ToString() != "")//要排除空的字段  否则会报重复字段错误
                             .Select(T => new DataColumn(T.ToString()))
@@ -80,7 +82,7 @@ namespace RelationshipDepict.Import.Models.Import
                     }
                     if (itemTable.Columns.Count > 0)
                     {
-                        itemTable.Rows.Add(dr.ItemArray.ToArray());
+                        itemTable.Rows.Add(headerIndexes.Select(hc => dr[hc]).ToArray());
                     }
                 }
             }

@@ -73,13 +73,14 @@ namespace RelationshipDepict.Import
             DataTable table = new DataTable();
 
             string currentCardName = string.Empty;
+            List<int> headerIndexes = new List<int>();
+            List<string> rowNames = new List<string>();
             foreach (DataRow dr in dataTable.Rows)
             {
                 string resultRow = string.Join(" ", dr.ItemArray);
                 if (Regex.IsMatch(resultRow, AccountNameRule))
                 {
-                    // Every holder line overwrites the name, so only the last name found is
-                    // applied to all rows.
+                    // Each holder line sets the name used for the rows that follow it.
                     currentCardName = Regex.Match(resultRow, AccountNameRule).Groups[1].Value;
                 }
                 if (FlowRule.All(T => dr.ItemArray.Contains(T)))
@@ -88,6 +89,9 @@ namespace RelationshipDepict.Import
                     // skipped, not added as data.
                     if (table.Columns.Count == 0)
                     {
+                        object[] headerCells = dr.ItemArray;
+                        headerIndexes = Enumerable.Range(0, headerCells.Length)
+                            .Where(k => headerCells[k].ToString() != "").ToList();
                         table.Columns.AddRange(dr.ItemArray.Where(T => T.ToString() != "")
                             .Select(T => new DataColumn(T.ToString()))
                             .ToArray());
@@ -96,14 +100,19 @@ namespace RelationshipDepict.Import
                 else if (dr.ItemArray.Any(T => T.ToString() != "")
                     && table.Columns.Count > 0)
                 {
-                    // Cells past the header's column count are dropped; fewer cells leave the
-                    // remaining columns empty.
-                    table.Rows.Add(dr.ItemArray.Take(table.Columns.Count).ToArray());
+                    // Only cells under titled header cells are kept, in the header's column order.
+                    object[] cells = dr.ItemArray;
+                    table.Rows.Add(headerIndexes.Select(k => k < cells.Length ? cells[k] : null).ToArray());
+                    rowNames.Add(currentCardName);
                 }
             }
-            // Added after all rows exist, so the default does not fill them; existing rows get an
-            // empty value for this column.
+            // Added after all rows exist; each row is then given the holder name in force when
+            // it was read.
             table.Columns.Add(new DataColumn("账户名称") { DefaultValue = currentCardName });
+            for (int k = 0; k < table.Rows.Count; k++)
+            {
+                table.Rows[k]["账户名称"] = rowNames[k];
+            }
             return table;
         }
 

@@ -68,6 +68,7 @@ namespace RelationshipDepict.Import
             DataTable dt = new DataTable();
             List<string> ls = new List<string>();
             bool isFlow = false;
+            List<int> headerIndexes = new List<int>();
 
             // Rows are read in order: the account header row fixes the columns, data rows follow,
             // and the first fully blank row ends the account block.
@@ -80,7 +81,8 @@ namespace RelationshipDepict.Import
                     if (dt.Columns.Count == 0)
                     {
                         // Blank cells are dropped, so columns are named by the non-empty header
-                        // cells in order; data rows are cut to that count below.
+                        // cells in order; data rows keep the cells under them below.
+                        headerIndexes = Enumerable.Range(0, dr.ItemArray.Length).Where(hc => dr[hc].ToString() != "").ToList();
                         dt.Columns.AddRange(dr.ItemArray.Where(T => T.ToString() != "").Select(T => new DataColumn(T.ToString())).ToArray());
                     }
                 }
@@ -94,9 +96,9 @@ namespace RelationshipDepict.Import
                     }
                     else if (!isFlow)
                     {
-                        // Take trims each row to the column count; a row with more values than
-                        // columns would otherwise fail to add.
-                        dt.Rows.Add(dr.ItemArray.Take(dt.Columns.Count).ToArray());
+                        // Only the cells under the named header cells are kept, so the row fits
+                        // the columns.
+                        dt.Rows.Add(headerIndexes.Select(hc => dr[hc]).ToArray());
                     }
                 }
                 else if (dr.ItemArray.All(T => T.ToString() == ""))
@@ -122,6 +124,7 @@ namespace RelationshipDepict.Import
             List<string> ls = new List<string>();
             bool isFlow = false;
             string accountName = String.Empty;
+            List<int> headerIndexes = new List<int>();
             foreach (DataRow dr in dataTable.Rows)
             {
                 // An account header row starts a new account block; the next non-empty row before
@@ -134,6 +137,7 @@ namespace RelationshipDepict.Import
                 {
                     if (dtBase.Columns.Count == 0)
                     {
+                        headerIndexes = Enumerable.Range(0, dr.ItemArray.Length).Where(hc => dr[hc].ToString() != "").ToList();
                         dtBase.Columns.AddRange(dr.ItemArray.Where(T => T.ToString() != "").Select(T => new DataColumn(T.ToString())).ToArray());
                     }
                 }
@@ -147,7 +151,7 @@ namespace RelationshipDepict.Import
                     }
                     else if (dtBase.Columns.Count > 0)
                     {
-                        dtBase.Rows.Add(dr.ItemArray.Take(dtBase.Columns.Count).ToArray());
+                        dtBase.Rows.Add(headerIndexes.Select(hc => dr[hc]).ToArray());
                     }
                 }
                 else if (dr.ItemArray.All(T => T.ToString() == "") && dtBase.Columns.Count > 0)

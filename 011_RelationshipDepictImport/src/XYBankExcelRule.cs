@@ -133,6 +133,7 @@ namespace RelationshipDepict.Import
             DataTable datatable = new DataTable();
             DataTable dtBase = new DataTable();
             List<string> ls = new List<string>();
+            List<int> headerIndexes = new List<int>();
 
             foreach (DataRow dr in dataTable.Rows)
             {
@@ -186,11 +187,12 @@ namespace RelationshipDepict.Import
                     {
                         // Columns are added without checking for existing ones; a second flow
                         // header in the same block would duplicate names and throw.
+                        headerIndexes = Enumerable.Range(0, dr.ItemArray.Length).Where(hc => dr[hc].ToString() != "").ToList();
                         dtBase.Columns.AddRange(dr.ItemArray.Where(T => T.ToString() != "").Select(T => new DataColumn(T.ToString())).ToArray());
                     }
                     else if (dr.ItemArray.Any(T => T.ToString() != "") && dtBase.Columns.Count > 0)
                     {
-                        dtBase.Rows.Add(dr.ItemArray.Take(dtBase.Columns.Count).ToArray());
+                        dtBase.Rows.Add(headerIndexes.Select(hc => dr[hc]).ToArray());
                     }
                 }
             }

@@ -40,6 +40,8 @@ namespace RelationshipDepict.Import
             string text = iTextSharp.text.pdf.parser.PdfTextExtractor.GetTextFromPage(reader, 1);
             reader.Close();
             var rule = GetPDFRule(text);
+            if (rule == null)
+                return new List<string>();
             return rule.GetAllPageLine();
         }
 
@@ -80,7 +82,7 @@ namespace RelationshipDepict.Import
             // 有可能 第一行就是标题
             foreach (var item in dic)
             {
-                if (item.Key != startIdx)
+                if (item.Key != heardIndex)
                     SetDataRow(ref dt, item.Key, item.Value);
             }
 

@@ -95,7 +95,11 @@ namespace RelationshipDepict.Import
                 }
                 else if (headerrow.Contains("账户状态"))//储种:活期储蓄存款  账户状态:正常 开户日期:2017-12-27  资金形态:定率定额险托管  币种:人民币
                 {
-                    GetHeaderData(headerrow, ref status, ref currency);
+                    if (headerrow.Contains("储种"))
+                        GetHeaderData(headerrow, ref type, ref currency);
+                    GetHeaderData(headerrow.Substring(headerrow.IndexOf("账户状态")), ref status, ref currency);
+                    if (headerrow.Contains("资金形态"))
+                        GetHeaderData(headerrow.Substring(headerrow.IndexOf("资金形态")), ref fundform, ref currency);
                 }
                 else if (headerrow.Contains("资金形态"))
                 {
@@ -110,10 +114,10 @@ namespace RelationshipDepict.Import
                     oo.Add(name);
                     oo.Add(mechanismNumber);
                     oo.Add(mechanismName);
-                    oo.Add(status);
-                    oo.Add(fundform);
                     oo.Add(type);
+                    oo.Add(status);
                     oo.Add(currency);
+                    oo.Add(fundform);
                     // One account row is written per flow header, so a file holding several
                     // accounts gives several rows. Values carry over from earlier sections when a
                     // section lacks a line.
@@ -145,6 +149,7 @@ namespace RelationshipDepict.Import
             dtResult.Columns.Add("资金形态", System.Type.GetType("System.String"));
 
             bool hasflow = false;
+            List<int> flowcols = new List<int>();
             string cardNumber = "";
             string name = "";
             string mechanismNumber = "";
@@ -170,7 +175,11 @@ namespace RelationshipDepict.Import
                 }
                 else if (headerrow.Contains("账户状态"))//储种:活期储蓄存款  账户状态:正常 开户日期:2017-12-27  资金形态:定率定额险托管  币种:人民币
                 {
-                    GetHeaderData(headerrow, ref status, ref currency);
+                    if (headerrow.Contains("储种"))
+                        GetHeaderData(headerrow, ref type, ref currency);
+                    GetHeaderData(headerrow.Substring(headerrow.IndexOf("账户状态")), ref status, ref currency);
+                    if (headerrow.Contains("资金形态"))
+                        GetHeaderData(headerrow.Substring(headerrow.IndexOf("资金形态")), ref fundform, ref currency);
                 }
                 else if (headerrow.Contains("资金形态"))
                 {
@@ -182,7 +191,10 @@ namespace RelationshipDepict.Import
                     hasflow = true;
                     //添加列头信息
                     if (dtResult.Columns.Count == 8)
+                    {
+                        flowcols = Enumerable.Range(0, dr.ItemArray.Length).Where(i => dr.ItemArray[i].ToString() != "").ToList();
                         dtResult.Columns.AddRange(dr.ItemArray.Where(T => T.ToString() != "").Select(T => new DataColumn(T.ToString())).ToArray());
+                    }
                     continue;
                 }
 
@@ -195,13 +207,13 @@ namespace RelationshipDepict.Import
                         oo.Add(name);
                         oo.Add(mechanismNumber);
                         oo.Add(mechanismName);
-                        oo.Add(status);
-                        oo.Add(fundform);
                         oo.Add(type);
+                        oo.Add(status);
                         oo.Add(currency);
-                        // All cells, blanks included, are appended after the eight account values.
+                        oo.Add(fundform);
+                        // Only the cells under named flow headers are appended after the eight account values.
                         // DataTable rejects a row with more values than columns.
-                        oo.AddRange(dr.ItemArray);
+                        oo.AddRange(flowcols.Select(i => dr[i]));
                         dtResult.Rows.Add(oo.ToArray());
                     }
                     else

@@ -163,6 +163,7 @@ namespace RelationshipDepict.Import
         {
             base.Initialized();
             LoadConfig();
+            LoadTemplateFileMatchRule();
         }
 
         /// <summary>

@@ -17,7 +17,7 @@ namespace RelationshipDepict.Import
             if (value.ToUpper().Contains("E"))
             {
                 //指定转换规则，允许小数点，允许使用科学记数法，会把科学记数法数值转成decimal数据  
-                NumberStyles style = NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent;
+                NumberStyles style = NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent;
                 try
                 {
                
@@ -30,7 +30,7 @@ namespace RelationshipDepict.Import
                     {
                         return ValueScientificNotationConvert1(value);
                     }
-                   
+                    return value;
                 }
                 
             }

@@ -54,6 +54,7 @@ namespace RelationshipDepict.Import
             List<string> header = new List<string>();
             string heading = string.Empty;
             Dictionary<string, string> dictIndex = new Dictionary<string, string>();
+            List<int> keep = new List<int>();
             foreach (var item in data)
             {
                 header = item.Value.Split(Separators, StringSplitOptions.None).ToList();
@@ -65,10 +66,10 @@ namespace RelationshipDepict.Import
                     continue;
                 }
                 // A single-field line with digits is an account number, mapped to the latest
-                // heading; a repeated number throws on Add.
+                // heading; a repeated number takes the latest heading.
                 if (header.Count == 1 && Regex.IsMatch(item.Value, @"\d+"))
                 {
-                    dictIndex.Add(item.Value, heading);
+                    dictIndex[item.Value] = heading;
                     continue;
                 }
                 if (FlowRule.All(T => header.Select(K => K.Trim()).Contains(T)))
@@ -79,6 +80,7 @@ namespace RelationshipDepict.Import
                         // The first column is named after the line key of the header row and holds
                         // each row's line key.
                         header.Insert(0, item.Key.ToString());
+                        keep = Enumerable.Range(0, header.Count).Where(i => header[i].ToString() != "").ToList();
                         dtFlow.Columns.AddRange(header.Where(T => T.ToString() != "").Select(T => new DataColumn(T.ToString().Trim())).ToArray());
                     }
                     continue;
@@ -95,6 +97,7 @@ namespace RelationshipDepict.Import
                             header = header.Select(T => T.Trim()).ToList();
                             header.Insert(0, dictIndex[header[0].Trim()]);
                             header.Insert(0, item.Key.ToString());
+                            header = keep.Where(i => i < header.Count).Select(i => header[i]).ToList();
                             dtFlow.Rows.Add(header.ToArray());
                         }
                     }

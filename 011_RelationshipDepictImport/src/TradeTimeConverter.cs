@@ -162,6 +162,26 @@ namespace RelationshipDepict.Import
             return dt.ToString("HH:mm:ss");
         }
 
+        /// <summary>
+        /// Reads a Unix timestamp the same way as GetTime and returns only the local date as
+        /// "yyyy-MM-dd".
+        /// </summary>
+        private static string GetDate(string timestamp)
+        {
+            System.DateTime dtStart = System.TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
+            long lTime = 0;
+            if (timestamp.Length == 9 || timestamp.Length == 10)
+            {
+                lTime = long.Parse(timestamp + "0000000");
+            }
+            else if (timestamp.Length == 13)
+            {
+                lTime = long.Parse(timestamp + "0000");
+            }
+
+            return dtStart.Add(new TimeSpan(lTime)).ToString("yyyy-MM-dd");
+        }
+
 
         /// <summary>
         /// //把手机上的日期和时间转换为常用格式
@@ -224,7 +244,7 @@ namespace RelationshipDepict.Import
                 }
                 else if (DateTime.TryParseExact(sTime, timeFomarts, null, System.Globalization.DateTimeStyles.AllowInnerWhite, out dt1))
                 {
-                    piDateTime = DateTime.Parse(string.Format("{0} {1}", dt1.ToString("yyyy-MM-dd"), GetTime(sDate)));
+                    piDateTime = DateTime.Parse(string.Format("{0} {1}", GetDate(sDate), dt1.ToString("HH:mm:ss")));
                 }
             }
             catch

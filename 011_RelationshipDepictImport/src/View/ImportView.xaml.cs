@@ -91,17 +91,19 @@ namespace RelationshipDepict.Import.View
                         var items = grid.Items;
                         if (items != null)
                         {
-                            // FirstOrDefault and LastOrDefault on a parallel query still honour
-                            // source order, so e1 and e2 are the first and last rows in grid order
-                            // with the current row's state.
-                            var es = items.OfType<ImportFileViewModel>().AsParallel();
+                            // The parallel query is ordered, so FirstOrDefault and LastOrDefault
+                            // return the first and last rows in grid order with the current row's
+                            // state.
+                            var es = items.OfType<ImportFileViewModel>().AsParallel().AsOrdered();
                             var e1 = es.FirstOrDefault(a => a.FileMatchState == state);
                             var e2 = es.LastOrDefault(a => a.FileMatchState == state);
                             if (e1 != null && e2 != null)
                             {
-                                // This selects every row between e1 and e2, so rows with another
-                                // state that lie between them are selected too.
-                                grid.SelectItemsRange(e1, e2, false);
+                                // Only rows with the current row's state are selected; rows with
+                                // another state that lie between e1 and e2 are left out.
+                                grid.SelectedItems.Clear();
+                                foreach (var match in es.Where(a => a.FileMatchState == state).ToList())
+                                    grid.SelectedItems.Add(match);
                             }
                         }
                         // Marking the key handled only after a selection attempt stops the grid's

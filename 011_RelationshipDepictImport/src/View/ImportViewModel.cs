@@ -664,6 +664,7 @@ namespace RelationshipDepict.Import.View
             hasTwoKindData = importGroups.Count() > 1;
             IsBusy = true;
             BusyContent = "正在导入数据，请耐心等待！";
+            cancellationTokenSource = new CancellationTokenSource();
 
             // The import runs on a worker task opened from the progress window, so the UI thread
             // stays free to handle cancellation.
@@ -676,9 +677,8 @@ namespace RelationshipDepict.Import.View
                     vm.Message = "正在取消操作";
                     if (cancellationTokenSource != null)
                     {
-                        // This cancels whichever source is current. StartImport replaces it for
-                        // each group, so a cancel before the next group starts is lost when the
-                        // new source is created.
+                        // This cancels the source shared by every group of the current import,
+                        // so groups not yet started are skipped as well.
                         cancellationTokenSource.Cancel();
                     }
                 });
@@ -727,9 +727,12 @@ namespace RelationshipDepict.Import.View
 
                 TemplateTypes tempType = (TemplateTypes)Enum.Parse(typeof(TemplateTypes), type.ToString());
                 importHandler = ImportHandlerFactory.GetImportHandler(TaskId, tempType);
-                // Each group gets a fresh cancellation source; a cancel from an earlier group does
-                // not carry over.
-                cancellationTokenSource = new CancellationTokenSource();
+                // All groups of one import share the cancellation source created when the import
+                // starts, so a cancel from an earlier group carries over.
+                if (cancellationTokenSource == null)
+                {
+                    cancellationTokenSource = new CancellationTokenSource();
+                }
                 foreach (var file in importFiles)
                 {
                     if (cancellationTokenSource.IsCancellationRequested)

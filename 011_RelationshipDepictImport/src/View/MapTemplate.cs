@@ -98,7 +98,7 @@ namespace RelationshipDepict.Import.View
             set
             {
                 mapsVm = value;
-                OnPropertyChanged("Maps");
+                OnPropertyChanged("MapsVm");
             }
         }
         /// <summary>

@@ -197,7 +197,7 @@ namespace RelationshipDepict.Import.View
         /// <returns></returns>
         private ImportFileViewModel GetViewTemplate(TemplateModel model)
         {
-            string tmpFilePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "tmp.txt");
+            string tmpFilePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "tmp.txt");
             var mapTemplate = ImportHelper.MapTemplateConverter(model.Model);
             System.IO.File.WriteAllText(tmpFilePath, string.Join("\t", mapTemplate.Maps.Select(T => T.MapCellName)), Encoding.UTF8);
             DataTable dt = new DataTable();

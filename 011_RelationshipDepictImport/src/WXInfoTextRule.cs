@@ -59,8 +59,9 @@ namespace RelationshipDepict.Import
             foreach (var item in data)
             {
                 string rowdata = item.Value.Replace("\t","").Replace("：",":");
-                // Every line must contain a colon; otherwise IndexOf returns -1 and Substring
-                // throws.
+                // Lines without a colon carry no key and are skipped.
+                if (rowdata.IndexOf(":") < 0)
+                    continue;
                 string colname = rowdata.Substring(0, rowdata.IndexOf(":"));
                 string colValue = rowdata.Substring(rowdata.IndexOf(":")+1);
                 // A repeated key throws because column names must be unique.

@@ -101,7 +101,7 @@ namespace RelationshipDepict.Import
                         dt.Rows.Add(headerIndexes.Select(hc => dr[hc]).ToArray());
                     }
                 }
-                else if (dr.ItemArray.All(T => T.ToString() == ""))
+                else if (dr.ItemArray.All(T => T.ToString() == "") && dt.Columns.Count > 0)
                 {
                     // Parsing stops at the first blank row after the account block, whether or not
                     // a flow block was seen.

@@ -99,10 +99,10 @@ namespace RelationshipDepict.Import
                     {
                         datum.Key.ToString()
                     };
-                    // The value is the second space-separated token, so a line holding just the
-                    // label with no value throws on the index.
+                    // The value is the second space-separated token; a line holding just the
+                    // label with no value gives an empty value.
                     List<string> list2 = datum.Value.Split(Separators, System.StringSplitOptions.RemoveEmptyEntries).ToList();
-                    list.Add(list2[1]);
+                    list.Add(list2.Count > 1 ? list2[1] : string.Empty);
                     continue;
                 }
 
@@ -111,7 +111,7 @@ namespace RelationshipDepict.Import
                 if (datum.Value.StartsWith(NameRule) || datum.Value.StartsWith(CardRule) || datum.Value.StartsWith(BankRule))
                 {
                     List<string> list3 = datum.Value.Split(Separators, System.StringSplitOptions.RemoveEmptyEntries).ToList();
-                    list.Add(list3[1]);
+                    list.Add(list3.Count > 1 ? list3[1] : string.Empty);
                 }
             }
 

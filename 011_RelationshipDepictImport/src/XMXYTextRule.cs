@@ -110,6 +110,10 @@ namespace RelationshipDepict.Import
                                     newHeader.Add(header[i]);
                                 }
                             }
+                            if (!string.IsNullOrEmpty(accountName))
+                            {
+                                newHeader.Add(accountName);
+                            }
                             header = newHeader;
                         }
                         // Rows are gathered per section; the query-date line ends a section and

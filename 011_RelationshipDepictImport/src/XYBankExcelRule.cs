@@ -145,12 +145,11 @@ namespace RelationshipDepict.Import
                     {
                         string accountNum = string.Empty;
                         accountNum = dr.ItemArray[1].ToString();
-                        // Each label value becomes a one-column table merged into the result;
-                        // Merge adds the column, so these values land in the schema rather than on
-                        // flow rows.
-                        dtBase.Columns.Add(new DataColumn(AccountRule) { DefaultValue = accountNum });
+                        // Each label value becomes the default of its result column; the block's
+                        // flow rows take it when they are merged.
                         datatable.Merge(dtBase);
                         dtBase = new DataTable();
+                        SetBlockValue(datatable, AccountRule, accountNum);
                         continue;
                     }
                 }
@@ -163,7 +162,7 @@ namespace RelationshipDepict.Import
                     {
                         string name = string.Empty;
                         name = dr.ItemArray[1].ToString();
-                        dtBase.Columns.Add(new DataColumn(AccountNameRule) { DefaultValue = name });
+                        SetBlockValue(datatable, AccountNameRule, name);
                         datatable.Merge(dtBase);
                         dtBase = new DataTable();
                     }
@@ -171,7 +170,7 @@ namespace RelationshipDepict.Import
                     {
                         string cardNo = string.Empty;
                         cardNo = dr.ItemArray[1].ToString();
-                        dtBase.Columns.Add(new DataColumn(CardNoRule) { DefaultValue = cardNo });
+                        SetBlockValue(datatable, CardNoRule, cardNo);
                         datatable.Merge(dtBase);
                         dtBase = new DataTable();
                     }
@@ -179,7 +178,7 @@ namespace RelationshipDepict.Import
                     {
                         string openCate = string.Empty;
                         openCate = dr.ItemArray[1].ToString();
-                        dtBase.Columns.Add(new DataColumn(OpenDateRule) { DefaultValue = openCate });
+                        SetBlockValue(datatable, OpenDateRule, openCate);
                         datatable.Merge(dtBase);
                         dtBase = new DataTable();
                     }
@@ -200,6 +199,18 @@ namespace RelationshipDepict.Import
             // follows them.
             datatable.Merge(dtBase);
             return datatable;
+        }
+
+        /// <summary>
+        /// Sets the value a label gives the flow rows of its block: the default of its column in
+        /// the result, which Merge does not change once the column exists.
+        /// </summary>
+        private static void SetBlockValue(DataTable table, string column, string value)
+        {
+            if (table.Columns.Contains(column))
+                table.Columns[column].DefaultValue = value;
+            else
+                table.Columns.Add(new DataColumn(column) { DefaultValue = value });
         }
     }
 }

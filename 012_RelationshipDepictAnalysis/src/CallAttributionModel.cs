@@ -100,7 +100,7 @@ namespace RelationshipDepict.Analysis
             }
             return new CallAttributionModel
             {
-
+                Id = dto.Id,
                 PhoneSegment = dto.ZT,
                 CallAttribution = dto.SM,
                 Province = dto.SF,

@@ -399,8 +399,8 @@ namespace RelationshipDepict.Analysis.Controls
                                             MenuItem item = t as MenuItem;
 
                                             // Unlike the account columns, this case never looks at
-                                            // AllowSetTarget, so the set-target item follows only
-                                            // the IsSourceInOpenAccount branch.
+                                            // AllowSetTarget, and the set-target item stays hidden
+                                            // because this column supplies no account number.
                                             if (model.IsSourceInOpenAccount)
                                             {
                                                 if (item.Header.ToString() == "添加对象标签" && !String.IsNullOrEmpty(model.AccountName))
@@ -415,7 +415,7 @@ namespace RelationshipDepict.Analysis.Controls
                                             }
                                             else
                                             {
-                                                if (item.Header.ToString() == "添加对象标签")
+                                                if (item.Header.ToString() == "添加对象标签" || item.Header.ToString() == "设置为目标账号")
                                                 {
                                                     item.Visibility = Visibility.Collapsed;
                                                 }
@@ -477,7 +477,7 @@ namespace RelationshipDepict.Analysis.Controls
                                             }
                                             else
                                             {
-                                                if (item.Header.ToString() == "添加对象标签")
+                                                if (item.Header.ToString() == "添加对象标签" || item.Header.ToString() == "设置为目标账号")
                                                 {
                                                     item.Visibility = Visibility.Collapsed;
                                                 }

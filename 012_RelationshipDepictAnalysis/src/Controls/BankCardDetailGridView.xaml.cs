@@ -217,10 +217,9 @@ namespace RelationshipDepict.Analysis.Controls
             Dictionary<string, string> regs = new Dictionary<string, string>();
             regs.Add("交易时间", "(\\d{2}):(\\d{2}):(\\d{2})");
             regs.Add("交易日期", "([0-9]{3}[1-9]|[0-9]{2}[1-9][0-9]{1}|[0-9]{1}[1-9][0-9]{2}|[1-9][0-9]{3})-(((0[13578]|1[02])-(0[1-9]|[12][0-9]|3[01]))|((0[469]|11)-(0[1-9]|[12][0-9]|30))|(02-(0[1-9]|[1][0-9]|2[0-8])))");
-            // Shared by all amount columns. An optional sign is followed by a leading digit from 1
-            // to 9, then any digits, then an optional one- or two-digit fraction. For example,
-            // "-1250.5" fits. The dot is unescaped, so it matches any character.
-            string amonutReg = "([\\-\\+]?[1-9]+[\\d]*(.[0-9]{1,2})?)";
+            // Shared by all amount columns. An optional sign is followed by one or more digits,
+            // then an optional one- or two-digit fraction after a dot. For example, "-1250.5" fits.
+            string amonutReg = "([\\-\\+]?\\d+(\\.[0-9]{1,2})?)";
             regs.Add("交易金额", amonutReg);
             regs.Add("交易余额", amonutReg);
             regs.Add("对方交易余额", amonutReg);

@@ -184,10 +184,10 @@ namespace RelationshipDepict.Analysis.Controls
             }
             FormOutputModel<WXBillModel> formOut = new FormOutputModel<WXBillModel>();
             var pattern = new Dictionary<string, string>();
-            // The pattern matches an optional sign, digits starting with 1–9, and an optional
+            // The pattern matches an optional sign, one or more digits, and an optional
             // fraction of one or two digits. For example, "+1200.5" matches whole and "-35"
             // matches whole.
-            string dmsPattern = @"([\-\+]?[1-9]+[\d]*(.[0-9]{1,2})?)";
+            string dmsPattern = @"([\-\+]?\d+(\.[0-9]{1,2})?)";
             // The keys are column headers. Only columns whose header equals one of these keys get
             // the numeric pattern.
             pattern.Add("交易金额", dmsPattern);
@@ -297,6 +297,7 @@ namespace RelationshipDepict.Analysis.Controls
                         break;
                     case "账户名称":
                         this.menuObjectTag.Visibility = Visibility.Collapsed;
+                        this.menuTarget.Visibility = Visibility.Collapsed;
                         if (model.IsSourceInPerson && !string.IsNullOrEmpty(model.AccountName)) {
                             this.menuObjectTag.Visibility = Visibility.Visible;
                             this.menuObjectTag.CommandParameter = "AccountName";
@@ -317,6 +318,7 @@ namespace RelationshipDepict.Analysis.Controls
                         break;
                     case "对手账户名称":
                         this.menuObjectTag.Visibility = Visibility.Collapsed;
+                        this.menuTarget.Visibility = Visibility.Collapsed;
                         if (!string.IsNullOrEmpty(model.OtherAccountName) && model.IsOtherInPerson) {
                             this.menuObjectTag.Visibility = Visibility.Visible;
                             this.menuObjectTag.CommandParameter = "OtherAccountName";

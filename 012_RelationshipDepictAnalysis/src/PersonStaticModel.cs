@@ -56,7 +56,7 @@ namespace RelationshipDepict.Analysis
             {
                 CardNo = dto.CardNo,
                 CardNumber = dto.CardNumber,
-                CurrencyCount = dto.CardNumber,
+                CurrencyCount = dto.CurrencyCount,
                 CurrencyMoney = dto.CurrencyMoney,
                 Id = dto.Id,
                 Name = dto.Name,

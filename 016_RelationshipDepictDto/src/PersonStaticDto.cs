@@ -58,6 +58,12 @@ namespace RelationshipDepict.Dto
         public decimal? CurrencyMoney { get; set; }
 
         /// <summary>
+        /// 同行资金笔数
+        /// </summary>
+        [DataMember]
+        public int CurrencyCount { get; set; }
+
+        /// <summary>
         /// 关联的银行卡统计
         /// </summary>
         [DataMember]

@@ -2076,6 +2076,7 @@ namespace RelationshipDepict.Business
                 person.TradeMoneySum = person.TradeInMoney + person.TradeOutMoney;
                 person.TradeInOutMoney = person.TradeInMoney - person.TradeOutMoney;
                 person.CurrencyMoney = person.Children.Sum(t => t.TrandMoneyUSA ?? 0);
+                person.CurrencyCount = person.Children.Sum(t => t.TradeNumberUSA);
             }
             return persons;
         }

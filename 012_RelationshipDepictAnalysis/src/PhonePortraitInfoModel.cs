@@ -377,8 +377,8 @@ namespace RelationshipDepict.Analysis
                 {
                     // AsParallel may change the order of names within a group. A source that
                     // already contains "数据来源" is kept as it is, and any other is wrapped as
-                    // "(数据来源：...)". A null Source throws.
-                    this.PhoneOwnerList.Add(new PhoneOwnerDto() { Name = String.Join("；", a.AsParallel().Select(o => o.Name).ToList()), Source = a.FirstOrDefault().Source.IndexOf("数据来源") > -1 ? a.FirstOrDefault().Source : "(数据来源：" + a.FirstOrDefault().Source + ")" });
+                    // "(数据来源：...)". A null Source is wrapped as an empty one.
+                    this.PhoneOwnerList.Add(new PhoneOwnerDto() { Name = String.Join("；", a.AsParallel().Select(o => o.Name).ToList()), Source = (a.FirstOrDefault().Source ?? "").IndexOf("数据来源") > -1 ? a.FirstOrDefault().Source : "(数据来源：" + a.FirstOrDefault().Source + ")" });
                 }
 
             }
@@ -419,7 +419,7 @@ namespace RelationshipDepict.Analysis
                 this.PhoneOwnerList = new ObservableCollection<PhoneOwnerDto>();
                 foreach (var a in dto.PhoneOwnerList.GroupBy(g => new { g.Source }))
                 {
-                    this.PhoneOwnerList.Add(new PhoneOwnerDto() { Name = String.Join("；", a.AsParallel().Select(o => o.Name).ToList()), Source = a.FirstOrDefault().Source.IndexOf("数据来源") > -1 ? a.FirstOrDefault().Source : "(数据来源：" + a.FirstOrDefault().Source + ")" });
+                    this.PhoneOwnerList.Add(new PhoneOwnerDto() { Name = String.Join("；", a.AsParallel().Select(o => o.Name).ToList()), Source = (a.FirstOrDefault().Source ?? "").IndexOf("数据来源") > -1 ? a.FirstOrDefault().Source : "(数据来源：" + a.FirstOrDefault().Source + ")" });
                 }
 
             }

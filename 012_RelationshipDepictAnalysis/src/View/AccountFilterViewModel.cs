@@ -313,10 +313,9 @@ namespace RelationshipDepict.Analysis.View
                                 bankCard.TagString = model.TagString;
                             }
                         }
-                        // AccountNumber comes straight from the service result here. A null
-                        // account number would throw inside ContainsKey, and the catch below turns
-                        // that into the load-failure dialog.
-                        if (AccountNumbers.ContainsKey(bankCard.AccountNumber))
+                        // AccountNumber comes straight from the service result here. A card with
+                        // a null account number is not kept in the list.
+                        if (bankCard.AccountNumber != null && AccountNumbers.ContainsKey(bankCard.AccountNumber))
                         {
                             allBankCardInfoModels.Add(bankCard);
                             // Both lists receive the same instances. allBankCardInfoModels2 is the
@@ -852,8 +851,8 @@ namespace RelationshipDepict.Analysis.View
             BillMoneyEnd = null;
             fileter_BillAccountNameTypeList.Clear();
             fileter_InOutAccountTypeList.Clear();
-            // Custom-tag checkboxes are cleared visually, but fileter_CustomTagList is left as it
-            // is. The search that follows rebuilds the tag list from the service.
+            // Custom-tag checkboxes are cleared here, and the search that follows clears
+            // fileter_CustomTagList and rebuilds the tag list from the service.
             SearchBillAccountObjectCommandExecute(null);
         }
         /// <summary>
@@ -867,6 +866,7 @@ namespace RelationshipDepict.Analysis.View
             BillAccountNameTypeList.ToList().ForEach(p => p.IsChecked = false);
             BankCardInfoModelList.Clear();
             CustomTagList.Clear();
+            fileter_CustomTagList.Clear();
             List<TagFlag> tempbankCardTagList = new List<TagFlag>();
             fileter_BillAccountNameTypeList.Clear();
             fileter_InOutAccountTypeList.Clear();

@@ -323,13 +323,13 @@ namespace RelationshipDepict.Analysis.View
 		private bool IsUserPersonEdited = false;
 		/// <summary>
 		/// When Souce_bankCardModel is null because no "data" was passed, confirming an owner
-		/// change and then pressing OK dereferences null.
+		/// change and then pressing OK only raises the confirm callback.
 		/// </summary>
 		private void OkCommandExecute(object obj)
 		{
 			if (IsUserPersonEdited)
 			{
-				if (this.Souce_bankCardModel.PersonID != BankCardModel.PersonID) {
+				if (this.Souce_bankCardModel != null && this.Souce_bankCardModel.PersonID != BankCardModel.PersonID) {
 					this.Souce_bankCardModel.BankCardUser = this.BankCardModel.BankCardUser;
 					this.Souce_bankCardModel.PersonID = this.BankCardModel.PersonID;
 					this.Souce_bankCardModel.AddPerson = this.BankCardModel.AddPerson;

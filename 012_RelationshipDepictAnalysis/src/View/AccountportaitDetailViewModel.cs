@@ -129,13 +129,13 @@ namespace RelationshipDepict.Analysis.View
 
                                     try
                                     {
-                                        // A failed save is logged rather than shown, so the user
-                                        // gets no error dialog.
+                                        // A failed save is logged and shown to the user.
                                         CustomTagClient.Instance.CreateOrUpdateTags(TagApplyModels, this.TaskId);
                                     }
                                     catch (Exception ex)
                                     {
                                         ExceptionHelper.CatchAndLog(ex);
+                                        ExceptionHelper.Show(ex);
                                     }
                                 };
                             }
@@ -390,12 +390,13 @@ namespace RelationshipDepict.Analysis.View
                 res.ForEach(t => { t.TaskId = TaskId; });
                 BankCardDetailsList = new ObservableCollection<BankCardFormDetailsModel>(res);
 
-                // IsBusy is cleared only on success; when a call throws, the exception is shown
-                // and the busy state stays set.
+                // IsBusy is cleared on success; when a call throws, the exception is shown
+                // and the busy state is cleared as well.
                 this.IsBusy = false;
             }
             catch (Exception ex)
             {
+                this.IsBusy = false;
                 ExceptionHelper.Show(ex);
             }
         }

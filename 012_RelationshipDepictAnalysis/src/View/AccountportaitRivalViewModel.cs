@@ -1104,15 +1104,18 @@ namespace RelationshipDepict.Analysis.View
                     Direction = direction
                 };
                 // Only the in/out direction filter goes back to the service, because direction is
-                // not stored on the cached rows. The new rows are fresh models with no ThisNo set,
-                // so an intersection relies on the comparer to match them against the cached ones.
+                // not stored on the cached rows. The new rows are fresh models that take ThisNo and
+                // the check state of the matching cached row, and an intersection relies on the
+                // comparer to match them against the cached ones.
                 var  bankCardPortraitDto= ((IAnalysis)RelationshipServiceProxy.Instance).GetBankCardStatistics(parm);
 
                 bankCardPortraitDto.ForEach(b =>
                 {
                     BankCardStaticModel model = BankCardStaticModel.BindToModel(b);
+                    model.ThisNo = this.AccountNumber;
                     model.IsEnabled = !PersonIdList.Contains(b.PersonID) && !BankCardNOList.Contains(b.AccountNumber);
-                    model.IsChecked = !model.IsEnabled;
+                    var cached = allBankCardInfoModels.FirstOrDefault(c => new BankCardPortraitEqualityComparer().Equals(c, model));
+                    model.IsChecked = cached != null ? cached.IsChecked : !model.IsEnabled;
                     temp2.Add(model);
                 });
             }

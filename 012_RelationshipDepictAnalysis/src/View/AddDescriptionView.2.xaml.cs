@@ -28,9 +28,9 @@ namespace RelationshipDepict.Analysis.View
             }
 
             var point = Application.Current.MainWindow.PointToScreen(Mouse.GetPosition(Application.Current.MainWindow));
-            var calPoint = new Point(point.X + sizeInfo.NewSize.Width, point.Y + sizeInfo.NewSize.Height);
+            var calPoint = new Point(point.X + sizeInfo.NewSize.Width * dpiXScaleFactor, point.Y + sizeInfo.NewSize.Height * dpiYScaleFactor);
             var mainWindowPoint = Application.Current.MainWindow.PointToScreen(new Point(0, 0));
-            var mainWindowEndPoint = new Point(mainWindowPoint.X + Application.Current.MainWindow.ActualWidth, mainWindowPoint.Y + Application.Current.MainWindow.ActualHeight);
+            var mainWindowEndPoint = new Point(mainWindowPoint.X + Application.Current.MainWindow.ActualWidth * dpiXScaleFactor, mainWindowPoint.Y + Application.Current.MainWindow.ActualHeight * dpiYScaleFactor);
             // If the pointer plus the new size passes the main window's bottom or right edge,
             // shift back by the overflow.
             if (calPoint.Y > mainWindowEndPoint.Y)

@@ -446,8 +446,9 @@ namespace RelationshipDepict.Analysis.View
                             HSSFCellStyle styleHeader = CreateHeaderStyle(workbook);
                             //设置单元格样式  居中
                             HSSFCellStyle style = CreateCellStyle(workbook);
-                            //设置单元格样式 表格数值数据靠左
+                            //设置单元格样式 表格数值数据靠右
                             HSSFCellStyle backgroudstyle = CreateCellBackgroundStyle(workbook);
+                            backgroudstyle.Alignment = HorizontalAlignment.Right;
                             using (FileStream fs = new FileStream(FilePath, FileMode.Create))
                             {
                                 //用于统计自动调整整个单元格宽
@@ -649,19 +650,19 @@ namespace RelationshipDepict.Analysis.View
             for (int i = 0; i < titleArray.Length; ++i)
             {
                 ICell cell = row.CreateCell(i);
-                // Each cell gets its own style because alignment depends on the column.
-                ICellStyle styleBackground = CreateCellStyle(workbook);
+                // Cells share one of two styles because alignment depends on the column.
+                ICellStyle styleBackground = style;
                 // A null value leaves the cell empty and unstyled.
                 if (valueList[i] != null)
                 {
                     // Columns whose title contains "额" are amounts and are right-aligned.
                     if (titleArray[i].Contains("额"))
                     {
-                        styleBackground.Alignment = HorizontalAlignment.Right;
+                        styleBackground = backgroudstyle;
                     }
                     else
                     {
-                        styleBackground.Alignment = HorizontalAlignment.Center;
+                        styleBackground = style;
                     }
                     if (counter % 2 != 0)
                     {

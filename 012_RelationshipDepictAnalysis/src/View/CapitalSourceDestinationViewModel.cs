@@ -1245,6 +1245,7 @@ namespace RelationshipDepict.Analysis.View
                                 TrandOutCount = guol.Sum(t => t.TrandOutCount),
                                 TrandOutMoney = guol.Sum(t => t.TrandOutMoney),
                                 TrandMoneyUSA = guol.Sum(t => t.TrandMoneyUSA),
+                                Children = new ObservableCollection<BankCardFormDetailsModel>(guol.SelectMany(t => t.Children).OrderBy(T => T.TradeDate)),
                             };
                             list.Add(model);
                         }
@@ -2390,8 +2391,8 @@ namespace RelationshipDepict.Analysis.View
             List<object> valueList, ICellStyle backgroudstyle, ICellStyle style, ref Dictionary<int, int> cellMaxDic, PersonStaticModel p = null)
         {
             IRow rowTitle = sheet.CreateRow(counter);
-            // A new cell style is created for each data row.
-            ICellStyle cellstyle = CreateCellStyle(workbook);
+            // The cell style passed in by the caller is shared by all data rows.
+            ICellStyle cellstyle = style;
             for (int i = 0; i < titleArray.Length; i++)
             {
                 ICell cell = rowTitle.CreateCell(i);

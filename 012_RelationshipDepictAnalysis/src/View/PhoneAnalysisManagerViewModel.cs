@@ -103,8 +103,8 @@ namespace RelationshipDepict.Analysis.View
         /// <summary>
         /// Builds one tab per phone number. A PhoneDto, directly or inside
         /// CurrentRelationDiagramModel.Data, gives a single selected tab. A PersonDto gives one tab
-        /// per "PHONE" element, with the first tab selected. A bare PhoneDto sets PhoneModel but
-        /// adds no tab.
+        /// per "PHONE" element, with the first tab selected. A bare PhoneDto also sets PhoneModel
+        /// and adds its tab.
         /// </summary>
         public override void InitParm(Dictionary<string, object> param = null)
         {
@@ -165,6 +165,7 @@ namespace RelationshipDepict.Analysis.View
                         {
                             var strPhone = JsonConvert.SerializeObject(Source_phoneModel);
                             PhoneModel = JsonConvert.DeserializeObject<PhoneDto>(strPhone);
+                            PhoneTabItemList.Add(new PhoneTabItem() { EId = Source_phoneModel.Id, CurrentTabName = PhoneModel.PhoneNo, IsSelected = true, NaviAccountportaitRivalCommand = new DelegateCommand(NaviAccountportaitRivalCommandExecute) });
                         }
                     }
                 }

@@ -230,8 +230,7 @@ namespace RelationshipDepict.Analysis.View
             }
 
             // When no "data" was passed, there is an empty model carrying only the phone number.
-            // Source_phoneModel then stays null, and OK dereferences it once an owner change is
-            // confirmed.
+            // Source_phoneModel then stays null, and OK skips writing back to it.
             if (this.PhoneModel == null)
             {
                 this.PhoneModel = new PhonePortraitInfoModel();
@@ -441,7 +440,7 @@ namespace RelationshipDepict.Analysis.View
         {
             if (IsUserPersonEdited)
             {
-                if (Source_phoneModel.PersonID != PhoneModel.PersonID)
+                if (Source_phoneModel != null && Source_phoneModel.PersonID != PhoneModel.PersonID)
                 {
                     Source_phoneModel.PhoneUser = this.PhoneModel.PhoneUser;
                     Source_phoneModel.PersonID = this.PhoneModel.PersonID;

@@ -83,13 +83,14 @@ namespace RelationshipDepict.Analysis.View
                             });
                             try
                             {
-                                // Failures from the save are logged and swallowed; the dialog has
-                                // already confirmed, so the user gets no error.
+                                // Failures from the save are logged and shown; the dialog has
+                                // already confirmed, so the user must learn nothing was stored.
                                 CustomTagClient.Instance.CreateOrUpdateTags(TagApplyModels, TaskId);
                             }
                             catch (Exception ex)
                             {
                                 ex.CatchAndLog();
+                                ex.Show();
                             }
 
                         });
@@ -225,8 +226,9 @@ namespace RelationshipDepict.Analysis.View
                     }
                     catch (Exception ex)
                     {
-                        // On failure IsBusy is never reset, so the busy indicator stays up after
-                        // the error is shown.
+                        // On failure IsBusy is reset so the busy indicator clears, then the error
+                        // is shown.
+                        IsBusy = false;
                         ex.Show();
                     }
                 });

@@ -469,8 +469,8 @@ namespace RelationshipDepict.Analysis.View
                         this.PhoneNO = param["phoneno"].ToString();
                     }
                     // PhoneModel is created only inside the param branch. When param is null it
-                    // stays null and the first PhoneModel access below throws; the empty catch
-                    // swallows that.
+                    // stays null and the first PhoneModel access below throws; the catch
+                    // reports that.
                     if (this.PhoneModel == null)
                     {
                         this.PhoneModel = new PhonePortraitInfoModel();
@@ -608,7 +608,7 @@ namespace RelationshipDepict.Analysis.View
             }
             catch (Exception ex)
             {
-
+                ExceptionHelper.Show(ex, this.Name + "失败。");
             }
         }
 

@@ -756,7 +756,7 @@ namespace RelationshipDepict.Analysis.View
             dr["JZMTimeIntervalShowCount"] = JZMTimeIntervalShowCount;
             // The interval start is stored as the nullable date itself. The end is stored as "~ "
             // followed by its value only when present, so a missing end leaves the cell empty.
-            dr["BeginTimeIntervalTime"] = BeginTimeIntervalTime;
+            dr["BeginTimeIntervalTime"] = (object)BeginTimeIntervalTime ?? DBNull.Value;
             if (EndTimeIntervalTime.HasValue)
             {
                 dr["EndTimeIntervalTime"] = string.Format("~ {0}", EndTimeIntervalTime);

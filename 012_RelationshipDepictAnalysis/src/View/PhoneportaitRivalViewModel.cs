@@ -909,7 +909,7 @@ namespace RelationshipDepict.Analysis.View
                 if (this.fileter_TagList.Count > 0)
                 {
                     var tempLocalTag = (from t in this.allPhooneInfoList
-                                        where t.TagString != null && this.fileter_TagList.Intersect(t.TagString.Split(new char[] { ',' }).ToList()).FirstOrDefault() != null
+                                        where t.TagString != null && this.fileter_TagList.Intersect(t.TagString.Split(new char[] { ',', ';' }).ToList()).FirstOrDefault() != null
                                         select t).ToList();
 
                     tempLoaclSF = tempLoaclSF.Intersect(tempLocalTag).ToList();
@@ -920,7 +920,7 @@ namespace RelationshipDepict.Analysis.View
             else if (this.fileter_TagList.Count > 0)
             {
                 tempFinal = (from t in this.allPhooneInfoList
-                             where t.TagString != null && this.fileter_TagList.Intersect(t.TagString.Split(new char[] { ',' }).ToList()).FirstOrDefault() != null
+                             where t.TagString != null && this.fileter_TagList.Intersect(t.TagString.Split(new char[] { ',', ';' }).ToList()).FirstOrDefault() != null
                              select t).ToList();
             }
             else
@@ -936,7 +936,7 @@ namespace RelationshipDepict.Analysis.View
             if (this.fileter_TagList.Count > 0)
             {
                 var tempLocalTag = (from t in this.allPhooneInfoList
-                                    where t.TagString != null && this.fileter_TagList.Intersect(t.TagString.Split(new char[] { ',' }).ToList()).FirstOrDefault() != null
+                                    where t.TagString != null && this.fileter_TagList.Intersect(t.TagString.Split(new char[] { ',', ';' }).ToList()).FirstOrDefault() != null
                                     select t).ToList();
 
                 //归属地
@@ -1350,7 +1350,7 @@ namespace RelationshipDepict.Analysis.View
                            row.CreateCell(1).SetCellValue(p.PhoneUser);
                            row.CreateCell(2);
                            row.CreateCell(3).SetCellValue(p.PhoneNO);
-                           row.CreateCell(4).SetCellValue(p.TagObject.ToString());
+                           row.CreateCell(4).SetCellValue(p.TagObject?.ToString() ?? "");
                            row.CreateCell(5).SetCellValue(p.SF);
                            row.CreateCell(6).SetCellValue(p.CallsNumber);
                            row.CreateCell(7).SetCellValue(p.TalkTimeString);

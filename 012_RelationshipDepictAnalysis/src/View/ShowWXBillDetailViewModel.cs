@@ -234,8 +234,8 @@ namespace RelationshipDepict.Analysis.View
             base.Initialized();
             try
             {
-                // IsBusy is cleared only at the end of the try block. If a query throws, the error
-                // is shown and IsBusy stays true.
+                // IsBusy is cleared at the end of the try block. If a query throws, IsBusy is
+                // cleared and the error is shown.
                 IsBusy = true;
                 // Type selects the query: 0 is one account, 1 is person to person, 2 is person to
                 // account, and 3 is account to account. Any other value leaves WXBillList empty.
@@ -352,6 +352,7 @@ namespace RelationshipDepict.Analysis.View
             }
             catch (Exception ex)
             {
+                IsBusy = false;
                 ExceptionHelper.Show(ex, null);
             }
         }

@@ -382,7 +382,7 @@ namespace RelationshipDepict.Analysis.View
                               // with 3 cards shows "Name(3)".
                               node.TargetName += string.Format("({0})", item.CardList.Count);
 
-                              if (node.ElementNO != null)
+                              if (!string.IsNullOrEmpty(node.ElementNO))
                               {
                                   nodelist.Add(node);
                               }

@@ -359,15 +359,15 @@ namespace RelationshipDepict.Analysis.View
                     {
                         continue;
                     }
-                    // Overwrites AccountName on the shared source model with the counterparty
-                    // name. This changes RivalCardNumberStatics itself, not a copy.
-                    item.AccountName = string.IsNullOrEmpty(item.ThisName) ? "" : item.ThisName;
+                    // Takes the counterparty name into a local, so the shared source model in
+                    // RivalCardNumberStatics keeps its own AccountName.
+                    string rivalName = string.IsNullOrEmpty(item.ThisName) ? "" : item.ThisName;
                     BankCardStaticModel temp;
-                    if (!dic.TryGetValue(item.ThisName, out temp))
+                    if (!dic.TryGetValue(rivalName, out temp))
                     {
-                        temp = new BankCardStaticModel() { AccountName = item.ThisName };
+                        temp = new BankCardStaticModel() { AccountName = rivalName };
                         temp.Children = new ObservableCollection<BankCardFormDetailsModel>();
-                        dic.Add(item.ThisName, temp);
+                        dic.Add(rivalName, temp);
                     }
                     temp.IsHaveImportFileRecord = item.IsHaveImportFileRecord;
                     temp.Children.AddRange(item.Children);
@@ -451,21 +451,21 @@ namespace RelationshipDepict.Analysis.View
                     {
                         continue;
                     }
-                    // Overwrites AccountNumber on the shared source model with the counterparty's
-                    // number, the same way name mode overwrites AccountName.
-                    item.AccountNumber = string.IsNullOrEmpty(item.ThisNo) ? "" : item.ThisNo;
+                    // Takes the counterparty's number into a local, the same way name mode does,
+                    // so the shared source model keeps its own AccountNumber.
+                    string rivalNumber = string.IsNullOrEmpty(item.ThisNo) ? "" : item.ThisNo;
                     BankCardStaticModel temp;
-                    if (!dic.TryGetValue(item.AccountNumber, out temp))
+                    if (!dic.TryGetValue(rivalNumber, out temp))
                     {
                         temp = new BankCardStaticModel()
                         {
-                            AccountNumber = item.AccountNumber,
+                            AccountNumber = rivalNumber,
                             AccountName = item.ThisName,
                             Id = item.ThisId,
                             TaskId = TaskId
                         };
                         temp.Children = new ObservableCollection<BankCardFormDetailsModel>();
-                        dic.Add(item.AccountNumber, temp);
+                        dic.Add(rivalNumber, temp);
                     }
                     temp.IsHaveImportFileRecord = item.IsHaveImportFileRecord;
                     temp.Children.AddRange(item.Children);
@@ -945,6 +945,10 @@ namespace RelationshipDepict.Analysis.View
         /// <returns></returns>
         private byte[] GetIconByte(string icon)
         {
+            if (!Application.Current.Dispatcher.CheckAccess())
+            {
+                return Application.Current.Dispatcher.Invoke(() => GetIconByte(icon));
+            }
             byte[] bytes = new byte[0];
             try
             {

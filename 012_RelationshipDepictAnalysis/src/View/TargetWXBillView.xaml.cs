@@ -49,6 +49,10 @@ namespace RelationshipDepict.Analysis.View
         /// GetWXBillList depends on IsVisibleChanged to refill the cache.
         /// </summary>
         bool isLoadedDetailData = false;
+        /// <summary>
+        /// Latest bill reload started by IsVisibleChanged; GetWXBillList waits on it.
+        /// </summary>
+        Task LoadDetailDataTask = null;
 
         #region global properties
         private int _TargetCount;
@@ -202,7 +206,7 @@ namespace RelationshipDepict.Analysis.View
             //数据改变后重新加载
             if (AllWXBills.Count == 0)
             {
-                GetWXData();
+                LoadDetailDataTask = GetWXData();
             }
 
         }
@@ -567,7 +571,7 @@ namespace RelationshipDepict.Analysis.View
         /// </summary>
         public void GetWXBillList(List<string> list)
         {
-            Task dataTask = null;
+            Task dataTask = LoadDetailDataTask;
 
             if (!isLoadedDetailData)
             {

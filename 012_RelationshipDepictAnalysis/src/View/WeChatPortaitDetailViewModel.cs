@@ -232,7 +232,7 @@ namespace RelationshipDepict.Analysis.View
             base.Initialized();
             try
             {
-                // IsBusy is cleared only on success; after an exception it stays true.
+                // IsBusy is cleared on success and also after an exception.
                 IsBusy = true;
                 List<WXBillDto> WXBText = new List<WXBillDto>();
 
@@ -334,6 +334,7 @@ namespace RelationshipDepict.Analysis.View
             }
             catch (Exception ex)
             {
+                this.IsBusy = false;
                 ExceptionHelper.Show(ex);
             }
         }

@@ -251,8 +251,8 @@ namespace RelationshipDepict.Analysis.View
 
         public override void InitParm(Dictionary<string, object> param = null)
         {
-            // Any failure stops loading at the point it happens and is ignored, so the window
-            // opens showing only what was set before the failure.
+            // Any failure stops loading at the point it happens and is reported to the user, so the
+            // window opens showing only what was set before the failure.
             try
             {
                 this.Name = "微信账户分析画像";
@@ -276,7 +276,7 @@ namespace RelationshipDepict.Analysis.View
 
                     // This lookup runs only when a parameter dictionary is given, and it uses
                     // whatever TaskId and AccountNumber were set just above, so the keys must be
-                    // read first. If data comes back null, the exception is swallowed by the outer
+                    // read first. If data comes back null, the exception is reported by the outer
                     // catch and every later step in InitParm is skipped.
                     WXAccountDto data = RelationshipServiceProxy.Instance.GetWXAccountByAccount(TaskId, AccountNumber);
                     WXAccountModel = WXAccountStaticModel.BindToModel(data.MapTo<WXAccountStaticDto>());
@@ -362,7 +362,7 @@ namespace RelationshipDepict.Analysis.View
                 if (this.WXAccountModel.TrandMoney > 0)
                 {
                     // Labels are dictionary keys. Two entries with the same text would make Add
-                    // throw, and the catch at the end of InitParm would swallow that and leave the
+                    // throw, and the catch at the end of InitParm would report that and leave the
                     // chart empty.
                     dataDic2.Add(string.Format("流入金额{0}{1}", Environment.NewLine, this.WXAccountModel.TrandInMoneyStaticShow), (double)(this.WXAccountModel.TrandInMoney / this.WXAccountModel.TrandMoney));
                     dataDic2.Add(string.Format("流出金额{0}{1}", Environment.NewLine, this.WXAccountModel.TrandOutMoneyStaticShow), (double)(this.WXAccountModel.TrandOutMoney / this.WXAccountModel.TrandMoney));
@@ -398,8 +398,16 @@ namespace RelationshipDepict.Analysis.View
 
                 this.Data2 = CreatePieData(data2);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                if (string.IsNullOrWhiteSpace(ex.Message))
+                {
+                    ExceptionHelper.Show(ex);
+                }
+                else
+                {
+                    ExceptionHelper.Show(ex, "获取微信档案失败！");
+                }
             }
         }
 

@@ -202,18 +202,18 @@ namespace Miverio.IA.WebApiClient
         /// <returns>文件etag和路径</returns>
         public Tuple<string, string> StartUpload(string localFileName, string OssPath)
         {
+            // A second call while one is running throws before the try, so the finally below
+            // does not clear the running upload's busy state.
+            if (!working)
+            {
+                working = true;
+            }
+            else
+            {
+                throw new Infrastructure.Core.Exceptions.MiverioException("有文件正在上传");
+            }
             try
             {
-                // A second call while one is running throws; the finally below still clears the
-                // flag, so a rejected call also ends the running upload's busy state.
-                if (!working)
-                {
-                    working = true;
-                }
-                else
-                {
-                    throw new Infrastructure.Core.Exceptions.MiverioException("有文件正在上传");
-                }
 
                 // If the object already exists, its ETag is returned and nothing is uploaded,
                 // whether or not the local file matches it.
@@ -278,7 +278,7 @@ namespace Miverio.IA.WebApiClient
                 OssException oe = ex as OssException;
                 // The error code that comes back once StopUpload has cancelled the upload; in that
                 // case null is returned instead of an exception.
-                if (oe != null && oe.ErrorCode == "NotSuchUpload")
+                if (oe != null && oe.ErrorCode == "NoSuchUpload")
                 {
                     return null;
                 }

@@ -15,6 +15,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Threading;
 
 
 namespace Miverio.IA.WebApiClient
@@ -143,6 +144,7 @@ namespace Miverio.IA.WebApiClient
                     else
                     {
                         LoggerHelper.LogLocalError(exn);
+                        Interlocked.Exchange(ref _refreshingToken, 0);
                     }
 
                 });
@@ -299,9 +301,8 @@ namespace Miverio.IA.WebApiClient
                     return JsonConvert.DeserializeObject<T>(result?.ToString());
                 }
             }
-            // When Result is null, the whole envelope's ToString is deserialized, which gives the
-            // type name, not JSON.
-            return JsonConvert.DeserializeObject<T>(response.Data.ToString());
+            // When Result is null, the default value of T is returned.
+            return default(T);
 
 
         }
@@ -483,6 +484,7 @@ namespace Miverio.IA.WebApiClient
         }
 
         private static string Id4UserInfoEndpoint = string.Empty;
+        private static int _refreshingToken;
         private static void RefreshAccessToken()
         {
             try
@@ -491,10 +493,15 @@ namespace Miverio.IA.WebApiClient
                 {
                     return;
                 }
+                if (Interlocked.CompareExchange(ref _refreshingToken, 1, 0) != 0)
+                {
+                    return;
+                }
                 RefreshToken(SystemContext.User.RefreshToken, (userToken, error) =>
                 {
-
-                    if (userToken != null)
+                    try
+                    {
+                    if (userToken != null && error == null)
                     {
                         SystemContext.User.AccessToken = userToken.AccessToken;
                         SystemContext.User.RefreshToken = userToken.RefreshToken;
@@ -514,11 +521,16 @@ namespace Miverio.IA.WebApiClient
                     {
                         LoggerHelper.LogLocalError(error);
                     }
-
+                    }
+                    finally
+                    {
+                        Interlocked.Exchange(ref _refreshingToken, 0);
+                    }
                 });
             }
             catch (Exception ex)
             {
+                Interlocked.Exchange(ref _refreshingToken, 0);
                 ex.CatchAndLog();
             }
         }

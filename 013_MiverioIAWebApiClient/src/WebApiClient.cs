@@ -55,7 +55,7 @@ namespace Miverio.IA.WebApiClient
         /// 一定要等到该回调函数被触发，并且收到回调结果返回、token不为空、error为空、且不是被取消登录的情况下，此时才表示登录成功。
         /// 登录成功后使用者需要自动把令牌使用产生的SessionUser存储起来，以备后续调用web api接口的时候使用
         /// </param>
-        public static void Login(Action<UserToken, Exception> loginComplated = null)
+        public static void Login(Action<UserToken, Exception> loginComplated = null, CancellationToken cancellationToken = default)
         {
             LoginResult result = null;
             // The "logintype" extra parameter is sent to the identity server on the front-channel
@@ -63,7 +63,7 @@ namespace Miverio.IA.WebApiClient
             var op = UserToken.Client.LoginAsync(new LoginRequest()
             {
                 FrontChannelExtraParameters = new Dictionary<string, string> { { "logintype", "csuser" } }
-            }).ContinueWith(rlt =>
+            }, cancellationToken).ContinueWith(rlt =>
             {
                 Exception exn = null;
                 if (rlt.Exception != null)

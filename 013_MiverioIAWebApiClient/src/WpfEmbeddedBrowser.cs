@@ -68,9 +68,15 @@ namespace Miverio.IA.WebApiClient
 
             webBrowser.Source = new Uri(_options.StartUrl);
 
-            // The cancellation token is not passed in, so this waits until the redirect URI is
-            // reached.
-            await wait.WaitAsync();
+            // The cancellation token is passed in, so this waits until the redirect URI is
+            // reached or the caller cancels, which leaves the result as UserCancel.
+            try
+            {
+                await wait.WaitAsync(cancellationToken);
+            }
+            catch (OperationCanceledException)
+            {
+            }
             return result;
         }
 

@@ -3,6 +3,7 @@ using Miverio.IA.Client.Common;
 using System.IO;
 using System.ComponentModel.Design;
 using System.Collections.Generic;
+using System.Threading;
 using Miverio.IA.Client.Controls.Attachment;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows;
@@ -19,6 +20,8 @@ namespace RelationshipDepict.View
     public class UserLoginViewModel : HViewModelBase
     {
         private object _viewContent;
+        // Cancelled when the view is disposed, so a sign-in still waiting for its redirect ends.
+        private readonly CancellationTokenSource _loginCancellation = new CancellationTokenSource();
         public object ViewContent
         {
             get { return _viewContent; }
@@ -182,7 +185,7 @@ namespace RelationshipDepict.View
                         if (!this.DisposeState) LoggerHelper.ShowCommunicationError(ex, "登录失败。");
                         
                     }
-                });
+                }, _loginCancellation.Token);
             }
             catch (Exception ex)
             {
@@ -192,6 +195,11 @@ namespace RelationshipDepict.View
             }
         }
 
+
+        protected override void Dispose(bool disposing)
+        {
+            _loginCancellation.Cancel();
+        }
 
         private void UpdatePhoto(string pictag, string token)
         {

@@ -58,7 +58,7 @@ namespace RelationshipDepict
             }
             if (PageModel == null)
             {
-                PageModel = default(TModel);
+                PageModel = Activator.CreateInstance<TModel>();
             }
         }
 

@@ -249,6 +249,7 @@ namespace RelationshipDepict
             }
             catch (Exception ex)
             {
+                IsBusy = false;
                 LoggerHelper.ShowLocalError(ex);
                 ToolDialog.ShowInfo("删除失败！" + ex.Message);
             }

@@ -27,7 +27,7 @@ namespace RelationshipDepict
         public static void LanuchSnapShotTool()
         {
             var file = "QQSnapShot.exe";
-            var process = Process.GetProcessesByName(file);
+            var process = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(file));
             // Instances matched by name are killed before a new one starts.
             foreach (var p in process)
             {

@@ -179,9 +179,8 @@ namespace RelationshipDepict.View
                 var dic = result.GroupBy(t => t.TaskId).ToDictionary(T => T.Key, V => V);
                 foreach (var item in dic)
                 {
-                    // ToDictionary throws on a repeated AccountNumber within one task, and the
-                    // catch below then skips the files still to be written.
-                    var accountdic = item.Value.ToDictionary(T => T.AccountNumber, V => V);
+                    // A repeated AccountNumber within one task is kept once.
+                    var accountdic = item.Value.GroupBy(T => T.AccountNumber).ToDictionary(T => T.Key, V => V.First());
                     DataToFileHelper.Write<OpenAccountDataDto>(openInfodto.Where(t=>(t.Account != null && accountdic.ContainsKey(t.Account))||(t.BankCardNumber != null && accountdic.ContainsKey(t.BankCardNumber))).ToList(), "OpenAccount", "deleteopenaccount", item.Key);
                 }
             }

@@ -147,6 +147,7 @@ namespace RelationshipDepict.View
             // Deletes in batches of 2000 ids: 4500 ids give Math.Ceiling(2.25) = 3 batches of
             // 2000, 2000 and 500.
             decimal page = Math.Ceiling(ids.Count() / (decimal)2000);
+            int deleted = 0;
 
             for (decimal i = 0; i < page; i++)
             {
@@ -157,10 +158,11 @@ namespace RelationshipDepict.View
                     ToolDialog.ShowInfo("删除失败！");
                     break;
                 }
+                deleted += temp.Count;
             }
-            // Walks the ids from last to first, deleting one at a time, and stops at the first
-            // failure.
-            for (int i = ids.Count - 1; i >= 0; i--)
+            // Walks the ids not deleted in batches from last to first, deleting one at a time, and
+            // stops at the first failure.
+            for (int i = ids.Count - 1; i >= deleted; i--)
             {
                 string id = ids[i];
                 if (((IPhoneData)RelationshipDepictProxy.Instance).DeletePhoneUserInfo(id) == false)

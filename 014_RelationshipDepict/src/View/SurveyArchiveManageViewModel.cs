@@ -238,8 +238,8 @@ namespace RelationshipDepict.View
             double remainderWidth = surplusWidth % itemWidth;
             double remainderHeight = surplusHeight % itemHeight;
 
-            int row = Convert.ToInt16(Math.Floor(surplusHeight * 1.0 / (itemHeight * 1.0)));
-            int col = Convert.ToInt16(Math.Floor(surplusWidth * 1.0 / (itemWidth * 1.0)));
+            int row = Math.Max(1, (int)Convert.ToInt16(Math.Floor(surplusHeight * 1.0 / (itemHeight * 1.0))));
+            int col = Math.Max(1, (int)Convert.ToInt16(Math.Floor(surplusWidth * 1.0 / (itemWidth * 1.0))));
 
             // Each card gives up 4 px to spacing before the remainder is shared, so the widened
             // cards still fit in the row.
@@ -339,6 +339,7 @@ namespace RelationshipDepict.View
                     else
                     {
                         ToolDialog.ShowInfo("更新置顶状态失败！");
+                        GetSurveyArchiveListByPage();
                     }
                 });
             }
@@ -352,6 +353,7 @@ namespace RelationshipDepict.View
                 {
                     LoggerHelper.ShowCommunicationError(ex, "更新置顶状态失败！");
                 }
+                GetSurveyArchiveListByPage();
             }
         }
 
@@ -617,11 +619,21 @@ namespace RelationshipDepict.View
             {
                 List<SurveyArchiveDto> result = fun.EndInvoke(ar);
                 ar.AsyncWaitHandle.Close();
-                // The total count comes from the first row's RecordCount. An empty page leaves
-                // TotalCount at its previous value.
+                // The total count comes from the first row's RecordCount. An empty page steps
+                // back one page, or on the first page sets TotalCount to 0.
                 if (result.Count > 0)
                 {
                     TotalCount = result[0].RecordCount;
+                }
+                else if (currentPage > 1)
+                {
+                    currentPage--;
+                    GetSurveyArchiveListByPage();
+                    return;
+                }
+                else
+                {
+                    TotalCount = 0;
                 }
                 // The result arrives off the UI thread, so the collection and the pager are
                 // rebuilt through the dispatcher.

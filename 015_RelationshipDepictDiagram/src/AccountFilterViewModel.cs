@@ -215,6 +215,7 @@ namespace RelationshipDepict.Diagram
         List<AccountanalysisLayoutModel> mapModels = new List<AccountanalysisLayoutModel>();
         List<EPhoneInfoModel> allPhooneInfoList = new List<EPhoneInfoModel>();
         List<EBankCardInfoModel> allBankCardInfoModels = new List<EBankCardInfoModel>();
+        List<EBankCardInfoModel> searchedBankCardInfoModels;
 
         public override void InitParm(Dictionary<string, object> param = null)
         {
@@ -637,6 +638,7 @@ namespace RelationshipDepict.Diagram
                     List<EBankCardInfoModel> temp = new List<EBankCardInfoModel>();
                     List<EBankCardInfoModel> temp2 = new List<EBankCardInfoModel>();
                     List<EBankCardInfoModel> temp1 = new List<EBankCardInfoModel>();
+                    List<EBankCardInfoModel> source = this.searchedBankCardInfoModels ?? this.allBankCardInfoModels;
                     // With both directions checked, dir stays -1 and only accounts that have both
                     // incoming and outgoing trades remain.
                     if (this.fileter_InOutAccountTypeList.Count > 0)
@@ -660,15 +662,15 @@ namespace RelationshipDepict.Diagram
                         {
                             if (dir == 1)//出账
                             {
-                                temp2 = this.allBankCardInfoModels.Where(t => t.TrandOutCount.HasValue && t.TrandOutCount.Value > 0).ToList();
+                                temp2 = source.Where(t => t.TrandOutCount.HasValue && t.TrandOutCount.Value > 0).ToList();
                             }
                             if (dir == 0)//入账
                             {
-                                temp2 = this.allBankCardInfoModels.Where(t => t.TrandInCount.HasValue && t.TrandInCount.Value > 0).ToList();
+                                temp2 = source.Where(t => t.TrandInCount.HasValue && t.TrandInCount.Value > 0).ToList();
                             }
                             if (dir == -1)//出入账
                             {
-                                temp2 = this.allBankCardInfoModels.Where(t => t.TrandOutCount.HasValue && t.TrandOutCount.Value > 0 && t.TrandInCount.HasValue && t.TrandInCount.Value > 0).ToList();
+                                temp2 = source.Where(t => t.TrandOutCount.HasValue && t.TrandOutCount.Value > 0 && t.TrandInCount.HasValue && t.TrandInCount.Value > 0).ToList();
                             }
                         }
                     }
@@ -677,7 +679,7 @@ namespace RelationshipDepict.Diagram
                     {
                         // The holder-type filter compares BankcardTagType's string form against
                         // the stored tag values.
-                        temp1 = this.allBankCardInfoModels.Where(t => t.BankcardTagType != null && this.fileter_BillAccountNameTypeList.Contains(t.BankcardTagType.ToString())).ToList();
+                        temp1 = source.Where(t => t.BankcardTagType != null && this.fileter_BillAccountNameTypeList.Contains(t.BankcardTagType.ToString())).ToList();
                     }
 
                     // When both filters are active, the result is their intersection, with rows
@@ -709,7 +711,7 @@ namespace RelationshipDepict.Diagram
                     {
                         base.BeginInvokeOnUIThread(() =>
                         {
-                            this.BankCardInfoModelList = new System.Collections.ObjectModel.ObservableCollection<EBankCardInfoModel>(this.allBankCardInfoModels);
+                            this.BankCardInfoModelList = new System.Collections.ObjectModel.ObservableCollection<EBankCardInfoModel>(source);
                         });
                     }
                 }
@@ -802,6 +804,7 @@ namespace RelationshipDepict.Diagram
                      infoModels.Add(b);
                  }
              });
+            this.searchedBankCardInfoModels = infoModels;
             base.BeginInvokeOnUIThread(() =>
             {
                 this.BankCardInfoModelList = new System.Collections.ObjectModel.ObservableCollection<EBankCardInfoModel>(infoModels);

@@ -374,8 +374,8 @@ namespace RelationshipDepict.Diagram
             // A width of 0 is ignored and leaves the source unchanged.
             if (app.IconWidth == 0)
                 return;
-            var px = app.CmConverterToPx((int)e.NewValue);
-            // A conversion result of 0 falls back to 56 px, the width the zoom commands treat as
+            var px = (double)e.NewValue;
+            // A result of 0 falls back to 56 px, the width the zoom commands treat as
             // 100 %.
             if (px == 0) px = 56;
             app.AppearanceSource.IconWidth = px;

@@ -741,16 +741,16 @@ using Miverio.IA.Client.Common;
                         case "WeChat":
                             e.Values.ForEach(v =>
                             {
-                                if (!this.PersonModel.ElementList.ToList().Exists(o => o.EType == "ElementTypeEnum.WECHAT.ToString()" && o.EValue == v))
+                                if (!this.PersonModel.ElementList.ToList().Exists(o => o.EType == ElementTypeEnum.WECHAT.ToString() && o.EValue == v))
                                 {
-                                    var model = this.PersonModel.ElementList.FirstOrDefault(o => o.EType == "ElementTypeEnum.WECHAT.ToString()" && o.EValue == "");
+                                    var model = this.PersonModel.ElementList.FirstOrDefault(o => o.EType == ElementTypeEnum.WECHAT.ToString() && o.EValue == "");
                                     if (model == null)
                                     {
                                         this.PersonModel.ElementList.Add(new ElementModel
                                         {
-                                            EType = "ElementTypeEnum.WECHAT.ToString()",
+                                            EType = ElementTypeEnum.WECHAT.ToString(),
                                             EName = "微信",
-                                            ETypeID = GetElementTypeID("ElementTypeEnum.WECHAT.ToString()"),
+                                            ETypeID = GetElementTypeID(ElementTypeEnum.WECHAT.ToString()),
                                             EValue = v
                                         });
                                     }

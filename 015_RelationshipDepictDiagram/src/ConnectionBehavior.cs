@@ -85,9 +85,11 @@ namespace RelationshipDepict.Diagram
             var points = e.NewValue as IList<Point>;
             if (points != null)
             {
-                foreach (var point in points)
+                var newPoints = points.ToList();
+                rdc.ConnectionPoints.Clear();
+                foreach (var point in newPoints)
                 {
-                    // Points are only added, never removed. A point already on the connection is
+                    // The connection's old points are replaced by the new list. A point already added is
                     // skipped, so duplicates in the new list end up on it once.
                     if (!rdc.ConnectionPoints.Contains(point))
                     {

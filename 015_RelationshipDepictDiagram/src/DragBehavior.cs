@@ -138,6 +138,12 @@ namespace RelationshipDepict.Diagram
             DragDropManager.AddDragInitializeHandler(AssociatedObject, IniteDrag);
         }
 
+        protected override void OnDetaching()
+        {
+            DragDropManager.RemoveDragInitializeHandler(AssociatedObject, IniteDrag);
+            base.OnDetaching();
+        }
+
 
         private ContentControl _dragVisual;
 

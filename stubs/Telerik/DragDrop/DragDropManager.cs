@@ -63,6 +63,24 @@ namespace Telerik.Windows.DragDrop
             list.Add(handler);
         }
 
+        public static void RemoveDragInitializeHandler(DependencyObject element, DragInitializeEventHandler handler)
+        {
+            var uiElement = element as UIElement;
+            if (uiElement == null || !Handlers.TryGetValue(uiElement, out var list))
+            {
+                return;
+            }
+            list.Remove(handler);
+            if (list.Count == 0)
+            {
+                Handlers.Remove(uiElement);
+                PressPoints.Remove(uiElement);
+                uiElement.PreviewMouseLeftButtonDown -= OnPress;
+                uiElement.PreviewMouseMove -= OnMove;
+                uiElement.PreviewMouseLeftButtonUp -= OnRelease;
+            }
+        }
+
         private static void OnPress(object sender, MouseButtonEventArgs e)
         {
             var element = (UIElement)sender;

@@ -124,7 +124,7 @@ namespace RelationshipDepict.Diagram
             {
                 // Setting Classify runs ClassifyChanged, which fills the icon list. The result is
                 // null when the category list has no "通用" entry.
-                dep.Classify = dep.ClassifyList.FirstOrDefault(T => T == "通用");
+                dep.Classify = dep.ClassifyList?.FirstOrDefault(T => T == "通用");
             }
         }
         #endregion
@@ -175,10 +175,10 @@ namespace RelationshipDepict.Diagram
         private static void ClassifyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var dep = d as IconPanelView;
-            var classify = IconClassifys.Find(t => t.Name == dep.Classify);
+            var classify = IconClassifys?.Find(t => t.Name == dep.Classify);
             // Sequence is a ';'-separated list of icon keys, and empty entries are dropped. For
             // example, "a;b;;c" gives [a, b, c].
-            var seq = classify.Sequence.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+            var seq = classify == null ? new List<string>() : classify.Sequence.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries).ToList();
             var res = IconDic.Where(T => seq.Contains(T.Key)).Select(T => T.Value).ToList();
             // Icons with an empty Classify are left out. The rest keep the Sequence order, so keys
             // a, b, c are listed in that order.

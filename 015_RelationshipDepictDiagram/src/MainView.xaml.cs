@@ -171,11 +171,12 @@ namespace RelationshipDepict.Diagram
                     }
                 }
                 neworderIndex = new List<ChartItem>();
-                // Only source and target get new Sort values and are passed to DropCommand.
-                source.Sort = dataSource.IndexOf(source);
-                target.Sort = dataSource.IndexOf(target);
-                neworderIndex.Add(source);
-                neworderIndex.Add(target);
+                // Every item gets its position as its Sort value and is passed to DropCommand.
+                for (int i = 0; i < dataSource.Count; i++)
+                {
+                    dataSource[i].Sort = i;
+                    neworderIndex.Add(dataSource[i]);
+                }
                 mainView?.DropCommand.Execute(neworderIndex);
             }
 

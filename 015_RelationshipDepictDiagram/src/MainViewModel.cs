@@ -227,6 +227,10 @@ namespace RelationshipDepict.Diagram
         {
             // Only nodes whose content is an ObjectViewModelBase are passed, so the dialog can see
             // which objects the chart already holds.
+            if (SelectedItem == null)
+            {
+                return;
+            }
             List<RelationshipNode> nodeList = SelectedItem.DiagramViewModel.DiagramSource.InternalItems.Where(T => T.Content is ObjectViewModelBase).ToList();
             NavigationService.OpenWindow<RsToolWindow>(new Uri("tortavio://SelectTargetObjectViewModel?taskid=" + TaskId + "&taskname=" + TaskName), null, nodeList);
         }
@@ -343,7 +347,7 @@ namespace RelationshipDepict.Diagram
                             ExceptionHelper.CatchAndLog(ex, "获取人员信息失败！" + ex.Message);
                         }
                     }
-                    vm.NavigationService.OpenWindow<RsToolWindow>(new Uri($"tortavio://ShowPersonInfoViewModel?taskid={taskId}" + "?name=" + e.Parameter));
+                    vm.NavigationService.OpenWindow<RsToolWindow>(new Uri($"tortavio://ShowPersonInfoViewModel?taskid={taskId}" + "&name=" + e.Parameter));
                 }
             }
         }
@@ -529,7 +533,7 @@ namespace RelationshipDepict.Diagram
         private void ImportPersonDataCommandExecute(object obj)
         {
             //导入画布人员
-            List<PersonInfoModel> personList = SelectedItem.DiagramViewModel.DiagramSource.InternalItems?.Select(t => t?.Content as PersonInfoModel).ToList();
+            List<PersonInfoModel> personList = SelectedItem?.DiagramViewModel.DiagramSource.InternalItems?.Select(t => t?.Content as PersonInfoModel).ToList();
 
             List<PersonDto> persons = new List<PersonDto>();
             if (personList != null)

@@ -39,10 +39,10 @@ namespace RelationshipDepict.Tests
         }
 
         [Fact]
-        public void A_loaded_card_whose_icon_is_set_is_marked_changed_unless_it_is_new()
+        public void A_loaded_card_with_an_icon_keeps_its_operation_type()
         {
-            // Loading goes through the Icon setter after the operation type is copied.
-            Assert.Equal(3, BankCardInfoModel.MapToModel(new BankCardDto { Id = "c5", OperationType = 0, Icon = "card" }).OperationType);
+            // Loading goes through the Icon setter, yet the loaded operation type is kept.
+            Assert.Equal(0, BankCardInfoModel.MapToModel(new BankCardDto { Id = "c5", OperationType = 0, Icon = "card" }).OperationType);
             Assert.Equal(1, BankCardInfoModel.MapToModel(new BankCardDto { Id = "c6", OperationType = 1, Icon = "card" }).OperationType);
 
             var card = BankCardInfoModel.MapToModel(new BankCardDto { Id = "c7", OperationType = 1 });

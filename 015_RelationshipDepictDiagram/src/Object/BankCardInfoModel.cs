@@ -476,9 +476,10 @@ namespace RelationshipDepict.Diagram.Object
             this.TagString = dto.TagString;
             this.IsFollow = dto.IsFollow;
             this.FollowSort = dto.FollowSort;
-            // This goes through the Icon setter after OperationType is copied. A loaded card whose
-            // OperationType is not 1 therefore ends with 3.
+            // This goes through the Icon setter, so OperationType is copied again afterwards to
+            // keep the loaded value.
             this.Icon = dto.Icon;
+            this.OperationType = dto.OperationType;
             this.BankCardUser = dto.BankCardUser;
             this.FirstTradeDate = dto.FirstTradeDate;
             this.LastTradeDate = dto.LastTradeDate;

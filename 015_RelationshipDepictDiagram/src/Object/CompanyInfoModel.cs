@@ -329,13 +329,13 @@ namespace RelationshipDepict.Diagram.Object
             // Writes the field directly, so OperationType is left as it is and no Icon change
             // notice is raised.
             _Icon = dto.Icon;
+            this.TagList = new ObservableCollection<TagTitleAplyViewModel>();
             if (dto.TagList != null && dto.TagList.Count > 0)
             {
-                this.TagList = new ObservableCollection<TagTitleAplyViewModel>();
                 dto.TagList.ForEach(t => { this.TagList.Add(TagTitleAplyViewModel.MapToModel(t)); });
             }
-            // PersonList is always replaced, even when the DTO has no persons. TagList, by
-            // contrast, keeps its old value in that case.
+            // PersonList is always replaced, even when the DTO has no persons. TagList is
+            // replaced the same way.
             this.PersonList = new ObservableCollection<PersonInfoModel>();
             if (dto.PersonList != null && dto.PersonList.Count > 0)
             {
@@ -345,9 +345,9 @@ namespace RelationshipDepict.Diagram.Object
                     // Duty is set here, after MapToModel, from the DTO's own Duty.
                     personinfo.Duty = p.Duty;
                     this.PersonList.Add(personinfo);
-                    // DutyValues is not cleared in this method. A duplicate or null person Id, or
-                    // a second load into the same instance, makes Add throw.
-                    DutyValues.Add(personinfo.Id, personinfo.Duty);
+                    // DutyValues is not cleared in this method. A later entry with the same Id
+                    // overwrites the earlier one; a null person Id throws.
+                    DutyValues[personinfo.Id] = personinfo.Duty;
                 });
             }
         }

@@ -263,12 +263,12 @@ namespace RelationshipDepict.Diagram.Object
         public List<string> PhoneList { get; set; }
 
         /// <summary>
-        /// Returns a DTO with only BillCountEnd set. ToDto is the full mapping. ignoreOperationType
+        /// Returns the DTO built by ToDto, which is the full mapping. ignoreOperationType
         /// has no effect here.
         /// </summary>
         public object GetData(bool ignoreOperationType)
         {
-            return new FilterModelDto { BillCountEnd = this.BillCountEnd };
+            return ToDto(this);
         }
 
         /// <summary>

@@ -56,8 +56,12 @@ namespace RelationshipDepict.Diagram
             ).ToList();
             foreach (var item in links)
             {
+                if (!this.InternalLinks.Contains(item))
+                {
+                    continue;
+                }
                 this.RemoveLink(item); 
-                if (item.Target != null)
+                if (item.Target != null && item.Source == node && item.Target != node)
                 {
                     RemoveChilds(item.Target);
                     base.RemoveItem(item.Target);

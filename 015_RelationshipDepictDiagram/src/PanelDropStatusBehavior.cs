@@ -18,6 +18,8 @@ namespace RelationshipDepict.Diagram
     /// </summary>
     public class PanelDropStatusBehavior : Behavior<FrameworkElement>
     {
+        private Border dropFrame;
+        private VisualStateGroup dropStateGroup;
 
         /// <summary>
         /// A drag is accepted only when its DropData Format equals this Format. Data that is not a
@@ -145,6 +147,7 @@ namespace RelationshipDepict.Diagram
                     Visibility = Visibility.Collapsed,
                 };
                 (this.AssociatedObject as System.Windows.Controls.Panel).Children.Add(rect);
+                dropFrame = rect;
 
                 VisualStateGroup vsg = new VisualStateGroup();
 
@@ -157,6 +160,7 @@ namespace RelationshipDepict.Diagram
                 // GoToElementState on the element itself finds only groups attached directly to
                 // that element, so the group is registered there.
                 VisualStateManager.GetVisualStateGroups(this.AssociatedObject).Add(vsg);
+                dropStateGroup = vsg;
 
 
                 // Without AllowDrop, WPF raises no Drop, DragOver or DragLeave events for the
@@ -167,6 +171,27 @@ namespace RelationshipDepict.Diagram
                 this.AssociatedObject.DragOver += AssociatedObject_DragOver;
                 this.AssociatedObject.DragLeave += AssociatedObject_DragLeave;
             }
+        }
+
+        protected override void OnDetaching()
+        {
+            if (this.AssociatedObject is Panel)
+            {
+                this.AssociatedObject.Drop -= AssociatedObject_Drop;
+                this.AssociatedObject.DragOver -= AssociatedObject_DragOver;
+                this.AssociatedObject.DragLeave -= AssociatedObject_DragLeave;
+                if (dropFrame != null)
+                {
+                    (this.AssociatedObject as Panel).Children.Remove(dropFrame);
+                    dropFrame = null;
+                }
+                if (dropStateGroup != null)
+                {
+                    VisualStateManager.GetVisualStateGroups(this.AssociatedObject).Remove(dropStateGroup);
+                    dropStateGroup = null;
+                }
+            }
+            base.OnDetaching();
         }
 
 

@@ -39,6 +39,7 @@ namespace System.Windows
     }
     public class Style : global::System.Windows.Threading.DispatcherObject { }
     public abstract class TriggerAction : DependencyObject { }
+    public class VisualStateGroup : DependencyObject { }
     public class Window : global::System.Windows.Controls.ContentControl
     {
         /// <summary>No window opens here; closing raises Closed, as a window's closing does.</summary>

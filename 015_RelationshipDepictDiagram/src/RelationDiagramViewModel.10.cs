@@ -92,6 +92,11 @@ namespace RelationshipDepict.Diagram
                             relationshipNodes.Add(personNode);
                             //这个是与人相关的手机号，第一次加入整数会影响计算
                             phoneList.Add(item.PhoneNO);
+                            var person = personNode.Content as Object.PersonInfoModel;
+                            if (person != null)
+                            {
+                                relationPerson.Add(person.Id, person);
+                            }
                         }
                         //人里面不包含这个号码，但是人身上包含的手机也包含这个手机号码。显示一下本身
                         else if (personDto == null && !phoneList.Contains(item.PhoneNO))

@@ -204,9 +204,13 @@ namespace RelationshipDepict.Diagram
                         // The link goes on the diagram only while both ends are items in the
                         // source. Otherwise it is removed so it does not hang from a missing
                         // shape.
+                        // A link kept on the diagram while the border was open is not added twice.
                         if (DiagramSource.InternalItems.Contains(item.Value.Source) && DiagramSource.InternalItems.Contains(item.Value.Target))
                         {
-                            DiagramSource.AddLink(item.Value);
+                            if (!DiagramSource.InternalLinks.Contains(item.Value))
+                            {
+                                DiagramSource.AddLink(item.Value);
+                            }
                         }
                         else
                         {
@@ -227,9 +231,29 @@ namespace RelationshipDepict.Diagram
                             }
                         }
 
-                        // On expand, every temporary container link of this border is taken off
-                        // the diagram, because the members' own links take their place.
-                        DiagramSource.RemoveLink(item.Value);
+                        // On expand, the temporary container links of this border are taken off
+                        // the diagram, because the members' own links take their place. Links from
+                        // a member to a collapsed border stay, since no member link replaces them.
+                        if (linkTaget != null && linkTaget.IsCollapsed && border.InternalItems.Contains(item.Value.Source))
+                        {
+                            if (!DiagramSource.InternalLinks.Contains(item.Value))
+                            {
+                                DiagramSource.AddLink(item.Value);
+                            }
+                        }
+                        else
+                        {
+                            DiagramSource.RemoveLink(item.Value);
+                        }
+                    }
+                }
+                // Links kept from members of other open borders to this border stood in for it
+                // while it was collapsed; the members' own links take their place now.
+                if (!border.IsCollapsed)
+                {
+                    foreach (var stale in borders.Where(T => T != border && !T.IsCollapsed).SelectMany(T => T.TempContainerRelationLinkDic.Values).Where(T => T.Target == border).ToList())
+                    {
+                        DiagramSource.RemoveLink(stale);
                     }
                 }
             }

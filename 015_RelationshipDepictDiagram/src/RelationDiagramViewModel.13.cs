@@ -243,8 +243,10 @@ namespace RelationshipDepict.Diagram
                             linkVisibility.Add(link, link.Visibility);
                         }
 
-                        // In filter mode every link is collapsed, whatever its end nodes show.
-                        link.Visibility = Visibility.Collapsed;
+                        // In filter mode a link is shown only when both of its end nodes are visible.
+                        link.Visibility = link.Source != null && link.Source.Visibility == Visibility.Visible
+                            && link.Target != null && link.Target.Visibility == Visibility.Visible
+                            ? Visibility.Visible : Visibility.Collapsed;
                     }
                 }
 

@@ -141,13 +141,6 @@ namespace RelationshipDepict.Diagram
                 company.OperationType = 1;
                 company.TaskId = this.TaskId;
                 bool flag = ModelContainer.Current.CheckName<CompanyInfoModel>(company.DisplayName);
-                foreach (PersonInfoModel pim in company.PersonList)
-                {
-                    pim.OperationType = 1;
-
-                    UpdateCacheItems.Add(pim);
-                    ModelContainer.Current.GetObject(pim);
-                }
                 // A repeated company name is refused outright, with no option to continue.
                 if (flag)
                 {
@@ -156,6 +149,13 @@ namespace RelationshipDepict.Diagram
                 }
                 else
                 {
+                    foreach (PersonInfoModel pim in company.PersonList)
+                    {
+                        pim.OperationType = 1;
+
+                        UpdateCacheItems.Add(pim);
+                        ModelContainer.Current.GetObject(pim);
+                    }
                     obj = company;
                 }
             }
@@ -260,11 +260,12 @@ namespace RelationshipDepict.Diagram
             var selectItems = DiagramSource.SelectedItems.ToList();
 
             var links = DiagramSource.InternalLinks.ToList<RelationshipLink>();
+            List<string> undoItems = null;
 
             UndoableDelegateCommand command = new UndoableDelegateCommand(HideItems,
                 (object redo) =>
                 {
-                    List<string> undoItems = new List<string>();
+                    undoItems = new List<string>();
                     using (this.GetUndoRedoService().Ignore())
                     {
                         foreach (var item in selectItems)
@@ -302,7 +303,7 @@ namespace RelationshipDepict.Diagram
                 {
                     using (this.GetUndoRedoService().Ignore())
                     {
-                        foreach (var item in (undo as List<string>))
+                        foreach (var item in undoItems)
                         {
                             // Ids are looked up among nodes first and then among links, so a node
                             // and a link must not share an Id.
@@ -336,11 +337,12 @@ namespace RelationshipDepict.Diagram
         {
             var selectItems = DiagramSource.InternalItems.Where(t => t.IsHide == true).ToList<RelationshipNode>();
             var links = DiagramSource.InternalLinks.Where(t => t.IsHide == true).ToList<RelationshipLink>();
+            List<string> undoItems = null;
 
             UndoableDelegateCommand command = new UndoableDelegateCommand(HideItems,
                 (object redo) =>
                 {
-                    List<string> undoItems = new List<string>();
+                    undoItems = new List<string>();
                     using (this.GetUndoRedoService().Ignore())
                     {
                         foreach (var item in selectItems)
@@ -371,7 +373,7 @@ namespace RelationshipDepict.Diagram
                 {
                     using (this.GetUndoRedoService().Ignore())
                     {
-                        foreach (var item in (undo as List<string>))
+                        foreach (var item in undoItems)
                         {
                             var p = DiagramSource.InternalItems.FirstOrDefault(t => t.Id == item as string);
                             if (p != null)
@@ -570,6 +572,7 @@ namespace RelationshipDepict.Diagram
                 if (oldv && !newv)
                 {
                     string value = nodes.Text;
+                    string oldValue = sender.Tag?.ToString();
 
                     UndoableDelegateCommand command = new UndoableDelegateCommand(UpdateItem,
                     (object redo) =>
@@ -578,7 +581,7 @@ namespace RelationshipDepict.Diagram
                         return;
                     }, (object undo) =>
                     {
-                        nodes.Text = sender.Tag?.ToString();
+                        nodes.Text = oldValue;
                         return;
                     });
                     ExcuteCommand(command);

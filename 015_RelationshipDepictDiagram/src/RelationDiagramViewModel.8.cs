@@ -75,10 +75,10 @@ namespace RelationshipDepict.Diagram
                         {
                             if (isFromMerge)
                             {
-                                // For a merged phone node, only relations starting from that phone
-                                // are kept. The phone list shrinks to the endpoints of those
-                                // relations, so it is empty when none are found.
-                                relations = relations.Where(r => r.FromPhone == phone.PhoneNumber).ToList();
+                                // For a merged phone node, only relations with that phone at
+                                // either end are kept. The phone list shrinks to the endpoints of
+                                // those relations, so it is empty when none are found.
+                                relations = relations.Where(r => r.FromPhone == phone.PhoneNumber || r.ToPhone == phone.PhoneNumber).ToList();
                                 manualPhones = relations.Select(r => r.FromPhone).Union(relations.Select(r => r.ToPhone)).ToList();
                             }
                         }
@@ -148,7 +148,7 @@ namespace RelationshipDepict.Diagram
                         {
                             if (isFromMerge)
                             {
-                                // Unlike the phone case, a bank relation matches the card at
+                                // As in the phone case, a bank relation matches the card at
                                 // either end.
                                 relations = relations.Where(r => r.FromBankCard == bank.CardNumber || r.ToBankCard == bank.CardNumber).ToList();
                                 manualBanks = relations.Select(r => r.FromBankCard).Union(relations.Select(r => r.ToBankCard)).ToList();
@@ -211,7 +211,7 @@ namespace RelationshipDepict.Diagram
                         // Matching is directional on SourceId/TargetId against the links captured
                         // before any removal. A match refreshes its content instead of adding a
                         // duplicate link.
-                        var existNode = links.FirstOrDefault(i => i.Content?.SourceId == manual.SourceId && i.Content?.TargetId == manual.TargetId);
+                        var existNode = links.FirstOrDefault(i => i.Content is ManualRelationLink && i.Content.SourceId == manual.SourceId && i.Content.TargetId == manual.TargetId);
                         if (existNode != null)
                         {
                             (existNode.Content as ManualRelationLink).Content = manual.Content;

@@ -313,10 +313,16 @@ namespace RelationshipDepict.Diagram
                     {
                         // A true result means the existing phone link absorbed the new relation,
                         // so no new link is drawn; false means the relation was already present,
-                        // and the old link is removed and redrawn with the freshly built content.
+                        // and the old link is removed and redrawn with the freshly built content
+                        // plus the old link's other relations.
                         needAddNewLink = JudgePhoneLinkNeedMerge(findLink, margeRelationLink);
                         if (!needAddNewLink)
                         {
+                            var oldPhoneLink = findLink.Content as PhoneRelationLink;
+                            margeRelationLink.Relation.AddRange(oldPhoneLink.Relation.Where(a => !((a.SourceId == item.SourceId && a.TargetId == item.TargetId) || (a.SourceId == item.TargetId && a.TargetId == item.SourceId))));
+                            var mergedSum = margeRelationLink.Relation.Sum(a => a.Number);
+                            margeRelationLink.Number = mergedSum;
+                            margeRelationLink.Content = string.Format("{0}", mergedSum);
                             DiagramSource.RemoveLink(findLink);
                             linkItems.Remove(findLink);
                         }
@@ -335,7 +341,7 @@ namespace RelationshipDepict.Diagram
                 // Manual relations whose pair is not among the incoming relations are redrawn: an
                 // existing manual link with the same direction gets its text refreshed, otherwise
                 // a new one is added; both endpoint nodes must exist in nodes.
-                foreach (var manual in manualRelation.Where(a=> !relations.Any(b => (b.SourceId == a.SourceId && b.TargetId == a.TargetId) || (a.SourceId == b.TargetId && b.TargetId == a.SourceId))).ToList())
+                foreach (var manual in manualRelation.Where(a=> !relations.Any(b => (b.SourceId == a.SourceId && b.TargetId == a.TargetId) || (a.SourceId == b.TargetId && b.SourceId == a.TargetId))).ToList())
                 {
                     var find = linkItems.FirstOrDefault(a => (a.Content is ManualRelationLink) == true && ((ManualRelationLink)a.Content).SourceId == manual.SourceId && ((ManualRelationLink)a.Content).TargetId == manual.TargetId);
                     if (find != null)

@@ -327,6 +327,13 @@ namespace RelationshipDepict.Diagram
 
                         if (!isNeedMerge)
                         {
+                            var oldBankLink = oldLink.Content as BankRelationLink;
+                            margeRelationLink.Relation.AddRange(oldBankLink.Relation.Where(a => !((a.SourceId == item.SourceId && a.TargetId == item.TargetId && a.TradeDirection == item.TradeDirection) || (a.SourceId == item.TargetId && a.TargetId == item.SourceId && a.TradeDirection != item.TradeDirection))));
+                            var mergedNumber = margeRelationLink.Relation.Sum(a => a.Number);
+                            var mergedMoney = margeRelationLink.Relation.Sum(a => a.Money);
+                            margeRelationLink.Number = mergedNumber;
+                            margeRelationLink.Money = mergedMoney;
+                            margeRelationLink.Content = string.Format("¥{0} ({1})", mergedMoney < 10000 ? mergedMoney.ToString() : Math.Round(mergedMoney / 10000, 2) + "万", mergedNumber);
                             DiagramSource.RemoveLink(oldLink);
                             links.Remove(oldLink);
                         }

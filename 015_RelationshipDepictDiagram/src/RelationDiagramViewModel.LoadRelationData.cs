@@ -150,7 +150,7 @@ namespace RelationshipDepict.Diagram
                         var otherTargets = target.Where(i => !i.IsNullOrEmpty() && i != item);
                         foreach (var otherTarget in otherTargets)
                         {
-                            if (!isFromMerge || relations.Any(i => i.TargetNumber == item && i.SourceNumber == otherTarget))
+                            if (!isFromMerge || relations.Any(i => i.SourceNumber == item && i.TargetNumber == otherTarget))
                             {
                                 // nodeDic[item] and nodeDic[otherTarget] throw
                                 // KeyNotFoundException when either account has no node in the
@@ -264,7 +264,7 @@ namespace RelationshipDepict.Diagram
                         // An existing person-to-person link also records this transfer. Any
                         // earlier entry for the same account pair is replaced, so repeated merges
                         // do not count it twice.
-                        var wuMarseRelation = links.FirstOrDefault(i => i.Source == nodeDic[sourcePerson.Id] && i.Target == nodeDic[targetPerson.Id] && i.Content is PersonRelationLink);
+                        var wuMarseRelation = nodeDic.ContainsKey(sourcePerson.Id) && nodeDic.ContainsKey(targetPerson.Id) ? links.FirstOrDefault(i => i.Source == nodeDic[sourcePerson.Id] && i.Target == nodeDic[targetPerson.Id] && i.Content is PersonRelationLink) : null;
                         if (wuMarseRelation != null)
                         {
                             var personLink = wuMarseRelation.Content as PersonRelationLink;
@@ -301,6 +301,7 @@ namespace RelationshipDepict.Diagram
                     //指向源和目标都为空
                     else
                     {
+                        margeRelationLink = CraeteBankReationLink(sourceBankCard.Id, targetBankCard.Id, item);
                         if (!nodeDic.ContainsKey(sourceBankCard.Id) && !isFilter)
                         {
                             nodeDic.Add(sourceBankCard.Id, this.DiagramSource.AddNodeItem(sourceBankCard));
@@ -315,8 +316,11 @@ namespace RelationshipDepict.Diagram
                     bool isNeedMerge = false;
                     // This lookup reads nodeDic by the chosen link's ids, so every node it refers
                     // to must already be in nodeDic. When isFilter is true and no person was found
-                    // on either side, margeRelationLink is still the empty link created before the
-                    // loop or the one from an earlier item.
+                    // on either side, margeRelationLink joins the two accounts.
+                    if (!nodeDic.ContainsKey(margeRelationLink.SourceId) || !nodeDic.ContainsKey(margeRelationLink.TargetId))
+                    {
+                        continue;
+                    }
                     var oldLink = links.FirstOrDefault(i => i.Source == nodeDic[margeRelationLink.SourceId] && i.Target == nodeDic[margeRelationLink.TargetId] && i.Content is BankRelationLink);
                     if (oldLink != null)
                     {
@@ -403,7 +407,7 @@ namespace RelationshipDepict.Diagram
                 foreach (var manual in manualRelations.Where(i => nodeDic.ContainsKey(i.SourceId) && nodeDic.ContainsKey(i.TargetId)).ToList())
                 {
                     // 查找是否有连线，有就更新，没有就创建
-                    var oldLink = links.FirstOrDefault(i => i.Source == nodeDic[manual.SourceId] && i.Target == nodeDic[manual.TargetId]);
+                    var oldLink = links.FirstOrDefault(i => i.Source == nodeDic[manual.SourceId] && i.Target == nodeDic[manual.TargetId] && i.Content is ManualRelationLink);
                     if (oldLink != null)
                     {
                         (oldLink.Content as ManualRelationLink).Content = manual.Content;

@@ -72,7 +72,7 @@ namespace RelationshipDepict.Diagram
         /// </summary>
         internal void SetCollapsedContentWidth()
         {
-            if (!IsCollapsed)
+            if (IsCollapsed)
             {
                 tmp = Width;
                 Width = MinWidth;

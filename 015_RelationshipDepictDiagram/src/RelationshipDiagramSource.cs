@@ -652,9 +652,7 @@ namespace RelationshipDepict.Diagram
                 var borderVM = InternalItems.Where(T => T is BorderBase).Select(T => T as BorderBase).FirstOrDefault(T => T.InternalItems.Contains(currntLink.Source) || T.InternalItems.Contains(currntLink.Target));
                 if (borderVM != null && borderVM.IsCollapsed)
                 {
-                    //边框
-                    var container = Diagram.ContainerGenerator.ContainerFromItem(borderVM) as RelationshipContainerShape;
-                    container.SetCollapsedContentWidth();
+                    // The shape's own IsCollapsedChanged handler restores its width on expand.
                     borderVM.IsCollapsedCommand.Execute(borderVM);
                 }
             }

@@ -401,7 +401,7 @@ namespace RelationshipDepict.Diagram
         {
             if (e.Key == Key.Space)
             {
-                IsPanActive = !IsPanActive;
+                SetCurrentValue(IsPanActiveProperty, !IsPanActive);
             }
         }
 
@@ -779,7 +779,7 @@ namespace RelationshipDepict.Diagram
             // MaximumZoom is capped at 1 for this call so bringing items into view never zooms in
             // past 100%. The value is restored afterwards because the setting is static.
             DiagramConstants.MaximumZoom = 1;
-            base.BringIntoView(this.SelectionBounds, true);
+            base.BringIntoView(rect, true);
             DiagramConstants.MaximumZoom = maxZoom;
         }
 

@@ -777,6 +777,7 @@ namespace RelationshipDepict.Diagram
             {
                 //清空记录还原的对象
                 links.Clear();
+                borderItem.Clear();
 
                 //边框列表
                 var containerList = InternalItems.Where(T => T is BorderBase).Select(T => (BorderBase)T).ToList();

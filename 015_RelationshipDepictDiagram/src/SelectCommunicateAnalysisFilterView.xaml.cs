@@ -176,11 +176,25 @@ namespace RelationshipDepict.Diagram
                 DateTime? MinCallTime = null;
                 DateTime? MaxCallTime = null;
                 // With no phone numbers, the service is not called and every date stays null.
-                if (this.phonelist != null && this.phonelist.Count > 0)
+                try
                 {
-                    RelationshipDepict.Dto.RelationDateTime MinMaxTime = ((IAnalysis)RelationshipServiceProxy.Instance).GetPhoneMinAndMaxCallDate(this.taskID, this.phonelist);
-                    MinCallTime = MinMaxTime.MinDateTime;
-                    MaxCallTime = MinMaxTime.MaxDateTime;
+                    if (this.phonelist != null && this.phonelist.Count > 0)
+                    {
+                        RelationshipDepict.Dto.RelationDateTime MinMaxTime = ((IAnalysis)RelationshipServiceProxy.Instance).GetPhoneMinAndMaxCallDate(this.taskID, this.phonelist);
+                        if (MinMaxTime != null)
+                        {
+                            MinCallTime = MinMaxTime.MinDateTime;
+                            MaxCallTime = MinMaxTime.MaxDateTime;
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    string message = ex.Message;
+                    if (Application.Current != null)
+                    {
+                        Application.Current.Dispatcher.BeginInvoke(new Action(() => MessageBox.Show(message)));
+                    }
                 }
                 // The bounds are set before the chosen range, so the pickers have their limits
                 // before their values arrive.

@@ -492,8 +492,8 @@ namespace RelationshipDepict.Diagram
             this.allPhooneInfoList = new List<EPhoneInfoModel>();
 
             // Loading runs on a worker thread because every proxy call is synchronous. The rows
-            // are added to the collections here off the UI thread. The filter lists are replaced
-            // on the UI thread instead.
+            // are added to the bound collections on the UI thread. The filter lists are replaced
+            // on the UI thread as well.
             Task.Factory.StartNew(new Action(() =>
             {
                 try
@@ -546,7 +546,7 @@ namespace RelationshipDepict.Diagram
                                     // A person already on the graph is disabled and pre-ticked.
                                     personDto.IsEnabled = !(this.PersonIdList.Contains(per.Id));
                                     personDto.IsChecked = !personDto.IsEnabled;
-                                    this.PersonInfoModelList.Add(personDto);
+                                    ViewModelBase.InvokeOnUIThread(() => this.PersonInfoModelList.Add(personDto));
                                 });
 
                                 List<PhoneDto> phoneDtoList = RelationshipServiceProxy.Instance.GetPhoneListByPersonRelation(TaskId, this.SelectedPersonModel.Id);
@@ -618,7 +618,7 @@ namespace RelationshipDepict.Diagram
                                     #endregion
 
                                     phone.IsChecked = !phone.IsEnabled;
-                                    this.PhoneInfoModelList.Add(phone);
+                                    ViewModelBase.InvokeOnUIThread(() => this.PhoneInfoModelList.Add(phone));
                                     this.allPhooneInfoList.Add(phone);
                                 });
 
@@ -656,7 +656,7 @@ namespace RelationshipDepict.Diagram
                                     bankCardInfo.IsEnabled = !this.PersonIdList.Contains(b.PersonID) && !this.BankCardNOList.Contains(b.AccountNumber);
 
                                     bankCardInfo.IsChecked = !bankCardInfo.IsEnabled;
-                                    this.BankCardInfoModelList.Add(bankCardInfo);
+                                    ViewModelBase.InvokeOnUIThread(() => this.BankCardInfoModelList.Add(bankCardInfo));
 
                                     #region 标签
 
@@ -753,7 +753,7 @@ namespace RelationshipDepict.Diagram
                                     EPhoneInfoModel phone = EPhoneInfoModel.BindToModel(p);
                                     phone.IsEnabled = !this.PersonIdList.Contains(p.PersonID) && !this.PhoneNOList.Contains(p.PhoneNo);
                                     phone.IsChecked = !phone.IsEnabled;
-                                    this.PhoneInfoModelList.Add(phone);
+                                    ViewModelBase.InvokeOnUIThread(() => this.PhoneInfoModelList.Add(phone));
                                     this.allPhooneInfoList.Add(phone);
 
                                     #region 归属地
@@ -835,7 +835,7 @@ namespace RelationshipDepict.Diagram
                                     EBankCardInfoModel bankCardInfo = EBankCardInfoModel.BindToModel(p);
                                     bankCardInfo.IsEnabled = !this.PersonIdList.Contains(p.PersonID) && !this.BankCardNOList.Contains(p.AccountNumber);
                                     bankCardInfo.IsChecked = !bankCardInfo.IsEnabled;
-                                    this.BankCardInfoModelList.Add(bankCardInfo);
+                                    ViewModelBase.InvokeOnUIThread(() => this.BankCardInfoModelList.Add(bankCardInfo));
 
                                     #region 标签
 
@@ -1262,7 +1262,7 @@ namespace RelationshipDepict.Diagram
                             if (fileter_TagList.Count > 0)
                             {
                                 List<EPhoneInfoModel> minusList = allPhooneInfoList.Where(t =>
-                                 t.TagString != null && fileter_TagList.Intersect(t.TagString.Split(',').ToList()).FirstOrDefault() != null).ToList();
+                                 t.TagString != null && fileter_TagList.Intersect(t.TagString.Split(',', ';').ToList()).FirstOrDefault() != null).ToList();
                                 // The default Intersect equality works here because both lists
                                 // hold the same instances taken from allPhooneInfoList.
                                 temp = temp.Intersect(minusList).ToList();
@@ -1278,7 +1278,7 @@ namespace RelationshipDepict.Diagram
                         else if (fileter_TagList.Count > 0)
                         {
                             List<EPhoneInfoModel> temp = this.allPhooneInfoList.Where(t =>
-                                 t.TagString != null && fileter_TagList.Intersect(t.TagString.Split(',').ToList()).FirstOrDefault() != null).ToList();
+                                 t.TagString != null && fileter_TagList.Intersect(t.TagString.Split(',', ';').ToList()).FirstOrDefault() != null).ToList();
 
                             base.BeginInvokeOnUIThread(() =>
                             {
@@ -1306,7 +1306,7 @@ namespace RelationshipDepict.Diagram
                         if (fileter_TagList.Count > 0)
                         {
                             var temp = this.allPhooneInfoList.Where(t =>
-                                 t.TagString != null && fileter_TagList.Intersect(t.TagString.Split(',').ToList()).FirstOrDefault() != null).ToList();
+                                 t.TagString != null && fileter_TagList.Intersect(t.TagString.Split(',', ';').ToList()).FirstOrDefault() != null).ToList();
                             if (fileter_OwnerShipPlaceList.Count > 0)
                             {
                                 List<EPhoneInfoModel> minusList = allPhooneInfoList.Where(t =>
@@ -1392,7 +1392,7 @@ namespace RelationshipDepict.Diagram
                     if (fileter_BillTagList.Count > 0)
                     {
                         tempTag = this.allBankCardInfoModels.Where(t =>
-                                  t.TagString != null && fileter_BillTagList.Intersect(t.TagString.Split(',').ToList()).FirstOrDefault() != null).ToList();
+                                  t.TagString != null && fileter_BillTagList.Intersect(t.TagString.Split(',', ';').ToList()).FirstOrDefault() != null).ToList();
 
                     }
                     // The direction filter is the only bank filter that queries the server. It

@@ -133,7 +133,7 @@ namespace RelationshipDepict.Diagram
                                 }
                                 break;
                             case 1:
-                                if (IconResources != null && IconResources.Contains(p.Icon))
+                                if (IconResources != null && p.Icon != null && IconResources.Contains(p.Icon))
                                 {
                                     dataTemplate = IconResources[p.Icon] as DataTemplate;
                                 }

@@ -38,8 +38,11 @@ namespace RelationshipDepict.Diagram
         {
             // The scope may be the outer transaction's own instance, so adding is switched back on
             // before one nesting level is closed.
-            this.TransactionScope.CanAddCommand = true;
-            this.TransactionScope.Dispose();
+            if (this.TransactionScope != null)
+            {
+                this.TransactionScope.CanAddCommand = true;
+                this.TransactionScope.Dispose();
+            }
         }
     }
 }

@@ -42,11 +42,11 @@ namespace RelationshipDepict.Dto
         [DataMember]
         public Int32 IsEnabled { get; set; }
         /// <summary>
-        /// Derived from Password and has no setter. It is true whenever Password is neither null
+        /// Derived from Password; any value assigned to it is ignored. It is true whenever Password is neither null
         /// nor empty.
         /// </summary>
         [DataMember]
-        public bool IsEncryption { get { return !string.IsNullOrEmpty(Password); } }
+        public bool IsEncryption { get { return !string.IsNullOrEmpty(Password); } private set { } }
         /// <summary>
         /// Null when no tags were supplied; readers should check before enumerating.
         /// </summary>

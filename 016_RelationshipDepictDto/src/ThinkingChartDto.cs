@@ -33,7 +33,7 @@ namespace RelationshipDepict.Dto
         public bool IsTop { get; set; }
         //是否加密
         [DataMember]
-        public bool IsEncryption { get { return !string.IsNullOrEmpty(Password); } }
+        public bool IsEncryption { get { return !string.IsNullOrEmpty(Password); } private set { } }
         //是否已删除
         [DataMember]
         public int State { get; set; }

@@ -168,10 +168,13 @@ namespace Miverio.IA.LogService.LogLocal.Implementation
             {
                 StringBuilder sb = new StringBuilder();
 
-                // Frame 3 is counted up from here: 0 is this method, 1 is Log, 2 is the
-                // LogLocalFactory method, and 3 is that method's caller. Inlining or an extra
-                // wrapper changes which method lands at frame 3.
-                MethodBase mb = new StackTrace().GetFrame(3).GetMethod();
+                // Skip the frames of this class and of any LogLocalFactory method that was not
+                // inlined, so the first remaining frame is the caller of the factory.
+                StackFrame[] frames = new StackTrace().GetFrames();
+                int index = 0;
+                while (frames[index].GetMethod().ReflectedType == typeof(LogFileHelper)) index++;
+                while (frames[index].GetMethod().ReflectedType.Name == "LogLocalFactory") index++;
+                MethodBase mb = frames[index].GetMethod();
 
                 //命名空间
                 string nameSpace = mb.ReflectedType.Namespace;

@@ -86,6 +86,9 @@ namespace Miverio.IA.Client.Controls {
                         apDic = new ConcurrentDictionary<string, CustomApplyTagRelationModel>();
                     }
                     foreach (var resAppGroup in resAppGroups) {
+                        if (resAppGroup.Key == null) {
+                            continue;
+                        }
                         CustomApplyTagRelationModel relationModel = new CustomApplyTagRelationModel();
                         relationModel.ApplyTagModels = resAppGroup.ToList();
                         relationModel.TagValue = resAppGroup.Key;
@@ -96,6 +99,9 @@ namespace Miverio.IA.Client.Controls {
                     ConcurrentDictionary<string, CustomApplyTagRelationModel> apDic2 =
                                                                   new ConcurrentDictionary<string, CustomApplyTagRelationModel>();
                     foreach (var resAppGroup in resAppGroups) {
+                        if (resAppGroup.Key == null) {
+                            continue;
+                        }
                         CustomApplyTagRelationModel relationModel = new CustomApplyTagRelationModel();
                         relationModel.ApplyTagModels = resAppGroup.ToList();
                         relationModel.TagValue = resAppGroup.Key;

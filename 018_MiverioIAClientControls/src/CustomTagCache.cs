@@ -179,8 +179,7 @@ namespace Miverio.IA.Client.Controls
                 return result;
             }
             List<string> titleTypes = new List<string>();
-            // If tagType is not a key, TryGetValue sets titleTypes to null and execution
-            // continues, so the filter below throws on it.
+            // If tagType is not a key, an empty page is returned.
             if (TagTypeDic.TryGetValue(tagType, out titleTypes))
             {
                 if (titleTypes == null)
@@ -191,6 +190,10 @@ namespace Miverio.IA.Client.Controls
                 {
                     return result;
                 }
+            }
+            else
+            {
+                return result;
             }
 
 

@@ -8,6 +8,7 @@ using Telerik.Windows.Controls;
 using System;
 using System.Threading.Tasks;
 using Miverio.IA.Infrastructure.Core.Exceptions;
+using RelationshipDepict.Dto.Custom;
 
 namespace Miverio.IA.Client.Controls.Tag.View
 {
@@ -224,7 +225,10 @@ namespace Miverio.IA.Client.Controls.Tag.View
             ObservableCollection<CustomTagForManageModel> tags = new ObservableCollection<CustomTagForManageModel>();
             foreach (var item in models)
             {
-                tags.Add(allTagModels.Find(C => C.Id == item.Id));
+                if (!deleteTagModels.Any(d => d.Id == item.Id))
+                {
+                    tags.Add(allTagModels.Find(C => C.Id == item.Id));
+                }
             }
             if (CurrentTabName == "档案")
             {
@@ -335,14 +339,16 @@ namespace Miverio.IA.Client.Controls.Tag.View
             try
             {
                 //界面修改
-                var updtmps = allTagModels.GroupBy(t => t.Title);
-                // Title duplicates are checked only among cached tags, across all categories,
-                // including tags queued for deletion.
+                // Object tags, image URLs, remarks and NetspecGzmc share one title group, as in CustomTagCache.
+                var objectTypes = new[] { EnumOnDataTitleType.ImageUrl, EnumOnDataTitleType.Remark, EnumOnDataTitleType.NetspecGzmc }.Select(e => ((int)e).ToString()).ToList();
+                var updtmps = allTagModels.Where(t => !deleteTagModels.Any(d => d.Id == t.Id)).GroupBy(t => new { TitleType = objectTypes.Contains(t.TitleType) ? ((int)EnumOnDataTitleType.ObjectTag).ToString() : t.TitleType, t.Title });
+                // Title duplicates are checked only among cached tags, within each title group,
+                // excluding tags queued for deletion.
                 foreach (var item in updtmps)
                 {
                     if (item.Count() > 1)
                     {
-                        ToolDialog.ShowInfo(item.Key + "名称重复！");
+                        ToolDialog.ShowInfo(item.Key.Title + "名称重复！");
                         IsBusy = false;
                         return;
                     }

@@ -276,11 +276,12 @@ namespace Miverio.IA.Client.Controls
         }
 
         /// <summary>
-        /// This hides the base Dispose. Calls through this type do nothing, so the unsubscribe
-        /// above runs only through the base type's disposal path.
+        /// This hides the base Dispose and forwards to it, so calls through this type also run
+        /// the unsubscribe above.
         /// </summary>
         public new void Dispose()
         {
+            base.Dispose();
         }
 
         private static object lockObj = new object();

@@ -154,7 +154,7 @@ namespace RelationshipDepict.CustomImport.View
 
         private void ImportCusDataCommandExecute(object obj)
         {
-            if (currentTemplate.IsEdited)
+            if (currentTemplate == null || currentTemplate.IsEdited)
             {
                 return;
             }
@@ -213,7 +213,8 @@ namespace RelationshipDepict.CustomImport.View
         /// 检测匹配满足的标题，是否可用
         private bool HasAvaliable(DataTable dataTable, List<string> titiles, ref int rowidx)
         {
-            if (rowidx < dataTable.Rows.Count)
+            if (rowidx >= 0 && rowidx < dataTable.Rows.Count
+                && CustomImportFileReader.GetHeaderListFromDataRow(dataTable.Rows[rowidx]).SequenceEqual(titiles))
             {
                 return true;
             }

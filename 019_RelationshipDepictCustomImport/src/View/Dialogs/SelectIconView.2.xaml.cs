@@ -63,9 +63,9 @@ namespace RelationshipDepict.CustomImport.View.Dialogs
                 .Select(t => new GroupModel { Name = t.Key, Count = t.Value.Count });
 
             GroupList.AddRange(g);
-            // First throws if no group matches, but fnd came from this same list, so its group is
-            // always present.
-            if (fnd != null)
+            // First throws if no group matches, so the group is only marked when fnd is still in
+            // the filtered list.
+            if (fnd != null && list.Contains(fnd))
                 GroupList.First(t => t.Name == fnd.Group).IsSelected = true;
         }
 

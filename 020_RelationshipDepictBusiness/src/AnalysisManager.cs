@@ -64,7 +64,7 @@ namespace RelationshipDepict.Business
             var personeNameList = this.DBContext.SqlDapper.GetModelList<string>(querySql, new { TaskId = searchDto.TaskId });
             // Flags each bill by whether its own or its counterpart account name matches a person
             // key of the task. Only exact, case-sensitive matches set the flags.
-            allBills.ForEach(p =>
+            allBills?.ForEach(p =>
             {
                 if (personeNameList.Contains(p.AccountName))
                 {
@@ -146,7 +146,8 @@ namespace RelationshipDepict.Business
                 // Both ends of a bill must be in the set, so only flows between the requested
                 // accounts (and their aliases) are kept.
                 billsEnumerable = billsEnumerable
-                    .Where(t => bankAccount_dic.ContainsKey(t.MasterAccount) && bankAccount_dic.ContainsKey(t.OtherAccountNumber));
+                    .Where(t => t.MasterAccount != null && bankAccount_dic.ContainsKey(t.MasterAccount)
+                        && t.OtherAccountNumber != null && bankAccount_dic.ContainsKey(t.OtherAccountNumber));
             }
 
             List<BankRelationshipDto> summaries = new List<BankRelationshipDto>();
@@ -1176,7 +1177,7 @@ namespace RelationshipDepict.Business
 
                 if (!billSearch.Remark.IsNullOrEmptyOrWhiteSpace())
                 {
-                    resultList = resultList.Where(m => m.Remark.Contains(billSearch.Remark));
+                    resultList = resultList.Where(m => m.Remark != null && m.Remark.Contains(billSearch.Remark));
                 }
 
                 if (billSearch.Direction != null)
@@ -1213,8 +1214,8 @@ namespace RelationshipDepict.Business
             // default.
             if (page == 1)
             {
-                string countsql = $"select count(1) number from {strBill} {aliasBill}";
-                var count = this.DBContext.SqlDapper.GetValue<int>(countsql);
+                string countsql = $"select count(1) number from {strBill} {aliasBill}{whereSql}";
+                var count = this.DBContext.SqlDapper.GetValue<int>(countsql, new { taskId });
                 dataPaging.Count = count;
             }
 
@@ -1421,8 +1422,8 @@ namespace RelationshipDepict.Business
             string whereSql = GetBankBillSearchWhereSql(taskId, aliasBill);
             if (page == 1)
             {
-                string countsql = $"select count(1) number from {strBill} {aliasBill}";
-                var count = this.DBContext.SqlDapper.GetValue<int>(countsql);
+                string countsql = $"select count(1) number from {strBill} {aliasBill}{whereSql}";
+                var count = this.DBContext.SqlDapper.GetValue<int>(countsql, new { taskId });
                 dataPaging.Count = count;
             }
 

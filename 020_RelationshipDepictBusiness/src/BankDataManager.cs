@@ -34,6 +34,7 @@ namespace RelationshipDepict.Business
         public bool DeleteBankAccountInfo(string id)
         {
             DBContext.Delete<t_rs_bankcarduserinfo>(id);
+            cacheAccount.Update();
             return true;
         }
 
@@ -125,7 +126,14 @@ namespace RelationshipDepict.Business
                 }
                 else
                 {
-                    throw new NotSupportedException();
+                    if (typeof(t_rs_bankcarduserinfo).GetProperties().FirstOrDefault(t => t.Name == field) != null)
+                    {
+                        sqlWhere = $" and {field} like @Key ";
+                    }
+                    else
+                    {
+                        throw new NotSupportedException();
+                    }
                 }
             }
             // pageIndex is zero-based, so pageIndex 2 with pageSize 20 gives "limit 40,20". In

@@ -358,7 +358,7 @@ namespace RelationshipDepict.Business
         public bool DeletePhoneUserInfo(string Id)
         {
             DBContext.Delete<t_rs_phoneuserinfo>(Id);
-
+            CachePhoneUserInfo.Update();
             return true;
         }
         /// <summary>

@@ -100,7 +100,7 @@ namespace RelationshipDepict.Business
             List<BankCardUserInfoDto> UpdateUserInfoList = new List<BankCardUserInfoDto>();//处理的开户人明细
             List<string> DeleteUserInfoList = new List<string>();
             //按账号分组
-            foreach (var T in dtos.GroupBy(t => t.MasterAccount).ToDictionary(T => T.Key, V => V))
+            foreach (var T in dtos.Where(t => t.MasterAccount != null).GroupBy(t => t.MasterAccount).ToDictionary(T => T.Key, V => V))
             {
                 // Details without a master account give no holder record.
                 if (T.Key.IsNullOrEmptyOrWhiteSpace()) continue;
@@ -113,7 +113,7 @@ namespace RelationshipDepict.Business
                 CreateBenModels(bankCardUserInfoList, UpdateUserInfoList,  DeleteUserInfoList, T.Key, model);
             }
             //按卡号分组
-            foreach (var T in dtos.GroupBy(t => t.OtherAccountNumber).ToDictionary(T => T.Key, V => V))
+            foreach (var T in dtos.Where(t => t.OtherAccountNumber != null).GroupBy(t => t.OtherAccountNumber).ToDictionary(T => T.Key, V => V))
             {
                 // Counter-party details without an account number are skipped.
                 if (T.Key.IsNullOrEmptyOrWhiteSpace()) continue;
@@ -141,6 +141,7 @@ namespace RelationshipDepict.Business
                 _dbContext.BulkInsert(AutoMapperHelper.MapToList<t_rs_bankcarduserinfo>(UpdateUserInfoList), (typeof(t_rs_bankcarduserinfo).GetCustomAttributes(typeof(TableAttribute), false)[0] as TableAttribute).Name);
             }
            
+            DeleteUserInfoList = DeleteUserInfoList.Except(UpdateUserInfoList.Select(t => t.Id)).ToList();
             if (DeleteUserInfoList != null && DeleteUserInfoList.Any())
             {
                 string Sql = "delete from  t_rs_bankcarduserinfo where id in @ids";
@@ -192,9 +193,9 @@ namespace RelationshipDepict.Business
             foreach (var bankCardlist in bankCardDtos.GroupBy(t => t.TaskId)
                          .ToDictionary(T => T.Key, V => V))
             {
-                var accountDic = bankCardlist.Value.ToDictionary(T => T.AccountNumber, V => V);
+                var accountDic = bankCardlist.Value.GroupBy(T => T.AccountNumber).ToDictionary(T => T.Key, V => V.First());
                 DataToFileHelper.Write(allData
-                    .Where(t => accountDic.ContainsKey(t.Account) || accountDic.ContainsKey(t.BankCardNumber))
+                    .Where(t => (t.Account != null && accountDic.ContainsKey(t.Account)) || (t.BankCardNumber != null && accountDic.ContainsKey(t.BankCardNumber)))
                     .ToList(), "OpenAccount", "addopenaccount", bankCardlist.Key);
             }
         }

@@ -277,12 +277,12 @@ namespace RelationshipDepict.Business
 
                 foreach (var itembank in dics)
                 {
-                    // ToDictionary throws if one TaskId has two cards with the same AccountNumber.
-                    var accountDic = itembank.Value.ToDictionary(T => T.AccountNumber, V => V);
+                    // A repeated AccountNumber within one task is kept once.
+                    var accountDic = itembank.Value.GroupBy(T => T.AccountNumber).ToDictionary(T => T.Key, V => V.First());
 
                     // Each task's file gets only those merged records whose account or card number
                     // belongs to that task.
-                    DataToFileHelper.Write(distinctDatasWillDo.Where(t => accountDic.ContainsKey(t.Account) || accountDic.ContainsKey(t.BankCardNumber)).ToList(), "OpenAccount", "addopenaccount", itembank.Key);
+                    DataToFileHelper.Write(distinctDatasWillDo.Where(t => (t.Account != null && accountDic.ContainsKey(t.Account)) || (t.BankCardNumber != null && accountDic.ContainsKey(t.BankCardNumber))).ToList(), "OpenAccount", "addopenaccount", itembank.Key);
                 }
 
             }

@@ -97,10 +97,8 @@ namespace RelationshipDepict.Business
             ConcurrentDictionary<string, BankCardDetailsDto> bankCardDetailsDto = null;
             if (!BANKBillCache.TryGetValue(taskId, out bankCardDetailsDto))
             {
-                bankCardDetailsDto = new ConcurrentDictionary<string, BankCardDetailsDto>();
-                // If another thread added the task first, this instance is not the one stored, and
-                // the records merged below go to a dictionary the cache does not hold.
-                BANKBillCache.TryAdd(taskId, bankCardDetailsDto);
+                // If another thread added the task first, the instance it stored is used.
+                bankCardDetailsDto = BANKBillCache.GetOrAdd(taskId, new ConcurrentDictionary<string, BankCardDetailsDto>());
             }
             if (bankCardDetailsDto == null)
             {
@@ -368,7 +366,7 @@ namespace RelationshipDepict.Business
                         var insertDic = accountnolist.Distinct().ToDictionary(T => T, V => V);
                         // A record matches on its own account, its card or the counterparty
                         // account.
-                        var bank = bills.Values.Where(t => insertDic.ContainsKey(t.AccountNumber) || insertDic.ContainsKey(t.BankCardNumber) || insertDic.ContainsKey(t.OtherAccountNumber))
+                        var bank = bills.Values.Where(t => insertDic.ContainsKey(t.AccountNumber ?? "") || insertDic.ContainsKey(t.BankCardNumber ?? "") || insertDic.ContainsKey(t.OtherAccountNumber ?? ""))
                             .ToList();
                         if (bank != null && bank.Any())
                         {
@@ -389,7 +387,7 @@ namespace RelationshipDepict.Business
                         var accountnolist = deleteaccountlist.Where(t => !StringHelper.IsNullOrEmptyOrWhiteSpace(t.Account)).Select(t => t.Account)
                             .Concat(deleteaccountlist.Where(t => !StringHelper.IsNullOrEmptyOrWhiteSpace(t.BankCardNumber)).Select(t => t.BankCardNumber));
                         var delDic = accountnolist.Distinct().ToDictionary(T => T, V => V);
-                        var bank = bills.Values.Where(t => delDic.ContainsKey(t.AccountNumber) || delDic.ContainsKey(t.BankCardNumber) || delDic.ContainsKey(t.OtherAccountNumber))
+                        var bank = bills.Values.Where(t => delDic.ContainsKey(t.AccountNumber ?? "") || delDic.ContainsKey(t.BankCardNumber ?? "") || delDic.ContainsKey(t.OtherAccountNumber ?? ""))
                             .ToList();
                         if (bank != null && bank.Any())
                         {
@@ -553,10 +551,8 @@ namespace RelationshipDepict.Business
             if (!PhonBillCache.TryGetValue(taskId, out bankCardDetailsDto))
             {
                 //为空新增
-                bankCardDetailsDto = new ConcurrentDictionary<string, PhoneDetailsDto>();
-                // If another thread added the task first, the records merged below go to a
-                // dictionary the cache does not hold.
-                PhonBillCache.TryAdd(taskId, bankCardDetailsDto);
+                // If another thread added the task first, the instance it stored is used.
+                bankCardDetailsDto = PhonBillCache.GetOrAdd(taskId, new ConcurrentDictionary<string, PhoneDetailsDto>());
             }
             foreach (var item in banks)
             {

@@ -1,7 +1,10 @@
+using System;
+using System.IO;
 using System.Linq;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using Miverio.IA.Client.Common;
+using Miverio.IA.Client.Controls.Attachment;
 using Xunit;
 
 namespace RelationshipDepict.Tests
@@ -20,6 +23,36 @@ namespace RelationshipDepict.Tests
                 .FirstOrDefault(a => a.AddressFamily == AddressFamily.InterNetwork);
 
             Assert.Equal(first, new ComputerInfo().GetInternalIP());
+        }
+
+        [Fact]
+        public void CommandRunsAgainAfterItsActionThrewOnce()
+        {
+            var runs = 0;
+            var command = new HCommand(p =>
+            {
+                runs++;
+                if (runs == 1) throw new InvalidOperationException("once");
+            });
+
+            Assert.Throws<InvalidOperationException>(() => command.Execute(null));
+            command.Execute(null);
+
+            Assert.Equal(2, runs);
+        }
+
+        [Fact]
+        public void UploadOfAMissingFileReportsAFailureThroughItsCallback()
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".txt");
+            var failed = new System.Threading.ManualResetEventSlim();
+            var task = NewAttachHelper.BeginUploadFileRetrunFullName(path, (dto, exist, isFaulted, isUsed) =>
+            {
+                if (isFaulted) failed.Set();
+            });
+
+            Assert.Equal(Guid.Empty, task.Result);
+            Assert.True(failed.Wait(TimeSpan.FromSeconds(10)));
         }
     }
 }

@@ -105,5 +105,48 @@ namespace RelationshipDepict.Tests
             Assert.All(flow.Rows.Cast<DataRow>(), r => Assert.Equal("6200001", r["账号"]));
             Assert.All(flow.Rows.Cast<DataRow>(), r => Assert.Equal("张三", r["账户名称"]));
         }
+
+        /// <summary>HBNS statement wider than its header (a blank leading column): each value stays under its own title.</summary>
+        [Fact]
+        public void HbnsFlowWithBlankLeadingColumnKeepsValuesUnderTheirTitles()
+        {
+            var titles = new[] { "交易日期", "交易金额", "余额", "交易行", "柜员号", "传票号", "对方账号", "对方账户名称", "对方开户行名称", "交易来源", "附言" };
+            var sheet = new DataTable();
+            for (int i = 0; i <= titles.Length; i++)
+            {
+                sheet.Columns.Add();
+            }
+            sheet.Rows.Add(new[] { "", "户名：张三", "账号：6200001" }.Concat(Enumerable.Repeat("", titles.Length - 2)).ToArray());
+            sheet.Rows.Add(new[] { "" }.Concat(titles).ToArray());
+            sheet.Rows.Add("", "20240301", "100", "100", "某行", "01", "02", "6200002", "李四", "某行", "柜面", "工资");
+
+            var flow = new HBNSExcelRule().GetFlowData(sheet);
+
+            var row = Assert.Single(flow.Rows.Cast<DataRow>());
+            Assert.Equal("20240301", row["交易日期"]);
+            Assert.Equal("工资", row["附言"]);
+            Assert.Equal("6200001", row["账号"]);
+        }
+
+        /// <summary>ABC .dat statement: three empty fields in the middle of a line keep the later values in their columns.</summary>
+        [Fact]
+        public void AbcDatLineWithEmptyFieldsKeepsLaterColumns()
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".dat");
+            var fields = Enumerable.Range(1, 20).Select(n => n >= 6 && n <= 8 ? "" : "f" + n);
+            File.WriteAllText(path, string.Join("|!", fields) + Environment.NewLine);
+            try
+            {
+                var row = ABCbatTocsvHelper.GetFlowDataTable(path).Rows[0];
+
+                Assert.Equal("f5", row["传票号"]);
+                Assert.Equal("f17", row["交易对手户名"]);
+                Assert.Equal("f20", row["交易行名称"]);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
     }
 }

@@ -244,6 +244,38 @@ namespace RelationshipDepict.Tests
             }
         }
 
+        /// <summary>A bank row with date and amount but no own account is logged as failing and left out of the rows handed on.</summary>
+        [Fact]
+        public void BankRowWithoutOwnAccountIsLeftOut()
+        {
+            var path = Workbook(
+                new[] { "账号", "户名", "交易日期", "交易金额", "借贷标志", "对方账号" },
+                new[] { "6222000011112222", "张三", "20240301", "100", "借", "6222000033334444" },
+                new[] { "", "李四", "20240302", "200", "借", "6222000055556666" });
+            var template = Template(Dto.Enum.TemplateTypes.银行流水模板, ("AccountNumber", "账号"), ("AccountName", "户名"), ("TradeDate", "交易日期"), ("TradeMoney", "交易金额"), ("OtherAccountNumber", "对方账号"));
+            template.Extend = new BankFlowMapExtend
+            {
+                InMap = new BankFlowDirectionMap { Header = "借贷标志", Operate = OperatorTypes.等于.ToString(), Rule = "贷" },
+                OutMap = new BankFlowDirectionMap { Header = "借贷标志", Operate = OperatorTypes.等于.ToString(), Rule = "借" }
+            };
+            var service = ScreenService();
+            var file = OpenFile(path, "(交易日期)|(交易金额)|(账号)", template);
+            var taskId = service.SaveSurveyArchive(new SurveyArchiveDto { Name = "导入 " + Guid.NewGuid().ToString("N"), Code = "I-7" });
+            try
+            {
+                var handler = ImportHandlerFactory.GetImportHandler(taskId, Dto.Enum.TemplateTypes.银行流水模板);
+                var log = new StringBuilder();
+                var rows = handler.Convert(file, Guid.NewGuid().ToString(), ref log).Cast<BankBillDataDto>().ToList();
+
+                Assert.Equal(new[] { "6222000011112222" }, rows.Select(b => b.AccountNumber));
+                Assert.Contains("校验不通过", log.ToString());
+            }
+            finally
+            {
+                service.DeleteSurveyArchive(taskId);
+            }
+        }
+
         /// <summary>
         /// The default column maps each import type starts from, as the service hands them out:
         /// readable as a Template, with the rule groups the settings screens split them into

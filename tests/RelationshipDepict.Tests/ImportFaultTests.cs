@@ -148,5 +148,111 @@ namespace RelationshipDepict.Tests
                 File.Delete(path);
             }
         }
+
+        /// <summary>A sheet of string cells, as the readers hand it to a rule.</summary>
+        private static DataTable Sheet(int width, params string[][] rows)
+        {
+            var sheet = new DataTable();
+            for (int i = 0; i < width; i++)
+            {
+                sheet.Columns.Add();
+            }
+            foreach (var row in rows)
+            {
+                sheet.Rows.Add(row.Concat(Enumerable.Repeat("", width - row.Length)).ToArray());
+            }
+            return sheet;
+        }
+
+        /// <summary>PSBC workbook: the account row puts storage type, status, currency and fund form each in its own column.</summary>
+        [Fact]
+        public void PsbcAccountRowKeepsStatusCurrencyAndFundFormInTheirColumns()
+        {
+            var flowHeader = new[] { "序号", "交易日期  ", "交易渠道  ", "摘要      ", "交易金额                ", "账户余额                ", "对方账号/卡号/汇票号", "交易机构名称                    ", "其他                " };
+            var sheet = Sheet(flowHeader.Length,
+                new[] { "开户机构号:11001\u00A0开户机构名称:某支行" },
+                new[] { "账号:6210001\u00A0户名:张三" },
+                new[] { "储种:活期储蓄存款\u00A0账户状态:正常\u00A0开户日期:2017-12-27\u00A0资金形态:定率定额险托管\u00A0币种:人民币" },
+                flowHeader);
+
+            var account = new PSBCExcelRule().GetAccountData(sheet);
+
+            var row = Assert.Single(account.Rows.Cast<DataRow>());
+            Assert.Equal("6210001", row["账号"]);
+            Assert.Equal("活期储蓄存款", row["储种"]);
+            Assert.Equal("正常", row["账户状态"]);
+            Assert.Equal("人民币", row["币种"]);
+            Assert.Equal("定率定额险托管", row["资金形态"]);
+        }
+
+        /// <summary>NY statement with two account sections: each transaction carries the holder name of its own section.</summary>
+        [Fact]
+        public void NyTransactionsCarryTheHolderNameOfTheirSection()
+        {
+            var flowHeader = new[] { "帐号", "子账号", "卡号", "交易流水号", "交易序号", "交易机构", "发生日期", "交易时间", "凭证名", "凭证号码", "摘要", "对方账号", "对方户名", "对方开户行", "借方金额", "贷方金额" };
+            var sheet = Sheet(flowHeader.Length,
+                new[] { "户名：张三" },
+                flowHeader,
+                new[] { "6200001", "", "", "T1", "1", "某行", "20240301", "090000", "", "", "存入", "", "", "", "", "100" },
+                new[] { "户名：李四" },
+                flowHeader,
+                new[] { "6200002", "", "", "T2", "1", "某行", "20240302", "090000", "", "", "存入", "", "", "", "", "50" });
+
+            var flow = new NYExcelRule().GetFlowData(sheet);
+
+            var rows = flow.Rows.Cast<DataRow>().ToDictionary(r => r["交易流水号"].ToString());
+            Assert.Equal("张三", rows["T1"]["账户名称"]);
+            Assert.Equal("李四", rows["T2"]["账户名称"]);
+        }
+
+        /// <summary>BJZX statement read with a trailing empty column: the rows keep the account and name of the holder line.</summary>
+        [Fact]
+        public void BjzxRowsKeepTheirAccountWhenTheSheetHasATrailingEmptyColumn()
+        {
+            var flowHeader = new[] { "交易日期", "交易中文说明", "交易摘要码", "收方发生额", "付方发生额", "账号余额", "柜员交易号", "交易金额", "交易码", "借贷标识", "对方帐号", "对方账户名称", "对方账户开户行", "交易时间" };
+            var sheet = Sheet(flowHeader.Length + 1,
+                new[] { "客户名: 张三", "账号: 6200001" },
+                flowHeader,
+                new[] { "20240301", "存入", "01", "100", "0", "100", "1", "100", "C1", "贷", "6200002", "李四", "某行", "090000" });
+
+            var flow = new RelationshipDepict.Import.Models.Import.BJZXExcelRule().GetFlowData(sheet);
+
+            var row = Assert.Single(flow.Rows.Cast<DataRow>());
+            Assert.Equal("6200001", row["账号"]);
+            Assert.Equal("张三", row["账户名称"]);
+            Assert.Equal("090000", row["交易时间"]);
+        }
+
+        /// <summary>XY bank workbook with two account blocks: each block's transactions carry their own account.</summary>
+        [Fact]
+        public void XyBankTransactionsKeepTheAccountOfTheirBlock()
+        {
+            var flowHeader = new[] { "交易日期", "交易时间", "交易金额", "账户余额", "借贷", "现转", "对方账号", "对方户名", "对方行名", "柜员流水号", "交易机构", "摘要说明", "用途", "备注" };
+            string[] Flow(string date) => new[] { date, "090000", "100", "100", "贷", "转", "6200009", "王五", "某行", "1", "某行", "存入", "", "" };
+            var sheet = Sheet(flowHeader.Length,
+                new[] { "账户代号", "A1" },
+                new[] { "账户名称", "张三" },
+                flowHeader,
+                Flow("20240301"),
+                new[] { "账户代号", "A2" },
+                new[] { "账户名称", "李四" },
+                flowHeader,
+                Flow("20240302"));
+
+            var flow = new XYBankExcelRule().GetFlowData(sheet);
+
+            var rows = flow.Rows.Cast<DataRow>().ToDictionary(r => r["交易日期"].ToString());
+            Assert.Equal("A1", rows["20240301"]["账户代号"]);
+            Assert.Equal("A2", rows["20240302"]["账户代号"]);
+            Assert.Equal("张三", rows["20240301"]["账户名称"]);
+            Assert.Equal("李四", rows["20240302"]["账户名称"]);
+        }
+
+        /// <summary>A negative amount written in scientific notation keeps its value.</summary>
+        [Fact]
+        public void NegativeAmountInScientificNotationKeepsItsValue()
+        {
+            Assert.Equal("-1500", ScientificHelp.ValueScientificNotationConvert("-1.5E3"));
+        }
     }
 }

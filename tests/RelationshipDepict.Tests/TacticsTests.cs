@@ -263,6 +263,29 @@ namespace RelationshipDepict.Tests
         }
 
         /// <summary>
+        /// A source/destination row carries the bills it sums, which its tag loaders and details
+        /// read.
+        /// </summary>
+        [Fact]
+        public void SourceDestinationRowsCarryTheirBills()
+        {
+            var service = Service();
+            var day = new DateTime(2024, 6, 8, 9, 0, 0);
+            var taskId = NewCase(service, Bill(A, B, 1000, true, day, 5601), Bill(A, B, 400, true, day.AddDays(1), 5602));
+            try
+            {
+                var page = new CapitalSourceDestinationViewModel { CodeList = new List<string> { A } };
+                page.InitData();
+                var row = page.In_AllTypeStaticList.Single(r => r.AccountNumber == B);
+                Assert.Equal(new[] { 1000d, 400d }, row.Children.Select(c => c.TradeMoney));
+            }
+            finally
+            {
+                DropCase(service, taskId);
+            }
+        }
+
+        /// <summary>
         /// Row counts saved on the analysis report settings page are what the account report
         /// dialog opens with.
         /// </summary>

@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows.Proxy;
+using Miverio.IA.Infrastructure.Core;
 using Miverio.IA.Infrastructure.Core.Ioc;
 using Miverio.IA.Infrastructure.Core.Serializer;
 using RelationshipDepict.Analysis;
@@ -299,6 +301,40 @@ namespace RelationshipDepict.Tests
                 Assert.Equal(300m, card.TotalCashOutlMoney);
                 Assert.Equal(0m, card.TotalCashInlMoney);
                 Assert.Equal(700m, card.Balance);
+            }
+            finally
+            {
+                service.DeleteSurveyArchive(taskId);
+            }
+        }
+
+        /// <summary>
+        /// A target person's row (target person list and export) counts the person's trades in a
+        /// foreign currency, not the person's cards.
+        /// </summary>
+        [Fact]
+        public void PersonRowCountsForeignCurrencyTrades()
+        {
+            var service = Service();
+            var taskId = NewArchive(service);
+            try
+            {
+                var dollarsIn = Bill(CardX, CardY, 100, true, Day, 131);
+                dollarsIn.Currency = "USD";
+                dollarsIn.MoneyUSA = 100;
+                var dollarsOut = Bill(CardX, CardY, 50, false, Day.AddDays(1), 132);
+                dollarsOut.Currency = "USD";
+                dollarsOut.MoneyUSA = 50;
+                Import(service, taskId, new List<ImportBase> { dollarsIn, dollarsOut, Bill(CardX, CardY, 800, true, Day.AddDays(2), 133) });
+                service.SavePerson(new PersonDto
+                {
+                    Id = Guid.NewGuid().ToString(), TaskId = taskId, Name = "周四", IDCard = "110101199404041234", DisplayIconList = new List<AttachDto>(),
+                    ElementList = new List<ElementDto> { new ElementDto { EType = "ACCOUNT", EValue = CardX } }
+                });
+
+                var person = service.GetPersonStatic(taskId, new List<string> { "周四" }).Single().MapTo<PersonStaticModel>();
+                Assert.Equal(1, person.CardNumber);
+                Assert.Equal(2, person.CurrencyCount);
             }
             finally
             {

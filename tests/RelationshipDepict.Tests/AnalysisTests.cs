@@ -343,6 +343,29 @@ namespace RelationshipDepict.Tests
         }
 
         /// <summary>
+        /// Target person counterparts grouped by account number: grouping the same selection
+        /// again still lists the counterpart whose row has the person's card on its other side.
+        /// </summary>
+        [Fact]
+        public void TargetPersonCounterpartsStayWhenRegrouped()
+        {
+            var page = new TargetPersonViewModel();
+            page.PersonAssetsStaticList = new ObservableCollection<PersonStaticModel>
+            {
+                new PersonStaticModel { Children = new ObservableCollection<BankCardStaticDto> { new BankCardStaticDto { ThisNo = CardX } } }
+            };
+            var rivals = (List<BankCardStaticModel>)typeof(TargetPersonViewModel).GetField("RivalCardNumberStatics", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+            rivals.Add(new BankCardStaticModel { ThisNo = CardY, ThisName = "赵六", AccountNumber = CardX, TradeNumber = 1, Children = new ObservableCollection<BankCardFormDetailsModel>() });
+
+            page.IsRivalNameStatic = false;
+            page.IsRivalNameStatic = false;
+
+            var row = Assert.Single(page.PersonRivalStaticList);
+            Assert.Equal(CardY, row.AccountNumber);
+            Assert.Equal(1, row.TradeNumber);
+        }
+
+        /// <summary>
         /// Phone counterparts (phone rival view) narrowed to a time of day on every date.
         /// </summary>
         [Fact]

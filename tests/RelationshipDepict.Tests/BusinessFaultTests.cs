@@ -191,6 +191,77 @@ namespace RelationshipDepict.Tests
         }
 
         [Fact]
+        public void FirstPageTotalsOfBankAndPhoneDataCountOnlyTheTask()
+        {
+            var service = Service();
+            var db = Container.Resolve<Data.IMysqlDb>();
+            string task = Guid.NewGuid().ToString(), other = Guid.NewGuid().ToString();
+            Action<string, string> row = (table, taskId) => db.SqlDapper.ExecuteCommand(
+                "insert into " + table + " (Id, Taskid) values (@Id, @Task)", new { Id = Guid.NewGuid().ToString(), Task = taskId });
+            try
+            {
+                row("t_rs_bankcarddetails", task);
+                row("t_rs_bankcarddetails", task);
+                row("t_rs_bankcarddetails", other);
+                row("t_rs_phonedetails", task);
+                row("t_rs_phonedetails", other);
+                Assert.Equal(2, service.GetAllBankData(task, null).Count);
+                Assert.Equal(1, service.GetAllPhoneData(task).Count);
+            }
+            finally
+            {
+                db.SqlDapper.ExecuteCommand("delete from t_rs_bankcarddetails where Taskid in @Tasks", new { Tasks = new[] { task, other } });
+                db.SqlDapper.ExecuteCommand("delete from t_rs_phonedetails where Taskid in @Tasks", new { Tasks = new[] { task, other } });
+            }
+        }
+
+        [Fact]
+        public void AccountHolderIsListedByItsFieldAndLeavesTheCacheWhenDeletedAlone()
+        {
+            var service = Service();
+            var db = Container.Resolve<Data.IMysqlDb>();
+            var holders = Container.Resolve<Business.CacheBankCardUserInfoStartable>();
+            var account = "ACC" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            var id = Guid.NewGuid().ToString();
+            db.SqlDapper.ExecuteCommand("insert into t_rs_bankcarduserinfo (Id, Account, Bankcardnumber, Accountname, Source, Createtime) values (@Id, @Acc, '', '张三', 1, now())",
+                new { Id = id, Acc = account });
+            try
+            {
+                holders.Update();
+                Assert.Equal(id, Assert.Single(service.GetBankAccountInfoList(account, "Account", 0, 50)).Id);
+                Assert.Empty(service.GetBankAccountInfoList(account, "Cardno", 0, 50));
+                Assert.NotNull(service.GetBankAccountInfoByAccount(account));
+                Assert.True(service.DeleteBankAccountInfo(id));
+                Assert.Null(service.GetBankAccountInfoByAccount(account));
+            }
+            finally
+            {
+                db.SqlDapper.ExecuteCommand("delete from t_rs_bankcarduserinfo where Account=@Acc", new { Acc = account });
+                holders.Update();
+            }
+        }
+
+        [Fact]
+        public void AccountHoldersAreDrawnFromBillsWithoutACounterpart()
+        {
+            Service();
+            var db = Container.Resolve<Data.IMysqlDb>();
+            var holders = Container.Resolve<Business.CacheBankCardUserInfoStartable>();
+            var account = "ACC" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            var bill = new BankCardDetailsDto { Id = Guid.NewGuid().ToString(), TaskId = "t", MasterAccount = account, AccountNumber = account, AccountName = "张三" };
+            try
+            {
+                holders.BankCardUserInfoExtrationHandle("t", new List<BankCardDetailsDto> { bill, new BankCardDetailsDto { Id = Guid.NewGuid().ToString(), TaskId = "t", OtherAccountNumber = account } });
+                Assert.Equal("张三", holders.GetBankCardUserInfoDto(account).AccountName);
+            }
+            finally
+            {
+                db.SqlDapper.ExecuteCommand("delete from t_rs_bankcarduserinfo where Account=@Acc", new { Acc = account });
+                holders.Update();
+            }
+        }
+
+        [Fact]
         public void CompanySavedWithTheDiagramKeepsItsIdAcrossSaves()
         {
             var service = Service();

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using RelationshipDepict.Diagram;
 using RelationshipDepict.Diagram.Object;
@@ -48,6 +49,41 @@ namespace RelationshipDepict.Tests
             var card = BankCardInfoModel.MapToModel(new BankCardDto { Id = "c7", OperationType = 1 });
             Assert.Equal(0, ((BankCardDto)card.GetData(true)).OperationType);
             Assert.Equal(1, card.OperationType);
+        }
+
+        [Fact]
+        public void A_company_loaded_again_takes_the_new_persons_and_drops_removed_tags()
+        {
+            var company = new CompanyInfoModel();
+            company.MapToModel(new CompanyDto
+            {
+                Id = "co1", Name = "公司",
+                PersonList = new List<PersonDto> { new PersonDto { Id = "p1", Name = "张三", Duty = "经理" } },
+                TagList = new List<TagTitleAplyDto> { new TagTitleAplyDto { Id = "t1", Title = "重点" } }
+            });
+
+            company.MapToModel(new CompanyDto
+            {
+                Id = "co1", Name = "公司",
+                PersonList = new List<PersonDto> { new PersonDto { Id = "p1", Name = "张三", Duty = "董事" } }
+            });
+
+            Assert.Empty(company.TagList);
+            Assert.Equal("董事", company.MapToDto().PersonList.Single().Duty);
+        }
+
+        [Fact]
+        public void A_filter_saved_through_its_data_keeps_every_bound_flag_and_list()
+        {
+            var filter = new FilterModel { BillCountStart = 2, BillCountEnd = 9, BillMoneyStart = 100, IsCommmentRelationShip = true, PhoneList = new List<string> { "13800000000" } };
+
+            var dto = (FilterModelDto)filter.GetData(false);
+
+            Assert.Equal(2, dto.BillCountStart);
+            Assert.Equal(9, dto.BillCountEnd);
+            Assert.Equal(100, dto.BillMoneyStart);
+            Assert.True(dto.IsCommmentRelationShip);
+            Assert.Equal(new[] { "13800000000" }, dto.PhoneList);
         }
 
         [Theory]

@@ -127,6 +127,65 @@ namespace RelationshipDepict.Tests
         }
 
         [Fact]
+        public void A_node_deleted_from_a_frame_and_undone_redone_undone_is_in_the_frame_once()
+        {
+            var model = new RelationDiagramViewModel();
+            var frame = new BorderBase { Id = Guid.NewGuid().ToString() };
+            model.DiagramSource.AddNode(frame);
+            var node = Person(model, "张三");
+            frame.AddItem(node);
+            var undo = model.GetUndoRedoService();
+
+            model.DiagramSource.DeleteItems(node);
+            undo.Undo();
+            undo.Redo();
+            undo.Undo();
+            Assert.Equal(1, frame.InternalItems.Count(T => T == node));
+        }
+
+        [Fact]
+        public void A_frame_title_edited_twice_is_given_back_step_by_step_by_undo()
+        {
+            var model = new RelationDiagramViewModel();
+            var frame = new BorderBase { Id = Guid.NewGuid().ToString(), Text = "甲组" };
+            // what the diagram wires on each frame it makes
+            frame.IsInEditModeChanged = (Action<RelationshipNode, bool, bool>)Delegate.CreateDelegate(typeof(Action<RelationshipNode, bool, bool>), model,
+                typeof(RelationDiagramViewModel).GetMethod("BordeTextEdit", BindingFlags.NonPublic | BindingFlags.Instance));
+            model.DiagramSource.AddNode(frame);
+            foreach (var title in new[] { "乙组", "丙组" })
+            {
+                frame.IsInEditModel = true;
+                frame.Text = title;
+                frame.IsInEditModel = false;
+            }
+
+            var undo = model.GetUndoRedoService();
+            undo.Undo();
+            Assert.Equal("乙组", frame.Text);
+            undo.Undo();
+            Assert.Equal("甲组", frame.Text);
+        }
+
+        [Fact]
+        public void The_call_and_money_filter_keeps_the_links_between_the_persons_it_shows()
+        {
+            var model = new RelationDiagramViewModel();
+            var a = Person(model, "张三");
+            var b = Person(model, "李四");
+            var c = Person(model, "王五");
+            model.DiagramSource.AddLinkItem(new RelationshipLink(a, b) { Content = new PhoneRelationLink { SourceId = a.Id, TargetId = b.Id } });
+            model.DiagramSource.AddLinkItem(new RelationshipLink(a, b) { Content = new BankRelationLink { SourceId = a.Id, TargetId = b.Id } });
+            model.DiagramSource.AddLinkItem(new RelationshipLink(a, c) { Content = new ManualRelationLink { SourceId = a.Id, TargetId = c.Id } });
+
+            // 只显示同时有通联与资金关系的对象
+            model.UpdateDiagram(false);
+            Assert.Equal(2, model.DiagramSource.ShowItemsCount);
+            Assert.Equal(2, model.DiagramSource.ShowLinksCount);
+            model.UpdateDiagram(true);
+            Assert.Equal(3, model.DiagramSource.ShowLinksCount);
+        }
+
+        [Fact]
         public async System.Threading.Tasks.Task A_saved_diagram_reopens_with_the_nodes_drawn_but_never_edited()
         {
             var service = ScreenService();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Net;
@@ -100,6 +101,14 @@ namespace RelationshipDepict.Tests
             answer = "{\"status\":\"0\",\"info\":\"INVALID_USER_KEY\",\"infocode\":\"10001\"}";
 
             Assert.Null(await AMapClient.Instance.ReverseGeocodingAsync(new Location(39.9, 116.4)));
+        }
+
+        [Fact]
+        public void WebApiRequest_GivesTheDefaultWhenASuccessfulCallHasNoResult()
+        {
+            answer = "{\"Result\":null,\"Success\":true}";
+
+            Assert.Null(WebApiClient.Request<List<string>>("api/services/app/Test/Get", null, null, ConfigurationManager.AppSettings["amapservice"]));
         }
     }
 

@@ -4,10 +4,12 @@ using System.Configuration;
 using System.IO;
 using System.Net;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Aliyun.OSS.Common;
 using Miverio.IA.Client.MapSuite.Models.AMapResponses;
 using Miverio.IA.Client.MapSuite.Services;
+using Miverio.IA.Infrastructure.Core.Exceptions;
 using Miverio.IA.WebApiClient;
 using Telerik.Windows.Controls.Map;
 using Xunit;
@@ -130,6 +132,88 @@ namespace RelationshipDepict.Tests
             Assert.NotEqual("NotSuchUpload", error.ErrorCode);
             Assert.False(manager.IsWorking());
             File.Delete(file);
+        }
+
+        /// <summary>
+        /// A storage on a free port of this machine: HEAD finds no object (after the gate opens), a multipart upload
+        /// starts, and every part is refused as an upload that was aborted (what StopUpload leaves behind).
+        /// </summary>
+        private static HttpListener AbortedUploadStorage(out string address, ManualResetEventSlim asked, ManualResetEventSlim gate)
+        {
+            var port = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            port.Start();
+            address = "http://127.0.0.1:" + ((IPEndPoint)port.LocalEndpoint).Port;
+            port.Stop();
+            var listener = new HttpListener();
+            listener.Prefixes.Add(address + "/");
+            listener.Start();
+            Task.Run(async () =>
+            {
+                while (listener.IsListening)
+                {
+                    HttpListenerContext context;
+                    try
+                    {
+                        context = await listener.GetContextAsync();
+                    }
+                    catch (Exception)
+                    {
+                        return;
+                    }
+                    string body = "";
+                    if (context.Request.HttpMethod == "HEAD")
+                    {
+                        asked.Set();
+                        gate.Wait(TimeSpan.FromSeconds(30));
+                        context.Response.StatusCode = 404;
+                    }
+                    else if (context.Request.Url.Query == "?uploads")
+                    {
+                        body = "<InitiateMultipartUploadResult><UploadId>u1</UploadId></InitiateMultipartUploadResult>";
+                    }
+                    else
+                    {
+                        context.Response.StatusCode = 404;
+                        body = "<Error><Code>NoSuchUpload</Code><Message>aborted</Message></Error>";
+                    }
+                    var bytes = Encoding.UTF8.GetBytes(body);
+                    context.Response.ContentLength64 = bytes.Length;
+                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    context.Response.Close();
+                }
+            });
+            return listener;
+        }
+
+        [Fact]
+        public void StartUpload_RefusedSecondCallLeavesTheRunningUploadBusy()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllBytes(file, new byte[250 * 1024]);
+            using (var gate = new ManualResetEventSlim(false))
+            using (var asked = new ManualResetEventSlim(false))
+            {
+                var listener = AbortedUploadStorage(out string address, asked, gate);
+                try
+                {
+                    var manager = new OSSManager("id", "secret", "token", address, "bucket", DateTime.Now.AddHours(1));
+                    var first = Task.Run(() => manager.StartUpload(file, "diagrams/cover/a.png"));
+                    Assert.True(asked.Wait(TimeSpan.FromSeconds(30)));
+
+                    Assert.Throws<MiverioException>(() => manager.StartUpload(file, "diagrams/cover/b.png"));
+                    Assert.True(manager.IsWorking());
+
+                    gate.Set();
+                    Assert.Null(first.Result);
+                    Assert.False(manager.IsWorking());
+                }
+                finally
+                {
+                    gate.Set();
+                    listener.Close();
+                    File.Delete(file);
+                }
+            }
         }
     }
 }

@@ -19,6 +19,14 @@ namespace RelationshipDepict.Tests
     }
 
     /// <summary>
+    /// A page whose InitParm fails; used by the navigation test below (not registered by attribute).
+    /// </summary>
+    public class NavigationFailingViewModel : HViewModelBase
+    {
+        public override void InitParm(Dictionary<string, object> param = null) { throw new InvalidOperationException("boom"); }
+    }
+
+    /// <summary>
     /// Runs where WPF is present; Mono has no PresentationFramework, so HViewModelBase cannot load there.
     /// </summary>
     public sealed class WpfFactAttribute : FactAttribute
@@ -71,6 +79,29 @@ namespace RelationshipDepict.Tests
             Assert.Equal("?Name=a%20b%26c%3Dd&Empty=", uri.Query);
             Assert.Equal("a b&c=d", uri.Parameters["name"]);
             Assert.Equal(string.Empty, uri.Parameters["empty"]);
+        }
+
+        [Fact]
+        public void PlainUrlKeepsEscapedAmpersandAndEqualsInsideTheValue()
+        {
+            var types = new Dictionary<string, Type> { { "tests/navigation/escaped", typeof(NavigationSampleViewModel) } };
+            var uri = new Uri("tortavio://tests/navigation/escaped?Name=A%26B%3DC&id=1");
+
+            var page = Assert.IsType<NavigationSampleViewModel>(ModelManager.CreateModelManager(types, uri).RealUri(uri, null, out Uri next, out Action initialized));
+
+            Assert.Equal("A&B=C", page.Param["name"]);
+            Assert.Equal("1", page.Param["id"]);
+        }
+
+        [Fact]
+        public void FailingInitParmKeepsItsExceptionAsTheCause()
+        {
+            var types = new Dictionary<string, Type> { { "tests/navigation/failing", typeof(NavigationFailingViewModel) } };
+            var uri = new Uri("tortavio://tests/navigation/failing?id=1");
+
+            var error = Assert.ThrowsAny<Exception>(() => ModelManager.CreateModelManager(types, uri).RealUri(uri, null, out Uri next, out Action initialized));
+
+            Assert.IsType<InvalidOperationException>(error.InnerException.InnerException);
         }
 
         [WpfFact]

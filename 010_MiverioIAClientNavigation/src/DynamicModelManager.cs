@@ -49,15 +49,15 @@ namespace Miverio.IA.Client.Navigation
                 {
                     try
                     {
-                        // The query is unescaped before splitting, so an escaped '&' or '=' in a
-                        // value splits wrongly. A piece without '=' throws and is reported as a
-                        // parameter error.
-                        p = System.Uri.UnescapeDataString(uri.Query).Split('?', '&').Skip(1).ToDictionary(str => str.Substring(0, str.IndexOf('=')).ToLower(), str => (object)str.Substring(str.IndexOf('=') + 1));
+                        // The query is split before each key and value is unescaped, so an escaped
+                        // '&' or '=' stays inside its value. A piece without '=' throws and is
+                        // reported as a parameter error.
+                        p = uri.Query.Split('?', '&').Skip(1).ToDictionary(str => System.Uri.UnescapeDataString(str.Substring(0, str.IndexOf('='))).ToLower(), str => (object)System.Uri.UnescapeDataString(str.Substring(str.IndexOf('=') + 1)));
                     }
                     catch (Exception exp)
                     {
                         exceptMessage = "Url参数异常。";
-                        ex = new Exception(exceptMessage + uri.OriginalString, exp.InnerException);
+                        ex = new Exception(exceptMessage + uri.OriginalString, exp);
 
                         throw ex;
                     }
@@ -87,7 +87,7 @@ namespace Miverio.IA.Client.Navigation
                     catch (Exception exp)
                     {
                         exceptMessage = "初始化参数出错。";
-                        ex = new Exception(exceptMessage + uri.OriginalString, exp.InnerException);
+                        ex = new Exception(exceptMessage + uri.OriginalString, exp);
 
                         throw ex;
                     }
@@ -118,7 +118,7 @@ namespace Miverio.IA.Client.Navigation
                 }
                 if (ex == null)
                 {
-                    ex =  exp.InnerException;
+                    ex =  exp;
                 }
                 throw new Exception(exceptMessage, ex);
             }
@@ -195,7 +195,7 @@ namespace Miverio.IA.Client.Navigation
                     result[1] = new Uri(mainUrl + url.Query);
                 }
             }
-            return new Uri[2];
+            return result;
         }
     }
 }

@@ -133,6 +133,7 @@ namespace RelationshipDepict.Import
             DataTable datatable = new DataTable();
             DataTable dtBase = new DataTable();
             List<string> ls = new List<string>();
+            List<int> headerIndexes = new List<int>();
 
             foreach (DataRow dr in dataTable.Rows)
             {
@@ -144,12 +145,11 @@ namespace RelationshipDepict.Import
                     {
                         string accountNum = string.Empty;
                         accountNum = dr.ItemArray[1].ToString();
-                        // Each label value becomes a one-column table merged into the result;
-                        // Merge adds the column, so these values land in the schema rather than on
-                        // flow rows.
-                        dtBase.Columns.Add(new DataColumn(AccountRule) { DefaultValue = accountNum });
+                        // Each label value becomes the default of its result column; the block's
+                        // flow rows take it when they are merged.
                         datatable.Merge(dtBase);
                         dtBase = new DataTable();
+                        SetBlockValue(datatable, AccountRule, accountNum);
                         continue;
                     }
                 }
@@ -162,7 +162,7 @@ namespace RelationshipDepict.Import
                     {
                         string name = string.Empty;
                         name = dr.ItemArray[1].ToString();
-                        dtBase.Columns.Add(new DataColumn(AccountNameRule) { DefaultValue = name });
+                        SetBlockValue(datatable, AccountNameRule, name);
                         datatable.Merge(dtBase);
                         dtBase = new DataTable();
                     }
@@ -170,7 +170,7 @@ namespace RelationshipDepict.Import
                     {
                         string cardNo = string.Empty;
                         cardNo = dr.ItemArray[1].ToString();
-                        dtBase.Columns.Add(new DataColumn(CardNoRule) { DefaultValue = cardNo });
+                        SetBlockValue(datatable, CardNoRule, cardNo);
                         datatable.Merge(dtBase);
                         dtBase = new DataTable();
                     }
@@ -178,7 +178,7 @@ namespace RelationshipDepict.Import
                     {
                         string openCate = string.Empty;
                         openCate = dr.ItemArray[1].ToString();
-                        dtBase.Columns.Add(new DataColumn(OpenDateRule) { DefaultValue = openCate });
+                        SetBlockValue(datatable, OpenDateRule, openCate);
                         datatable.Merge(dtBase);
                         dtBase = new DataTable();
                     }
@@ -186,11 +186,12 @@ namespace RelationshipDepict.Import
                     {
                         // Columns are added without checking for existing ones; a second flow
                         // header in the same block would duplicate names and throw.
+                        headerIndexes = Enumerable.Range(0, dr.ItemArray.Length).Where(hc => dr[hc].ToString() != "").ToList();
                         dtBase.Columns.AddRange(dr.ItemArray.Where(T => T.ToString() != "").Select(T => new DataColumn(T.ToString())).ToArray());
                     }
                     else if (dr.ItemArray.Any(T => T.ToString() != "") && dtBase.Columns.Count > 0)
                     {
-                        dtBase.Rows.Add(dr.ItemArray.Take(dtBase.Columns.Count).ToArray());
+                        dtBase.Rows.Add(headerIndexes.Select(hc => dr[hc]).ToArray());
                     }
                 }
             }
@@ -198,6 +199,18 @@ namespace RelationshipDepict.Import
             // follows them.
             datatable.Merge(dtBase);
             return datatable;
+        }
+
+        /// <summary>
+        /// Sets the value a label gives the flow rows of its block: the default of its column in
+        /// the result, which Merge does not change once the column exists.
+        /// </summary>
+        private static void SetBlockValue(DataTable table, string column, string value)
+        {
+            if (table.Columns.Contains(column))
+                table.Columns[column].DefaultValue = value;
+            else
+                table.Columns.Add(new DataColumn(column) { DefaultValue = value });
         }
     }
 }

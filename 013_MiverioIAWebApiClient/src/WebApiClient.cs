@@ -15,6 +15,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Threading;
 
 
 namespace Miverio.IA.WebApiClient
@@ -54,7 +55,7 @@ namespace Miverio.IA.WebApiClient
         /// 一定要等到该回调函数被触发，并且收到回调结果返回、token不为空、error为空、且不是被取消登录的情况下，此时才表示登录成功。
         /// 登录成功后使用者需要自动把令牌使用产生的SessionUser存储起来，以备后续调用web api接口的时候使用
         /// </param>
-        public static void Login(Action<UserToken, Exception> loginComplated = null)
+        public static void Login(Action<UserToken, Exception> loginComplated = null, CancellationToken cancellationToken = default)
         {
             LoginResult result = null;
             // The "logintype" extra parameter is sent to the identity server on the front-channel
@@ -62,7 +63,7 @@ namespace Miverio.IA.WebApiClient
             var op = UserToken.Client.LoginAsync(new LoginRequest()
             {
                 FrontChannelExtraParameters = new Dictionary<string, string> { { "logintype", "csuser" } }
-            }).ContinueWith(rlt =>
+            }, cancellationToken).ContinueWith(rlt =>
             {
                 Exception exn = null;
                 if (rlt.Exception != null)
@@ -143,6 +144,7 @@ namespace Miverio.IA.WebApiClient
                     else
                     {
                         LoggerHelper.LogLocalError(exn);
+                        Interlocked.Exchange(ref _refreshingToken, 0);
                     }
 
                 });
@@ -299,9 +301,8 @@ namespace Miverio.IA.WebApiClient
                     return JsonConvert.DeserializeObject<T>(result?.ToString());
                 }
             }
-            // When Result is null, the whole envelope's ToString is deserialized, which gives the
-            // type name, not JSON.
-            return JsonConvert.DeserializeObject<T>(response.Data.ToString());
+            // When Result is null, the default value of T is returned.
+            return default(T);
 
 
         }
@@ -483,6 +484,7 @@ namespace Miverio.IA.WebApiClient
         }
 
         private static string Id4UserInfoEndpoint = string.Empty;
+        private static int _refreshingToken;
         private static void RefreshAccessToken()
         {
             try
@@ -491,10 +493,15 @@ namespace Miverio.IA.WebApiClient
                 {
                     return;
                 }
+                if (Interlocked.CompareExchange(ref _refreshingToken, 1, 0) != 0)
+                {
+                    return;
+                }
                 RefreshToken(SystemContext.User.RefreshToken, (userToken, error) =>
                 {
-
-                    if (userToken != null)
+                    try
+                    {
+                    if (userToken != null && error == null)
                     {
                         SystemContext.User.AccessToken = userToken.AccessToken;
                         SystemContext.User.RefreshToken = userToken.RefreshToken;
@@ -514,11 +521,16 @@ namespace Miverio.IA.WebApiClient
                     {
                         LoggerHelper.LogLocalError(error);
                     }
-
+                    }
+                    finally
+                    {
+                        Interlocked.Exchange(ref _refreshingToken, 0);
+                    }
                 });
             }
             catch (Exception ex)
             {
+                Interlocked.Exchange(ref _refreshingToken, 0);
                 ex.CatchAndLog();
             }
         }

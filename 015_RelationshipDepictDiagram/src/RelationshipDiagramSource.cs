@@ -652,9 +652,7 @@ namespace RelationshipDepict.Diagram
                 var borderVM = InternalItems.Where(T => T is BorderBase).Select(T => T as BorderBase).FirstOrDefault(T => T.InternalItems.Contains(currntLink.Source) || T.InternalItems.Contains(currntLink.Target));
                 if (borderVM != null && borderVM.IsCollapsed)
                 {
-                    //边框
-                    var container = Diagram.ContainerGenerator.ContainerFromItem(borderVM) as RelationshipContainerShape;
-                    container.SetCollapsedContentWidth();
+                    // The shape's own IsCollapsedChanged handler restores its width on expand.
                     borderVM.IsCollapsedCommand.Execute(borderVM);
                 }
             }
@@ -779,6 +777,7 @@ namespace RelationshipDepict.Diagram
             {
                 //清空记录还原的对象
                 links.Clear();
+                borderItem.Clear();
 
                 //边框列表
                 var containerList = InternalItems.Where(T => T is BorderBase).Select(T => (BorderBase)T).ToList();

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using RelationshipDepict.Diagram;
 using RelationshipDepict.Diagram.Object;
@@ -39,15 +40,50 @@ namespace RelationshipDepict.Tests
         }
 
         [Fact]
-        public void A_loaded_card_whose_icon_is_set_is_marked_changed_unless_it_is_new()
+        public void A_loaded_card_with_an_icon_keeps_its_operation_type()
         {
-            // Loading goes through the Icon setter after the operation type is copied.
-            Assert.Equal(3, BankCardInfoModel.MapToModel(new BankCardDto { Id = "c5", OperationType = 0, Icon = "card" }).OperationType);
+            // Loading goes through the Icon setter, yet the loaded operation type is kept.
+            Assert.Equal(0, BankCardInfoModel.MapToModel(new BankCardDto { Id = "c5", OperationType = 0, Icon = "card" }).OperationType);
             Assert.Equal(1, BankCardInfoModel.MapToModel(new BankCardDto { Id = "c6", OperationType = 1, Icon = "card" }).OperationType);
 
             var card = BankCardInfoModel.MapToModel(new BankCardDto { Id = "c7", OperationType = 1 });
             Assert.Equal(0, ((BankCardDto)card.GetData(true)).OperationType);
             Assert.Equal(1, card.OperationType);
+        }
+
+        [Fact]
+        public void A_company_loaded_again_takes_the_new_persons_and_drops_removed_tags()
+        {
+            var company = new CompanyInfoModel();
+            company.MapToModel(new CompanyDto
+            {
+                Id = "co1", Name = "公司",
+                PersonList = new List<PersonDto> { new PersonDto { Id = "p1", Name = "张三", Duty = "经理" } },
+                TagList = new List<TagTitleAplyDto> { new TagTitleAplyDto { Id = "t1", Title = "重点" } }
+            });
+
+            company.MapToModel(new CompanyDto
+            {
+                Id = "co1", Name = "公司",
+                PersonList = new List<PersonDto> { new PersonDto { Id = "p1", Name = "张三", Duty = "董事" } }
+            });
+
+            Assert.Empty(company.TagList);
+            Assert.Equal("董事", company.MapToDto().PersonList.Single().Duty);
+        }
+
+        [Fact]
+        public void A_filter_saved_through_its_data_keeps_every_bound_flag_and_list()
+        {
+            var filter = new FilterModel { BillCountStart = 2, BillCountEnd = 9, BillMoneyStart = 100, IsCommmentRelationShip = true, PhoneList = new List<string> { "13800000000" } };
+
+            var dto = (FilterModelDto)filter.GetData(false);
+
+            Assert.Equal(2, dto.BillCountStart);
+            Assert.Equal(9, dto.BillCountEnd);
+            Assert.Equal(100, dto.BillMoneyStart);
+            Assert.True(dto.IsCommmentRelationShip);
+            Assert.Equal(new[] { "13800000000" }, dto.PhoneList);
         }
 
         [Theory]

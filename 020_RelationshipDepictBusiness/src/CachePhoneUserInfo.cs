@@ -41,7 +41,6 @@ namespace RelationshipDepict.Business
         public static Dictionary<string, PhoneUserInfoDto> phoneDic = new Dictionary<string, PhoneUserInfoDto>();
         public void Update()
         {
-            phoneDic.Clear();
             List<PhoneUserInfoDto> dicValue = new List<PhoneUserInfoDto>();
             string sql = $@"select  *  from  t_rs_phoneuserinfo ";
             List<PhoneUserInfoDto> sysValue = _dbContext.SqlDapper.GetModelList<PhoneUserInfoDto>(sql, null);
@@ -91,7 +90,7 @@ namespace RelationshipDepict.Business
             // keys are skipped. Own numbers run before counterpart numbers, so a number found in
             // both is built from PhoneNO.
             foreach (var item in
-                    dtos.GroupBy(t => t.PhoneNO).ToDictionary(T => T.Key, V => V).Where(T => !T.Key.IsNullOrEmptyOrWhiteSpace())
+                    dtos.Where(t => !t.PhoneNO.IsNullOrEmptyOrWhiteSpace()).GroupBy(t => t.PhoneNO).ToDictionary(T => T.Key, V => V)
                 )
             {
                 PhoneDetailsDto detailsDto = item.Value.FirstOrDefault();
@@ -103,7 +102,7 @@ namespace RelationshipDepict.Business
             // Counterpart numbers already queued above or already in the cache are not added
             // again.
             foreach (var item in
-                    dtos.GroupBy(t => t.OtherPhoneNO).ToDictionary(T => T.Key, V => V).Where(T => !T.Key.IsNullOrEmptyOrWhiteSpace())
+                    dtos.Where(t => !t.OtherPhoneNO.IsNullOrEmptyOrWhiteSpace()).GroupBy(t => t.OtherPhoneNO).ToDictionary(T => T.Key, V => V)
                 )
             {
                 PhoneDetailsDto detailsDto = item.Value.FirstOrDefault();

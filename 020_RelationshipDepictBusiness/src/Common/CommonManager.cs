@@ -94,7 +94,7 @@ namespace RelationshipDepict.Business.Common
                     item.OtherCardType = "";
                     item.OtherAccountName = "";
                 }
-                if (bankCardDic != null && bankCardDic.ContainsKey(item.OtherAccountNumber))
+                if (bankCardDic != null && item.OtherAccountNumber != null && bankCardDic.ContainsKey(item.OtherAccountNumber))
                 {
                     item.OtherBankCardUser = bankCardDic[item.OtherAccountNumber]?.BankCardUser;
                 }

@@ -186,7 +186,12 @@ namespace RelationshipDepict.Business
             type.FromUserId = dto.FromUserId;
             type.Name = dto.FriendType;
             type.CanEditAndDelete = true;
-            AddFriendType(type);
+            string typeSql = "select * from t_rs_friendType t  where t.Id=@Id";
+            var existTypes = DBContext.SqlDapper.GetModelList<t_rs_friendtype>(typeSql, new { Id = dto.FriendTypeId });
+            if (existTypes == null || existTypes.Count == 0)
+            {
+                AddFriendType(type);
+            }
             return dto;
         }
         /// <summary>

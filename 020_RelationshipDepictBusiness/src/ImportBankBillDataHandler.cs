@@ -288,8 +288,12 @@ group by tall.EqualHash;";
                 state.SameBillRepeatList = AutoMapperHelper.MapToList<BankBillDataDto>(tagList.Where(a => sDic.ContainsKey(a.Id))).Cast<ImportBase>().ToList();//碰撞相同流水数据
             }
             state.RepeatList = repeatList;
-            // Clears the whole cache, including entries for import numbers not in this call.
-            ImportProcessFactory.DataCache.Clear();
+            // Removes the cache entries for the import numbers of this call only.
+            foreach (var item in importNos)
+            {
+                List<ImportBase> removed;
+                dataCache.TryRemove(item, out removed);
+            }
 
             return state;
         }

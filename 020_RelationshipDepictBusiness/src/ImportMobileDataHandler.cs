@@ -208,7 +208,7 @@ namespace RelationshipDepict.Business
 
             state.RepeatList = unmatchData;
             //进行完成后清空
-            ImportProcessFactory.DataCache.Clear();
+            importNos.ForEach(no => ImportProcessFactory.DataCache.TryRemove(no, out _));
             return state;
         }
     }

@@ -70,8 +70,8 @@ namespace RelationshipDepict.Business
             var data = GetData(dataCache, ImportNo);
 
             List<PersonDataDto> repeatList = new List<PersonDataDto>();
-            // Mapping runs under the shared import lock, but the matching loop below reads and
-            // writes MergePersons outside it.
+            // Mapping runs under the shared import lock, as does the matching loop below that
+            // reads and writes MergePersons.
             lock (ImportProcessFactory.LockObj)
             {
                 foreach (var t in data)
@@ -121,6 +121,7 @@ namespace RelationshipDepict.Business
             List<string> ids = new List<string>() { };
             char[] charArray = new char[] { ',', ';', '，', '；', '\t', '\n', ' ', '/', '\\' };
             PersonDto personDto = null;
+            lock (ImportProcessFactory.LockObj)
             foreach (var item in insertList)
             {
                 //new逻辑去重：根据名称判断

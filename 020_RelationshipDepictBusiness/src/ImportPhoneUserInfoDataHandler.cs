@@ -144,6 +144,11 @@ namespace RelationshipDepict.Business
                 List<ImportBase> temp;
                 dataCache.TryRemove(ImportNo, out temp);
                 temp?.Clear();
+                foreach (var no in importNos)
+                {
+                    dataCache.TryRemove(no, out temp);
+                    temp?.Clear();
+                }
             });
             return state;
         }

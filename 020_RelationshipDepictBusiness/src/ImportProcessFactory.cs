@@ -87,15 +87,11 @@ namespace RelationshipDepict.Business
                     // The handler is resolved once per importNo and reused, so later batches of
                     // the same import share its state and the common DataCache.
                     handler = Container.Current.Resolve(HandlerTypes[modelType]) as IDataHandler;
+                    handler.ImportNo = importNo;
+                    handler.TaskId = taskId;
                     //添加到缓存
-                    bool res = Handlers.TryAdd(importNo, handler);
-                    // If another thread added a handler first, this instance is not set up; it
-                    // still receives this batch's data while the stored handler handles commit.
-                    if (res)
-                    {
-                        handler.ImportNo = importNo;
-                        handler.TaskId = taskId;
-                    }
+                    // If another thread added a handler first, the stored handler is used for this batch.
+                    handler = Handlers.GetOrAdd(importNo, handler);
                 }
                 System.Console.WriteLine("导入：" + importNo);
                 //导入数据不写入数据库，仅保存到缓存

@@ -16,6 +16,7 @@ namespace RelationshipDepict.Business
     public class ImportTeFuHaoDataHandler : IImportTeFuHaoDataHandler
     {
         const string CHECK_REPEAT_KEY = "TEFUHAOCHECKREPEAT";
+        private static readonly object importLock = new object();
         public ImportTeFuHaoDataHandler(IMysqlDb DBContext)
         {
             this.DBContext = DBContext;
@@ -32,7 +33,7 @@ namespace RelationshipDepict.Business
         {
             ImportState result = new ImportState();
             var mustInserList = new List<TeFuHaoInfoDto>();
-            var mydata = GetData(dataCache, ImportNo);
+            var mydata = GetData(dataCache, ImportNo) ?? new List<TeFuHaoDataDto>();
             List<TeFuHaoDataDto> mustInser = new List<TeFuHaoDataDto>();
             List<TeFuHaoDataDto> mustRepeat = new List<TeFuHaoDataDto>();
             var newData = new List<TeFuHaoDataDto>();
@@ -74,8 +75,11 @@ namespace RelationshipDepict.Business
 
         public void Import(ConcurrentDictionary<string, List<ImportBase>> dataCache, List<ImportBase> data)
         {
-            Data = data.Cast<TeFuHaoDataDto>().ToList();
-            SetData(dataCache, ImportNo);
+            lock (importLock)
+            {
+                Data = data.Cast<TeFuHaoDataDto>().ToList();
+                SetData(dataCache, ImportNo);
+            }
         }
         private List<TeFuHaoDataDto> ValidData(List<TeFuHaoDataDto> invalidData, List<TeFuHaoDataDto> data)
         {

@@ -143,6 +143,8 @@ namespace RelationshipDepict.Business
                         //两个集合合并后对name再进行分组，count相加
                         var groupByCount = accountnamegroup.Concat(otheraccountnamegroup).GroupBy(t => t.n).Select(t => new { Key = t.Key, Number = t.Sum(p => p.m) }).OrderByDescending(t => t.Number).FirstOrDefault();
 
+                        if (groupByCount == null)
+                            continue;
                         string topname = groupByCount.Key;
                         var bylist = obj.Value.Where(t => t.AccountName == topname);
                         var otherlist = obj.Value.Where(t => t.OtherAccountName == topname);
@@ -529,7 +531,7 @@ namespace RelationshipDepict.Business
                 // Only the rows that were really inserted take part in linking.
                 List<PhoneDetailsDto> tempdtos = dtos.Where(t => inserDic.ContainsKey(t.Id)).ToList();
                 //对起始地抽取人员
-                var firstGroups = tempdtos.GroupBy(t => t.PhoneNO).ToDictionary(T => T.Key, V => V);
+                var firstGroups = tempdtos.Where(t => !t.PhoneNO.IsNullOrEmptyOrWhiteSpace()).GroupBy(t => t.PhoneNO).ToDictionary(T => T.Key, V => V);
                 PersonDto syspersondto = null;
                 PersonSimpleDto syspersonsame = null;
                 foreach (var obj in firstGroups)
@@ -558,7 +560,7 @@ namespace RelationshipDepict.Business
                 }
 
                 //对对方号进行抽取人员
-                var otherFirstGroups = tempdtos.GroupBy(t => t.OtherPhoneNO).ToDictionary(T => T.Key, V => V);
+                var otherFirstGroups = tempdtos.Where(t => !t.OtherPhoneNO.IsNullOrEmptyOrWhiteSpace()).GroupBy(t => t.OtherPhoneNO).ToDictionary(T => T.Key, V => V);
                 foreach (var otherObj in otherFirstGroups)
                 {
                     string personId = string.Empty;

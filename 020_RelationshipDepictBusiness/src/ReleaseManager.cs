@@ -87,7 +87,7 @@ namespace RelationshipDepict.Business
         public void SetMapUnRead(string diagramId,int unReadCount)
         {
             var sql = @"SELECT t.*  from t_rs_thinkingmaprelease t
-                        left join t_rs_thinkingchart c on t.DiagramId=c.DiagramId
+                        left join t_rs_thinkingchart c on t.DiagramId=c.DiagramId and t.userid=c.UserId
                         where c.DiagramId =@DiagramId and c.userid=@UserId  limit 1";
             var map = DBContext.SqlDapper.GetModel<t_rs_thinkingmaprelease>(sql, new { DiagramId = diagramId,UserId=LoginUserInfo.GetUserId});
             if (map != null)
@@ -203,7 +203,7 @@ namespace RelationshipDepict.Business
             {
                 var mdiagramId = DBContext.FindByID<t_rs_thinkingchart>(sourceId).DiagramId;
                 Map = GetRelease(mdiagramId);
-                if (Map.IsMaster)
+                if (Map != null && Map.IsMaster)
                 {
                     Map.ParentReleaseId = Map.DiagramId;
                 }

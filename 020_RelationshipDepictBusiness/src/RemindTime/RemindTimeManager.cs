@@ -50,12 +50,12 @@ namespace RelationshipDepict.Business.RemindTime
                     int chunkSize = 900;
                     // Count / size + 1 always gives one extra pass; e.g. 1800 ids give 3 passes,
                     // the last with an empty batch.
-                    int fullChunks = scheduleIds.Count / chunkSize + 1;
+                    int fullChunks = ids.Count / chunkSize + 1;
                     for (int i = 0; i < fullChunks; i++)
                     {
-                        // Batches are taken from scheduleIds, not the deduplicated ids, so
-                        // repeated schedule ids are queried again.
-                        List<string> partUserIds = scheduleIds.Skip(i * chunkSize).Take(chunkSize).ToList();
+                        // Batches are taken from the deduplicated ids, so each schedule id is
+                        // queried once.
+                        List<string> partUserIds = ids.Skip(i * chunkSize).Take(chunkSize).ToList();
                         remindTimeInfos.AddRange(GetResultPart(partUserIds));
                     }
                     List<t_rs_remindtime> newRemindTimeInfos = new List<t_rs_remindtime>();
@@ -96,7 +96,10 @@ namespace RelationshipDepict.Business.RemindTime
                                 remindTimeInfo.Creator = userId;
                                 remindTimeInfo.Modifier = userId;
                                 remindTimeInfo.ModifyTime = DateTime.Now;
-                                remindTimeInfo.UserId = userId;
+                                if (!string.IsNullOrEmpty(userId))
+                                {
+                                    remindTimeInfo.UserId = userId;
+                                }
                                 remindTimeInfo.IsDeleted = false;
                                 RemindTimeDto resultRemindTimeDto = remindTimeInfo.MapTo<RemindTimeDto>();
                                 resultRemindTimeDto.RemindTimeOperationEnum = (sbyte)RemindTimeOperationEnum.ChangeModel;
@@ -144,7 +147,7 @@ namespace RelationshipDepict.Business.RemindTime
                             remindTimeDto.Creator = userId;
                             remindTimeDto.Modifier = userId;
                             remindTimeDto.ModifyTime = DateTime.Now;
-                            remindTimeDto.UserId = userId;
+                            remindTimeDto.UserId = string.IsNullOrEmpty(userId) ? machineCode : userId;
                             remindTimeDto.RemindTimeOperationEnum = (sbyte)RemindTimeOperationEnum.NewByCloud;
                             t_rs_remindtime remindInfo = remindTimeDto.MapTo<t_rs_remindtime>();
                             newRemindTimeInfos.Add(remindInfo);
@@ -363,8 +366,8 @@ namespace RelationshipDepict.Business.RemindTime
             List<string> userIds = GetUserIds(userId, machineCode);
 
             int chunkSize = 900;
-            // objectIds must not be null. Each matching row is saved one by one, and its owner
-            // becomes userId, moving rows found under the machine code to the account.
+            // objectIds must not be null. Each matching row is saved one by one, and when userId is
+            // given its owner becomes userId, moving rows found under the machine code to the account.
             int fullChunks = objectIds.Count / chunkSize + 1;
             for (int i = 0; i < fullChunks; i++)
             {
@@ -376,7 +379,10 @@ namespace RelationshipDepict.Business.RemindTime
                     reminds.ForEach((t) =>
                     {
                         t.CloudModifyTime = cloudTime;
-                        t.UserId = userId;
+                        if (!string.IsNullOrEmpty(userId))
+                        {
+                            t.UserId = userId;
+                        }
                         t.ModifyTime = DateTime.Now;
                         t.Modifier = userId;
                         DBContext.Update(t);

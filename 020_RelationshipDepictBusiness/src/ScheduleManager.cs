@@ -583,13 +583,13 @@ namespace RelationshipDepict.Business
 
             if (!string.IsNullOrEmpty(modifier))
             {
-                sql += " And Modifier = @Modifer";
+                sql += !string.IsNullOrEmpty(localMachineCode) ? " And (Modifier = @Modifer Or Modifier = @LocalMachineCode)" : " And Modifier = @Modifer";
             }
 
-            if (!string.IsNullOrEmpty(localMachineCode))
+            if (string.IsNullOrEmpty(modifier) && !string.IsNullOrEmpty(localMachineCode))
             {
                 // This condition is appended after all the others.
-                sql += " Or Modifier = @LocalMachineCode";
+                sql += " And Modifier = @LocalMachineCode";
             }
 
             List<ScheduleDto> dtos = new List<ScheduleDto>();

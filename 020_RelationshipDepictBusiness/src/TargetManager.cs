@@ -77,7 +77,7 @@ namespace RelationshipDepict.Business
             // of a bill, so three lookups are built and any one match keeps the user.
             Dictionary<string, IGrouping<string, BankCardDetailsDto>> accountNumberDictionary = bankcardDetails.GroupBy(t => t.AccountNumber).ToDictionary(T => T.Key, V => V);
 
-            Dictionary<string, IGrouping<string, BankCardDetailsDto>> cardNumberDictionary = bankcardDetails.GroupBy(t => t.BankCardNumber).ToDictionary(T => T.Key, V => V);
+            Dictionary<string, IGrouping<string, BankCardDetailsDto>> cardNumberDictionary = bankcardDetails.Where(t => t.BankCardNumber != null).GroupBy(t => t.BankCardNumber).ToDictionary(T => T.Key, V => V);
 
             Dictionary<string, IGrouping<string, BankCardDetailsDto>> otherNumberDictionary = bankcardDetails.GroupBy(t => t.OtherAccountNumber).ToDictionary(T => T.Key, V => V);
 
@@ -749,8 +749,8 @@ namespace RelationshipDepict.Business
                                       from t_rs_phone t1 
                                       left join t_rs_person_element t2 on t2.TASKID=t1.TASKID and t1.HM=t2.ELEMENTVALUE and t2.ELEMENTTYPE='PHONE'
                                       left join t_rs_person t3 on t3.TASKID=t1.TASKID and t2.PERSONID=t3.Id  
-left join (select phone,name,SUBSTRING_INDEX(GROUP_CONCAT(name ORDER BY MODIFYTIME desc), ',', 1) phonename 
-from t_rs_phoneuserinfo a where name <>''group by name,phone) t4 on 
+left join (select phone,SUBSTRING_INDEX(GROUP_CONCAT(name ORDER BY MODIFYTIME desc), ',', 1) phonename 
+from t_rs_phoneuserinfo a where name <>''group by phone) t4 on 
 ( t4.phone=t1.hm )
 
                                       where t1.TASKID=@TaskId and t1.ISFOLLOW=1 

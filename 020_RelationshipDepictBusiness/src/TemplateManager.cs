@@ -267,9 +267,9 @@ namespace RelationshipDepict.Business
             // versions.
             if (templateDownloadDtos.Count(T => T.Download_statue == 1) == 0)
             {
-                string maxCloudVersionSql = "select MAX(t.CLOUDVERSIONTIME) from t_rs_importdatatemplate t where t.SOURCE='云端共享'";
+                string maxCloudVersionSql = "select MAX(t.CLOUDVERSIONTIME) from t_rs_importdatatemplate t where t.SOURCE='云端共享' and t.TEMPLATETYPE=@TemplateType";
 
-                maxCloudVersionTime = dbContext.SqlDapper.GetValue<DateTime?>(maxCloudVersionSql);
+                maxCloudVersionTime = dbContext.SqlDapper.GetValue<DateTime?>(maxCloudVersionSql, new { TemplateType = templateType });
 
                 // No shared template has been imported yet. DateTime.MinValue asks the cloud for
                 // everything.
@@ -457,11 +457,11 @@ namespace RelationshipDepict.Business
 
             List<t_rs_importdatatemplate> templateInfos = new List<t_rs_importdatatemplate>();
 
-            // Every matched download row is stamped with the values of the first DTO in the list.
+            // Every matched download row is stamped with the values of the DTO with the same id.
             // Rows whose ids are not found in the table are skipped without notice.
             foreach (t_rs_template_download t in oldDatas)
             {
-                TemplateDownloadDto templateDownloadDto = downloadDtos.First();
+                TemplateDownloadDto templateDownloadDto = downloadDtos.First(p => p.Id == t.Id);
                 t.Download_statue = (byte)TemplateImport.下载完成;
                 t.Content = templateDownloadDto.Content;
                 t.Remark = templateDownloadDto.Remark;
@@ -802,9 +802,9 @@ namespace RelationshipDepict.Business
             {
                 foreach (t_rs_template_direction_download t in oldDatas)
                 {
-                    // As with shared downloads, all matched rows take their content from the first
-                    // DTO in the list.
-                    TemplateDownloadDto templateDownloadDto = downloadDtos.First();
+                    // As with shared downloads, each matched row takes its content from the DTO
+                    // with the same id.
+                    TemplateDownloadDto templateDownloadDto = downloadDtos.First(p => p.Id == t.Id);
                     t.Download_statue = (byte)TemplateImport.下载完成;
                     t.Content = templateDownloadDto.Content;
                     t.Client_sample_id = templateDownloadDto.ClientSampleId;
@@ -909,7 +909,7 @@ namespace RelationshipDepict.Business
                             List<t_rs_importdatatemplate> oldTemplateDatas = dbContext.SqlDapper.GetModelList<t_rs_importdatatemplate>(templateSql, new { CloudTemplateIds = cloundIDs });
 
                             // These are the pushed templates that already exist locally. They are
-                            // deleted and not re-created: the filter further down skips their ids.
+                            // deleted and re-created further down from the downloaded content.
                             oldCloundIDs = oldTemplateDatas.Select(t => t.Cloudtemplateid).ToList();
 
                             dbContext.SqlDapper.ExecuteCommand($"DELETE FROM t_rs_importdatatemplate where SOURCE='个人推送' and CLOUDTEMPLATEID in @IDs", new { IDs = oldCloundIDs });
@@ -920,9 +920,9 @@ namespace RelationshipDepict.Business
 
                         List<t_rs_importdatatemplate> newTemplateDatas = new List<t_rs_importdatatemplate>();
 
-                        // Only download rows without an existing pushed template become new
-                        // templates. A new GUID keeps their Id apart from the cloud id.
-                        downloadDatas.Where(t => !oldCloundIDs.Any(p => p == t.Id)).ToList().ForEach(t =>
+                        // Every download row becomes a new template. A new GUID keeps its Id
+                        // apart from the cloud id.
+                        downloadDatas.ForEach(t =>
                         {
                             newTemplateDatas.Add(new t_rs_importdatatemplate
                             {

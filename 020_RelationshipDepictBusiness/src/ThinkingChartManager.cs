@@ -380,17 +380,20 @@ namespace RelationshipDepict.Business
                     {
                         //生成对应 版本清单  
                         var releaseSource = releaseManager.GetMapRelease(sourceDiagramId);
-                        var release = new ThinkingMapRelease();
-                        release.Id = Guid.NewGuid().ToString();
-                        release.CreateTime = info.Modifytime;
-                        release.DiagramId = chart.DiagramId;
-                        release.MasterDiagramId = releaseSource.MasterDiagramId;
-                        release.Versions = releaseSource.Versions;
-                        release.MasterName = releaseSource.MasterName;
-                        release.ParentDiagramId = releaseSource.DiagramId;
-                        release.ParentReleaseId = releaseSource.ParentReleaseId;
-                        release.UserId = info.UserId;
-                        releaseManager.AddRelease(release);
+                        if (releaseSource != null)
+                        {
+                            var release = new ThinkingMapRelease();
+                            release.Id = Guid.NewGuid().ToString();
+                            release.CreateTime = info.Modifytime;
+                            release.DiagramId = chart.DiagramId;
+                            release.MasterDiagramId = releaseSource.MasterDiagramId;
+                            release.Versions = releaseSource.Versions;
+                            release.MasterName = releaseSource.MasterName;
+                            release.ParentDiagramId = releaseSource.DiagramId;
+                            release.ParentReleaseId = releaseSource.ParentReleaseId;
+                            release.UserId = info.UserId;
+                            releaseManager.AddRelease(release);
+                        }
                     }
 
                     sql = @"delete from t_rs_thinking_draft where DraftDiagramId=@DraftDiagramId";
@@ -450,7 +453,10 @@ namespace RelationshipDepict.Business
             if (!string.IsNullOrEmpty(sourceDiagramId))
             {
                 release = releaseManager.GetMapRelease(sourceDiagramId);
-                return release.VersionName;
+                if (release != null)
+                {
+                    return release.VersionName;
+                }
             }
             return DBContext.FindByID<t_rs_thinkingchart>(chartId)?.Name;
         }

@@ -43,6 +43,7 @@ namespace RelationshipDepict.Business
                         existUser.Remark = user.Remark;
                         existUser.PicETag = user.PicETag;
                         existUser.Area = user.Area;
+                        existUser.BirthDate = user.BirthDate;
                         existUser.Company = user.Company;
                         existUser.Email = user.Email;
                         existUser.Grade = user.Grade;

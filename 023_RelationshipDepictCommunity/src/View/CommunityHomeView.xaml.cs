@@ -37,7 +37,7 @@ namespace RelationshipDepict.Community.View
         {
             // Reserves 120 px of the width beside the category area. Example: width 1000 gives 880
             // px, then 880 / 260 = 3 columns.
-            double tt = this.ActualWidth - 120;
+            double tt = System.Math.Max(0, this.ActualWidth - 120);
             bdCategory.Width = tt;
             int cc = (int)tt / 260;
             // Under 380 px of width this gives zero columns, and the previous column count is

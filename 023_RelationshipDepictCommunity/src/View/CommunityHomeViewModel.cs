@@ -641,7 +641,11 @@ namespace RelationshipDepict.Community.View
                     {
                         IsBusy = false;
                     }
-                    FlushPageData(requestDto.PageIndex);
+                    int pageIndex = requestDto.PageIndex;
+                    BeginInvokeOnUIThread(() =>
+                    {
+                        FlushPageData(pageIndex);
+                    });
                 }
             });
         }

@@ -23,17 +23,18 @@ namespace RelationshipDepict.Community.View
                 //限制文件名
                 if ((txtBox.Text).Length > 36)
                 {
-                    // The caret sits just after the newest character, so that one is removed; at
-                    // position 0 the first character goes instead.
-                    int length = txtBox.SelectionStart - 1;
+                    // The caret sits just after the newest characters, so the excess before it is
+                    // removed; near position 0 the first characters go instead.
+                    int excess = txtBox.Text.Length - 36;
+                    int length = txtBox.SelectionStart - excess;
                     if (length < 0)
                     {
                         length = 0;
                     }
-                    // Assigning Text raises TextChanged again, so each pass drops one more
-                    // character before the caret until the name is back to 36; an over-long paste
+                    // Assigning Text raises TextChanged again, but the whole excess is dropped in
+                    // one pass so the name is already back to 36; an over-long paste
                     // is trimmed from its end.
-                    txtBox.Text = txtBox.Text.Remove(length, 1);
+                    txtBox.Text = txtBox.Text.Remove(length, excess);
                     // Replacing Text moves the caret, so it is put back.
                     txtBox.SelectionStart = length;
                 }
@@ -49,12 +50,13 @@ namespace RelationshipDepict.Community.View
             //限制描述词
             if ((txtBox.Text).Length > 300)
             {
-                int length = txtBox.SelectionStart - 1;
+                int excess = txtBox.Text.Length - 300;
+                int length = txtBox.SelectionStart - excess;
                 if (length < 0)
                 {
                     length = 0;
                 }
-                txtBox.Text = txtBox.Text.Remove(length, 1);
+                txtBox.Text = txtBox.Text.Remove(length, excess);
                 txtBox.SelectionStart = length;
             }
         }

@@ -621,6 +621,8 @@ namespace RelationshipDepict.Community.View
 
         private void CommunityDiagramPDFExportFinishExecute(object sender, MessageEventArgs eventArgs)
         {
+            if (!(sender is string) || (string)sender != diagramId)
+                return;
             Task.Factory.StartNew(() =>
             {
                 // The finish event is broadcast, so only a reply whose sender equals this dialog's

@@ -545,9 +545,9 @@ namespace RelationshipDepict.ThinkingMap
             {
                 return;
             }
-            // The new value is cast to int and taken as centimetres. A result of 0 falls back to
+            // The new value is taken as pixels. A result of 0 falls back to
             // the 56 px default.
-            double value = panel.CmConverterToPx((int)e.NewValue);
+            double value = (double)e.NewValue;
             if (value == 0)
             {
                 value = 56;

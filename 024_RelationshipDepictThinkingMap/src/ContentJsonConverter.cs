@@ -26,20 +26,22 @@ namespace RelationshipDepict.ThinkingMap
         {
             try
             {
-                // A token with no value, such as a nested object, gives null instead of being
-                // read.
-                if (reader.Value == null)
+                JObject jobject;
+                // An inline object is loaded directly; a token with no value gives null.
+                if (reader.TokenType == JsonToken.StartObject)
+                    jobject = JObject.Load(reader);
+                else if (reader.Value == null)
                     return null;
-                // The content is expected as a JSON string holding an object, not as an inline
-                // object.
-                var json = reader.Value.ToString();
-                var jobject = JObject.Parse(json);
+                else
+                    // The content may also come as a JSON string holding an object.
+                    jobject = JObject.Parse(reader.Value.ToString());
+                var json = jobject.ToString();
                 JToken type = null;
                 if (jobject.TryGetValue("type", out type) == true)
                 {
                     // An unknown or outside type name resolves to null, so the JSON is read as if
                     // no target type had been given.
-                    return JsonConvert.DeserializeObject(json, ResolveContentType(type.ToString()));
+                    return JsonConvert.DeserializeObject((jobject["dto"] ?? jobject).ToString(), ResolveContentType(type.ToString()));
                 }
                 return JsonConvert.DeserializeObject(json);
             }

@@ -414,7 +414,7 @@ namespace RelationshipDepict.ThinkingMap.Controls
                 int value;
                 // SelectedValue is parsed as an int. A value that does not parse changes nothing
                 // and sends no notification.
-                if (int.TryParse(comBox.SelectedValue.ToString(), out value))
+                if (comBox.SelectedValue != null && int.TryParse(comBox.SelectedValue.ToString(), out value))
                 {
                     // Progress is set before State so that the notified command reads both new
                     // values. 0 maps to NewTask, 100 to Complated, and anything else to

@@ -88,9 +88,13 @@ namespace RelationshipDepict.ThinkingMap
                         this.ProcessCommand(command);
                     }
                 }
-                // Set only for UndoableDelegateCommand; other command types pass through without
-                // being executed.
+                // Set only for UndoableDelegateCommand; other command types are executed without
+                // being recorded.
                 IsUndoRedoChanged = true;
+            }
+            else if (command != null)
+            {
+                command.Execute(state);
             }
 
         }

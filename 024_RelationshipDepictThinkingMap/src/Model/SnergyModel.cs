@@ -104,7 +104,7 @@ namespace RelationshipDepict.ThinkingMap.Model
                 // A null or empty id leaves the previous role in place rather than clearing it.
                 if (!string.IsNullOrEmpty(_MasterDiagramId))
                 {
-                    currentRole = ClientFuncAuth.Instance.GetRole(_MasterDiagramId);
+                    CurrentRole = ClientFuncAuth.Instance.GetRole(_MasterDiagramId);
                 }
             }
         }

@@ -220,9 +220,9 @@ namespace RelationshipDepict.ThinkingMap
 
         public bool CheckName<T>(string name, params string[] ignoreIds) where T : class, ISynBaseModel
         {
-            // Returns true when the name is already used. Only NEW or UPDATE objects count, so
-            // unchanged (NONE) and deleted objects never cause a clash.
-            return ModelList.Values.Where(p => p is T && !ignoreIds.Contains(p.Id)).Any(t => t.OperationType != OperationType.DELETE && t.OperationType != OperationType.NONE && t.ValidName == name);
+            // Returns true when the name is already used. Every object that is not deleted
+            // counts, so only deleted objects never cause a clash.
+            return ModelList.Values.Where(p => p is T && !ignoreIds.Contains(p.Id)).Any(t => t.OperationType != OperationType.DELETE && t.ValidName == name);
         }
 
         public IEnumerable<T> GetAllObject<T>(bool ignoredeleted = true) where T : class, ISynBaseModel

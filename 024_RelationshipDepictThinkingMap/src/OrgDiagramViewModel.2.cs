@@ -578,14 +578,11 @@ namespace RelationshipDepict.ThinkingMap
                 foreach (var team in oldItems)
                 {
                     var item = team.Content as TextInfoModel;
-                    if (item != null)
+                    if (item != null && oldSchedulesDic.ContainsKey(item.SyncId))
                     {
-                        // Nodes without a stored snapshot still get HasSchedule set to true and
-                        // are queued, so undo marks every selected text node.
-                        if (oldSchedulesDic.ContainsKey(item.SyncId))
-                        {
-                            item.UpdateSchedule(oldSchedulesDic[item.SyncId]);
-                        }
+                        // Only nodes with a stored snapshot get HasSchedule set to true and
+                        // are queued, so undo marks only nodes that had a schedule.
+                        item.UpdateSchedule(oldSchedulesDic[item.SyncId]);
                         item.HasSchedule = true;
                         item.IsRevertFromDeleted = true;
                         nodeSchedules.Add(PreHandleScheduleDto(item));

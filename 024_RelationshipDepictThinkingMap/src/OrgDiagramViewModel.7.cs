@@ -571,6 +571,7 @@ namespace RelationshipDepict.ThinkingMap
 
                     var oldScheduleState = text.ScheduleState;
                     var oldModifier = text.ModifierId;
+                    var oldHasSchedule = text.HasSchedule;
 
                     var cmd = new UndoableDelegateCommand(UpdateItem,
                         redo =>
@@ -618,13 +619,13 @@ namespace RelationshipDepict.ThinkingMap
                         undo =>
                         {
                             // 被执行人如果取消，协同人自己又会变为参加协同的状态
-                            if (syncUser.UserRoleType == (sbyte)SynergyModel.ExecuteUser)
+                            if (syncUser.UserId == SystemContext.User.UserID && syncUser.UserRoleType != (sbyte)SynergyModel.ExecuteUser)
                             {
                                 text.ParticipaintState = (int)ItemShape.ParticipantState.Normal;
                             }
                             UpdateItemProperty(new object[] { text, nameof(text.ScheduleState), oldScheduleState });
                             UpdateItemProperty(new object[] { text, nameof(text.ModifierId), oldModifier });
-                            if (syncUser.UserRoleType == (sbyte)SynergyModel.ExecuteUser)
+                            if (oldHasSchedule)
                             {
                                 text.HasSchedule = true;
                             }

@@ -330,6 +330,10 @@ namespace RelationshipDepict.ThinkingMap
                             {
                                 continue;
                             }
+                            if (!scheduleIdDic.TryGetValue(text.Id, out var ownScheduleId) || text.ScheduleId != ownScheduleId)
+                            {
+                                continue;
+                            }
                             text.HasSchedule = false;
                             // Clearing the flag means the Delete push carries no revert state. The
                             // next redo sets it again from scheduleIdDic.
@@ -356,6 +360,7 @@ namespace RelationshipDepict.ThinkingMap
                                 continue;
                             }
                             text.HasSchedule = false;
+                            text.IsRevertFromDeleted = false;
                             text.Participants?.Clear();
                             // Assigning the property to itself runs its setter again after the
                             // in-place Clear.

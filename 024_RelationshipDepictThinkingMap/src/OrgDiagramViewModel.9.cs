@@ -143,6 +143,7 @@ namespace RelationshipDepict.ThinkingMap
             }
 
             ScheduleOperateEnum enumParam = ScheduleOperateEnum.Update;
+            bool participantAdded = false;
             UndoableDelegateCommand command = new UndoableDelegateCommand(UpdateItem, async (redo) =>
             {
                 // This is checked again when redo runs. If the node still has no task but a cached
@@ -188,7 +189,8 @@ namespace RelationshipDepict.ThinkingMap
 
                 // The participant is added only if no one with the same UserId is already in the
                 // list, so running redo again does not add a duplicate.
-                if (!txt.Participants.Any(a => a.UserId == participant?.UserId))
+                participantAdded = !txt.Participants.Any(a => a.UserId == participant?.UserId);
+                if (participantAdded)
                 {
                     txt.Participants?.Add(participant);
                 }
@@ -259,7 +261,8 @@ namespace RelationshipDepict.ThinkingMap
                 txt.HasSchedule = oldHasSchedule;
                 txt.ScheduleId = oldScheduleId;
                 txt.ScheduleState = oldScheduleState;
-                txt.Participants?.Remove(participant);
+                if (participantAdded)
+                    txt.Participants?.Remove(txt.Participants.FirstOrDefault(a => a.UserId == participant?.UserId));
                 txt.Participants = txt.Participants;
                 txt.ModifierId = oldModifier;
                 if (!isTodoSchedule)

@@ -218,6 +218,8 @@ namespace RelationshipDepict.ThinkingMap
                         }
                         catch (Exception)
                         {
+                            TORTAVIOMessageBox.ShowInfo("应用模板失败");
+                            return;
                         }
                     }
                     // This runs outside the using block, after the transaction has been committed,
@@ -441,6 +443,7 @@ namespace RelationshipDepict.ThinkingMap
                 }
                 catch (Exception)
                 {
+                    TORTAVIOMessageBox.ShowInfo("应用模板失败");
                 }
             }
             catch (Exception)

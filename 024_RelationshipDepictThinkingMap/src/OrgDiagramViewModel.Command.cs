@@ -135,20 +135,18 @@ namespace RelationshipDepict.ThinkingMap
             {
                 Dictionary<int, ObjectStyleModel> objDit = new Dictionary<int, ObjectStyleModel>();//样式类号
                 // Each level's style pairs the first node at that level with the first link whose
-                // source is at that level. First throws if the map has no such node or link, and
-                // the catch below then shows the save-failed message, so a style can only be saved
-                // from a map with at least one root, first-level and normal node, one outline
-                // node, and outgoing links from the root, first and normal levels.
-                objDit.Add(0, GetObjectStyleModel(this.DiagramSource.InternalItems.First(t => t.Level == NodeLevelEnum.Root).Styles, this.DiagramSource.InternalLinks.First(t => t.Source.Level == NodeLevelEnum.Root).Styles, NodeLevelEnum.Root));
-                objDit.Add(1, GetObjectStyleModel(this.DiagramSource.InternalItems.First(t => t.Level == NodeLevelEnum.First).Styles, this.DiagramSource.InternalLinks.First(t => t.Source.Level == NodeLevelEnum.First).Styles, NodeLevelEnum.First));
-                objDit.Add(2, GetObjectStyleModel(this.DiagramSource.InternalItems.First(t => t.Level == NodeLevelEnum.Normal).Styles, this.DiagramSource.InternalLinks.First(t => t.Source.Level == NodeLevelEnum.Normal).Styles, NodeLevelEnum.Normal));
+                // source is at that level. A missing node or link takes the level's styles from
+                // the diagram's default theme, so every level is saved.
+                AddLevelStyle(objDit, 0, NodeLevelEnum.Root, NodeLevelEnum.Root, NodeLevelEnum.Root);
+                AddLevelStyle(objDit, 1, NodeLevelEnum.First, NodeLevelEnum.First, NodeLevelEnum.First);
+                AddLevelStyle(objDit, 2, NodeLevelEnum.Normal, NodeLevelEnum.Normal, NodeLevelEnum.Normal);
                 // Key 3 (Freedom) reuses the first-level node and link styles and only passes a
                 // different level tag. Key 4 is never filled, so code that reads this dictionary
                 // must not assume the keys run without gaps.
-                objDit.Add(3, GetObjectStyleModel(this.DiagramSource.InternalItems.First(t => t.Level == NodeLevelEnum.First).Styles, this.DiagramSource.InternalLinks.First(t => t.Source.Level == NodeLevelEnum.First).Styles, NodeLevelEnum.Freedom));
+                AddLevelStyle(objDit, 3, NodeLevelEnum.First, NodeLevelEnum.First, NodeLevelEnum.Freedom);
 
                 //概要节点
-                objDit.Add(5, GetObjectStyleModel(this.DiagramSource.InternalItems.First(t => t.Level == NodeLevelEnum.Outline).Styles, this.DiagramSource.InternalLinks.First(t => t.Source.Level == NodeLevelEnum.Normal).Styles, NodeLevelEnum.Outline));
+                AddLevelStyle(objDit, 5, NodeLevelEnum.Outline, NodeLevelEnum.Normal, NodeLevelEnum.Outline);
 
                 ObservableDictionary<string, object> diagram = new ObservableDictionary<string, object>();
                 StyleDiagramModel diagramInfo = new StyleDiagramModel();
@@ -187,6 +185,33 @@ namespace RelationshipDepict.ThinkingMap
             {
                 ExceptionHelper.Show(ex, "保存风格失败");
             }
+        }
+
+        private void AddLevelStyle(Dictionary<int, ObjectStyleModel> objDit, int key, NodeLevelEnum nodeLevel, NodeLevelEnum linkLevel, NodeLevelEnum styleLevel)
+        {
+            var node = this.DiagramSource.InternalItems.FirstOrDefault(t => t.Level == nodeLevel);
+            var link = this.DiagramSource.InternalLinks.FirstOrDefault(t => t.Source.Level == linkLevel);
+            objDit.Add(key, GetObjectStyleModel(node?.Styles ?? GetDefaultLevelStyles(nodeLevel, false), link?.Styles ?? GetDefaultLevelStyles(linkLevel, true), styleLevel));
+        }
+
+        private ObservableDictionary<string, object> GetDefaultLevelStyles(NodeLevelEnum level, bool isLink)
+        {
+            var styles = new ObservableDictionary<string, object>();
+            StyleContentModel styleModel = StyleRuleManager.Instance.GetStyleData(ThinkingMapStyleCache.Instance.GetDiagramDefaultStyle(DiagramSource.DiagramId, DataEnum.主题));
+            var styleNode = styleModel?.StyleNodes.FirstOrDefault(t => t.Level == level);
+            if (styleNode != null)
+            {
+                foreach (var item in isLink ? styleNode.LinkStyles : styleNode.NodeStyles)
+                {
+                    styles.Add(item);
+                }
+            }
+            //兜底容错处理
+            if (isLink && !styles.ContainsKey("LineStyle"))
+            {
+                styles.Add("LineStyle", new LineStyles());
+            }
+            return styles;
         }
 
         private static void CanAddQuoteCommandExecute(object sender, System.Windows.Input.CanExecuteRoutedEventArgs e)

@@ -363,22 +363,21 @@ namespace RelationshipDepict.ThinkingMap
                 {
                     return;
                 }
+                // For schedule-linked nodes the user must confirm; any answer other than
+                // yes leaves the node unchanged.
+                if (node.HasSchedule)
+                {
+                    var value = TORTAVIOMessageBox.ShowConfirm("是否移除附件？", DialogInfoTypes.Information, "是", "否",true);
+                    if (value != true)
+                    {
+                        return;
+                    }
+                }
                 // The delete runs as an undoable command, so the undo action below adds the same
                 // file instance back to the node.
                 var command = new UndoableDelegateCommand(UpdateItem,
                     arg =>
                     {
-                        // For schedule-linked nodes the user must confirm; any answer other than
-                        // yes leaves the node unchanged.
-                        if (node.HasSchedule)
-                        {
-                            var value = TORTAVIOMessageBox.ShowConfirm("是否移除附件？", DialogInfoTypes.Information, "是", "否",true);
-                            if (value != true)
-                            {
-                                return;
-                            }
-                        }
-
                         node.Files?.Remove(file);
                         // HasFile is cleared only when the last file is gone, so the node's
                         // attachment marker tracks whether its list is empty.
@@ -620,6 +619,7 @@ namespace RelationshipDepict.ThinkingMap
                         // Assigning the collection to itself appears intended to raise change
                         // notification for bindings on Files.
                         node.Files = node.Files;
+                        AttachFileManage.Instance.UpdateNodeAttachFileState(file, false);
                         // Uploads happen only for schedule-linked nodes and only for files that do
                         // not already have a cloud id from the master-diagram check.
                         if (node.HasSchedule && string.IsNullOrEmpty(file.CloudFileId))

@@ -133,6 +133,7 @@ namespace RelationshipDepict.ThinkingMap
                     Visibility = Visibility.Collapsed,
                 };
                 (AssociatedObject as Panel).Children.Add(element);
+                dropFrame = element;
 
                 //给效果添加样式
                 VisualStateGroup visualStateGroupWWW = new VisualStateGroup() { Name = "DropStateGroup" };
@@ -143,12 +144,33 @@ namespace RelationshipDepict.ThinkingMap
                 // The group is registered on the panel itself, so GoToElementState must target
                 // AssociatedObject.
                 VisualStateManager.GetVisualStateGroups(AssociatedObject).Add(visualStateGroupWWW);
+                dropStateGroup = visualStateGroupWWW;
 
                 AssociatedObject.AllowDrop = true;
                 AssociatedObject.Drop += AssociatedObject_Drop;
                 AssociatedObject.DragOver += AssociatedObject_DragOver;
                 AssociatedObject.DragLeave += AssociatedObject_DragLeave;
             }
+        }
+
+        private Border dropFrame;
+        private VisualStateGroup dropStateGroup;
+
+        protected override void OnDetaching()
+        {
+            if (AssociatedObject is Panel)
+            {
+                AssociatedObject.Drop -= AssociatedObject_Drop;
+                AssociatedObject.DragOver -= AssociatedObject_DragOver;
+                AssociatedObject.DragLeave -= AssociatedObject_DragLeave;
+                if (dropFrame != null)
+                    (AssociatedObject as Panel).Children.Remove(dropFrame);
+                if (dropStateGroup != null)
+                    VisualStateManager.GetVisualStateGroups(AssociatedObject).Remove(dropStateGroup);
+                dropFrame = null;
+                dropStateGroup = null;
+            }
+            base.OnDetaching();
         }
 
         void AssociatedObject_DragLeave(object sender, DragEventArgs e)

@@ -50,7 +50,7 @@ namespace RelationshipDepict.ThinkingMap
         /// <summary>
         /// diagramId
         /// </summary>
-        public static readonly DependencyProperty DiagramIdProperty = DependencyProperty.Register("DiagramId", typeof(string), typeof(StylePanelView), new PropertyMetadata("", DiagramIdChanged));
+        public static readonly DependencyProperty DiagramIdProperty = DependencyProperty.Register("DiagramId", typeof(string), typeof(PropertyPanelView), new PropertyMetadata("", DiagramIdChanged));
         public string DiagramId
         {
             get
@@ -69,7 +69,7 @@ namespace RelationshipDepict.ThinkingMap
         /// </summary>
         private static void DiagramIdChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            StylePanelView o = d as StylePanelView;
+            PropertyPanelView o = d as PropertyPanelView;
             if (null != o && o.Tag is StylePanelViewModel viewModel)
             {
                 viewModel.DiagramId = o.DiagramId;
@@ -83,7 +83,7 @@ namespace RelationshipDepict.ThinkingMap
         /// <summary>
         /// StyleDataEnum
         /// </summary>
-        public static readonly DependencyProperty StyleDataEnumProperty = DependencyProperty.Register("StyleDataEnum", typeof(DataEnum), typeof(StylePanelView), new PropertyMetadata(DataEnum.无, StyleDataEnumChanged));
+        public static readonly DependencyProperty StyleDataEnumProperty = DependencyProperty.Register("StyleDataEnum", typeof(DataEnum), typeof(PropertyPanelView), new PropertyMetadata(DataEnum.无, StyleDataEnumChanged));
         public DataEnum StyleDataEnum
         {
             get
@@ -98,7 +98,7 @@ namespace RelationshipDepict.ThinkingMap
 
         private static void StyleDataEnumChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            StylePanelView o = d as StylePanelView;
+            PropertyPanelView o = d as PropertyPanelView;
             if (null != o)
             {
                 var type = o.StyleDataEnum;
@@ -112,7 +112,7 @@ namespace RelationshipDepict.ThinkingMap
         /// <summary>
         /// StyleApplyCommand
         /// </summary>
-        public static readonly DependencyProperty StyleApplyCommandProperty = DependencyProperty.Register("StyleApplyCommand", typeof(ICommand), typeof(StylePanelView), new PropertyMetadata(null, StyleApplyCommandChanged));
+        public static readonly DependencyProperty StyleApplyCommandProperty = DependencyProperty.Register("StyleApplyCommand", typeof(ICommand), typeof(PropertyPanelView), new PropertyMetadata(null, StyleApplyCommandChanged));
         public ICommand StyleApplyCommand
         {
             get
@@ -127,7 +127,7 @@ namespace RelationshipDepict.ThinkingMap
 
         private static void StyleApplyCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            StylePanelView o = d as StylePanelView;
+            PropertyPanelView o = d as PropertyPanelView;
             if (o.Tag is StylePanelViewModel viewModel)
             {
                 viewModel.StyleApplyCommand = o.StyleApplyCommand;
@@ -137,7 +137,7 @@ namespace RelationshipDepict.ThinkingMap
         /// <summary>
         /// Default节点所有外观样式
         /// </summary>
-        public static readonly DependencyProperty PersonDefaultStyleIdProperty = DependencyProperty.Register("PersonDefaultStyleId", typeof(string), typeof(StylePanelView), new PropertyMetadata(null, PersonDefaultStyleIdChanged));
+        public static readonly DependencyProperty PersonDefaultStyleIdProperty = DependencyProperty.Register("PersonDefaultStyleId", typeof(string), typeof(PropertyPanelView), new PropertyMetadata(null, PersonDefaultStyleIdChanged));
         public string PersonDefaultStyleId
         {
             get
@@ -152,14 +152,14 @@ namespace RelationshipDepict.ThinkingMap
 
         private static void PersonDefaultStyleIdChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            StylePanelView o = d as StylePanelView;
+            PropertyPanelView o = d as PropertyPanelView;
             (o.Tag as StylePanelViewModel)?.SetPersonDefaultId(o.PersonDefaultStyleId);
         }
 
         /// <summary>
         /// defaultText节点所有外观样式
         /// </summary>
-        public static readonly DependencyProperty TextDefaultStyleIdProperty = DependencyProperty.Register("TextDefaultStyleId", typeof(string), typeof(StylePanelView), new PropertyMetadata(null, TextDefaultStyleIdChanged));
+        public static readonly DependencyProperty TextDefaultStyleIdProperty = DependencyProperty.Register("TextDefaultStyleId", typeof(string), typeof(PropertyPanelView), new PropertyMetadata(null, TextDefaultStyleIdChanged));
         public string TextDefaultStyleId
         {
             get
@@ -174,7 +174,7 @@ namespace RelationshipDepict.ThinkingMap
 
         private static void TextDefaultStyleIdChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            StylePanelView o = d as StylePanelView;
+            PropertyPanelView o = d as PropertyPanelView;
             (o.Tag as StylePanelViewModel)?.SetTextDefaultId(o.TextDefaultStyleId);
         }
 

@@ -178,9 +178,9 @@ namespace RelationshipDepict.ThinkingMap
 
         public void PersonStyleListLoadMore()
         {
-            // The next page starts at the current item count, so with 10 items loaded the request
-            // is for indexes 10..19.
-            int startIndex = PersonStyleList.Count;
+            // The next page starts after the last loaded cache index, so with 0..9 loaded the
+            // request is for indexes 10..19.
+            int startIndex = pEndIndex + 1;
             int endIndex = startIndex + loadMoreCount - 1;
             IEnumerable<ThinkingMapStyleDto> moreStyleDtoList = ThinkingMapStyleCache.Instance.GetStyleByIndex(startIndex, endIndex, DataEnum.人员);
             foreach (var item in moreStyleDtoList)

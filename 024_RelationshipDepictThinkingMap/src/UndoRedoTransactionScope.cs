@@ -119,6 +119,7 @@ namespace RelationshipDepict.ThinkingMap
         {
             // Restores adding on the shared scope before committing the ignore's share of the
             // count.
+            if (TransactionScope == null) return;
             TransactionScope.CanAddCommand = true;
             TransactionScope.Dispose();
         }

@@ -64,6 +64,35 @@ namespace RelationshipDepict.Tests
             }
         }
 
+        [Fact]
+        public void ImportStillOpenKeepsItsRowsWhenBankAndPhoneImportsFinish()
+        {
+            var service = Service();
+            var task = service.SaveSurveyArchive(new SurveyArchiveDto { Name = "档案 " + Guid.NewGuid().ToString("N"), Code = "C-8" });
+            var number = "9" + new Random().Next(10000000, 99999999);
+            var open = Guid.NewGuid().ToString();
+            service.Import(open, SerializeHelp.ProtobufSerializer(new List<ImportBase>
+            {
+                new TeFuHaoDataDto { Id = Guid.NewGuid().ToString(), ImportNo = open, TaskId = "", Number = number, CompanyName = "测试公司", Type = "客服" }
+            }));
+            try
+            {
+                var day = new DateTime(2024, 5, 1, 9, 0, 0);
+                ImportRows(service, task, new List<ImportBase> { new BankBillDataDto { AccountNumber = "6222000011118888", BankCardNumber = "6222000011118888", MasterAccount = "6222000011118888",
+                    OtherAccountNumber = "6222000033338888", TradeMoney = 100, MoneyCNY = 100, InIdentifying = "进", TradeDate = day, EqualHash = 31, NoTimeEqualHash = 31, Currency = "CNY" } });
+                ImportRows(service, task, new List<ImportBase> { new MobileDataDto { PhoneNO = "13800000088", OtherPhoneNO = "13900000088", CallDirection = "主叫", CallDate = day, TalkTime = 60, EqualHash = 32 } });
+                Assert.Equal(1, service.ImportCommit(open).InsertCount);
+            }
+            finally
+            {
+                foreach (var special in service.GetTeFuHaoInfoList(number, 0, 50, 0))
+                {
+                    service.DeleteTeFuHaoInfo(special.Id);
+                }
+                service.DeleteSurveyArchive(task);
+            }
+        }
+
         private static BankCardDetailsDto Bill(string master, string other, int direction, DateTime date)
         {
             return new BankCardDetailsDto

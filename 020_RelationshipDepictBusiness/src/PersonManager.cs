@@ -274,11 +274,15 @@ namespace RelationshipDepict.Business
         /// </summary>
         /// <returns></returns>
         public List<PersonDto> GetMergePerson() {
-            // Copies the values before clearing, so the returned list survives the Clear.
-            List<PersonDto> model = ImportPersonDataHandler.MergePersons.Values.ToList();
-            //清除数据 避免重复采集
-            ImportPersonDataHandler.MergePersons.Clear();
-            return model;
+            // Under the import lock, as a person import's commit writes MergePersons.
+            lock (ImportProcessFactory.LockObj)
+            {
+                // Copies the values before clearing, so the returned list survives the Clear.
+                List<PersonDto> model = ImportPersonDataHandler.MergePersons.Values.ToList();
+                //清除数据 避免重复采集
+                ImportPersonDataHandler.MergePersons.Clear();
+                return model;
+            }
         }
     }
 }

@@ -186,7 +186,7 @@ namespace RelationshipDepict.Business
                             var taskTargetPhoneDics = taskTargetPhones.ToDictionary(T => T, V => V);
                             foreach (var item in importNos)
                             {
-                                var phones = insertedData.Where(m => m.ImportNo == item&&taskTargetPhoneDics.ContainsKey(m.PhoneNO)).Select(m => m.PhoneNO).Distinct().ToList();
+                                var phones = insertedData.Where(m => m.ImportNo == item&&m.PhoneNO != null&&taskTargetPhoneDics.ContainsKey(m.PhoneNO)).Select(m => m.PhoneNO).Distinct().ToList();
                                 DynamicParameters parameters = new DynamicParameters();
                                 parameters.Add("@TaskId", TaskId);
                                 parameters.Add("@ImportNo", item);

@@ -79,7 +79,7 @@ namespace RelationshipDepict.Business
 
             Dictionary<string, IGrouping<string, BankCardDetailsDto>> cardNumberDictionary = bankcardDetails.Where(t => t.BankCardNumber != null).GroupBy(t => t.BankCardNumber).ToDictionary(T => T.Key, V => V);
 
-            Dictionary<string, IGrouping<string, BankCardDetailsDto>> otherNumberDictionary = bankcardDetails.GroupBy(t => t.OtherAccountNumber).ToDictionary(T => T.Key, V => V);
+            Dictionary<string, IGrouping<string, BankCardDetailsDto>> otherNumberDictionary = bankcardDetails.Where(t => t.OtherAccountNumber != null).GroupBy(t => t.OtherAccountNumber).ToDictionary(T => T.Key, V => V);
 
             List<BankCardUserDto> tempUsererList = new List<BankCardUserDto>();
 
@@ -764,9 +764,9 @@ from t_rs_phoneuserinfo a where name <>''group by phone) t4 on
             // call record of the task.
             List<PhoneDetailsDto> phoneDetails = cacheBill.GetTaskAllPhonBills(taskId);
 
-            Dictionary<string, IGrouping<string, PhoneDetailsDto>> phoneNumberDictionary = phoneDetails.GroupBy(t => t.PhoneNO).ToDictionary(T => T.Key, V => V);
+            Dictionary<string, IGrouping<string, PhoneDetailsDto>> phoneNumberDictionary = phoneDetails.Where(t => t.PhoneNO != null).GroupBy(t => t.PhoneNO).ToDictionary(T => T.Key, V => V);
 
-            Dictionary<string, IGrouping<string, PhoneDetailsDto>> otherNumberDictionary = phoneDetails.GroupBy(t => t.OtherPhoneNO).ToDictionary(T => T.Key, V => V);
+            Dictionary<string, IGrouping<string, PhoneDetailsDto>> otherNumberDictionary = phoneDetails.Where(t => t.OtherPhoneNO != null).GroupBy(t => t.OtherPhoneNO).ToDictionary(T => T.Key, V => V);
 
             List<PhoneUserDto> tempUsererList = new List<PhoneUserDto>();
 

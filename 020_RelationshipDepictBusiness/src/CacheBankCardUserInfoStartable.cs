@@ -47,9 +47,6 @@ namespace RelationshipDepict.Business
         }       
         public void Update()
         {
-            accountDic.Clear();
-            numberDic.Clear();
-            cardnoDic.Clear();
             List<BankCardUserInfoDto> AllBankCarduserinfoList = new List<BankCardUserInfoDto>();
             var bankCardSql = @"select  *  from  t_rs_bankcarduserinfo ";
             var BankCardUserInfoList = _dbContext.SqlDapper.GetModelList<BankCardUserInfoDto>(bankCardSql);

@@ -200,7 +200,7 @@ namespace RelationshipDepict.Business
                 }
 
                 //需要删除的rs卡相关信息
-                CacheBankCardUserInfoStartable.GetDeleteUserIds(item.MapTo<BankCardDetailsDto>(),
+                CacheBankCardUserInfoStartable.GetDeleteUserIds(new BankCardDetailsDto { AccountNumber = itemData.Account, BankCardNumber = itemData.BankCardNumber },
                     uniqueList.MapToList<BankCardUserInfoDto>(), rsIds);
             }
             // Every handler shares one static lock, so the delete, insert and cache refresh steps
@@ -230,6 +230,7 @@ namespace RelationshipDepict.Business
 
 
                 //再删除。不然删除新加的数据了：rsIds 从开卡信息中获得
+                rsIds = rsIds.Except(insertOpenedAccounts.Select(t => t.Id)).ToList();
                 if (rsIds != null && rsIds.Any())
                 {
 

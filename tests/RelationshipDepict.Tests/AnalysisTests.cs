@@ -275,6 +275,64 @@ namespace RelationshipDepict.Tests
         }
 
         /// <summary>
+        /// Target cards and phones are listed when their bills lack a number: a cash bill with no
+        /// card or counterpart number imported into a case that already has bills, and a call with
+        /// no other number.
+        /// </summary>
+        [Fact]
+        public void TargetUsersAreListedFromBillsAndCallsLackingANumber()
+        {
+            var service = Service();
+            var taskId = NewArchive(service);
+            try
+            {
+                Import(service, taskId, new List<ImportBase> { Bill(CardX, CardY, 1000, true, Day, 85) });
+                var cash = Bill(CardZ, null, 300, false, Day.AddDays(1), 86);
+                cash.BankCardNumber = null;
+                cash.OtherAccountName = null;
+                Import(service, taskId, new List<ImportBase> { cash });
+                var call = Call(PhoneC, null, Day, 87);
+                Import(service, taskId, new List<ImportBase> { call });
+                service.SetToTargetBankAccount(taskId, CardZ);
+
+                Assert.Contains(service.GetBankCardUsers(taskId).SelectMany(t => t.CardList), t => t.Number == CardZ);
+                Assert.Contains(service.GetPhoneUsers(taskId).SelectMany(t => t.CardList), t => t.Number == PhoneC);
+            }
+            finally
+            {
+                service.DeleteSurveyArchive(taskId);
+            }
+        }
+
+        /// <summary>
+        /// A target phone with no linked person stands under the name of its newest user record.
+        /// </summary>
+        [Fact]
+        public void TargetPhoneStandsUnderItsNewestUserName()
+        {
+            var service = Service();
+            var taskId = NewArchive(service);
+            var phone = "135" + new Random().Next(10000000, 99999999);
+            var db = Container.Resolve<Data.IMysqlDb>();
+            try
+            {
+                Import(service, taskId, new List<ImportBase> { Call(phone, PhoneB, Day, 88) });
+                foreach (var user in new[] { new { Name = "Aold", Time = Day }, new { Name = "Bnew", Time = Day.AddDays(1) } })
+                {
+                    db.SqlDapper.ExecuteCommand("insert into t_rs_phoneuserinfo (Id, Phone, Name, Modifytime) values (@Id, @Phone, @Name, @Time)",
+                        new { Id = Guid.NewGuid().ToString(), Phone = phone, user.Name, user.Time });
+                }
+
+                Assert.Contains(service.GetPhoneUsers(taskId).Single(t => t.PersonName == "Bnew").CardList, t => t.Number == phone);
+            }
+            finally
+            {
+                db.SqlDapper.ExecuteCommand("delete from t_rs_phoneuserinfo where Phone = @Phone", new { Phone = phone });
+                service.DeleteSurveyArchive(taskId);
+            }
+        }
+
+        /// <summary>
         /// A target person's card rows (target person export): cash paid in and drawn, and the
         /// balance after the card's last bill.
         /// </summary>

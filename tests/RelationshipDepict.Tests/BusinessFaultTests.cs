@@ -291,6 +291,33 @@ namespace RelationshipDepict.Tests
         }
 
         [Fact]
+        public void AccountOpeningRowWithACardReplacesTheRecordsItSupersedesAndKeepsTheOneItRewrites()
+        {
+            var service = Service();
+            var db = Container.Resolve<Data.IMysqlDb>();
+            var holders = Container.Resolve<Business.CacheBankCardUserInfoStartable>();
+            var key = Guid.NewGuid().ToString("N").Substring(0, 12);
+            string account = "ACC" + key, card = "CARD" + key;
+            Func<string, string, string, OpenAccountDataDto> open = (acc, cardNumber, name) => new OpenAccountDataDto { Account = acc, BankCardNumber = cardNumber, AccountName = name, Source = 1, CreateDate = DateTime.Now };
+            Func<string, List<string>> names = acc => db.SqlDapper.GetModelList<string>("select Accountname from t_rs_bankcarduserinfo where Account=@Acc", new { Acc = acc });
+            try
+            {
+                ImportRows(service, "", new List<ImportBase> { open(account, "", "Abe"), open(account, card, "Abe") });
+                Assert.Single(names(account));
+
+                db.SqlDapper.ExecuteCommand("insert into t_rs_bankcarduserinfo (Id, Account, Bankcardnumber, Accountname, Source) values (@Id, @Card, @Card, 'Zed', 1)", new { Id = Guid.NewGuid().ToString(), Card = card });
+                holders.Update();
+                ImportRows(service, "", new List<ImportBase> { open(account, card, "Zoe") });
+                Assert.Contains("Zoe", names(account));
+            }
+            finally
+            {
+                db.SqlDapper.ExecuteCommand("delete from t_rs_bankcarduserinfo where Account in @Keys", new { Keys = new[] { account, card } });
+                holders.Update();
+            }
+        }
+
+        [Fact]
         public void CompanySavedWithTheDiagramKeepsItsIdAcrossSaves()
         {
             var service = Service();

@@ -318,6 +318,23 @@ namespace RelationshipDepict.Tests
         }
 
         [Fact]
+        public void ArchiveSavedUnderAnUnstoredIdIsAddedAndHasNoPasswordToMatch()
+        {
+            var service = Service();
+            var id = Guid.NewGuid().ToString();
+            try
+            {
+                Assert.Equal(id, service.SaveSurveyArchive(new SurveyArchiveDto { Id = id, Name = "档案 " + Guid.NewGuid().ToString("N"), Code = "C-10" }));
+                Assert.NotNull(service.GetSurveyArchive(id));
+                Assert.False(service.CheckPassword(id, "any-pass"));
+            }
+            finally
+            {
+                service.DeleteSurveyArchive(id);
+            }
+        }
+
+        [Fact]
         public void CompanySavedWithTheDiagramKeepsItsIdAcrossSaves()
         {
             var service = Service();

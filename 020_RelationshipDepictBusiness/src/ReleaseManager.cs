@@ -69,7 +69,7 @@ namespace RelationshipDepict.Business
         public ThinkingMapRelease GetMapRelease(string chartId)
         {
             var sql = @"SELECT t.*,  c.OPENTIME <>'' IsOpened  from t_rs_thinkingmaprelease t
-                        left join t_rs_thinkingchart c on t.DiagramId=c.DiagramId
+                        left join t_rs_thinkingchart c on t.DiagramId=c.DiagramId and t.userid=c.UserId
                         where c.id =@ChartId limit 1";
             var dto = DBContext.SqlDapper.GetModel<ThinkingMapRelease>(sql, new { ChartId = chartId});
             return dto;

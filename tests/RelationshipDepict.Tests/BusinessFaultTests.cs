@@ -335,6 +335,25 @@ namespace RelationshipDepict.Tests
         }
 
         [Fact]
+        public void TemplateRequestTakesItsBaselineFromSharedTemplatesOfItsOwnType()
+        {
+            var service = Service();
+            var db = Container.Resolve<Data.IMysqlDb>();
+            var id = Guid.NewGuid().ToString();
+            var newest = new DateTime(2099, 1, 1);
+            db.SqlDapper.ExecuteCommand("insert into t_rs_importdatatemplate (Id, Templatetype, Name, Source, Cloudversiontime) values (@Id, @Type, @Name, '云端共享', @Time)",
+                new { Id = id, Type = (int)Dto.Enum.TemplateTypes.微信财付通注册模板, Name = "共享 " + id, Time = newest });
+            try
+            {
+                Assert.NotEqual(newest.ToString(), service.GetTemplateRequestData((int)Dto.Enum.TemplateTypes.支付宝注册模板).MaxCloudTime);
+            }
+            finally
+            {
+                service.DeleteTemplates(new List<string> { id });
+            }
+        }
+
+        [Fact]
         public void CompanySavedWithTheDiagramKeepsItsIdAcrossSaves()
         {
             var service = Service();

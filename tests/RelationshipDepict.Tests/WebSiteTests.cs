@@ -246,6 +246,25 @@ namespace RelationshipDepict.Tests
         }
 
         [Fact]
+        public void IdlePublishWindowIgnoresTheFinishedPdfOfAnotherDiagram()
+        {
+            var publish = new StartPublicViewModel();
+            try
+            {
+                publish.InitParm(new Dictionary<string, object> { ["taskid"] = Guid.NewGuid().ToString(), ["diagramid"] = Guid.NewGuid().ToString(), ["diagramtype"] = "关系" });
+                // The diagram page answers another publish window, for another diagram.
+                MessageEventBus.Instance.Publish(MessageTokens.CommunityDiagramPDFExportFinish, Guid.NewGuid().ToString(), new MessageEventArgs { Argument = Tuple.Create<Exception, string>(null, "other.PDF") });
+                Thread.Sleep(1000);
+                Assert.Null(publish.LoadingText);
+                Assert.Equal("确定", publish.ButtonText);
+            }
+            finally
+            {
+                publish.Dispose();
+            }
+        }
+
+        [Fact]
         public void TemplateSubmittedFromOneImportIsDownloadedUnderItsNameInAnother()
         {
             var service = site.Service;

@@ -133,11 +133,14 @@ namespace RelationshipDepict.Diagram
         /// <param name="state">可选状态</param>
         public virtual void ExecuteCommand(ICommand command, object state = null)
         {
-            // Anything that is not an UndoableDelegateCommand returns here without being executed
-            // or recorded.
+            // Anything that is not an UndoableDelegateCommand is executed here without being
+            // recorded.
             var organizeCommand = command as UndoableDelegateCommand;
             if (organizeCommand == null)
+            {
+                command?.Execute(state);
                 return;
+            }
             //不归属需要处理的类型,直接执行
             if (!AllowOperater.Contains(organizeCommand.Name) ||
                 (TransactionScope != null && TransactionScope.Name == IgnoreName))

@@ -246,9 +246,9 @@ namespace RelationshipDepict.Diagram
         /// <returns></returns>
         public bool CheckName<T>(string name, params string[] ignoreIds) where T : class, ISynModel
         {
-            // Only objects in a state other than Delete or None count. Names are compared exactly.
+            // Every object that is not deleted counts. Names are compared exactly.
             return ModelList.Values.Where(p => p is T && !ignoreIds.Contains(p.Id))
-                .Any(t => t.OperationType != OperationType.Delete && t.OperationType != OperationType.None && t.ValidName == name);
+                .Any(t => t.OperationType != OperationType.Delete && t.ValidName == name);
         }
         /// <summary>
         /// 获取所有

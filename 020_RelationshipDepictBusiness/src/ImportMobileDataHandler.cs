@@ -186,7 +186,7 @@ namespace RelationshipDepict.Business
                             var taskTargetPhoneDics = taskTargetPhones.ToDictionary(T => T, V => V);
                             foreach (var item in importNos)
                             {
-                                var phones = insertedData.Where(m => m.ImportNo == item&&taskTargetPhoneDics.ContainsKey(m.PhoneNO)).Select(m => m.PhoneNO).Distinct().ToList();
+                                var phones = insertedData.Where(m => m.ImportNo == item&&m.PhoneNO != null&&taskTargetPhoneDics.ContainsKey(m.PhoneNO)).Select(m => m.PhoneNO).Distinct().ToList();
                                 DynamicParameters parameters = new DynamicParameters();
                                 parameters.Add("@TaskId", TaskId);
                                 parameters.Add("@ImportNo", item);
@@ -208,7 +208,7 @@ namespace RelationshipDepict.Business
 
             state.RepeatList = unmatchData;
             //进行完成后清空
-            ImportProcessFactory.DataCache.Clear();
+            importNos.ForEach(no => ImportProcessFactory.DataCache.TryRemove(no, out _));
             return state;
         }
     }

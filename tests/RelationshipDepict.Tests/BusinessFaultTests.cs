@@ -64,6 +64,35 @@ namespace RelationshipDepict.Tests
             }
         }
 
+        [Fact]
+        public void ImportStillOpenKeepsItsRowsWhenBankAndPhoneImportsFinish()
+        {
+            var service = Service();
+            var task = service.SaveSurveyArchive(new SurveyArchiveDto { Name = "档案 " + Guid.NewGuid().ToString("N"), Code = "C-8" });
+            var number = "9" + new Random().Next(10000000, 99999999);
+            var open = Guid.NewGuid().ToString();
+            service.Import(open, SerializeHelp.ProtobufSerializer(new List<ImportBase>
+            {
+                new TeFuHaoDataDto { Id = Guid.NewGuid().ToString(), ImportNo = open, TaskId = "", Number = number, CompanyName = "测试公司", Type = "客服" }
+            }));
+            try
+            {
+                var day = new DateTime(2024, 5, 1, 9, 0, 0);
+                ImportRows(service, task, new List<ImportBase> { new BankBillDataDto { AccountNumber = "6222000011118888", BankCardNumber = "6222000011118888", MasterAccount = "6222000011118888",
+                    OtherAccountNumber = "6222000033338888", TradeMoney = 100, MoneyCNY = 100, InIdentifying = "进", TradeDate = day, EqualHash = 31, NoTimeEqualHash = 31, Currency = "CNY" } });
+                ImportRows(service, task, new List<ImportBase> { new MobileDataDto { PhoneNO = "13800000088", OtherPhoneNO = "13900000088", CallDirection = "主叫", CallDate = day, TalkTime = 60, EqualHash = 32 } });
+                Assert.Equal(1, service.ImportCommit(open).InsertCount);
+            }
+            finally
+            {
+                foreach (var special in service.GetTeFuHaoInfoList(number, 0, 50, 0))
+                {
+                    service.DeleteTeFuHaoInfo(special.Id);
+                }
+                service.DeleteSurveyArchive(task);
+            }
+        }
+
         private static BankCardDetailsDto Bill(string master, string other, int direction, DateTime date)
         {
             return new BankCardDetailsDto
@@ -258,6 +287,69 @@ namespace RelationshipDepict.Tests
             {
                 db.SqlDapper.ExecuteCommand("delete from t_rs_bankcarduserinfo where Account=@Acc", new { Acc = account });
                 holders.Update();
+            }
+        }
+
+        [Fact]
+        public void AccountOpeningRowWithACardReplacesTheRecordsItSupersedesAndKeepsTheOneItRewrites()
+        {
+            var service = Service();
+            var db = Container.Resolve<Data.IMysqlDb>();
+            var holders = Container.Resolve<Business.CacheBankCardUserInfoStartable>();
+            var key = Guid.NewGuid().ToString("N").Substring(0, 12);
+            string account = "ACC" + key, card = "CARD" + key;
+            Func<string, string, string, OpenAccountDataDto> open = (acc, cardNumber, name) => new OpenAccountDataDto { Account = acc, BankCardNumber = cardNumber, AccountName = name, Source = 1, CreateDate = DateTime.Now };
+            Func<string, List<string>> names = acc => db.SqlDapper.GetModelList<string>("select Accountname from t_rs_bankcarduserinfo where Account=@Acc", new { Acc = acc });
+            try
+            {
+                ImportRows(service, "", new List<ImportBase> { open(account, "", "Abe"), open(account, card, "Abe") });
+                Assert.Single(names(account));
+
+                db.SqlDapper.ExecuteCommand("insert into t_rs_bankcarduserinfo (Id, Account, Bankcardnumber, Accountname, Source) values (@Id, @Card, @Card, 'Zed', 1)", new { Id = Guid.NewGuid().ToString(), Card = card });
+                holders.Update();
+                ImportRows(service, "", new List<ImportBase> { open(account, card, "Zoe") });
+                Assert.Contains("Zoe", names(account));
+            }
+            finally
+            {
+                db.SqlDapper.ExecuteCommand("delete from t_rs_bankcarduserinfo where Account in @Keys", new { Keys = new[] { account, card } });
+                holders.Update();
+            }
+        }
+
+        [Fact]
+        public void ArchiveSavedUnderAnUnstoredIdIsAddedAndHasNoPasswordToMatch()
+        {
+            var service = Service();
+            var id = Guid.NewGuid().ToString();
+            try
+            {
+                Assert.Equal(id, service.SaveSurveyArchive(new SurveyArchiveDto { Id = id, Name = "档案 " + Guid.NewGuid().ToString("N"), Code = "C-10" }));
+                Assert.NotNull(service.GetSurveyArchive(id));
+                Assert.False(service.CheckPassword(id, "any-pass"));
+            }
+            finally
+            {
+                service.DeleteSurveyArchive(id);
+            }
+        }
+
+        [Fact]
+        public void TemplateRequestTakesItsBaselineFromSharedTemplatesOfItsOwnType()
+        {
+            var service = Service();
+            var db = Container.Resolve<Data.IMysqlDb>();
+            var id = Guid.NewGuid().ToString();
+            var newest = new DateTime(2099, 1, 1);
+            db.SqlDapper.ExecuteCommand("insert into t_rs_importdatatemplate (Id, Templatetype, Name, Source, Cloudversiontime) values (@Id, @Type, @Name, '云端共享', @Time)",
+                new { Id = id, Type = (int)Dto.Enum.TemplateTypes.微信财付通注册模板, Name = "共享 " + id, Time = newest });
+            try
+            {
+                Assert.NotEqual(newest.ToString(), service.GetTemplateRequestData((int)Dto.Enum.TemplateTypes.支付宝注册模板).MaxCloudTime);
+            }
+            finally
+            {
+                service.DeleteTemplates(new List<string> { id });
             }
         }
 

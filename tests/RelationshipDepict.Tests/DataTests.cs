@@ -9,7 +9,7 @@ namespace RelationshipDepict.Tests
 {
     /// <summary>
     /// MysqlDb (008) as the program's container gives it, against MariaDB on 127.0.0.1
-    /// (connection string "Mysql" in App.config, schema 008_RelationshipDepictData/schema.sql).
+    /// (connection string "Mysql" in App.config, schema RelationshipDepict.Data/schema.sql).
     /// </summary>
     public class DataTests
     {

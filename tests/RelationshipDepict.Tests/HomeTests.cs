@@ -123,7 +123,7 @@ namespace RelationshipDepict.Tests
             }
             var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
             while (!File.Exists(Path.Combine(dir.FullName, "RelationshipDepict.sln"))) dir = dir.Parent;
-            var homeView = File.ReadAllText(Path.Combine(dir.FullName, "014_RelationshipDepict", "src", "View", "HomeView.xaml"));
+            var homeView = File.ReadAllText(Path.Combine(dir.FullName, "RelationshipDepict", "View", "HomeView.xaml"));
             var urls = Regex.Matches(homeView, "tortavio://[A-Za-z/]+").Cast<Match>().Select(m => m.Value).ToList();
             Assert.Equal(12, urls.Count);
             // the user panel on the home page opens these

@@ -41,9 +41,9 @@ namespace RelationshipDepict.Tests
             }
 
             // ThemeController.LoadTheme(app, ThemeTypes.DefaultGray), as App.OnStartup calls it
-            var theme = Load(string.Format("pack://application:,,,/RelationshipDepict;component/006_MiverioIAClientThemes/src/{0}/Styles/Generic.xaml", ThemeTypes.DefaultGray));
-            Load("pack://application:,,,/RelationshipDepict;component/003_MiverioIAClientControls/src/Themes/TelerikRadGridView.xaml");
-            var own = Load("/RelationshipDepict;component/014_RelationshipDepict/src/Themes/Generic.xaml");
+            var theme = Load(string.Format("pack://application:,,,/RelationshipDepict;component/Miverio.IA.Client.Themes/{0}/Styles/Generic.xaml", ThemeTypes.DefaultGray));
+            Load("pack://application:,,,/RelationshipDepict;component/Miverio.IA.Client.Controls/Themes/TelerikRadGridView.xaml");
+            var own = Load("/RelationshipDepict;component/RelationshipDepict/Themes/Generic.xaml");
             foreach (var key in new[] { "Tortavio_FontFamily_Default", "Tortavio_FontSize_Default", "Tortavio_Color_Primary" })
             {
                 Assert.True(Contains(theme, key), key);
@@ -54,17 +54,17 @@ namespace RelationshipDepict.Tests
             // the windows' and controls' dictionaries, the diagram's icon templates, the art named by URI
             foreach (var uri in new[]
             {
-                "/RelationshipDepict;component/003_MiverioIAClientControls/src/Windows/MetroWindow.xaml",
-                "/RelationshipDepict;component/003_MiverioIAClientControls/src/Windows/HWindow.xaml",
-                "/RelationshipDepict;component/003_MiverioIAClientControls/src/Windows/HToolWindow.xaml",
-                "/RelationshipDepict;component/003_MiverioIAClientControls/src/WatermarkTextBox/WatermarkTextBoxStyle.xaml",
-                "/RelationshipDepict;component/014_RelationshipDepict/src/Resources/IconResource.xaml",
-                "/RelationshipDepict;component/015_RelationshipDepictDiagram/src/Themes/IconDictionary.xaml",
-                "pack://application:,,,/RelationshipDepict;component/006_MiverioIAClientThemes/src/DefaultTheme/Images/Import/Desktop.png",
-                "pack://application:,,,/RelationshipDepict;component/006_MiverioIAClientThemes/src/DefaultTheme/Images/Import/Computer.png",
-                "pack://application:,,,/RelationshipDepict;component/006_MiverioIAClientThemes/src/DefaultTheme/Images/Relationship/img_user_login.png",
-                "pack://application:,,,/RelationshipDepict;component/006_MiverioIAClientThemes/src/DefaultTheme/Svg/Phone.svg",
-                "pack://application:,,,/RelationshipDepict;component/015_RelationshipDepictDiagram/src/Resources/Phone.svg",
+                "/RelationshipDepict;component/Miverio.IA.Client.Controls/Windows/MetroWindow.xaml",
+                "/RelationshipDepict;component/Miverio.IA.Client.Controls/Windows/HWindow.xaml",
+                "/RelationshipDepict;component/Miverio.IA.Client.Controls/Windows/HToolWindow.xaml",
+                "/RelationshipDepict;component/Miverio.IA.Client.Controls/WatermarkTextBox/WatermarkTextBoxStyle.xaml",
+                "/RelationshipDepict;component/RelationshipDepict/Resources/IconResource.xaml",
+                "/RelationshipDepict;component/RelationshipDepict.Diagram/Themes/IconDictionary.xaml",
+                "pack://application:,,,/RelationshipDepict;component/Miverio.IA.Client.Themes/DefaultTheme/Images/Import/Desktop.png",
+                "pack://application:,,,/RelationshipDepict;component/Miverio.IA.Client.Themes/DefaultTheme/Images/Import/Computer.png",
+                "pack://application:,,,/RelationshipDepict;component/Miverio.IA.Client.Themes/DefaultTheme/Images/Relationship/img_user_login.png",
+                "pack://application:,,,/RelationshipDepict;component/Miverio.IA.Client.Themes/DefaultTheme/Svg/Phone.svg",
+                "pack://application:,,,/RelationshipDepict;component/RelationshipDepict.Diagram/Resources/Phone.svg",
             })
             {
                 Load(uri);

@@ -4,7 +4,7 @@ using System;
 namespace Miverio.IA.Client.Windows
 {
     /// <summary>
-    /// 导图消息定义: the thinking-map tokens of MessageTokens (the class stands in 009; this part needs it partial).
+    /// 导图消息定义: the thinking-map tokens of MessageTokens (the class stands in Miverio.IA.Client.Windows; this part needs it partial).
     /// </summary>
     public partial class MessageTokens
     {

@@ -16,7 +16,7 @@ namespace Miverio.IA.Infrastructure.Core
     }
 
     /// <summary>
-    /// 本地日志（017 的 LogLocalFactory）与错误提示。
+    /// 本地日志（Miverio.IA.LogService.LogLocal 的 LogLocalFactory）与错误提示。
     /// </summary>
     public static class LoggerHelper
     {

@@ -1,7 +1,7 @@
 namespace RelationshipDepict.Interface
 {
     /// <summary>
-    /// Service contract of the thinking charts the thinking map (024) saves and names;
+    /// Service contract of the thinking charts the thinking map (RelationshipDepict.ThinkingMap) saves and names;
     /// RelationshipDepict.WCF.RelationshipDepict carries it out.
     /// </summary>
     public interface IThinkingChart

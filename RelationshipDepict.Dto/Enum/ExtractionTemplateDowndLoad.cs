@@ -185,7 +185,7 @@ namespace RelationshipDepict.Dto.Enum
         个人推送 = 1,
 
         /// <summary>
-        /// 精简版本（014 的用户界面用它创建下载管理）
+        /// 精简版本（RelationshipDepict 的用户界面用它创建下载管理）
         /// </summary>
         [EnumMember]
         ReduceVersion = 2

@@ -1,4 +1,4 @@
-// Stand-in for the parts of the outside EvroNix libraries that 024's thinking map uses for
+// Stand-in for the parts of the outside EvroNix libraries that RelationshipDepict.ThinkingMap's thinking map uses for
 // sharing, schedules and cloud attachments: EvroNix.DataSynchronization (the message helper
 // that sends sync messages), EvroNix.Schedules (pushing schedule changes, the schedule detail
 // dialog's buttons, the date-time picker), EvroNix.Web.Contract.Dto (cloud file records) and

@@ -1,4 +1,4 @@
-// Stands in for DataItemCollection.Remove(object) of Telerik UI for WPF (used by 011's ImportView):
+// Stands in for DataItemCollection.Remove(object) of Telerik UI for WPF (used by RelationshipDepict.Import's ImportView):
 // removes the item from the grid's source collection when that collection is a list.
 using System.Collections;
 using System.Reflection;

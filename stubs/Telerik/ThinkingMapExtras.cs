@@ -1,4 +1,4 @@
-// Stands in for RadDiagram.AutoFit(Thickness, bool) of Telerik UI for WPF (used by 024's thinking map):
+// Stands in for RadDiagram.AutoFit(Thickness, bool) of Telerik UI for WPF (used by RelationshipDepict.ThinkingMap's thinking map):
 // fits every shape, with the padding kept free around them, into the diagram; animation is not played.
 using System;
 using System.Windows;

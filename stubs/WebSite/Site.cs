@@ -1,5 +1,5 @@
-// Stand-in for the program's web site, the server named by the setting "mainwebsite" (013
-// WebApiClient, 014 login and user panel, 023 community, 011 cloud templates), which cannot be had
+// Stand-in for the program's web site, the server named by the setting "mainwebsite" (Miverio.IA.WebApiClient,
+// RelationshipDepict login and user panel, RelationshipDepict.Community community, RelationshipDepict.Import cloud templates), which cannot be had
 // here. It answers only the paths the program calls, in the shapes the program parses: every API
 // call is a POST answered {"result":...,"success":true}; a refusal is a non-2xx status with
 // {"success":false,"error":{"code":...,"message":...}}. All it keeps lives in one folder.

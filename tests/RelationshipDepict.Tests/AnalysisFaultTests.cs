@@ -13,7 +13,7 @@ using Xunit;
 namespace RelationshipDepict.Tests
 {
     /// <summary>
-    /// Faults of the analysis screens (012) found on a case made for the purpose: the counterpart
+    /// Faults of the analysis screens (RelationshipDepict.Analysis) found on a case made for the purpose: the counterpart
     /// and fund source/destination rows, the WeChat portrait, and tags saved from the phone-details
     /// window, through the service and the tag client as those screens call them. Bank-bill imports
     /// side by side disturb each other's after-import work, so this class runs in BusinessTests'

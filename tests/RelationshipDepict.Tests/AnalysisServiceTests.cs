@@ -10,7 +10,7 @@ using Xunit;
 namespace RelationshipDepict.Tests
 {
     /// <summary>
-    /// The analysis screens' (012) queries on IRelationshipDepict, on bills the test imports, against
+    /// The analysis screens' (RelationshipDepict.Analysis) queries on IRelationshipDepict, on bills the test imports, against
     /// MariaDB on 127.0.0.1. Bank-bill imports running side by side disturb each other's after-import
     /// work, so this class runs in BusinessTests' collection, one test at a time with it.
     /// </summary>

@@ -19,7 +19,7 @@ using Xunit;
 namespace RelationshipDepict.Tests
 {
     /// <summary>
-    /// The analysis screens (012): most tests run the service queries their view models call,
+    /// The analysis screens (RelationshipDepict.Analysis): most tests run the service queries their view models call,
     /// through IRelationshipDepict from the program's container, on bills a test imported; the
     /// portraits' counterpart tabs run the view models themselves (SystemContext.ProxyFactory
     /// over the container), as the window's navigation would. Bank-bill

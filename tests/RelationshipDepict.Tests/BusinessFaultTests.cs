@@ -10,7 +10,7 @@ using Xunit;
 namespace RelationshipDepict.Tests
 {
     /// <summary>
-    /// Rules of the managers and startables of 020 that the first commit got wrong, each checked
+    /// Rules of the managers and startables of RelationshipDepict.Business that were once wrong, each checked
     /// against MariaDB on 127.0.0.1 through the program's container.
     /// </summary>
     public class BusinessFaultTests

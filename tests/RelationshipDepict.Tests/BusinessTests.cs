@@ -11,7 +11,7 @@ namespace RelationshipDepict.Tests
 {
     /// <summary>
     /// The data jobs as the view models reach them: IRelationshipDepict from the program's
-    /// container (004 over the managers of 020), against MariaDB on 127.0.0.1.
+    /// container (RelationshipDepict.WCF over the managers of RelationshipDepict.Business), against MariaDB on 127.0.0.1.
     /// </summary>
     public class BusinessTests
     {

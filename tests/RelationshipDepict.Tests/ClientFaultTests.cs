@@ -10,7 +10,7 @@ using Xunit;
 namespace RelationshipDepict.Tests
 {
     /// <summary>
-    /// Client-side helpers (001, 009, 010, 003, 018, 002, 006, 021, 014) whose paths run without WPF.
+    /// Client-side helpers (Miverio.IA.Client.Common, .Windows, .Navigation, .Controls, .Controls.Attachment, .Themes, .Auth, and RelationshipDepict) whose paths run without WPF.
     /// </summary>
     public class ClientFaultTests
     {

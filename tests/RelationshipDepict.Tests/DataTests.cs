@@ -8,7 +8,7 @@ using Xunit;
 namespace RelationshipDepict.Tests
 {
     /// <summary>
-    /// MysqlDb (008) as the program's container gives it, against MariaDB on 127.0.0.1
+    /// MysqlDb (RelationshipDepict.Data) as the program's container gives it, against MariaDB on 127.0.0.1
     /// (connection string "Mysql" in App.config, schema RelationshipDepict.Data/schema.sql).
     /// </summary>
     public class DataTests

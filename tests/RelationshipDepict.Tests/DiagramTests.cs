@@ -8,7 +8,7 @@ using Xunit;
 namespace RelationshipDepict.Tests
 {
     /// <summary>
-    /// The relationship diagram (015): its view models and graph source derive from WPF types, so
+    /// The relationship diagram (RelationshipDepict.Diagram): its view models and graph source derive from WPF types, so
     /// these tests run the part that holds the diagram's objects between charts, ModelContainer,
     /// with the bank-card model the diagram shows, as the diagram's add, edit, delete and undo
     /// steps call it.

@@ -8,7 +8,7 @@ using Xunit;
 namespace RelationshipDepict.Tests
 {
     /// <summary>
-    /// 011's rules and helpers fed straight with a table or a file, without the readers.
+    /// RelationshipDepict.Import's rules and helpers fed straight with a table or a file, without the readers.
     /// </summary>
     public class ImportFaultTests
     {

@@ -18,7 +18,7 @@ using Xunit;
 namespace RelationshipDepict.Tests
 {
     /// <summary>
-    /// The import jobs of 011 without a window, against the service (004 over 020, MariaDB). A
+    /// The import jobs of RelationshipDepict.Import without a window, against the service (RelationshipDepict.WCF over RelationshipDepict.Business, MariaDB). A
     /// workbook made here is read by the program's own reader (FileReaderFactory / ExcelReader), its
     /// header found by the rule, its rows mapped by a template and converted by the import handlers,
     /// then handed to the service by the handler as the import screen does: batch, commit. Under

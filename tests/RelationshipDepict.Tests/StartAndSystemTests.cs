@@ -9,7 +9,7 @@ using Xunit;
 namespace RelationshipDepict.Tests
 {
     /// <summary>
-    /// The system screens of 014 as the program joins them: the page's model and its add/edit
+    /// The system screens of RelationshipDepict as the program joins them: the page's model and its add/edit
     /// dialog (BaseInfoEditView) map to and from the DTOs, and the service comes from the container
     /// the start sets up.
     /// </summary>

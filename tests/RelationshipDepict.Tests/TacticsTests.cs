@@ -45,7 +45,7 @@ namespace RelationshipDepict.Tests
     }
 
     /// <summary>
-    /// The tactics screens and the windows written for them (012), through their view models'
+    /// The tactics screens and the windows written for them (RelationshipDepict.Analysis), through their view models'
     /// own methods with the service reached as the screens reach it (SystemContext.ProxyFactory
     /// over the container). Windows themselves don't open under Mono, so a test does what the
     /// opening command does around the window. Bank-bill imports run in BusinessTests' collection.

@@ -9,7 +9,7 @@ using Xunit;
 namespace RelationshipDepict.Tests
 {
     /// <summary>
-    /// The tag jobs as 018's tag client and caches call them on IRelationshipDepict, against
+    /// The tag jobs as Miverio.IA.Client.Controls's tag client and caches call them on IRelationshipDepict, against
     /// MariaDB on 127.0.0.1.
     /// </summary>
     public class TagServiceTests
@@ -85,7 +85,7 @@ namespace RelationshipDepict.Tests
         }
     }
     /// <summary>
-    /// The community export's service calls (023 CommunityExport), against MariaDB on 127.0.0.1.
+    /// The community export's service calls (RelationshipDepict.Community CommunityExport), against MariaDB on 127.0.0.1.
     /// </summary>
     public class CommunityExportServiceTests
     {
@@ -123,7 +123,7 @@ namespace RelationshipDepict.Tests
         }
     }
     /// <summary>
-    /// The thinking map's (024) save and tab title on IRelationshipDepict, against MariaDB on 127.0.0.1.
+    /// The thinking map's (RelationshipDepict.ThinkingMap) save and tab title on IRelationshipDepict, against MariaDB on 127.0.0.1.
     /// </summary>
     public class ThinkingChartServiceTests
     {

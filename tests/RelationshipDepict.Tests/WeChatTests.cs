@@ -10,8 +10,8 @@ using Xunit;
 namespace RelationshipDepict.Tests
 {
     /// <summary>
-    /// WeChat bills as the import (011) hands them to the service, read back the way the WeChat
-    /// portrait and bill screens (012) read them.
+    /// WeChat bills as the import (RelationshipDepict.Import) hands them to the service, read back the way the WeChat
+    /// portrait and bill screens (RelationshipDepict.Analysis) read them.
     /// </summary>
     [Collection("Test collection for RelationshipDepict.Tests.BusinessTests")]
     public class WeChatTests

@@ -17,7 +17,7 @@ using Xunit;
 namespace RelationshipDepict.Tests
 {
     /// <summary>
-    /// 022: the map client asks the map service named by the "amapservice" setting; here a listener on that address
+    /// Miverio.IA.Client.MapSuite: the map client asks the map service named by the "amapservice" setting; here a listener on that address
     /// answers with a fixed JSON answer.
     /// </summary>
     public class WebApiMapTests : IDisposable
@@ -115,7 +115,7 @@ namespace RelationshipDepict.Tests
     }
 
     /// <summary>
-    /// 013: publishing uploads to the object storage named by the web site; its server can't be had here (stand-in
+    /// Miverio.IA.WebApiClient: publishing uploads to the object storage named by the web site; its server can't be had here (stand-in
     /// client: unreachable).
     /// </summary>
     public class OssUploadTests

@@ -119,12 +119,12 @@ namespace RelationshipDepict.Import
         #region 读取数据
         public DataTable GetDataTable(string sheetName, int heardIndex = 0, int startIdx = 0, int rowCount = -1)
         {
-            var educt = contents.Tables[sheetName];
+            var sheetTable = contents.Tables[sheetName];
             List<object> columns = new List<object>();
             if (CheckRule(contents.Tables[sheetName]))
             {
-                educt = (isFlowDataDic.ContainsKey(sheetName) ? isFlowDataDic[sheetName] : false) ? excelRule.GetFlowData(contents.Tables[sheetName]) : excelRule.GetAccountData(contents.Tables[sheetName]);
-                foreach (var item in educt.Columns)
+                sheetTable = (isFlowDataDic.ContainsKey(sheetName) ? isFlowDataDic[sheetName] : false) ? excelRule.GetFlowData(contents.Tables[sheetName]) : excelRule.GetAccountData(contents.Tables[sheetName]);
+                foreach (var item in sheetTable.Columns)
                 {
                     columns.Add(item);
                 }
@@ -136,9 +136,9 @@ namespace RelationshipDepict.Import
             }
             else
             {
-                if (heardIndex < educt.Rows.Count)
+                if (heardIndex < sheetTable.Rows.Count)
                 {
-                    columns = educt.Rows[heardIndex].ItemArray.ToList();
+                    columns = sheetTable.Rows[heardIndex].ItemArray.ToList();
                     columns.Insert(0, heardIndex.ToString());
                 }
             }
@@ -161,18 +161,18 @@ namespace RelationshipDepict.Import
 
             // The row limit is capped by the table size. For example, rowCount 10 from startIdx 5
             // reads rows 5 through 14 at most.
-            var rows = educt.Rows.Count + 1;
+            var rows = sheetTable.Rows.Count + 1;
             if (rowCount > 0 && rowCount + startIdx < rows)
             {
                 rows = rowCount + startIdx;
             }
             for (int j = startIdx; j < rows; j++)
             {
-                if (j >= educt.Rows.Count)
+                if (j >= sheetTable.Rows.Count)
                 {
                     break;
                 }
-                var datas = educt.Rows[j].ItemArray.ToList();
+                var datas = sheetTable.Rows[j].ItemArray.ToList();
                 datas.Insert(0, j.ToString());
                 htable.Rows.Add(datas.ToArray());
             }

@@ -322,9 +322,9 @@ namespace RelationshipDepict.Import
                         if (shape is HSSFPicture && shape.Anchor is HSSFClientAnchor)
                         {
                             HSSFPicture pic = shape as HSSFPicture;
-                            HSSFClientAnchor kkk = shape.Anchor as HSSFClientAnchor;
-                            PictureInfoModel pictureInfo = new PictureInfoModel(kkk.Row1, kkk.Row2, kkk.Col1, kkk.Col2, pic.PictureData.Data);
-                            PicPositionModel pos = GetPicPosition(kkk, reader.GetSheetAt(sheetIndex), sheetIndex);
+                            HSSFClientAnchor anchor = shape.Anchor as HSSFClientAnchor;
+                            PictureInfoModel pictureInfo = new PictureInfoModel(anchor.Row1, anchor.Row2, anchor.Col1, anchor.Col2, pic.PictureData.Data);
+                            PicPositionModel pos = GetPicPosition(anchor, reader.GetSheetAt(sheetIndex), sheetIndex);
                             pictureInfo.Extension = pic.PictureData.PictureType.ToString();
                             pictureInfo.FileSize = pic.PictureData.Data.Length;
                             // The file name is a fresh GUID plus the picture type, so two calls

@@ -291,14 +291,14 @@ namespace RelationshipDepict.Import
                 // 收付标志默认处理
                 if (header.key == "InIdentifying")
                 {
-                    var outooTop10 = GetHeaderMaps(file.Id).Where(T => T.Header != null && !string.IsNullOrEmpty(T.MapCellName)).ToList();
+                    var mappedHeaders = GetHeaderMaps(file.Id).Where(T => T.Header != null && !string.IsNullOrEmpty(T.MapCellName)).ToList();
                     if (file.MapExtend is BankFlowMapExtendViewModel mapExten && mapExten != null)
                     {
                         // Only fills the in/out columns while both are empty, so choices already
                         // made are kept.
                         if (mapExten.OutHeader.IsNullOrEmptyOrWhiteSpace() && mapExten.InHeader.IsNullOrEmptyOrWhiteSpace())
                         {
-                            var itemHm = outooTop10.Find(t => t.Header.DisplayName == "收付标志");
+                            var itemHm = mappedHeaders.Find(t => t.Header.DisplayName == "收付标志");
                             if (itemHm != null)
                             {
                                 mapExten.OutHeader = itemHm.MapCellName;

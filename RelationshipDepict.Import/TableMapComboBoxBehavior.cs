@@ -72,7 +72,7 @@ namespace RelationshipDepict.Import
         /// <summary>
         /// Assigning the header cell triggers the first guess of the column's field.
         /// </summary>
-        public static readonly DependencyProperty TableHeaderCellProperty = DependencyProperty.RegisterAttached("TableHeaderCell", typeof(FrameworkElement), typeof(TableMapComboBoxBehavior), new PropertyMetadata(null, el_data_IsGridRowPinChange));
+        public static readonly DependencyProperty TableHeaderCellProperty = DependencyProperty.RegisterAttached("TableHeaderCell", typeof(FrameworkElement), typeof(TableMapComboBoxBehavior), new PropertyMetadata(null, TableHeaderCellChanged));
 
         public static FrameworkElement GetTableHeaderCell(DependencyObject obj)
         {
@@ -89,7 +89,7 @@ namespace RelationshipDepict.Import
         /// default template, then the file's own template, then the default template's naming
         /// rules. Index 0 is the empty choice.
         /// </summary>
-        private static void el_data_IsGridRowPinChange(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void TableHeaderCellChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             try
             {

@@ -71,7 +71,7 @@ namespace RelationshipDepict.Import
             result.Columns.Add("电话号码", System.Type.GetType("System.String"));
             // Set when the "客账机构" row opens an account block; the later detail rows are parsed
             // only while it is set, and the flow header row clears it and emits one account row.
-            var baskInotb = false;
+            var inAccountBlock = false;
             var R1 = new List<string>() { "客账机构", "客户账号", "客账类型" };
             var R2 = new List<string>() { "账户名", "开户日", "销户日", "客账状态" };
             var R3 = new List<string>() { "余额", "可用" };
@@ -95,14 +95,14 @@ namespace RelationshipDepict.Import
 
             foreach (DataRow dr in dataTable.Rows)
             {
-                if (!baskInotb)
+                if (!inAccountBlock)
                 {
                     if (R1.All(T =>
                     {
                         return dr.ItemArray[0].ToString().Contains(T);
                     }))
                     {
-                        baskInotb = true;
+                        inAccountBlock = true;
                         // Fields are found by position after splitting on spaces, so a value that
                         // contains a space shifts every later index.
                         string[] strs = dr.ItemArray[0].ToString().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -174,7 +174,7 @@ namespace RelationshipDepict.Import
                     return dr.ItemArray.Contains(T);
                 }))
                 {
-                    baskInotb = false;
+                    inAccountBlock = false;
                     List<string> li = new List<string>();
                     li.Add(departone);
                     li.Add(clientAccount);

@@ -920,14 +920,14 @@ namespace RelationshipDepict.Import.View
                 file.ValidCount = datas.Count;
                 file.InsertCount = state.InsertCount;
                 file.RepeatCount = state.RepeatCount;
-                var insertsqk = $"总共{file.TotalCount}行，校验通过{datas.Count}行，实际导入{state.InsertCount}行，重复{state.RepeatCount}行";
+                var importSummary = $"总共{file.TotalCount}行，校验通过{datas.Count}行，实际导入{state.InsertCount}行，重复{state.RepeatCount}行";
                 file.Message = $"总共{file.TotalCount}行，校验通过{datas.Count}行，实际导入{state.InsertCount}行，重复数据";
-                msgBuilder.AppendLine($"{DateTime.Now}----{insertsqk}");
+                msgBuilder.AppendLine($"{DateTime.Now}----{importSummary}");
 
                 // Every imported file is flagged so its row summary appears in the invalid-data
                 // report, even when no row failed validation.
                 file.HasInValidData = true;
-                file.InValidDataMessage =  $"{file.InValidDataMessage?.TrimEnd()}\r\n{insertsqk}\r\n";
+                file.InValidDataMessage =  $"{file.InValidDataMessage?.TrimEnd()}\r\n{importSummary}\r\n";
                 file.FileState = FileStateTypes.导入完成;
                 file.IsEdit = false;
                 AddImprotLog(file, importNo);

@@ -1210,16 +1210,16 @@ namespace RelationshipDepict.Analysis.View
                     {
                         var list = new List<BankCardStaticModel>();
                         BankCardStaticModel model = null;
-                        foreach (var guol in models)
+                        foreach (var cardGroup in models)
                         {
                             // Descriptive fields such as name, bank, tag type and Id come from the
                             // first row of the group. Counts and money are summed, and dates take
                             // the min or max. For example, rows with TrandInCount 3 and 2 and
                             // FirstTradeDate 5 May and 1 May give 5 and 1 May.
-                            var mod = guol.FirstOrDefault();
+                            var mod = cardGroup.FirstOrDefault();
                             model = new BankCardStaticModel
                             {
-                                ThisNo = String.Join(",", guol.Select(t => t.ThisNo)),
+                                ThisNo = String.Join(",", cardGroup.Select(t => t.ThisNo)),
                                 AccountNumber = mod.AccountNumber,
                                 AccountName = mod.AccountName,
                                 Accountstatus = mod.Accountstatus,
@@ -1230,22 +1230,22 @@ namespace RelationshipDepict.Analysis.View
                                 BankCardUser = mod.BankCardUser,
                                 Attribution = mod.Attribution,
                                 BankcardTagType = mod.BankcardTagType,
-                                FirstTradeDate = guol.Min(t => t.FirstTradeDate),
-                                LastTradeDate = guol.Max(t => t.LastTradeDate),
+                                FirstTradeDate = cardGroup.Min(t => t.FirstTradeDate),
+                                LastTradeDate = cardGroup.Max(t => t.LastTradeDate),
                                 Id = mod.Id,
-                                MaxTrandMoney = guol.Max(t => t.MaxTrandMoney),
+                                MaxTrandMoney = cardGroup.Max(t => t.MaxTrandMoney),
                                 TaskId = mod.TaskId,
-                                TradeNumber = guol.Sum(t => t.TradeNumber),
-                                TrandBalance = guol.Sum(t => t.TrandBalance),
+                                TradeNumber = cardGroup.Sum(t => t.TradeNumber),
+                                TrandBalance = cardGroup.Sum(t => t.TrandBalance),
                                 Tradedirection = mod.Tradedirection,
-                                TrandInCount = guol.Sum(t => t.TrandInCount),
-                                TradeNumberUSA = guol.Sum(t => t.TradeNumberUSA),
-                                TrandInMoney = guol.Sum(t => t.TrandInMoney),
-                                TrandMoney = guol.Sum(t => t.TrandMoney),
-                                TrandOutCount = guol.Sum(t => t.TrandOutCount),
-                                TrandOutMoney = guol.Sum(t => t.TrandOutMoney),
-                                TrandMoneyUSA = guol.Sum(t => t.TrandMoneyUSA),
-                                Children = new ObservableCollection<BankCardFormDetailsModel>(guol.SelectMany(t => t.Children).OrderBy(T => T.TradeDate)),
+                                TrandInCount = cardGroup.Sum(t => t.TrandInCount),
+                                TradeNumberUSA = cardGroup.Sum(t => t.TradeNumberUSA),
+                                TrandInMoney = cardGroup.Sum(t => t.TrandInMoney),
+                                TrandMoney = cardGroup.Sum(t => t.TrandMoney),
+                                TrandOutCount = cardGroup.Sum(t => t.TrandOutCount),
+                                TrandOutMoney = cardGroup.Sum(t => t.TrandOutMoney),
+                                TrandMoneyUSA = cardGroup.Sum(t => t.TrandMoneyUSA),
+                                Children = new ObservableCollection<BankCardFormDetailsModel>(cardGroup.SelectMany(t => t.Children).OrderBy(T => T.TradeDate)),
                             };
                             list.Add(model);
                         }

@@ -140,9 +140,9 @@ namespace RelationshipDepict.Analysis.View
                 {
                     List<TargetModel> targets = new List<TargetModel>();
 
-                    List<AnalyCardUserDto> cardperqers = RelationshipServiceProxy.Instance.GetPhoneUsers(TaskId);
+                    List<AnalyCardUserDto> phoneUsers = RelationshipServiceProxy.Instance.GetPhoneUsers(TaskId);
                     TargetModel unknownTarget = null;
-                    foreach (var item in cardperqers)
+                    foreach (var item in phoneUsers)
                     {
                         bool allprev = false;
                         // ElementNO takes the owner's name, so an owner with a null name gets a

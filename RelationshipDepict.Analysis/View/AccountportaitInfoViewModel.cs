@@ -352,11 +352,11 @@ namespace RelationshipDepict.Analysis.View
                 this.Data = CreatePieData(curDic);
                 // Exchange rate rules are a JSON list kept under the "ExchangeRateKey" setting;
                 // without that setting no currency names are mapped and raw keys are used.
-                var list001 = ((ISetting)RelationshipServiceProxy.Instance).GetSetting("ExchangeRateKey");
+                var rateSetting = ((ISetting)RelationshipServiceProxy.Instance).GetSetting("ExchangeRateKey");
                 List<CurrencyExchangePO> listRate = new List<CurrencyExchangePO>();
-                if (list001 != null)
+                if (rateSetting != null)
                 {
-                    listRate = JsonConvert.DeserializeObject<IList<CurrencyExchangePO>>(list001.Value).ToList();
+                    listRate = JsonConvert.DeserializeObject<IList<CurrencyExchangePO>>(rateSetting.Value).ToList();
                 }
                 Dictionary<string, double> curDic2 = new Dictionary<string, double>();
                 // Each slice value is its group's CNY sum over this total, e.g. groups of 800 and

@@ -247,12 +247,12 @@ namespace RelationshipDepict.Analysis.View
                 this.NavigationService.Navigate(new Uri($"tortavio://PhoneportaitRivalViewModel?taskid={TaskId}&phoneno={targetViewModel.CurrentTabName}", UriKind.RelativeOrAbsolute), "ClientContent",
                     (obj2) =>
                     {
-                        var vvobj2 = obj2 as PhoneportaitRivalViewModel;
-                        if (vvobj2 != null)
+                        var rivalViewModel = obj2 as PhoneportaitRivalViewModel;
+                        if (rivalViewModel != null)
                         {
                             // Keeps the last opened analysis. Confirm reads only this one, so
                             // ticks made on earlier tabs are not used.
-                            currentPhoneportaitRivalViewModel = vvobj2;
+                            currentPhoneportaitRivalViewModel = rivalViewModel;
                         }
                     }, curCurrent);
             }

@@ -66,11 +66,11 @@ namespace RelationshipDepict.Analysis
                 {
                     string name = sfd.FileName;
 
-                    XSSFWorkbook wectbook = new XSSFWorkbook();
-                    XSSFSheet sheet = (XSSFSheet)wectbook.CreateSheet(sheetName);
-                    XSSFCellStyle headerStyle = CreateHeaderStyle(wectbook);  //设置表头样式
-                    XSSFCellStyle cellStyle = CreateCellStyle(wectbook);  //设置单元格样式
-                    XSSFCellStyle cellBackgroundStyle = CreateCellBackgroundStyle(wectbook);  //设置单元格背景色样式
+                    XSSFWorkbook workbook = new XSSFWorkbook();
+                    XSSFSheet sheet = (XSSFSheet)workbook.CreateSheet(sheetName);
+                    XSSFCellStyle headerStyle = CreateHeaderStyle(workbook);  //设置表头样式
+                    XSSFCellStyle cellStyle = CreateCellStyle(workbook);  //设置单元格样式
+                    XSSFCellStyle cellBackgroundStyle = CreateCellBackgroundStyle(workbook);  //设置单元格背景色样式
                     // FileMode.Create truncates an existing file at once, so a failed export can
                     // leave an empty or partial file behind.
                     using (FileStream fs = new FileStream(name, FileMode.Create))
@@ -210,7 +210,7 @@ namespace RelationshipDepict.Analysis
                                 sheet.SetColumnWidth(key, (LengthMap[key] + 1) * 256);
                             }
                         }
-                        wectbook.Write(fs);
+                        workbook.Write(fs);
                     }
                     ToolDialog.ShowInfo($"文件导出成功");
                 }

@@ -764,16 +764,16 @@ namespace RelationshipDepict.Analysis.View
             // The relation text joins the possible owner and the tag text. When both are present,
             // the tag text goes on a new line. When there is no owner, the text starts with a
             // newline before the tag part.
-            string Reuleste = "";
+            string relationInfo = "";
             if (!string.IsNullOrEmpty(this.PhonedModel.MaybeOwner))
             {
-                Reuleste += this.PhonedModel.MaybeOwner + "(来源于手机用户资料)";
+                relationInfo += this.PhonedModel.MaybeOwner + "(来源于手机用户资料)";
             }
             if (this.PhonedModel.TagObject != null && this.PhonedModel.TagObject.ToString() != "")
             {
-                Reuleste += Environment.NewLine + this.PhonedModel.TagObject.ToString() + "(来源于标签)";
+                relationInfo += Environment.NewLine + this.PhonedModel.TagObject.ToString() + "(来源于标签)";
             }
-            dr["RelationInfo"] = Reuleste;
+            dr["RelationInfo"] = relationInfo;
 
             dt.Rows.Add(dr);
             return dt;
@@ -817,16 +817,16 @@ namespace RelationshipDepict.Analysis.View
                         dr["SF"] = item.SF;
                         dr["FirstCallDate"] = item.FirstCallDate.Value.ToString("yyyy-MM-dd HH:mm:ss");
                         dr["LastCallDate"] = item.LastCallDate.Value.ToString("yyyy-MM-dd HH:mm:ss");
-                        string Reuleste = "";
+                        string relationInfo = "";
                         if (!string.IsNullOrEmpty(item.PhoneOwnerString))
                         {
-                            Reuleste += item.PhoneOwnerString + "(来源于手机用户资料)";
+                            relationInfo += item.PhoneOwnerString + "(来源于手机用户资料)";
                         }
                         if (item.TagObject != null && item.TagObject.ToString() != "")
                         {
-                            Reuleste += Environment.NewLine + item.TagObject.ToString() + "(来源于标签)";
+                            relationInfo += Environment.NewLine + item.TagObject.ToString() + "(来源于标签)";
                         }
-                        dr["RelationInfo"] = Reuleste;
+                        dr["RelationInfo"] = relationInfo;
                         dt.Rows.Add(dr);
                     }
                 }
@@ -880,16 +880,16 @@ namespace RelationshipDepict.Analysis.View
                         // This value is replaced below by the owner and tag text, so the cell ends
                         // up holding that text.
                         dr["RelationInfo"] = item.Tag;
-                        string Reuleste = "";
+                        string relationInfo = "";
                         if (!string.IsNullOrEmpty(item.PhoneOwnerString))
                         {
-                            Reuleste += item.PhoneOwnerString + "(来源于手机用户资料)";
+                            relationInfo += item.PhoneOwnerString + "(来源于手机用户资料)";
                         }
                         if (item.TagObject != null && item.TagObject.ToString() != "")
                         {
-                            Reuleste += Environment.NewLine + item.TagObject.ToString() + "(来源于标签)";
+                            relationInfo += Environment.NewLine + item.TagObject.ToString() + "(来源于标签)";
                         }
-                        dr["RelationInfo"] = Reuleste;
+                        dr["RelationInfo"] = relationInfo;
                         dt.Rows.Add(dr);
                     }
                 }

@@ -94,13 +94,13 @@ namespace RelationshipDepict.Analysis.View
         /// <summary>
         /// 人员摘要记录
         /// </summary> 
-        private List<SurveyArchiveDto> s_urveyarchivList;
+        private List<SurveyArchiveDto> _surveyarchivList;
         public List<SurveyArchiveDto> SurveyarchivList
         {
-            get { return s_urveyarchivList; }
+            get { return _surveyarchivList; }
             set
             {
-                this.s_urveyarchivList = value;
+                this._surveyarchivList = value;
                 this.OnPropertyChanged(() => this.SurveyarchivList);
             }
         }

@@ -370,11 +370,11 @@ namespace RelationshipDepict.Analysis.View
         /// <summary>
         /// 查获记录集合
         /// </summary>
-        private List<SurveyArchiveDto> s_urveyarchivList;
+        private List<SurveyArchiveDto> _surveyarchivList;
         public List<SurveyArchiveDto> SurveyarchivList
         {
-            get { return this.s_urveyarchivList; }
-            set { this.s_urveyarchivList = value; this.OnPropertyChanged("SurveyarchivList"); }
+            get { return this._surveyarchivList; }
+            set { this._surveyarchivList = value; this.OnPropertyChanged("SurveyarchivList"); }
         }
 
         /// <summary>

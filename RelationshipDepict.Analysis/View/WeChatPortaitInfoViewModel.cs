@@ -67,15 +67,15 @@ namespace RelationshipDepict.Analysis.View
         /// </summary>
         public bool CanShowPhoneDetails { get; set; }
 
-        private List<SurveyArchiveDto> s_urveyarchivList;
+        private List<SurveyArchiveDto> _surveyarchivList;
 
         public List<SurveyArchiveDto> SurveyarchivList
         {
-            get { return s_urveyarchivList; }
+            get { return _surveyarchivList; }
 
             set
             {
-                s_urveyarchivList = value;
+                _surveyarchivList = value;
                 OnPropertyChanged(() => SurveyarchivList);
             }
         }

@@ -460,8 +460,7 @@ namespace RelationshipDepict.Analysis.View
         {
             // Returns the first ticked card in tree order, or null when none is ticked;
             // BindingPersonFromBandCard then does nothing.
-            var selectCards = BankTargetList.SelectMany(T => T.Children.Where(C => C.IsChecked)).FirstOrDefault();
-            return selectCards;
+            return BankTargetList.SelectMany(T => T.Children.Where(C => C.IsChecked)).FirstOrDefault();
         }
 
         /// <summary>

@@ -1320,7 +1320,7 @@ namespace RelationshipDepict.Import.View
 
                 // Only editable files are re-matched, and only when the updated template has the
                 // current data type.
-                var needReMatchingFile = Files.Where(a => a.IsEdit&& (TemplateTypes)dataType == (TemplateTypes)newMap.TemplateType && (a.TemplateType == newMap.TemplateType || a.TemplateType == -1)).ToList();
+                var needReMatchingFile = Files.Where(a => a.IsEdit&& dataType == (TemplateTypes)newMap.TemplateType && (a.TemplateType == newMap.TemplateType || a.TemplateType == -1)).ToList();
                 foreach (var fileVm in needReMatchingFile)
                 {
                     FileMapTemplate(fileVm, MapTemplates);

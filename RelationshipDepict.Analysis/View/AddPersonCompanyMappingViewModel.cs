@@ -467,7 +467,7 @@ namespace RelationshipDepict.Analysis.View
                             cell.SetCellValue(cellheader[i]);
                             // Column width is in 1/256 of a character, so 20 * 256 makes each
                             // column 20 characters wide.
-                            sheet.SetColumnWidth(i, (int)(20 * 256));
+                            sheet.SetColumnWidth(i, 20 * 256);
                             cell.CellStyle = style1;
                         }
                         // Row 0 is the header, so the counter doubles as the serial number and the
@@ -586,7 +586,7 @@ namespace RelationshipDepict.Analysis.View
                         {
                             ICell cell = row.CreateCell(i);
                             cell.SetCellValue(cellheader[i]);
-                            sheet.SetColumnWidth(i, (int)(20 * 256));
+                            sheet.SetColumnWidth(i, 20 * 256);
                             cell.CellStyle = style1;
                         }
                         int counter = 0;

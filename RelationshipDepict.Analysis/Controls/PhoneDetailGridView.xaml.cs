@@ -117,7 +117,7 @@ namespace RelationshipDepict.Analysis.Controls
         /// </summary>
         public object TargetPhone
         {
-            get { return (object)GetValue(TargetPhoneProperty); }
+            get { return GetValue(TargetPhoneProperty); }
             set { SetValue(TargetPhoneProperty, value); }
         }
         public static readonly DependencyProperty TargetPhoneProperty =

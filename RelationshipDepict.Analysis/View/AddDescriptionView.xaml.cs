@@ -1,96 +1,51 @@
-using Miverio.IA.Client.Navigation;
-using Miverio.IA.Client.Windows;
-using Telerik.Windows.Controls;
-using System.Collections.Generic;
-using System.ComponentModel;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Media;
 
 namespace RelationshipDepict.Analysis.View
 {
     /// <summary>
-    /// Dialog for editing a short analysis note, showing a live count of characters typed against a
-    /// limit.
+    /// AddDescriptionView.xaml 的交互逻辑
     /// </summary>
-    [RegisterViewModelUrl(typeof(AddDescriptionView), null, false)]
-    public class AddDescriptionViewModel : RsWindowBase
+    public partial class AddDescriptionView : Window
     {
-        private string _HintText = "请输入研判内容";
-        public DelegateCommand ComfirmCommand { get; set; }
-        public DelegateCommand CancelCommand { get; set; }
-        public string HintText
+        public AddDescriptionView()
         {
-            get { return _HintText; }
-            set
+            InitializeComponent();
+        }
+
+        protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)
+        {
+            base.OnRenderSizeChanged(sizeInfo);
+            // Scale stays 1.0 while the window has no presentation source yet.
+            var dpiXScaleFactor = 1.0;
+            var dpiYScaleFactor = 1.0;
+            var presentationSource = PresentationSource.FromVisual(this);
+            if (presentationSource != null)
             {
-                _HintText = value;
-                OnPropertyChanged(nameof(HintText));
+                dpiXScaleFactor = presentationSource.CompositionTarget.TransformToDevice.M11;
+                dpiYScaleFactor = presentationSource.CompositionTarget.TransformToDevice.M22;
             }
-        }
 
-        private string _Description;
-        public string Description
-        {
-            get { return _Description; }
-            set
+            var point = Application.Current.MainWindow.PointToScreen(Mouse.GetPosition(Application.Current.MainWindow));
+            var calPoint = new Point(point.X + sizeInfo.NewSize.Width * dpiXScaleFactor, point.Y + sizeInfo.NewSize.Height * dpiYScaleFactor);
+            var mainWindowPoint = Application.Current.MainWindow.PointToScreen(new Point(0, 0));
+            var mainWindowEndPoint = new Point(mainWindowPoint.X + Application.Current.MainWindow.ActualWidth * dpiXScaleFactor, mainWindowPoint.Y + Application.Current.MainWindow.ActualHeight * dpiYScaleFactor);
+            // If the pointer plus the new size passes the main window's bottom or right edge,
+            // shift back by the overflow.
+            if (calPoint.Y > mainWindowEndPoint.Y)
             {
-                _Description = value;
-                // The counter follows the text on every set, counting null as zero characters, so
-                // it never lags behind Description.
-                CurrentCharCount = _Description == null ? 0 : _Description.Length;
-                OnPropertyChanged(nameof(Description));
+                point.Y = point.Y - (calPoint.Y - mainWindowEndPoint.Y);
             }
-        }
-
-        private int _CurrentCharCount;
-        public int CurrentCharCount
-        {
-            get { return _CurrentCharCount; }
-            set
+            if (calPoint.X > mainWindowEndPoint.X)
             {
-                _CurrentCharCount = value;
-                OnPropertyChanged(nameof(CurrentCharCount));
+                point.X = point.X - (calPoint.X - mainWindowEndPoint.X);
             }
+            // PointToScreen returns device pixels, but Left and Top are in device-independent
+            // units, so the position is divided by the scale. At 150% scaling, M11 is 1.5 and a
+            // screen X of 900 gives Left = (900 - 110) / 1.5 ≈ 526.7.
+            Left = (point.X - 110) / dpiXScaleFactor;
+            Top = (point.Y - 50) / dpiYScaleFactor;
         }
-
-        /// <summary>
-        /// The limit is only reported here; nothing in this class stops Description from growing
-        /// past it.
-        /// </summary>
-        private int _TotalCharCount = 200;
-        public int TotalCharCount
-        {
-            get { return _TotalCharCount; }
-            set
-            {
-                _TotalCharCount = value;
-                OnPropertyChanged(nameof(TotalCharCount));
-            }
-        }
-
-        public AddDescriptionViewModel() 
-        { 
-            CancelCommand = new DelegateCommand(CancelCommandExecuted);
-        }
-
-        public override void InitParm(Dictionary<string, object> param = null)
-        {
-            if (param != null)
-            {
-                // Reading the "data" key throws if the caller leaves it out; a present but null
-                // value leaves Description unchanged.
-                if (param["data"] != null)
-                {
-                    // Appending an empty string turns any value into its text form.
-                    Description = param["data"]+"";
-                }
-            }
-        }
-
-        private void CancelCommandExecuted(object obj)
-        {
-            // Closes the host window if there is one; with no window attached, cancel does
-            // nothing.
-            Windowbase?.Close();
-        }
-
     }
 }

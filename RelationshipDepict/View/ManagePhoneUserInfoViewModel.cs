@@ -123,7 +123,7 @@ namespace RelationshipDepict.View
             totalCount = 0;
             // The view's page index counts from 1, the service call takes a zero-based page, so
             // page 1 is sent as 0.
-            var dto = ((IPhoneData)RelationshipDepictProxy.Instance).GetPhoneUserInfoList(Keyword, CurrentPageIndex - 1, CurrentPageSize);
+            var dto = RelationshipDepictProxy.Instance.GetPhoneUserInfoList(Keyword, CurrentPageIndex - 1, CurrentPageSize);
             // totalCount is the number of rows returned for this page, not the size of the whole
             // result set.
             totalCount = dto.Count;
@@ -153,7 +153,7 @@ namespace RelationshipDepict.View
             {
                 // Cast back to int for Skip; batch i covers ids from i*2000 to i*2000+1999.
                 var temp = ids.Skip((int)i * 2000).Take(2000).ToList();
-                if (((IPhoneData)RelationshipDepictProxy.Instance).DeletePhoneUserInfos(temp) == false)
+                if (RelationshipDepictProxy.Instance.DeletePhoneUserInfos(temp) == false)
                 {
                     ToolDialog.ShowInfo("删除失败！");
                     break;
@@ -165,7 +165,7 @@ namespace RelationshipDepict.View
             for (int i = ids.Count - 1; i >= deleted; i--)
             {
                 string id = ids[i];
-                if (((IPhoneData)RelationshipDepictProxy.Instance).DeletePhoneUserInfo(id) == false)
+                if (RelationshipDepictProxy.Instance.DeletePhoneUserInfo(id) == false)
                 {
                     ToolDialog.ShowInfo("删除失败！");
                     break;

@@ -76,7 +76,7 @@ namespace RelationshipDepict.View
             {
                 // A null model passes a null Id to the service; the list is refreshed whether or
                 // not the delete succeeded.
-                if (((IPhoneData)RelationshipDepictProxy.Instance).DeleteTeFuHaoInfo(model?.Id) == false)
+                if (RelationshipDepictProxy.Instance.DeleteTeFuHaoInfo(model?.Id) == false)
                 {
                     ToolDialog.ShowInfo("删除失败！");
                 }
@@ -128,7 +128,7 @@ namespace RelationshipDepict.View
             totalCount = 0;
             // Page index goes from 1-based to zero-based; the trailing 1 is passed to the service
             // as given.
-            var dto = ((IPhoneData)RelationshipDepictProxy.Instance).GetTeFuHaoInfoList(Keyword, CurrentPageIndex - 1, CurrentPageSize, 1);
+            var dto = RelationshipDepictProxy.Instance.GetTeFuHaoInfoList(Keyword, CurrentPageIndex - 1, CurrentPageSize, 1);
             // totalCount is the row count of this page only.
             totalCount = dto.Count;
             return dto.ConvertAll(t => TeFuHaoModel.MapToModel(t));
@@ -141,7 +141,7 @@ namespace RelationshipDepict.View
             for (int i = ids.Count - 1; i >= 0; i--)
             {
                 string id = ids[i];
-                if (((IPhoneData)RelationshipDepictProxy.Instance).DeleteTeFuHaoInfo(id) == false)
+                if (RelationshipDepictProxy.Instance.DeleteTeFuHaoInfo(id) == false)
                 {
                     ToolDialog.ShowInfo("删除失败！");
                     break;

@@ -84,7 +84,7 @@ namespace RelationshipDepict.View
             {
                 // A null model passes a null Id to the service; the list is refreshed whether or
                 // not the delete succeeded.
-                if (((IPhoneData)RelationshipDepictProxy.Instance).DeleteBaseStationCode(model?.Id) == false)
+                if (RelationshipDepictProxy.Instance.DeleteBaseStationCode(model?.Id) == false)
                 {
                     ToolDialog.ShowInfo("删除失败！");
                 }
@@ -136,7 +136,7 @@ namespace RelationshipDepict.View
             totalCount = 0;
             // Page size here is fixed at 2000 and ignores CurrentPageSize; the page index is
             // converted from 1-based to zero-based.
-            var dto = ((IPhoneData)RelationshipDepictProxy.Instance).GetJzmList(Keyword, CurrentPageIndex - 1, 2000, 1);
+            var dto = RelationshipDepictProxy.Instance.GetJzmList(Keyword, CurrentPageIndex - 1, 2000, 1);
             // totalCount is only this page's row count; the full total goes to AllCount.
             totalCount = dto.JZMListDto.Count;
             AllCount = dto.TotalCount;
@@ -149,7 +149,7 @@ namespace RelationshipDepict.View
             for (int i = ids.Count - 1; i >= 0; i--)
             {
                 string id = ids[i];
-                if (((IPhoneData)RelationshipDepictProxy.Instance).DeleteBaseStationCode(id) == false)
+                if (RelationshipDepictProxy.Instance.DeleteBaseStationCode(id) == false)
                 {
                     ToolDialog.ShowInfo("删除失败！");
                     break;

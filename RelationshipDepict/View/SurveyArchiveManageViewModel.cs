@@ -191,7 +191,7 @@ namespace RelationshipDepict.View
             {      //编辑档案刷新列表
                 ProxyFactory.CreateAsyncProxy<bool>().BeginInvoke(() =>
                 {
-                    SurveyArchiveDto data = ((ISurveyArchive)RelationshipDepictProxy.Instance).GetSurveyArchive(id);
+                    SurveyArchiveDto data = RelationshipDepictProxy.Instance.GetSurveyArchive(id);
                     if (data != null)
                     {
                         // An archive that is not on the current page is ignored.
@@ -311,7 +311,7 @@ namespace RelationshipDepict.View
                 IsBusy = true;
                 ProxyFactory.CreateAsyncProxy<bool>().BeginInvoke(() =>
                 {
-                    return ((ISurveyArchive)RelationshipDepictProxy.Instance).UpdateIsTopState(model.Id, model.IsTop);
+                    return RelationshipDepictProxy.Instance.UpdateIsTopState(model.Id, model.IsTop);
                 }, UpdateIsTopStateComplated);
             }
         }
@@ -476,7 +476,7 @@ namespace RelationshipDepict.View
                     IsBusy = true;
                     ProxyFactory.CreateAsyncProxy<bool>().BeginInvoke(() =>
                     {
-                        return ((ISurveyArchive)RelationshipDepictProxy.Instance).DeleteSurveyArchive(taskId);
+                        return RelationshipDepictProxy.Instance.DeleteSurveyArchive(taskId);
                     }, DeleteSurveyArchiveComplated);
                 }
                 // The password window is closed whether or not the user confirmed the delete.
@@ -607,7 +607,7 @@ namespace RelationshipDepict.View
             ProxyFactory.CreateAsyncProxy<List<SurveyArchiveDto>>().BeginInvoke(() =>
             {
                 // The service takes a zero-based page index, while currentPage counts from 1.
-                return ((ISurveyArchive)RelationshipDepictProxy.Instance).GetSurveyArchiveList(currentPage - 1, PageSize);
+                return RelationshipDepictProxy.Instance.GetSurveyArchiveList(currentPage - 1, PageSize);
             }, GetSurveyArchiveListComplated);
         }
         /// <summary>
@@ -747,7 +747,7 @@ namespace RelationshipDepict.View
             // list reloads from page 1 in the background.
             ProxyFactory.CreateAsyncProxy<bool>().BeginInvoke(() =>
             {
-                return ((ISurveyArchive)RelationshipDepictProxy.Instance).UpdateOpenTime(model.Id);
+                return RelationshipDepictProxy.Instance.UpdateOpenTime(model.Id);
             }, UpdateOpenTimeComplated);
             // OpenArchive is also called from the password-check callback, so navigation is
             // marshalled to the UI thread.
@@ -812,7 +812,7 @@ namespace RelationshipDepict.View
                     IsBusy = true;
                     ProxyFactory.CreateAsyncProxy<bool>().BeginInvoke(() =>
                     {   
-                        return ((ISurveyArchive)RelationshipDepictProxy.Instance).CheckPassword(CurrentTaskModel.Id, CurrentTaskModel.TempPassword);
+                        return RelationshipDepictProxy.Instance.CheckPassword(CurrentTaskModel.Id, CurrentTaskModel.TempPassword);
                     }, CheckPasswordComplated);
                 }
                 catch (Exception ex)

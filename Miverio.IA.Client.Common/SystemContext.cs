@@ -25,7 +25,7 @@ namespace Miverio.IA.Client.Common
             {
                 return true;
             }
-            return (bool?)AppClosingEvent(arg);
+            return AppClosingEvent(arg);
         }
         public static Window MainWindow { get; set; }
         public static HViewModelBase MainViewModel { get; set; }

@@ -415,14 +415,14 @@ namespace Miverio.IA.Client.Controls.Attachment
                 {
                     //接收缓冲区
                     byte[] bArr = new byte[1024];
-                    int size = responseSteam.Read(bArr, 0, (int)bArr.Length);
+                    int size = responseSteam.Read(bArr, 0, bArr.Length);
 
                     //写入本地文件
 
                     while (size > 0)
                     {
                         fs.Write(bArr, 0, size);
-                        size = responseSteam.Read(bArr, 0, (int)bArr.Length);
+                        size = responseSteam.Read(bArr, 0, bArr.Length);
                     }
                     //关闭流
                     fs.Close();

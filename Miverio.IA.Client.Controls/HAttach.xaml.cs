@@ -32,7 +32,7 @@ namespace Miverio.IA.Client.Controls
 
         public object HighlightOwer
         {
-            get { return (object)GetValue(HighlightOwerProperty); }
+            get { return GetValue(HighlightOwerProperty); }
             set { SetValue(HighlightOwerProperty, value); }
         }
 

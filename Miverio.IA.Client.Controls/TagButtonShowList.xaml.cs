@@ -44,7 +44,7 @@ namespace Miverio.IA.Client.Controls
         /// </summary>
         public object TagsObject
         {
-            get { return (object)GetValue(TagsObjectProperty); }
+            get { return GetValue(TagsObjectProperty); }
             set { SetValue(TagsObjectProperty, value); }
         }
 

@@ -268,7 +268,7 @@ namespace Miverio.IA.Client.Windows
                 stream = new MemoryStream(Bytes);
                 // Null input throws ArgumentNullException, and data that is not an image throws
                 // ArgumentException from Bitmap.
-                using (Bitmap temp = new Bitmap((Stream)stream))
+                using (Bitmap temp = new Bitmap(stream))
                 {
                     return new Bitmap(temp);
                 }

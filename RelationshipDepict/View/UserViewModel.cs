@@ -428,7 +428,7 @@ namespace RelationshipDepict.View
                         OperaType = "open",
                         VersionType = VersionType
                     };
-                    ((WepApiBaseDto)clientUseInfo).Version = SystemContext.Product.Version;
+                    clientUseInfo.Version = SystemContext.Product.Version;
 
                     Task.Run(() =>
                     {

@@ -220,13 +220,13 @@ namespace RelationshipDepict.ThinkingMap
 
         private void AddContextMenuItem(string header, object icon, Action<object> execute)
         {
-            var InfomationLibrary = new ContextMenuItem()
+            var menuItem = new ContextMenuItem()
             {
                 Header = header,
                 Icon = icon,
             };
-            InfomationLibrary.ClickedCommand = new Telerik.Windows.Controls.DelegateCommand(execute);
-            ContextMenuList.Add(InfomationLibrary);
+            menuItem.ClickedCommand = new Telerik.Windows.Controls.DelegateCommand(execute);
+            ContextMenuList.Add(menuItem);
         }
 
         public void InitContextMenu()

@@ -80,10 +80,9 @@ namespace RelationshipDepict.ThinkingMap
                         team.IsSelected = false;
                 }
 
-                // The direct cast throws if the diagram is not an OrgChartDiagram, so the null
-                // check only covers a null Diagram. The export is skipped silently in that case,
-                // yet the success message is still shown.
-                var diagram = (OrgChartDiagram)DiagramSource.Diagram;
+                // The export is skipped silently when Diagram is null, yet the success message is
+                // still shown.
+                var diagram = DiagramSource.Diagram;
                 if (diagram != null)
                 {   
                     ExportFileExtension.ExportPDF(diagram, isFinalDoc, saveFileDialog.FileName, title, Author, CreateDate);

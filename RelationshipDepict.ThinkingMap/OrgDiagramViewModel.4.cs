@@ -690,7 +690,7 @@ namespace RelationshipDepict.ThinkingMap
                 {
                     // The sync user is set on the UI thread first. The schedule check and partner
                     // add run on a worker thread and are skipped when CanAddSchedule refuses.
-                    AddSyncUser(content, (SyncUserModel)parner.SyncUser, false);
+                    AddSyncUser(content, parner.SyncUser, false);
                 }
 
                 Task.Run(() =>

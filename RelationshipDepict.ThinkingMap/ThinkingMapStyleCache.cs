@@ -154,12 +154,12 @@ namespace RelationshipDepict.ThinkingMap
                 // with any other StyleType is left out of both lists.
                 styleList = list.Where(t => t.IsSystemPreinstall).OrderBy(t => t.Sort).ToList();
                 //人员
-                _personStyleDtoList.AddRange(styleList.Where(t => t.StyleType == 2));
+                _personStyleDtoList.AddRange(styleList.Where(t => t.StyleType == (byte)DataEnum.人员));
                 //文本
-                _textStyleDtoList.AddRange(styleList.Where(t => t.StyleType == 1));
+                _textStyleDtoList.AddRange(styleList.Where(t => t.StyleType == (byte)DataEnum.主题));
                 //自定义
-                _personStyleDtoList.AddRange(list.Where(t => !t.IsSystemPreinstall && t.StyleType == 2).OrderByDescending(t => t.CreateTime));
-                _textStyleDtoList.AddRange(list.Where(t => !t.IsSystemPreinstall && t.StyleType == 1).OrderByDescending(t => t.CreateTime));
+                _personStyleDtoList.AddRange(list.Where(t => !t.IsSystemPreinstall && t.StyleType == (byte)DataEnum.人员).OrderByDescending(t => t.CreateTime));
+                _textStyleDtoList.AddRange(list.Where(t => !t.IsSystemPreinstall && t.StyleType == (byte)DataEnum.主题).OrderByDescending(t => t.CreateTime));
             }
             //局部排序
             else
@@ -332,10 +332,10 @@ namespace RelationshipDepict.ThinkingMap
                 // event still run even when the service returns null.
                 switch (returndto.StyleType)
                 {
-                    case 1:
+                    case (byte)DataEnum.主题:
                         textStyleDtoList.Add(returndto);
                         break;
-                    case 2:
+                    case (byte)DataEnum.人员:
                         personStyleDtoList.Add(returndto);
                         break;
                 }
@@ -363,10 +363,10 @@ namespace RelationshipDepict.ThinkingMap
                 ThinkingMapStyleDto styleDto = null;//缓存的样式
                 switch (dto.StyleType)
                 {
-                    case 1:
+                    case (byte)DataEnum.主题:
                         styleDto = textStyleDtoList.FirstOrDefault(t => t.Id == styleId);
                         break;
-                    case 2:
+                    case (byte)DataEnum.人员:
                         styleDto = personStyleDtoList.FirstOrDefault(t => t.Id == styleId);
                         break;
                 }
@@ -443,8 +443,8 @@ namespace RelationshipDepict.ThinkingMap
         {
             // The numbers 1 and 2 passed here follow the same StyleType rule, text and person. A
             // null or empty reply falls back to the first built-in style of that kind.
-            var textStyleId = ((IMapStyle)(ThinkingMapServiceProxy.Instance)).GetDiagramDefaultStyle(diagramId, 1);
-            var personStyleId = ((IMapStyle)(ThinkingMapServiceProxy.Instance)).GetDiagramDefaultStyle(diagramId, 2);
+            var textStyleId = ((IMapStyle)(ThinkingMapServiceProxy.Instance)).GetDiagramDefaultStyle(diagramId, (byte)DataEnum.主题);
+            var personStyleId = ((IMapStyle)(ThinkingMapServiceProxy.Instance)).GetDiagramDefaultStyle(diagramId, (byte)DataEnum.人员);
 
             if (string.IsNullOrEmpty(textStyleId))
             {

@@ -61,16 +61,16 @@ namespace RelationshipDepict.ThinkingMap
                     {
                         // A user who already holds a role other than 40 is skipped. An existing
                         // role-40 entry does not block, so that user can be added again here.
-                        if (parnerList.FirstOrDefault(t =>  t.SynergyUserId == item.SyncUser.SyncId && t.Role != 40) != null)
+                        if (parnerList.FirstOrDefault(t =>  t.SynergyUserId == item.SyncUser.SyncId && t.Role != (int)SynergyRoleType.围观者) != null)
                         {//已是协作伙伴
                             continue;
                         }
                         SynergyRoleDto dto = null;
                         // A role-40 request is dropped if the user already holds a role above 40.
                         // Whichever branch runs, the stored role is 30.
-                        if (item.Role == 40)
+                        if (item.Role == (int)SynergyRoleType.围观者)
                         {
-                            if (parnerList.FirstOrDefault(t => t.SynergyUserId == item.SyncUser.SyncId && t.Role > 40) != null)
+                            if (parnerList.FirstOrDefault(t => t.SynergyUserId == item.SyncUser.SyncId && t.Role > (int)SynergyRoleType.围观者) != null)
                             {
                                 continue;
                             }
@@ -81,7 +81,7 @@ namespace RelationshipDepict.ThinkingMap
                                 Id = Guid.NewGuid().ToString(),
                                 MasterDiagramId = MasterId,
                                 SynergyUserId = item.SyncUser.SyncId,
-                                Role = 30
+                                Role = (int)SynergyRoleType.协作者
                             };
                         }
                         else
@@ -93,7 +93,7 @@ namespace RelationshipDepict.ThinkingMap
                                 Id = Guid.NewGuid().ToString(),
                                 MasterDiagramId = MasterId,
                                 SynergyUserId = item.SyncUser.SyncId,
-                                Role = 30
+                                Role = (int)SynergyRoleType.协作者
                             };
                         }
                         // Set before the remote call, so the diagram counts as changed even if the
@@ -190,9 +190,9 @@ namespace RelationshipDepict.ThinkingMap
                             continue;
                         }
                         SynergyRoleDto dto = null;
-                        if (item.Role == 40)
+                        if (item.Role == (int)SynergyRoleType.围观者)
                         {
-                            if (parnerList.FirstOrDefault(t => t.SynergyUserId == item.SyncUser.SyncId && t.Role > 40) != null)
+                            if (parnerList.FirstOrDefault(t => t.SynergyUserId == item.SyncUser.SyncId && t.Role > (int)SynergyRoleType.围观者) != null)
                             {
                                 continue;
                             }
@@ -203,7 +203,7 @@ namespace RelationshipDepict.ThinkingMap
                                 Id = Guid.NewGuid().ToString(),
                                 MasterDiagramId = MasterId,
                                 SynergyUserId = item.SyncUser.SyncId,
-                                Role = 30
+                                Role = (int)SynergyRoleType.协作者
                             };
                         }
                         else
@@ -215,7 +215,7 @@ namespace RelationshipDepict.ThinkingMap
                                 Id = Guid.NewGuid().ToString(),
                                 MasterDiagramId = MasterId,
                                 SynergyUserId = item.SyncUser.SyncId,
-                                Role = 30
+                                Role = (int)SynergyRoleType.协作者
                             };
                         }
                         IsChanged = true;
@@ -308,7 +308,7 @@ namespace RelationshipDepict.ThinkingMap
                         Id = Guid.NewGuid().ToString(),
                         MasterDiagramId = MasterId,
                         SynergyUserId = SystemContext.User.UserID,
-                        Role = 10
+                        Role = (int)SynergyRoleType.创建者
                     };
                     ((ISynergy)ThinkingMapServiceProxy.Instance).AddSynergyRole(dto);
                 }

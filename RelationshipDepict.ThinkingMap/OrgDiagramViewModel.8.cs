@@ -401,7 +401,7 @@ namespace RelationshipDepict.ThinkingMap
                             Id = System.Guid.NewGuid().ToString(),
                             MasterDiagramId = MasterId,
                             SynergyUserId = SystemContext.User.UserID,
-                            Role = 10
+                            Role = (int)SynergyRoleType.创建者
                         };
 
                         ThinkingMapServiceProxy.Instance.AddSynergyRole(dto);

@@ -134,7 +134,7 @@ namespace RelationshipDepict.Community.Utils
                 List<FileInfoDTO> lst = new List<FileInfoDTO>();
                 // Type 0 charts created on or before 2022-01-01 have their file IDs collected from
                 // the diagram JSON. All other charts ask the service for files by task ID.
-                if (ChartType == 0 && dt.CREATETIME <= DateTime.Parse("2022-01-01"))
+                if (ChartType == (int)Enums.ChartTypeEnum.RelationChart && dt.CREATETIME <= DateTime.Parse("2022-01-01"))
                 {
                     List<RelationshipChartDto> editChartDtoList = RelationshipServiceProxy.Instance.GetRSChartList(taskId, true);
                     List<string> strids = new List<string>();

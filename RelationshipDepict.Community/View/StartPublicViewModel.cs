@@ -684,7 +684,7 @@ namespace RelationshipDepict.Community.View
                     LoadingText = "开始生成图表数据";
                     // Relation diagrams export with id 0 and ".tzfile". Every other type uses 1
                     // and ".tzorgfile".
-                    int exportId = diagramType == "关系" ? 0 : 1;
+                    int exportId = diagramType == "关系" ? (int)Enums.ChartTypeEnum.RelationChart : (int)Enums.ChartTypeEnum.ThinkingChart;
                     var zipName = diagramType == "关系" ? ".tzfile" : ".tzorgfile";
                     var zipFile = Path.Combine(foldPath, Encrypt16(Guid.NewGuid().ToString()) + CommunityFileName + zipName);
                     CommunityExport.ExportTask(taskId, diagramId, zipFile, exportId);

@@ -270,15 +270,15 @@ namespace RelationshipDepict.ThinkingMap
                 AddIconToNodes(icon, new List<OrgTeamViewModel> { tmpNode });
             }
         }
-        private void AddCard(CardWidget tv, object parentObject)
+        private void AddCard(CardWidget card, object parentObject)
         {
             if (parentObject is OrgTeamViewModel tmpNode)
             {
-                AddCardToNodes(tv, new List<OrgTeamViewModel> { tmpNode });
+                AddCardToNodes(card, new List<OrgTeamViewModel> { tmpNode });
             }
             // Adding a matter or to-do card also makes the current user a collaborator when the
             // diagram is still unbound. This check runs even if the drop target was not a node.
-            if (tv.Classify == "添加事项" || tv.Classify == "添加待办")
+            if (card.Classify == "添加事项" || card.Classify == "添加待办")
             {
                 this.AddCurrentUserToSynergy();
             }

@@ -39,26 +39,26 @@ namespace RelationshipDepict.ThinkingMap
         /// already have that card are removed from the list, and the caller's list is changed in
         /// place.
         /// </summary>
-        private void AddCardToNodes(CardWidget tv, List<OrgTeamViewModel> nodes)
+        private void AddCardToNodes(CardWidget card, List<OrgTeamViewModel> nodes)
         {
-            var currentClassify = tv.Classify;
+            var currentClassify = card.Classify;
             // With no access token, 添加待办 is handled as 添加事项. The undo branch also follows
             // currentClassify, so both sides of the command agree.
-            if (string.IsNullOrWhiteSpace(Miverio.IA.Client.Common.SystemContext.User?.AccessToken) && tv.Classify == "添加待办")
+            if (string.IsNullOrWhiteSpace(Miverio.IA.Client.Common.SystemContext.User?.AccessToken) && card.Classify == "添加待办")
             {
                 currentClassify = "添加事项";
             }
 
-            if (tv.Classify == "添加事项" || tv.Classify == "添加待办")
+            if (card.Classify == "添加事项" || card.Classify == "添加待办")
             {
                 // Both 事项 and 待办 skip nodes that already hold any schedule.
                 nodes.RemoveAll(T => (T.Content as TextInfoModel)?.HasSchedule ?? false);
             }
-            else if (tv.Classify == "添加时间")
+            else if (card.Classify == "添加时间")
             {
                 nodes.RemoveAll(T => (T.Content as TextInfoModel)?.HasTime ?? false);
             }
-            else if (tv.Classify == "添加描述")
+            else if (card.Classify == "添加描述")
             {
                 // If any selected node already has a description, no card is added anywhere. That
                 // node's description is focused instead and the method returns without recording
@@ -381,10 +381,10 @@ namespace RelationshipDepict.ThinkingMap
                 }
             });
 
-            // This tests tv.Classify, not currentClassify, so the creator binding still runs when
+            // This tests card.Classify, not currentClassify, so the creator binding still runs when
             // 添加待办 was turned into 添加事项 for lack of a token. It runs before ExecuteCommand, so
             // BindUser is already set when the first schedule is pushed.
-            if (tv.Classify == "添加事项" || tv.Classify == "添加待办")
+            if (card.Classify == "添加事项" || card.Classify == "添加待办")
             {
                 #region 如果当前图未绑定用户， 绑定创建者 后执行命令
                 if (string.IsNullOrEmpty(chartDto.BindUser))

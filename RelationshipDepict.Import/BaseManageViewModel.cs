@@ -373,7 +373,7 @@ namespace RelationshipDepict.Import
             {
                 try
                 {
-                    List<DataTemplateDto> dataTemplateDtos = ((ITemplate)ImportTemplateServiceProxy.Instance).GetAllTemplates(CurrentTemplateType);
+                    List<DataTemplateDto> dataTemplateDtos = ImportTemplateServiceProxy.Instance.GetAllTemplates(CurrentTemplateType);
                     //里面加载所有
                     if (dataTemplateDtos.Count() > 0)
                     {

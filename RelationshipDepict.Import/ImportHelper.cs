@@ -69,7 +69,7 @@ namespace RelationshipDepict.Import
         /// </summary>
         internal static MapTemplate GetDefaultMap(global::RelationshipDepict.Dto.Enum.TemplateTypes templateTypes)
         {
-            var xml = ((ITemplate)ImportTemplateServiceProxy.Instance).GetDefaultMaps(templateTypes);
+            var xml = ImportTemplateServiceProxy.Instance.GetDefaultMaps(templateTypes);
             return GetDefaultMap(templateTypes, xml);
         }
         /// <summary>
@@ -77,7 +77,7 @@ namespace RelationshipDepict.Import
         /// </summary>
         internal static MapTemplate GetDefaultBackupMap(global::RelationshipDepict.Dto.Enum.TemplateTypes templateTypes)
         {
-            var xml = ((ITemplate)ImportTemplateServiceProxy.Instance).GetDefaultBackupMaps(templateTypes);
+            var xml = ImportTemplateServiceProxy.Instance.GetDefaultBackupMaps(templateTypes);
             return GetDefaultMap(templateTypes, xml);
         }
 

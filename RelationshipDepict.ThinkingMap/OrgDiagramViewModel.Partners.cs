@@ -56,7 +56,7 @@ namespace RelationshipDepict.ThinkingMap
                 // have been saved, but no partners are added.
                 if (!NetWorkDetection.IsNetDisconnected)
                 {
-                    var parnerList = ((ISynergy)ThinkingMapServiceProxy.Instance).GetSynergyRole(MasterId);
+                    var parnerList = ThinkingMapServiceProxy.Instance.GetSynergyRole(MasterId);
                     foreach (var item in parners)
                     {
                         // A user who already holds a role other than 40 is skipped. An existing
@@ -127,7 +127,7 @@ namespace RelationshipDepict.ThinkingMap
                             }
                             return;
                         }
-                        ((ISynergy)ThinkingMapServiceProxy.Instance).AddSynergyRole(dto);
+                        ThinkingMapServiceProxy.Instance.AddSynergyRole(dto);
                     }
                     // Published once after the whole batch, including when every partner was
                     // skipped.
@@ -180,7 +180,7 @@ namespace RelationshipDepict.ThinkingMap
                 }
                 if (!NetWorkDetection.IsNetDisconnected)
                 {
-                    var parnerList = ((ISynergy)ThinkingMapServiceProxy.Instance).GetSynergyRole(MasterId);
+                    var parnerList = ThinkingMapServiceProxy.Instance.GetSynergyRole(MasterId);
                     foreach (var item in parners)
                     {
                         // Unlike AddParner, a role-40 entry also counts as already being a
@@ -242,7 +242,7 @@ namespace RelationshipDepict.ThinkingMap
                             }
                             return;
                         }
-                        ((ISynergy)ThinkingMapServiceProxy.Instance).AddSynergyRole(dto);
+                        ThinkingMapServiceProxy.Instance.AddSynergyRole(dto);
                     }
                     // Only the completion and refresh events are published here, with no success
                     // message.
@@ -310,7 +310,7 @@ namespace RelationshipDepict.ThinkingMap
                         SynergyUserId = SystemContext.User.UserID,
                         Role = (int)SynergyRoleType.创建者
                     };
-                    ((ISynergy)ThinkingMapServiceProxy.Instance).AddSynergyRole(dto);
+                    ThinkingMapServiceProxy.Instance.AddSynergyRole(dto);
                 }
                 this.chartDto.BindUser = SystemContext.User.UserID;
 

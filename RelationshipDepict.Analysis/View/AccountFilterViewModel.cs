@@ -273,7 +273,7 @@ namespace RelationshipDepict.Analysis.View
                     var dtoObj = new BankRelationSearchDto();
                     dtoObj.TaskId = TaskID;
                     dtoObj.BankCodeList = ThisNos;
-                    List<BankCardStaticDto> bankCardStaticDtos = ((IAnalysis)RelationshipServiceProxy.Instance).GetBankCardStatistics(dtoObj);
+                    List<BankCardStaticDto> bankCardStaticDtos = RelationshipServiceProxy.Instance.GetBankCardStatistics(dtoObj);
                     List<TagFlag> tempbankCardTagList = new List<TagFlag>();
                     Ids = new List<string>();
                     // Only counterparts whose account number appears in the caller's "accountdata"
@@ -892,7 +892,7 @@ namespace RelationshipDepict.Analysis.View
             dtoObj.MoneyTotalStart = beginMoney;
             dtoObj.MoneyTotalEnd = endMoney;
             dtoObj.Direction = -1;
-            List<BankCardStaticDto> bankcardstatic = ((IAnalysis)RelationshipServiceProxy.Instance).GetBankCardStatistics(dtoObj);
+            List<BankCardStaticDto> bankcardstatic = RelationshipServiceProxy.Instance.GetBankCardStatistics(dtoObj);
             Ids = new List<string>();
             allBankCardInfoModels = new List<BankCardStaticModel>();
             // The refresh goes over the original set in allBankCardInfoModels2 and updates those

@@ -305,7 +305,7 @@ namespace RelationshipDepict.Analysis.View
                         ShowPersonSource = true,
                     };
 
-                    var list = ((IAnalysis)RelationshipServiceProxy.Instance).GetBankCardDetailsByFilter(pra);
+                    var list = RelationshipServiceProxy.Instance.GetBankCardDetailsByFilter(pra);
                     dtoList.AddRange(list);
                 }
 
@@ -314,8 +314,8 @@ namespace RelationshipDepict.Analysis.View
                     // Type 1 compares two persons: each person's bank-card elements become the
                     // account and counterpart lists. A person with no bank-card elements gives an
                     // empty list.
-                    var pr = ((IPerson)RelationshipServiceProxy.Instance).GetPerson(this.PersonID_0);
-                    var pr2 = ((IPerson)RelationshipServiceProxy.Instance).GetPerson(this.PersonID_1);
+                    var pr = RelationshipServiceProxy.Instance.GetPerson(this.PersonID_0);
+                    var pr2 = RelationshipServiceProxy.Instance.GetPerson(this.PersonID_1);
 
                     var list2 = pr.ElementList.Where(p => p.EType == ElementTypeEnum.ACCOUNT.ToString()).Select(p => p.EValue).ToList();
                     var list3 = pr2.ElementList.Where(p => p.EType == ElementTypeEnum.ACCOUNT.ToString()).Select(p => p.EValue).ToList();
@@ -332,7 +332,7 @@ namespace RelationshipDepict.Analysis.View
                         EndMoney = EndMoney,
                     };
 
-                    var list = ((IAnalysis)RelationshipServiceProxy.Instance).GetBankCardDetailsByFilter(pra);
+                    var list = RelationshipServiceProxy.Instance.GetBankCardDetailsByFilter(pra);
                     dtoList.AddRange(list);
                 }
 
@@ -340,7 +340,7 @@ namespace RelationshipDepict.Analysis.View
                 {
                     // Type 2 compares a person with one card: all of PersonID_0's bank cards
                     // against the single card BankCardNO_1.
-                    var pr = ((IPerson)RelationshipServiceProxy.Instance).GetPerson(this.PersonID_0);
+                    var pr = RelationshipServiceProxy.Instance.GetPerson(this.PersonID_0);
 
                     var list1 = pr.ElementList.Where(p => p.EType == ElementTypeEnum.ACCOUNT.ToString()).Select(p => p.EValue).ToList();
                     var list3 = new List<string>() { BankCardNO_1 };
@@ -357,7 +357,7 @@ namespace RelationshipDepict.Analysis.View
                         EndMoney = EndMoney,
                     };
 
-                    var list = ((IAnalysis)RelationshipServiceProxy.Instance).GetBankCardDetailsByFilter(pra);
+                    var list = RelationshipServiceProxy.Instance.GetBankCardDetailsByFilter(pra);
                     dtoList.AddRange(list);
                 }
 
@@ -379,7 +379,7 @@ namespace RelationshipDepict.Analysis.View
                         EndMoney = EndMoney,
                     };
 
-                    var list = ((IAnalysis)RelationshipServiceProxy.Instance).GetBankCardDetailsByFilter(pra);
+                    var list = RelationshipServiceProxy.Instance.GetBankCardDetailsByFilter(pra);
                     dtoList.AddRange(list);
                 }
 

@@ -294,11 +294,11 @@ namespace RelationshipDepict.Analysis.View
                     BankCardModel = new BankCardStaticModel();
                 }
                 //账户详细信息数量
-                var count = ((IAnalysis)RelationshipServiceProxy.Instance).GetBankCardDetailsCount(TaskId, this.BankCardModel.AccountNumber);
+                var count = RelationshipServiceProxy.Instance.GetBankCardDetailsCount(TaskId, this.BankCardModel.AccountNumber);
                 // Any positive detail count enables the details entry; zero or less disables it.
                 this.CanShowPhoneDetails = count > 0;
                 //根据账户查询是否有人员摘要的记录
-                var list = ((IAnalysis)RelationshipServiceProxy.Instance).GetSurveyarchiveByAccountNo(TaskId, BankCardModel.AccountNumber);
+                var list = RelationshipServiceProxy.Instance.GetSurveyarchiveByAccountNo(TaskId, BankCardModel.AccountNumber);
                 // An empty result leaves the previous SurveyarchivList untouched rather than
                 // assigning an empty list.
                 if (list != null && list.Count > 0)
@@ -306,10 +306,10 @@ namespace RelationshipDepict.Analysis.View
                     SurveyarchivList = list;
                 }
                 //根据账户查询是否有导入卷宗记录信息 
-                this.IsHaveImportFileRecord = ((IImportFileRecord)RelationshipServiceProxy.Instance).GetIsImportFileRecord(TaskId, FileTypes.银行流水, BankCardModel.AccountNumber);
+                this.IsHaveImportFileRecord = RelationshipServiceProxy.Instance.GetIsImportFileRecord(TaskId, FileTypes.银行流水, BankCardModel.AccountNumber);
                 //是否存在银行开户账户
 
-                var accountDetail = ((IBankData)RelationshipServiceProxy.Instance).GetBankAccountInfoByAccount(this.BankCardModel.AccountNumber);
+                var accountDetail = RelationshipServiceProxy.Instance.GetBankAccountInfoByAccount(this.BankCardModel.AccountNumber);
 
                 if (accountDetail != null)
                 {
@@ -322,7 +322,7 @@ namespace RelationshipDepict.Analysis.View
                 // When this returns null, the totals keep their earlier values but the currency
                 // chart code below dereferences bankcardstatic, and the outer catch then leaves
                 // Data2 unset.
-                var bankcardstatic = ((IAnalysis)RelationshipServiceProxy.Instance).GetBankCardInfoStatic(TaskId, BankCardModel.AccountNumber);
+                var bankcardstatic = RelationshipServiceProxy.Instance.GetBankCardInfoStatic(TaskId, BankCardModel.AccountNumber);
                 if (bankcardstatic != null)
                 {
                     this.BankCardModel.LastTradeDate = bankcardstatic.LastTradeDate;
@@ -352,7 +352,7 @@ namespace RelationshipDepict.Analysis.View
                 this.Data = CreatePieData(curDic);
                 // Exchange rate rules are a JSON list kept under the "ExchangeRateKey" setting;
                 // without that setting no currency names are mapped and raw keys are used.
-                var rateSetting = ((ISetting)RelationshipServiceProxy.Instance).GetSetting("ExchangeRateKey");
+                var rateSetting = RelationshipServiceProxy.Instance.GetSetting("ExchangeRateKey");
                 List<CurrencyExchangePO> listRate = new List<CurrencyExchangePO>();
                 if (rateSetting != null)
                 {
@@ -636,7 +636,7 @@ namespace RelationshipDepict.Analysis.View
                       {
                           // Deleting import records in the opened window re-queries the flag so
                           // the button here follows the change.
-                          this.IsHaveImportFileRecord = ((IImportFileRecord)RelationshipServiceProxy.Instance).GetIsImportFileRecord(TaskId, FileTypes.银行流水, BankCardModel.AccountNumber);
+                          this.IsHaveImportFileRecord = RelationshipServiceProxy.Instance.GetIsImportFileRecord(TaskId, FileTypes.银行流水, BankCardModel.AccountNumber);
                       };
                   }
               }, null, false, true);

@@ -570,7 +570,7 @@ namespace RelationshipDepict.Analysis.View
                         TaskId = this.TaskID,
                         BankCodeList = new List<string>(new string[] { this.AccountNumber })
                     };
-                    var bankCardPortraitDto = ((IAnalysis)RelationshipServiceProxy.Instance).GetBankCardStatistics(parm);
+                    var bankCardPortraitDto = RelationshipServiceProxy.Instance.GetBankCardStatistics(parm);
 
                     Ids = new List<string>();
                     bankCardPortraitDto.ForEach(p =>
@@ -1107,7 +1107,7 @@ namespace RelationshipDepict.Analysis.View
                 // not stored on the cached rows. The new rows are fresh models that take ThisNo and
                 // the check state of the matching cached row, and an intersection relies on the
                 // comparer to match them against the cached ones.
-                var  bankCardPortraitDto= ((IAnalysis)RelationshipServiceProxy.Instance).GetBankCardStatistics(parm);
+                var  bankCardPortraitDto= RelationshipServiceProxy.Instance.GetBankCardStatistics(parm);
 
                 bankCardPortraitDto.ForEach(b =>
                 {
@@ -1311,7 +1311,7 @@ namespace RelationshipDepict.Analysis.View
                 Direction = -1
             };
 
-            var bankCardPortraitDto = ((IAnalysis)RelationshipServiceProxy.Instance).GetBankCardStatistics(parm);
+            var bankCardPortraitDto = RelationshipServiceProxy.Instance.GetBankCardStatistics(parm);
             // Ids is replaced, so later custom-tag lookups only reflect rows from this search.
             Ids = new List<string>();
             if (bankCardPortraitDto != null)

@@ -91,7 +91,7 @@ namespace RelationshipDepict.Analysis.View
         {
             try
             {
-                var list = ((IImportFileRecord)RelationshipServiceProxy.Instance).GetImportFileRecord(TaskId, Type, TargetNumber ?? string.Empty);
+                var list = RelationshipServiceProxy.Instance.GetImportFileRecord(TaskId, Type, TargetNumber ?? string.Empty);
                 RecordList = new ObservableCollection<ImportFileRecordDto>((list ?? new List<ImportFileRecordDto>()).OrderByDescending(t => t.ImportDate));
             }
             catch (Exception ex)
@@ -109,7 +109,7 @@ namespace RelationshipDepict.Analysis.View
             }
             try
             {
-                ((IImportFileRecord)RelationshipServiceProxy.Instance).DeleteBillsById(Type, ids);
+                RelationshipServiceProxy.Instance.DeleteBillsById(Type, ids);
                 LoadRecords();
                 DeletedComplated?.Invoke(this);
             }

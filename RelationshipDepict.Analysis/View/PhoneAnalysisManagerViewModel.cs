@@ -277,7 +277,7 @@ namespace RelationshipDepict.Analysis.View
                 currentPhoneportaitRivalViewModel.PhoneInfoModelList.Where(p => p.IsChecked && p.IsEnabled).ToList()
                 .ForEach(p =>
                 {
-                    var model = ((IPhoneData)RelationshipServiceProxy.Instance).GetPhone(p.TaskId, p.Id);
+                    var model = RelationshipServiceProxy.Instance.GetPhone(p.TaskId, p.Id);
                     if (model != null)
                     {
                         var phoneInfo = PhonePortraitInfoModel.BindToModel(model);

@@ -230,7 +230,7 @@ namespace RelationshipDepict.Analysis.View
 
                 bool result;
 
-                result = ((ITarget)RelationshipServiceProxy.Instance).SetToTargetWXAccount(TaskId, items);
+                result = RelationshipServiceProxy.Instance.SetToTargetWXAccount(TaskId, items);
 
                 if (result)
                 {
@@ -268,7 +268,7 @@ namespace RelationshipDepict.Analysis.View
                     List<string> cards = new List<string>();
                     List<TargetModel> WXList = new List<TargetModel>();
 
-                    var UserList = ((IAnalysis)RelationshipServiceProxy.Instance).GetWXAccountUsers(TaskId);
+                    var UserList = RelationshipServiceProxy.Instance.GetWXAccountUsers(TaskId);
 
                     // Only the last person with an empty name is kept and appended after all named
                     // people, so "未知" sits at the bottom of the tree.
@@ -405,7 +405,7 @@ namespace RelationshipDepict.Analysis.View
                         AccountList = new List<string>(),
                         ShowPersonSource = true,
                     };
-                    var taskBills = ((IAnalysis)RelationshipServiceProxy.Instance).GetWXBillListByFilter(search).OrderBy(p => p.TradeDate);
+                    var taskBills = RelationshipServiceProxy.Instance.GetWXBillListByFilter(search).OrderBy(p => p.TradeDate);
                     AllWXBills = AutoMapperHelper.MapToList<WXBillModel>(taskBills);
 
                     // Total is the full count; the list shown is capped at 100000 rows.
@@ -467,7 +467,7 @@ namespace RelationshipDepict.Analysis.View
                 {
                     try
                     {
-                        ((IAnalysis)RelationshipServiceProxy.Instance).DeleteWXBillsByNumber(TaskId, cards);
+                        RelationshipServiceProxy.Instance.DeleteWXBillsByNumber(TaskId, cards);
 
                         //发送数据删除消息
                         ViewModelBase.InvokeOnUIThread(() =>
@@ -519,7 +519,7 @@ namespace RelationshipDepict.Analysis.View
                         // The card must resolve to a stored account record, since its Id becomes
                         // the EId of the added element. Without it, nothing is saved and only a
                         // log line is written.
-                        var ud = ((IWXData)RelationshipServiceProxy.Instance).GetWXAccountByAccount(TaskId, model.TargetName);
+                        var ud = RelationshipServiceProxy.Instance.GetWXAccountByAccount(TaskId, model.TargetName);
                         if (ud != null)
                         {
                             //添加微信账户元素
@@ -535,7 +535,7 @@ namespace RelationshipDepict.Analysis.View
                             });
                             person.IsFollow = 1;
 
-                            ((IPerson)RelationshipServiceProxy.Instance).SavePerson(person);
+                            RelationshipServiceProxy.Instance.SavePerson(person);
 
                             model.ActualUser = person.Name;
 

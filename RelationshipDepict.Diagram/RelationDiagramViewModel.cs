@@ -525,13 +525,13 @@ namespace RelationshipDepict.Diagram
                         else if (format == "targetObj")
                         {
                             IModelSerialize ray = data as IModelSerialize;
-                            if ((object)ray != null)
+                            if (ray != null)
                             {
                                 ObjectViewModelBase obj1 = data as ObjectViewModelBase;
                                 // A targetObj item whose OperationType is 1 keeps it. Any other
                                 // value is set to 3 before the item is turned into its data with
                                 // GetData(false).
-                                if ((object)obj1 != null && obj1.OperationType != 1)
+                                if (obj1 != null && obj1.OperationType != 1)
                                     obj1.OperationType = 3;
                                 data = ray.GetData(false);
                             }
@@ -543,7 +543,7 @@ namespace RelationshipDepict.Diagram
                         using (var unitOfWork = GetUndoRedoService().BeginTransaction(""))
                         {
                             RelationshipDepict.Dto.PersonDto person = data as RelationshipDepict.Dto.PersonDto;
-                            if ((object)person != null)
+                            if (person != null)
                             {
                                 // For a person, diagram items whose Id equals one of the person's
                                 // element EIds are deleted before the person node is added. A null
@@ -565,7 +565,7 @@ namespace RelationshipDepict.Diagram
                             var node_ano = DiagramSource.AddNodeItem(data) as RelationshipNode;
                             // If AddNodeItem does not give a RelationshipNode the drop stops here,
                             // and any deletions made above stay in the transaction.
-                            if ((object)node_ano == null)
+                            if (node_ano == null)
                                 return;
                             var pt = args.GetPosition(DiagramSource.Diagram);
                             // The drop point is relative to the diagram control.
@@ -575,7 +575,7 @@ namespace RelationshipDepict.Diagram
                             if (format == "icoObj")
                             {
                                 var personInfoModel = data as PersonInfoModel;
-                                if ((object)personInfoModel != null)
+                                if (personInfoModel != null)
                                 {
                                     // Only dropped person icons get a cache entry. Redo adds the
                                     // model to UpdateCacheItems and undo removes it again, so the
@@ -587,28 +587,28 @@ namespace RelationshipDepict.Diagram
                             if (format == "targetObj")
                             {
                                 var personDto = data as RelationshipDepict.Dto.BankCardDto;
-                                if ((object)personDto != null)
+                                if (personDto != null)
                                 {
                                     RefreshBankRelations(new List<string> { personDto.AccountNumber });
                                 }
                                 else
                                 {
                                     var phoneDto = data as RelationshipDepict.Dto.PhoneDto;
-                                    if ((object)phoneDto != null)
+                                    if (phoneDto != null)
                                     {
                                         RefreshPhoneRelations(new List<string> { phoneDto.PhoneNo });
                                     }
                                     else
                                     {
                                         var personDto1 = data as RelationshipDepict.Dto.PersonDto;
-                                        if ((object)personDto1 != null)
+                                        if (personDto1 != null)
                                         {
                                             RefreshPersonRelations(new RelationshipDepict.Dto.PersonDto[] { personDto1 });
                                         }
                                         else
                                         {
                                             var companyDto = data as RelationshipDepict.Dto.CompanyDto;
-                                            if ((object)companyDto != null)
+                                            if (companyDto != null)
                                             {
                                                 RefreshCompanyRelation(companyDto);
                                             }
@@ -623,7 +623,7 @@ namespace RelationshipDepict.Diagram
                             // container shape, the new node is added to the container behind it.
                             var p_point_cal = new EllipseGeometry(pt, 4, 4);
                             var p_obj = HitTestHelper.HitTestFirstItem<RadDiagramItem>(DiagramSource.Diagram, p_point_cal);
-                            if ((object)p_obj != null && (object)p_obj is RelationshipContainerShape)
+                            if (p_obj != null && p_obj is RelationshipContainerShape)
                             {
                                 ((p_obj as FrameworkElement).DataContext as BorderBase).AddItem(node_ano);
                             }

@@ -50,7 +50,7 @@ namespace RelationshipDepict.Diagram
                 // The copy gets a fresh Id and its icon entries lose theirs, so the dropped person
                 // carries no Id from the source record.
                 person.Id = Guid.NewGuid().ToString();
-                person.OperationType = 1;
+                person.OperationType = OperationType.New;
                 if (person.DisplayIconList != null)
                 {
                     foreach (FileInfoModel fi in person.DisplayIconList)
@@ -138,7 +138,7 @@ namespace RelationshipDepict.Diagram
                 (data as CompanyDto).PersonList = newPersonList;
                 company.MapToModel(data as CompanyDto);
                 company.Id = Guid.NewGuid().ToString();
-                company.OperationType = 1;
+                company.OperationType = OperationType.New;
                 company.TaskId = this.TaskId;
                 bool flag = ModelContainer.Current.CheckName<CompanyInfoModel>(company.DisplayName);
                 // A repeated company name is refused outright, with no option to continue.
@@ -151,7 +151,7 @@ namespace RelationshipDepict.Diagram
                 {
                     foreach (PersonInfoModel pim in company.PersonList)
                     {
-                        pim.OperationType = 1;
+                        pim.OperationType = OperationType.New;
 
                         UpdateCacheItems.Add(pim);
                         ModelContainer.Current.GetObject(pim);

@@ -116,14 +116,14 @@ namespace RelationshipDepict.Diagram
                 ExcuteCommand(updeteCom);
                 // Set after the commands are built, so this person counts as a merge result when
                 // it is merged again later.
-                newperson.OperationType = 4;
+                newperson.OperationType = OperationType.Merge;
 
                 personModelList.ForEach(p =>
                 {
                     // Both flags are read before the commands run, so redo and undo act on the
                     // values at merge time. Only a person that was itself a merge result and is
                     // followed is taken out of the target view and the model container.
-                    bool isMerge = p.OperationType == 4;
+                    bool isMerge = p.OperationType == OperationType.Merge;
                     var isOfficialAccounts = p.IsFollow == 1;
                     var com = new UndoableDelegateCommand(AddTargets, redo =>
                     {
@@ -164,7 +164,7 @@ namespace RelationshipDepict.Diagram
                             Relation = new List<RelationLinkBase>(),
                             LinkType = manulRelation.LinkType,
                             LineType = manulRelation.LineType,
-                            OperationType = 1
+                            OperationType = OperationType.New
                         };
                         // The new link carries the old content as a single manual relation entry.
                         // The old link's relation list is not copied.
@@ -187,7 +187,7 @@ namespace RelationshipDepict.Diagram
                             Relation = new List<RelationLinkBase>(),
                             LinkType = manulRelation.LinkType,
                             LineType = manulRelation.LineType,
-                            OperationType = 1
+                            OperationType = OperationType.New
                         };
                         ManualRelationLink l = new ManualRelationLink()
                         {

@@ -33,7 +33,7 @@ namespace RelationshipDepict.Diagram
             PersonInfoModel newperson = new PersonInfoModel();
             newperson.Initial();
             newperson.TaskId = TaskId;
-            newperson.OperationType = 1;
+            newperson.OperationType = OperationType.New;
             // The merged record gets a fresh Id, so it never takes over any source record's Id.
             newperson.Id = Guid.NewGuid().ToString();
             newperson.Nationality = "";

@@ -26,7 +26,7 @@ namespace RelationshipDepict.Diagram
             virMergeCompanyModel.TaskId = this.TaskId;
             // Every merge method in this region sets the same OperationType value on the new
             // entity.
-            virMergeCompanyModel.OperationType = 1;
+            virMergeCompanyModel.OperationType = OperationType.New;
             // A fresh Guid gives the merged entity its own identity, separate from every source
             // entity.
             virMergeCompanyModel.Id = Guid.NewGuid().ToString();
@@ -94,7 +94,7 @@ namespace RelationshipDepict.Diagram
 
             virMergeCompanyModel.Initial();
             virMergeCompanyModel.TaskId = this.TaskId;
-            virMergeCompanyModel.OperationType = 1;
+            virMergeCompanyModel.OperationType = OperationType.New;
             virMergeCompanyModel.Id = Guid.NewGuid().ToString();
 
             var placeNames = placeModelList.Where(p => !p.Name.IsNullOrEmptyOrWhiteSpace()).Select(p => p.Name).Distinct();
@@ -125,7 +125,7 @@ namespace RelationshipDepict.Diagram
             var virMergeEventModel = new EventInfoModel()
             {
                 TaskId = this.TaskId,
-                OperationType = 1,
+                OperationType = OperationType.New,
                 Id = Guid.NewGuid().ToString()
 
             };
@@ -153,7 +153,7 @@ namespace RelationshipDepict.Diagram
             var virMergeCustomModel = new CustomInfoModel()
             {
                 TaskId = this.TaskId,
-                OperationType = 1,
+                OperationType = OperationType.New,
                 Id = Guid.NewGuid().ToString()
 
             };
@@ -179,7 +179,7 @@ namespace RelationshipDepict.Diagram
             var virMergeGoodsModel = new GoodsInfoModel()
             {
                 TaskId = this.TaskId,
-                OperationType = 1,
+                OperationType = OperationType.New,
                 Id = Guid.NewGuid().ToString()
 
             };
@@ -204,7 +204,7 @@ namespace RelationshipDepict.Diagram
             var virMergeNetworkModel = new NetworkInfoModel()
             {
                 TaskId = this.TaskId,
-                OperationType = 1,
+                OperationType = OperationType.New,
                 Id = Guid.NewGuid().ToString()
 
             };
@@ -229,7 +229,7 @@ namespace RelationshipDepict.Diagram
             var virMergeTransportModel = new TransportInfoModel()
             {
                 TaskId = this.TaskId,
-                OperationType = 1,
+                OperationType = OperationType.New,
                 Id = Guid.NewGuid().ToString()
 
             };

@@ -478,7 +478,7 @@ namespace RelationshipDepict.Diagram
                 return null;
             var person = add.MapTo<PersonInfoModel>();
             person.Initial();
-            person.OperationType = 1;
+            person.OperationType = OperationType.New;
             return person;
         }
 
@@ -531,8 +531,8 @@ namespace RelationshipDepict.Diagram
                                 // A targetObj item whose OperationType is 1 keeps it. Any other
                                 // value is set to 3 before the item is turned into its data with
                                 // GetData(false).
-                                if (obj1 != null && obj1.OperationType != 1)
-                                    obj1.OperationType = 3;
+                                if (obj1 != null && obj1.OperationType != OperationType.New)
+                                    obj1.OperationType = OperationType.Update;
                                 data = ray.GetData(false);
                             }
 

@@ -115,9 +115,9 @@ namespace RelationshipDepict.Diagram.Archives
                     }
                     NetworkModel.TaskId = TaskId;
                     // Only 0 is replaced with 3; any other operation type is kept.
-                    if (NetworkModel.OperationType == 0)
+                    if (NetworkModel.OperationType == OperationType.None)
                     {
-                        NetworkModel.OperationType = 3;
+                        NetworkModel.OperationType = OperationType.Update;
                     }
                     if (ConfirmComplated != null)
                     {

@@ -102,7 +102,7 @@ namespace RelationshipDepict.Diagram.Archives
         private void ConfirmExecute(object obj)
         {
             this.PhoneModel.TaskId = this.TaskId;
-            this.PhoneModel.OperationType = 3;
+            this.PhoneModel.OperationType = OperationType.Update;
             this.ConfirmComplated?.Invoke(this.PhoneModel);
             this.Windowbase.Close();
         }

@@ -328,7 +328,7 @@ namespace RelationshipDepict.Diagram.Archives
                 this.BankCardModel.TagList = TagListBox.TagList;
                 // Confirm always marks the record with operation type 3, which the company dialog
                 // also treats as an edit.
-                this.BankCardModel.OperationType = 3;
+                this.BankCardModel.OperationType = OperationType.Update;
                 ConfirmComplated?.Invoke(this.BankCardModel);
                 Windowbase.Close();
             }

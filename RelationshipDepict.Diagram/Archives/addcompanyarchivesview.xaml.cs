@@ -273,7 +273,7 @@ namespace RelationshipDepict.Diagram.Archives
 
             // Operation type 0 or 3 means an existing record is being edited; any other value is
             // treated as adding.
-            if (CompanyModel.OperationType == 0 || CompanyModel.OperationType == 3)
+            if (CompanyModel.OperationType == OperationType.None || CompanyModel.OperationType == OperationType.Update)
             {
                 this.Name = "编辑企业档案";
             }
@@ -339,9 +339,9 @@ namespace RelationshipDepict.Diagram.Archives
                     CompanyModel.TaskId = this.TaskId;
                     // Only 0 is promoted to 3; other values, including an add, pass through
                     // unchanged.
-                    if (CompanyModel.OperationType == 0)
+                    if (CompanyModel.OperationType == OperationType.None)
                     {
-                        CompanyModel.OperationType = 3;
+                        CompanyModel.OperationType = OperationType.Update;
                     }
 
                     //设置组织图结构数据

@@ -524,16 +524,16 @@ namespace RelationshipDepict.Diagram
                         }
                         else if (format == "targetObj")
                         {
-                            IModelSerialize ray = data as IModelSerialize;
-                            if (ray != null)
+                            IModelSerialize serializable = data as IModelSerialize;
+                            if (serializable != null)
                             {
-                                ObjectViewModelBase obj1 = data as ObjectViewModelBase;
+                                ObjectViewModelBase objectModel = data as ObjectViewModelBase;
                                 // A targetObj item whose OperationType is 1 keeps it. Any other
                                 // value is set to 3 before the item is turned into its data with
                                 // GetData(false).
-                                if (obj1 != null && obj1.OperationType != OperationType.New)
-                                    obj1.OperationType = OperationType.Update;
-                                data = ray.GetData(false);
+                                if (objectModel != null && objectModel.OperationType != OperationType.New)
+                                    objectModel.OperationType = OperationType.Update;
+                                data = serializable.GetData(false);
                             }
 
                         }
@@ -562,16 +562,16 @@ namespace RelationshipDepict.Diagram
 
 
                             }
-                            var node_ano = DiagramSource.AddNodeItem(data) as RelationshipNode;
+                            var newNode = DiagramSource.AddNodeItem(data) as RelationshipNode;
                             // If AddNodeItem does not give a RelationshipNode the drop stops here,
                             // and any deletions made above stay in the transaction.
-                            if (node_ano == null)
+                            if (newNode == null)
                                 return;
                             var pt = args.GetPosition(DiagramSource.Diagram);
                             // The drop point is relative to the diagram control.
                             // GetTransformedPointFrom maps it into diagram coordinates, so the
                             // node lands under the cursor at any pan or zoom.
-                            node_ano.Position = DiagramSource.Diagram.GetTransformedPointFrom(pt);
+                            newNode.Position = DiagramSource.Diagram.GetTransformedPointFrom(pt);
                             if (format == "icoObj")
                             {
                                 var personInfoModel = data as PersonInfoModel;
@@ -586,10 +586,10 @@ namespace RelationshipDepict.Diagram
                             }
                             if (format == "targetObj")
                             {
-                                var personDto = data as RelationshipDepict.Dto.BankCardDto;
-                                if (personDto != null)
+                                var bankCardDto = data as RelationshipDepict.Dto.BankCardDto;
+                                if (bankCardDto != null)
                                 {
-                                    RefreshBankRelations(new List<string> { personDto.AccountNumber });
+                                    RefreshBankRelations(new List<string> { bankCardDto.AccountNumber });
                                 }
                                 else
                                 {
@@ -600,10 +600,10 @@ namespace RelationshipDepict.Diagram
                                     }
                                     else
                                     {
-                                        var personDto1 = data as RelationshipDepict.Dto.PersonDto;
-                                        if (personDto1 != null)
+                                        var personDto = data as RelationshipDepict.Dto.PersonDto;
+                                        if (personDto != null)
                                         {
-                                            RefreshPersonRelations(new RelationshipDepict.Dto.PersonDto[] { personDto1 });
+                                            RefreshPersonRelations(new RelationshipDepict.Dto.PersonDto[] { personDto });
                                         }
                                         else
                                         {
@@ -621,11 +621,11 @@ namespace RelationshipDepict.Diagram
                             // Hit-tests a circle of radius 4 around the drop point, an 8 by 8
                             // area, and takes the first diagram item found. When that item is a
                             // container shape, the new node is added to the container behind it.
-                            var p_point_cal = new EllipseGeometry(pt, 4, 4);
-                            var p_obj = HitTestHelper.HitTestFirstItem<RadDiagramItem>(DiagramSource.Diagram, p_point_cal);
-                            if (p_obj != null && p_obj is RelationshipContainerShape)
+                            var hitArea = new EllipseGeometry(pt, 4, 4);
+                            var hitItem = HitTestHelper.HitTestFirstItem<RadDiagramItem>(DiagramSource.Diagram, hitArea);
+                            if (hitItem != null && hitItem is RelationshipContainerShape)
                             {
-                                ((p_obj as FrameworkElement).DataContext as BorderBase).AddItem(node_ano);
+                                ((hitItem as FrameworkElement).DataContext as BorderBase).AddItem(newNode);
                             }
                         }
                     }));

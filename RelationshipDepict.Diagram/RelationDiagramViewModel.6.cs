@@ -14,8 +14,8 @@ namespace RelationshipDepict.Diagram
         /// <summary>
         /// 地点合并
         /// </summary>
-        /// <param name="ovmb"></param>
-        void MergeSameNamePlaceInfoModel(List<PlaceInfoModel> ovmb)
+        /// <param name="incomingModels"></param>
+        void MergeSameNamePlaceInfoModel(List<PlaceInfoModel> incomingModels)
         {
             // All node changes below sit in one undo transaction, so a single undo reverts the
             // whole merge.
@@ -26,25 +26,25 @@ namespace RelationshipDepict.Diagram
                 var nodes = DiagramSource.InternalItems.ToDictionary(K => K.Id, V => V);
                 // Distinct and ToDictionary use the model's equality; two distinct contents with
                 // the same Id make ToDictionary throw.
-                var ss = DiagramSource.InternalItems.Where(T => T.Content is PlaceInfoModel)
+                var diagramModels = DiagramSource.InternalItems.Where(T => T.Content is PlaceInfoModel)
                     .Select(T => (PlaceInfoModel)T.Content).Distinct().ToDictionary(K => K.Id, V => V);
                 // Union drops items equal to ones already present, then only names held by two or
                 // more items form a group, e.g. one existing "A" plus one incoming "A" gives one
                 // group of two, while a lone "B" is left for the second loop.
-                var xl = ss.Values
-                    .Union(ovmb)
+                var sameNameGroups = diagramModels.Values
+                    .Union(incomingModels)
                     .GroupBy(a => a.Name, a => a)
                     .Where(a => a.Count() > 1).ToList();
-                foreach (var v in xl)
+                foreach (var v in sameNameGroups)
                 {
-                    var s1 = v.ToList();
-                    var vm = GetMergePlace(s1);
+                    var members = v.ToList();
+                    var vm = GetMergePlace(members);
                     // A group always has at least two members, so the merged item takes the first
                     // member's Id and the Guid fallback is not reached.
-                    vm.Id = s1.FirstOrDefault()?.Id ?? Guid.NewGuid().ToString();
+                    vm.Id = members.FirstOrDefault()?.Id ?? Guid.NewGuid().ToString();
                     // The icon comes from the first incoming item in the group; if every member
                     // was already on the diagram it becomes null.
-                    vm.Icon = ovmb.FirstOrDefault(a => s1.Any(b => b.Id == a.Id))?.Icon;
+                    vm.Icon = incomingModels.FirstOrDefault(a => members.Any(b => b.Id == a.Id))?.Icon;
                     vm.OperationType = OperationType.Update;
                     if (nodes.ContainsKey(vm.Id))
                     {
@@ -56,7 +56,7 @@ namespace RelationshipDepict.Diagram
                     {
                         // Only one matching node receives the merged content; nodes holding the
                         // other group members keep their old content.
-                        var nd = nodes.Values.FirstOrDefault(a => s1.Any(b => b.Id == a.Id));
+                        var nd = nodes.Values.FirstOrDefault(a => members.Any(b => b.Id == a.Id));
                         if (nd != null)
                         {
                             nd.Content = vm;
@@ -71,17 +71,17 @@ namespace RelationshipDepict.Diagram
                 }
                 // Incoming items whose name matched nothing are added, or replace the content of
                 // the node that already has their Id.
-                foreach (var vmb in ovmb.Except(xl.SelectMany(a => a.ToList())))
+                foreach (var model in incomingModels.Except(sameNameGroups.SelectMany(a => a.ToList())))
                 {
-                    if (!nodes.ContainsKey(vmb.Id))
+                    if (!nodes.ContainsKey(model.Id))
                     {
-                        DiagramSource.AddNodeItem(vmb);
+                        DiagramSource.AddNodeItem(model);
                     }
                     else
                     {
-                        var node = nodes[vmb.Id];
-                        node.Content = vmb;
-                        node.Id = vmb.Id;
+                        var node = nodes[model.Id];
+                        node.Content = model;
+                        node.Id = model.Id;
                     }
                 }
             }
@@ -90,28 +90,28 @@ namespace RelationshipDepict.Diagram
         /// <summary>
         /// 事件合并
         /// </summary>
-        /// <param name="ovmb"></param>
-        void MergeSameNameEventInfoModel(List<EventInfoModel> ovmb)
+        /// <param name="incomingModels"></param>
+        void MergeSameNameEventInfoModel(List<EventInfoModel> incomingModels)
         {
             // Same steps as the place merge, applied to event nodes in one undo transaction.
             using (GetUndoRedoService().BeginTransaction(MergeEvents))
             {
                 var nodes = DiagramSource.InternalItems.ToDictionary(K => K.Id, V => V);
                 // Duplicate Ids among distinct event contents make ToDictionary throw.
-                var ss = DiagramSource.InternalItems.Where(T => T.Content is EventInfoModel)
+                var diagramModels = DiagramSource.InternalItems.Where(T => T.Content is EventInfoModel)
                     .Select(T => (EventInfoModel)T.Content).Distinct().ToDictionary(K => K.Id, V => V);
-                var xl = ss.Values
-                    .Union(ovmb)
+                var sameNameGroups = diagramModels.Values
+                    .Union(incomingModels)
                     .GroupBy(a => a.Name, a => a)
                     .Where(a => a.Count() > 1).ToList();
-                foreach (var v in xl)
+                foreach (var v in sameNameGroups)
                 {
-                    var s1 = v.ToList();
-                    var vm = GetMergeEvent(s1);
+                    var members = v.ToList();
+                    var vm = GetMergeEvent(members);
                     // The group is never empty, so the first member's Id is used.
-                    vm.Id = s1.FirstOrDefault()?.Id ?? Guid.NewGuid().ToString();
+                    vm.Id = members.FirstOrDefault()?.Id ?? Guid.NewGuid().ToString();
                     // Null when no incoming event is in the group.
-                    vm.Icon = ovmb.FirstOrDefault(a => s1.Any(b => b.Id == a.Id))?.Icon;
+                    vm.Icon = incomingModels.FirstOrDefault(a => members.Any(b => b.Id == a.Id))?.Icon;
                     vm.OperationType = OperationType.Update;
                     if (nodes.ContainsKey(vm.Id))
                     {
@@ -121,7 +121,7 @@ namespace RelationshipDepict.Diagram
                     }
                     else
                     {
-                        var nd = nodes.Values.FirstOrDefault(a => s1.Any(b => b.Id == a.Id));
+                        var nd = nodes.Values.FirstOrDefault(a => members.Any(b => b.Id == a.Id));
                         if (nd != null)
                         {
                             nd.Content = vm;
@@ -134,17 +134,17 @@ namespace RelationshipDepict.Diagram
                     }
                 }
                 // Events not in any same-name group are added or replace existing content by Id.
-                foreach (var vmb in ovmb.Except(xl.SelectMany(a => a.ToList())))
+                foreach (var model in incomingModels.Except(sameNameGroups.SelectMany(a => a.ToList())))
                 {
-                    if (!nodes.ContainsKey(vmb.Id))
+                    if (!nodes.ContainsKey(model.Id))
                     {
-                        DiagramSource.AddNodeItem(vmb);
+                        DiagramSource.AddNodeItem(model);
                     }
                     else
                     {
-                        var node = nodes[vmb.Id];
-                        node.Content = vmb;
-                        node.Id = vmb.Id;
+                        var node = nodes[model.Id];
+                        node.Content = model;
+                        node.Id = model.Id;
                     }
                 }
             }
@@ -153,28 +153,28 @@ namespace RelationshipDepict.Diagram
         /// <summary>
         /// 客观节点合并
         /// </summary>
-        /// <param name="ovmb"></param>
-        void MergeSameNameCustomInfoModel(List<CustomInfoModel> ovmb)
+        /// <param name="incomingModels"></param>
+        void MergeSameNameCustomInfoModel(List<CustomInfoModel> incomingModels)
         {
             // Same steps as the place merge, applied to custom nodes in one undo transaction.
             using (GetUndoRedoService().BeginTransaction(MergeCustoms))
             {
                 var nodes = DiagramSource.InternalItems.ToDictionary(K => K.Id, V => V);
                 // Duplicate Ids among distinct custom contents make ToDictionary throw.
-                var ss = DiagramSource.InternalItems.Where(T => T.Content is CustomInfoModel)
+                var diagramModels = DiagramSource.InternalItems.Where(T => T.Content is CustomInfoModel)
                     .Select(T => (CustomInfoModel)T.Content).Distinct().ToDictionary(K => K.Id, V => V);
-                var xl = ss.Values
-                    .Union(ovmb)
+                var sameNameGroups = diagramModels.Values
+                    .Union(incomingModels)
                     .GroupBy(a => a.Name, a => a)
                     .Where(a => a.Count() > 1).ToList();
-                foreach (var v in xl)
+                foreach (var v in sameNameGroups)
                 {
-                    var s1 = v.ToList();
-                    var vm = GetMergeCustom(s1);
+                    var members = v.ToList();
+                    var vm = GetMergeCustom(members);
                     // The group is never empty, so the first member's Id is used.
-                    vm.Id = s1.FirstOrDefault()?.Id ?? Guid.NewGuid().ToString();
+                    vm.Id = members.FirstOrDefault()?.Id ?? Guid.NewGuid().ToString();
                     // Null when no incoming custom item is in the group.
-                    vm.Icon = ovmb.FirstOrDefault(a => s1.Any(b => b.Id == a.Id))?.Icon;
+                    vm.Icon = incomingModels.FirstOrDefault(a => members.Any(b => b.Id == a.Id))?.Icon;
                     vm.OperationType = OperationType.Update;
                     if (nodes.ContainsKey(vm.Id))
                     {
@@ -184,7 +184,7 @@ namespace RelationshipDepict.Diagram
                     }
                     else
                     {
-                        var nd = nodes.Values.FirstOrDefault(a => s1.Any(b => b.Id == a.Id));
+                        var nd = nodes.Values.FirstOrDefault(a => members.Any(b => b.Id == a.Id));
                         if (nd != null)
                         {
                             nd.Content = vm;
@@ -198,17 +198,17 @@ namespace RelationshipDepict.Diagram
                 }
                 // Custom items not in any same-name group are added or replace existing content by
                 // Id.
-                foreach (var vmb in ovmb.Except(xl.SelectMany(a => a.ToList())))
+                foreach (var model in incomingModels.Except(sameNameGroups.SelectMany(a => a.ToList())))
                 {
-                    if (!nodes.ContainsKey(vmb.Id))
+                    if (!nodes.ContainsKey(model.Id))
                     {
-                        DiagramSource.AddNodeItem(vmb);
+                        DiagramSource.AddNodeItem(model);
                     }
                     else
                     {
-                        var node = nodes[vmb.Id];
-                        node.Content = vmb;
-                        node.Id = vmb.Id;
+                        var node = nodes[model.Id];
+                        node.Content = model;
+                        node.Id = model.Id;
                     }
                 }
             }

@@ -16,7 +16,7 @@ namespace RelationshipDepict.Diagram
         /// model becomes one merged node, and the rest of the incoming list is added or updated as
         /// is.
         /// </summary>
-        private void MergeSameNameGoodsInfoModel(List<GoodsInfoModel> ovmb)
+        private void MergeSameNameGoodsInfoModel(List<GoodsInfoModel> incomingModels)
         {
             // All node edits below sit in one transaction, so a single undo reverts the whole
             // combine.
@@ -28,10 +28,10 @@ namespace RelationshipDepict.Diagram
                 // Union drops models already present from the diagram, so a model that is both on
                 // the diagram and in the list counts once; only names seen twice or more are
                 // grouped.
-                var nodes = DiagramSource.InternalItems.Where(T => T.Content is GoodsInfoModel)
+                var sameNameGroups = DiagramSource.InternalItems.Where(T => T.Content is GoodsInfoModel)
                     .Select(T => T.Content as GoodsInfoModel).Distinct().ToDictionary(K => K.Id, V => V).Values
-                    .Union(ovmb).GroupBy(a => a.Name).Where(a => a.Count() > 1).ToList();
-                foreach (var nv in nodes)
+                    .Union(incomingModels).GroupBy(a => a.Name).Where(a => a.Count() > 1).ToList();
+                foreach (var nv in sameNameGroups)
                 {
                     var plist = nv.ToList();
                     var m = GetMergeGoods(plist);
@@ -41,7 +41,7 @@ namespace RelationshipDepict.Diagram
                     m.Id = plist.FirstOrDefault()?.Id ?? Guid.NewGuid().ToString();
                     // Icon comes from the first incoming model in the group; it is null when the
                     // group holds only diagram models.
-                    m.Icon = ovmb.FirstOrDefault(a => plist.Any(b => b.Id == a.Id))?.Icon;
+                    m.Icon = incomingModels.FirstOrDefault(a => plist.Any(b => b.Id == a.Id))?.Icon;
                     m.OperationType = (int)ViewModelStatus.Merge;
                     if (dictionary.ContainsKey(m.Id))
                     {
@@ -68,7 +68,7 @@ namespace RelationshipDepict.Diagram
 
                 // Except removes every grouped model, so only incoming models with a name of their
                 // own are placed here.
-                foreach (var model in ovmb.Except(nodes.SelectMany(a => a.ToList())))
+                foreach (var model in incomingModels.Except(sameNameGroups.SelectMany(a => a.ToList())))
                 {
                     // An unknown Id adds a node; a known Id swaps that node's content for the
                     // incoming model.
@@ -90,20 +90,20 @@ namespace RelationshipDepict.Diagram
         /// Same steps as MergeSameNameGoodsInfoModel, for NetworkInfoModel and its own undo
         /// transaction.
         /// </summary>
-        private void MergeSameNameNetWorkInfoModel(List<NetworkInfoModel> ovmb)
+        private void MergeSameNameNetWorkInfoModel(List<NetworkInfoModel> incomingModels)
         {
             using (GetUndoRedoService().BeginTransaction(MergeNetWorks))
             {
                 var dictionary = DiagramSource.InternalItems.ToDictionary(K => K.Id, V => V);
-                var nodes = DiagramSource.InternalItems.Where(T => T.Content is NetworkInfoModel)
+                var sameNameGroups = DiagramSource.InternalItems.Where(T => T.Content is NetworkInfoModel)
                     .Select(T => T.Content as NetworkInfoModel).Distinct().ToDictionary(K => K.Id, V => V).Values
-                    .Union(ovmb).GroupBy(a => a.Name).Where(a => a.Count() > 1).ToList();
-                foreach (var nv in nodes)
+                    .Union(incomingModels).GroupBy(a => a.Name).Where(a => a.Count() > 1).ToList();
+                foreach (var nv in sameNameGroups)
                 {
                     var plist = nv.ToList();
                     var m = GetMergeNetWork(plist);
                     m.Id = plist.FirstOrDefault()?.Id ?? Guid.NewGuid().ToString();
-                    m.Icon = ovmb.FirstOrDefault(a => plist.Any(b => b.Id == a.Id))?.Icon;
+                    m.Icon = incomingModels.FirstOrDefault(a => plist.Any(b => b.Id == a.Id))?.Icon;
                     m.OperationType = (int)ViewModelStatus.Merge;
                     if (dictionary.ContainsKey(m.Id))
                     {
@@ -126,7 +126,7 @@ namespace RelationshipDepict.Diagram
                     }
                 }
 
-                foreach (var model in ovmb.Except(nodes.SelectMany(a => a.ToList())))
+                foreach (var model in incomingModels.Except(sameNameGroups.SelectMany(a => a.ToList())))
                 {
                     if (!dictionary.ContainsKey(model.Id))
                     {
@@ -146,20 +146,20 @@ namespace RelationshipDepict.Diagram
         /// Same steps as MergeSameNameGoodsInfoModel, for TransportInfoModel and its own undo
         /// transaction.
         /// </summary>
-        private void MergeSameNameTransportInfoModel(List<TransportInfoModel> ovmb)
+        private void MergeSameNameTransportInfoModel(List<TransportInfoModel> incomingModels)
         {
             using (GetUndoRedoService().BeginTransaction(MergeTransports))
             {
                 var dictionary = DiagramSource.InternalItems.ToDictionary(K => K.Id, V => V);
-                var nodes = DiagramSource.InternalItems.Where(T => T.Content is TransportInfoModel)
+                var sameNameGroups = DiagramSource.InternalItems.Where(T => T.Content is TransportInfoModel)
                     .Select(T => T.Content as TransportInfoModel).Distinct().ToDictionary(K => K.Id, V => V).Values
-                    .Union(ovmb).GroupBy(a => a.Name).Where(a => a.Count() > 1).ToList();
-                foreach (var nv in nodes)
+                    .Union(incomingModels).GroupBy(a => a.Name).Where(a => a.Count() > 1).ToList();
+                foreach (var nv in sameNameGroups)
                 {
                     var plist = nv.ToList();
                     var m = GetMergeTransport(plist);
                     m.Id = plist.FirstOrDefault()?.Id ?? Guid.NewGuid().ToString();
-                    m.Icon = ovmb.FirstOrDefault(a => plist.Any(b => b.Id == a.Id))?.Icon;
+                    m.Icon = incomingModels.FirstOrDefault(a => plist.Any(b => b.Id == a.Id))?.Icon;
                     m.OperationType = (int)ViewModelStatus.Merge;
                     if (dictionary.ContainsKey(m.Id))
                     {
@@ -182,7 +182,7 @@ namespace RelationshipDepict.Diagram
                     }
                 }
 
-                foreach (var model in ovmb.Except(nodes.SelectMany(a => a.ToList())))
+                foreach (var model in incomingModels.Except(sameNameGroups.SelectMany(a => a.ToList())))
                 {
                     if (!dictionary.ContainsKey(model.Id))
                     {

@@ -48,7 +48,7 @@ namespace RelationshipDepict.Diagram
 
         public static object GetDragData(DependencyObject obj)
         {
-            return (object)obj.GetValue(DragDataProperty);
+            return obj.GetValue(DragDataProperty);
         }
 
         public static void SetDragData(DependencyObject obj, object value)

@@ -60,7 +60,7 @@ namespace RelationshipDepict.Diagram
 
         public static object GetCommandParameter(DependencyObject obj)
         {
-            return (object)obj.GetValue(CommandParameterProperty);
+            return obj.GetValue(CommandParameterProperty);
         }
 
         public static void SetCommandParameter(DependencyObject obj, object value)

@@ -307,7 +307,7 @@ namespace RelationshipDepict.Diagram
                         {
                             // Ids are looked up among nodes first and then among links, so a node
                             // and a link must not share an Id.
-                            var p = DiagramSource.InternalItems.FirstOrDefault(t => t.Id == item as string);
+                            var p = DiagramSource.InternalItems.FirstOrDefault(t => t.Id == item);
                             if (p != null)
                             {
                                 p.IsHide = false;
@@ -315,7 +315,7 @@ namespace RelationshipDepict.Diagram
                             }
                             else
                             {
-                                var l = DiagramSource.InternalLinks.FirstOrDefault(t => t.Id == item as string);
+                                var l = DiagramSource.InternalLinks.FirstOrDefault(t => t.Id == item);
                                 if (l != null)
                                 {
                                     l.TempIsHide = false;
@@ -375,7 +375,7 @@ namespace RelationshipDepict.Diagram
                     {
                         foreach (var item in undoItems)
                         {
-                            var p = DiagramSource.InternalItems.FirstOrDefault(t => t.Id == item as string);
+                            var p = DiagramSource.InternalItems.FirstOrDefault(t => t.Id == item);
                             if (p != null)
                             {
                                 p.IsHide = true;
@@ -383,7 +383,7 @@ namespace RelationshipDepict.Diagram
                             }
                             else
                             {
-                                var l = DiagramSource.InternalLinks.FirstOrDefault(t => t.Id == item as string);
+                                var l = DiagramSource.InternalLinks.FirstOrDefault(t => t.Id == item);
                                 if (l != null)
                                 {
                                     l.TempIsHide = true;

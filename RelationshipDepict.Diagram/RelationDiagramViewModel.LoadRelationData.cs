@@ -129,7 +129,7 @@ namespace RelationshipDepict.Diagram
                             if (personModel == null)
                             {
                                 //通过下载的银行节点查找
-                                var bankModel = GetBankModel(item) as BankCardInfoModel;
+                                var bankModel = GetBankModel(item);
                                 // A target with neither a loaded model nor a fetched card is
                                 // skipped, so no node or link cleanup happens for it.
                                 if (bankModel == null && !bankCardInfos.TryGetValue(item, out bankModel))
@@ -196,8 +196,8 @@ namespace RelationshipDepict.Diagram
                 {
                     // Loaded models are tried first, and fetched card data is the fallback. A
                     // transfer whose end accounts cannot be found either way is skipped.
-                    var sourceBankCard = GetBankModel(item.SourceId) as BankCardInfoModel;
-                    var targetBankCard = GetBankModel(item.TargetId) as BankCardInfoModel;
+                    var sourceBankCard = GetBankModel(item.SourceId);
+                    var targetBankCard = GetBankModel(item.TargetId);
                     if (sourceBankCard == null && !bankCardInfos.TryGetValue(item.SourceId, out sourceBankCard)) { continue; }
 
                     if (targetBankCard == null && !bankCardInfos.TryGetValue(item.TargetId, out targetBankCard)) { continue; }

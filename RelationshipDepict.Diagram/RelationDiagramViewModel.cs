@@ -323,8 +323,8 @@ namespace RelationshipDepict.Diagram
 
             LineRelationInfoModel modelInfo = new LineRelationInfoModel();
             modelInfo.TaskId = this.TaskId;
-            modelInfo.Source = (relation.Source as ItemViewModelBase).Content;
-            modelInfo.Target = (relation.Target as ItemViewModelBase).Content;
+            modelInfo.Source = relation.Source.Content;
+            modelInfo.Target = relation.Target.Content;
             modelInfo.Strength = style.StrokeDashArray;
             modelInfo.LineWidth = style.StrokeThickness;
             modelInfo.ArrowDirection = style.CapType;
@@ -333,9 +333,9 @@ namespace RelationshipDepict.Diagram
             // Each content type opens the same mapping editor. Person links also pass their
             // Content and bank links their TradeDirection. Content of any other type toggles edit
             // mode and opens no window.
-            if ((relation as RelationshipLink).Content is PersonRelationLink)
+            if (relation.Content is PersonRelationLink)
             {
-                var person = (relation as RelationshipLink).Content as PersonRelationLink;
+                var person = relation.Content as PersonRelationLink;
                 modelInfo.RelationLinkBaseList = person.Relation;
                 modelInfo.Content = person.Content;
                 // The show flag is copied only when there is statistic content. With null or empty
@@ -348,9 +348,9 @@ namespace RelationshipDepict.Diagram
                 modelInfo.Id = person.Id ?? Guid.NewGuid().ToString();
                 NavigationService.OpenWindow<RsToolWindow>(new Uri($"tortavio://AddPersonCompanyMappingViewModel"), (Action<HViewModelBase>)((para) => { }), modelInfo, false, true);
             }
-            if ((relation as RelationshipLink).Content is BankRelationLink)
+            if (relation.Content is BankRelationLink)
             {
-                var person = (relation as RelationshipLink).Content as BankRelationLink;
+                var person = relation.Content as BankRelationLink;
                 modelInfo.RelationLinkBaseList = person.Relation;
                 modelInfo.Direction = person.TradeDirection;
                 if (!string.IsNullOrEmpty(person.Content)) {
@@ -359,9 +359,9 @@ namespace RelationshipDepict.Diagram
                 modelInfo.Id = person.Id ?? Guid.NewGuid().ToString();
                 NavigationService.OpenWindow<RsToolWindow>(new Uri($"tortavio://AddPersonCompanyMappingViewModel"), (Action<HViewModelBase>)((para) => { }), modelInfo, false, true);
             }
-            if ((relation as RelationshipLink).Content is PhoneRelationLink)
+            if (relation.Content is PhoneRelationLink)
             {
-                var person = (relation as RelationshipLink).Content as PhoneRelationLink;
+                var person = relation.Content as PhoneRelationLink;
                 modelInfo.RelationLinkBaseList = person.Relation;
                 if (!string.IsNullOrEmpty(person.Content)) {
                     modelInfo.IsShowStatisticContent = person.IsShow;
@@ -562,7 +562,7 @@ namespace RelationshipDepict.Diagram
 
 
                             }
-                            var newNode = DiagramSource.AddNodeItem(data) as RelationshipNode;
+                            var newNode = DiagramSource.AddNodeItem(data);
                             // If AddNodeItem does not give a RelationshipNode the drop stops here,
                             // and any deletions made above stay in the transaction.
                             if (newNode == null)

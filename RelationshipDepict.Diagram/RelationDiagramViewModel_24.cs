@@ -90,7 +90,7 @@ namespace RelationshipDepict.Diagram
                     var model = BankCardInfoModel.MapToModel(bankCards[key]);
                     //如果缓存中没有当前卡
                     if (!(ModelContainer.Current.GetObject(model.Id) is BankCardInfoModel))
-                    { ModelContainer.Current.GetObject((ISynModel)model, false, ""); }
+                    { ModelContainer.Current.GetObject(model, false, ""); }
                     // Cards unknown to the service get no node here, leaving an empty set under
                     // their key.
                     var temp = DiagramSource.GetConverter(model).Converter(model);

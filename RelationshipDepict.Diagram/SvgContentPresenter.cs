@@ -57,7 +57,7 @@ namespace RelationshipDepict.Diagram
 
         public object TargetSource
         {
-            get { return (object)GetValue(TargetSourceProperty); }
+            get { return GetValue(TargetSourceProperty); }
             set { SetValue(TargetSourceProperty, value); }
         }
         public static readonly DependencyProperty TargetSourceProperty =
@@ -76,7 +76,7 @@ namespace RelationshipDepict.Diagram
         }
         public object Target
         {
-            get { return (object)GetValue(TargetProperty); }
+            get { return GetValue(TargetProperty); }
             set { SetValue(TargetProperty, value); }
         }
         public static readonly DependencyProperty TargetProperty =
@@ -86,7 +86,7 @@ namespace RelationshipDepict.Diagram
 
         public object SvgChangedData
         {
-            get { return (object)GetValue(SvgChangedDataProperty); }
+            get { return GetValue(SvgChangedDataProperty); }
             set { SetValue(SvgChangedDataProperty, value); }
         }
 

@@ -53,7 +53,7 @@ namespace RelationshipDepict.Diagram.Object
                 ObjectTwo = TargetId,
                 TaskId = TaskId
             };
-            ((RelationshipDtoBase)dto).OperationType = OperationType;
+            dto.OperationType = OperationType;
             // Sent as the enum member's name, not its number.
             dto.Type = LineType.ToString();
             dto.Value = Content;

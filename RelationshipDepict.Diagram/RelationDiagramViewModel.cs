@@ -350,23 +350,23 @@ namespace RelationshipDepict.Diagram
             }
             if (relation.Content is BankRelationLink)
             {
-                var person = relation.Content as BankRelationLink;
-                modelInfo.RelationLinkBaseList = person.Relation;
-                modelInfo.Direction = person.TradeDirection;
-                if (!string.IsNullOrEmpty(person.Content)) {
-                    modelInfo.IsShowStatisticContent = person.IsShow;
+                var bankLink = relation.Content as BankRelationLink;
+                modelInfo.RelationLinkBaseList = bankLink.Relation;
+                modelInfo.Direction = bankLink.TradeDirection;
+                if (!string.IsNullOrEmpty(bankLink.Content)) {
+                    modelInfo.IsShowStatisticContent = bankLink.IsShow;
                 }
-                modelInfo.Id = person.Id ?? Guid.NewGuid().ToString();
+                modelInfo.Id = bankLink.Id ?? Guid.NewGuid().ToString();
                 NavigationService.OpenWindow<RsToolWindow>(new Uri($"tortavio://AddPersonCompanyMappingViewModel"), (Action<HViewModelBase>)((para) => { }), modelInfo, false, true);
             }
             if (relation.Content is PhoneRelationLink)
             {
-                var person = relation.Content as PhoneRelationLink;
-                modelInfo.RelationLinkBaseList = person.Relation;
-                if (!string.IsNullOrEmpty(person.Content)) {
-                    modelInfo.IsShowStatisticContent = person.IsShow;
+                var phoneLink = relation.Content as PhoneRelationLink;
+                modelInfo.RelationLinkBaseList = phoneLink.Relation;
+                if (!string.IsNullOrEmpty(phoneLink.Content)) {
+                    modelInfo.IsShowStatisticContent = phoneLink.IsShow;
                 }
-                modelInfo.Id = person.Id ?? Guid.NewGuid().ToString();
+                modelInfo.Id = phoneLink.Id ?? Guid.NewGuid().ToString();
                 NavigationService.OpenWindow<RsToolWindow>(new Uri($"tortavio://AddPersonCompanyMappingViewModel"), (Action<HViewModelBase>)((para) => { }), modelInfo, false, true);
             }
         }

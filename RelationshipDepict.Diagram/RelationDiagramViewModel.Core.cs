@@ -306,7 +306,7 @@ namespace RelationshipDepict.Diagram
                         ObjectIds = objectIds,
                         DeleteObjectIds = deletes.Select(T => T.Id).ToList(),
                     };
-                    ((IChart)RelationshipServiceProxy.Instance).UpdateRSChartDiagram(dto);
+                    RelationshipServiceProxy.Instance.UpdateRSChartDiagram(dto);
                     InvokeOnUIThread(() =>
                     {
                         UpdateCacheItems.RemoveAll(T => updates.Contains(T));
@@ -605,7 +605,7 @@ namespace RelationshipDepict.Diagram
         /// </summary>
         void GetCurrentTaskElements(List<PersonDto> imported = null)
         {
-            var persons = (((IPerson)RelationshipServiceProxy.Instance).GetPersonList(TaskId) ?? new List<PersonDto>()).Concat(imported ?? new List<PersonDto>());
+            var persons = (RelationshipServiceProxy.Instance.GetPersonList(TaskId) ?? new List<PersonDto>()).Concat(imported ?? new List<PersonDto>());
             personsDic = persons.Where(p => p.Id != null).GroupBy(p => p.Id).ToDictionary(g => g.Key, g => g.Last());
             personPhones = new Dictionary<string, List<ElementModel>>();
             personBanks = new Dictionary<string, List<ElementModel>>();
@@ -622,7 +622,7 @@ namespace RelationshipDepict.Diagram
         /// </summary>
         public bool PersonIsRepeat(string personId, string name, string idCard)
         {
-            var existId = ((IPerson)RelationshipServiceProxy.Instance).GetPersonExist(personId, TaskId, name, idCard);
+            var existId = RelationshipServiceProxy.Instance.GetPersonExist(personId, TaskId, name, idCard);
             return !string.IsNullOrEmpty(existId);
         }
 
@@ -684,7 +684,7 @@ namespace RelationshipDepict.Diagram
         /// </summary>
         List<PhoneRelationLink> GetPhoneRelation(PhoneRelationSearchDto search)
         {
-            var result = ((IAnalysis)RelationshipServiceProxy.Instance).GetPhoneBillRelationAnalysis(search) ?? new List<PhoneRelationshipDto>();
+            var result = RelationshipServiceProxy.Instance.GetPhoneBillRelationAnalysis(search) ?? new List<PhoneRelationshipDto>();
             return result.Select(T => new PhoneRelationLink
             {
                 TaskId = TaskId,
@@ -704,7 +704,7 @@ namespace RelationshipDepict.Diagram
         /// </summary>
         List<BankRelationLink> GetBankRelation(BankRelationSearchDto search)
         {
-            var result = ((IAnalysis)RelationshipServiceProxy.Instance).GetBankBillRelationAnalysis(search) ?? new List<BankRelationshipDto>();
+            var result = RelationshipServiceProxy.Instance.GetBankBillRelationAnalysis(search) ?? new List<BankRelationshipDto>();
             return result.Select(T => new BankRelationLink
             {
                 Id = T.Id ?? Guid.NewGuid().ToString(),
@@ -727,7 +727,7 @@ namespace RelationshipDepict.Diagram
         /// </summary>
         List<ManualRelationLink> GetManualRelation()
         {
-            var result = ((IAnalysis)RelationshipServiceProxy.Instance).GetTaskManualRelationAnalysis(TaskId) ?? new List<ManualRelationshipDto>();
+            var result = RelationshipServiceProxy.Instance.GetTaskManualRelationAnalysis(TaskId) ?? new List<ManualRelationshipDto>();
             return result.Select(T => new ManualRelationLink
             {
                 Id = T.Id,
@@ -750,7 +750,7 @@ namespace RelationshipDepict.Diagram
             var model = DiagramSource.InternalItems.Select(T => T.Content as PhoneInfoModel).FirstOrDefault(T => T != null && T.PhoneNO == phone);
             if (model != null)
                 return model;
-            var dto = ((IPhoneData)RelationshipServiceProxy.Instance).GetPhoneListByPhons(TaskId, new List<string> { phone })?.FirstOrDefault();
+            var dto = RelationshipServiceProxy.Instance.GetPhoneListByPhons(TaskId, new List<string> { phone })?.FirstOrDefault();
             if (dto == null)
                 return null;
             model = new PhoneInfoModel();
@@ -782,7 +782,7 @@ namespace RelationshipDepict.Diagram
             var model = DiagramSource.InternalItems.Select(T => T.Content as BankCardInfoModel).FirstOrDefault(T => T != null && T.AccountNumber == account);
             if (model != null)
                 return model;
-            var dto = ((IBankData)RelationshipServiceProxy.Instance).GetBankCardListByCardNos(TaskId, new List<string> { account })?.FirstOrDefault();
+            var dto = RelationshipServiceProxy.Instance.GetBankCardListByCardNos(TaskId, new List<string> { account })?.FirstOrDefault();
             if (dto == null)
                 return null;
             model = BankCardInfoModel.MapToModel(dto);

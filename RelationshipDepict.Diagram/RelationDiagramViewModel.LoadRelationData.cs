@@ -74,7 +74,7 @@ namespace RelationshipDepict.Diagram
                 // The owner lookup is fetched once for all accounts involved, covering both ends
                 // of each transfer and each target account.
                 var ids = relations.Select(i => i.SourceId).Concat(relations.Select(i => i.TargetId)).Concat(target).Distinct().ToList();
-                var bankCardDtos = ((IBankData)RelationshipServiceProxy.Instance).GetBankCardListByCardNos(TaskId, ids);
+                var bankCardDtos = RelationshipServiceProxy.Instance.GetBankCardListByCardNos(TaskId, ids);
                 foreach (var item in bankCardDtos)
                 {
                     var bankItem = BankCardInfoModel.MapToModel(item);

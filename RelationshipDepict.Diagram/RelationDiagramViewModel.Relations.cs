@@ -150,7 +150,7 @@ namespace RelationshipDepict.Diagram
             var rperson = personPhones.Where(T => T.Value.Exists(K => nphones.Contains(K.EValue))).Select(T => T.Key).ToList();
             var personPhoneNodes = ConverterPersonRelationToNode(rperson, new List<ManualRelationLink>());
             var phones = nphones.Count == 0 ? new Dictionary<string, PhoneDto>()
-                : (((IPhoneData)RelationshipServiceProxy.Instance).GetPhoneListByPhons(TaskId, nphones) ?? new List<PhoneDto>())
+                : (RelationshipServiceProxy.Instance.GetPhoneListByPhons(TaskId, nphones) ?? new List<PhoneDto>())
                     .Where(T => T.PhoneNo != null).GroupBy(T => T.PhoneNo).ToDictionary(g => g.Key, g => g.First());
             foreach (var key in allPhones)
             {

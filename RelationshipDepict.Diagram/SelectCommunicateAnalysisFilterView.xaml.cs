@@ -180,7 +180,7 @@ namespace RelationshipDepict.Diagram
                 {
                     if (this.phonelist != null && this.phonelist.Count > 0)
                     {
-                        RelationshipDepict.Dto.RelationDateTime MinMaxTime = ((IAnalysis)RelationshipServiceProxy.Instance).GetPhoneMinAndMaxCallDate(this.taskID, this.phonelist);
+                        RelationshipDepict.Dto.RelationDateTime MinMaxTime = RelationshipServiceProxy.Instance.GetPhoneMinAndMaxCallDate(this.taskID, this.phonelist);
                         if (MinMaxTime != null)
                         {
                             MinCallTime = MinMaxTime.MinDateTime;

@@ -130,7 +130,7 @@ namespace RelationshipDepict.Diagram
                 DateTime? maxTradeTime = null;
                 if (this.cardlist != null && this.cardlist.Count > 0)
                 {
-                    RelationshipDepict.Dto.RelationDateTime minMaxTime = ((IAnalysis)RelationshipServiceProxy.Instance).GetBankCardMinAndMaxCallDate(this.taskID, this.cardlist);
+                    RelationshipDepict.Dto.RelationDateTime minMaxTime = RelationshipServiceProxy.Instance.GetBankCardMinAndMaxCallDate(this.taskID, this.cardlist);
                     minTradeTime = minMaxTime.MinDateTime;
                     maxTradeTime = minMaxTime.MaxDateTime;
                 }

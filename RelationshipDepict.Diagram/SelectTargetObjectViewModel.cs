@@ -131,21 +131,21 @@ namespace RelationshipDepict.Diagram
             {
                 case TargetSearchTypes.Phone:
                     group.Name = "目标号码";
-                    foreach (var phone in ((ITarget)RelationshipServiceProxy.Instance).GetTargetObject(TaskId)?.Phones ?? new List<PhoneDto>())
+                    foreach (var phone in RelationshipServiceProxy.Instance.GetTargetObject(TaskId)?.Phones ?? new List<PhoneDto>())
                     {
                         group.Children.Add(new TargetItemModel { Id = phone.Id, Name = phone.PhoneUser, ElementNO = phone.PhoneNo, IsChecked = onChart.Contains(phone.PhoneNo) });
                     }
                     break;
                 case TargetSearchTypes.BankCard:
                     group.Name = "目标账号";
-                    foreach (var card in ((ITarget)RelationshipServiceProxy.Instance).GetTargetObject(TaskId)?.BankCards ?? new List<BankCardDto>())
+                    foreach (var card in RelationshipServiceProxy.Instance.GetTargetObject(TaskId)?.BankCards ?? new List<BankCardDto>())
                     {
                         group.Children.Add(new TargetItemModel { Id = card.Id, Name = card.AccountName, ElementNO = card.AccountNumber, IsChecked = onChart.Contains(card.AccountNumber) });
                     }
                     break;
                 default:
                     group.Name = "目标人员";
-                    foreach (var person in ((ITarget)RelationshipServiceProxy.Instance).GetTargetList(TaskId, (int)TargetSearchTypes.Person) ?? new List<TargetDto>())
+                    foreach (var person in RelationshipServiceProxy.Instance.GetTargetList(TaskId, (int)TargetSearchTypes.Person) ?? new List<TargetDto>())
                     {
                         group.Children.Add(new TargetItemModel { Id = person.Id, Name = person.Name, ElementNO = person.ElementNO, IsChecked = onChart.Contains(person.Id) });
                     }

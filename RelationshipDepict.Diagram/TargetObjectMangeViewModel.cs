@@ -43,7 +43,7 @@ namespace RelationshipDepict.Diagram
         {
             try
             {
-                Statistics = ((ITarget)RelationshipServiceProxy.Instance).GetTargetObject(TaskId);
+                Statistics = RelationshipServiceProxy.Instance.GetTargetObject(TaskId);
                 OnPropertyChanged("Statistics");
             }
             catch (Exception e)

@@ -77,7 +77,7 @@ namespace RelationshipDepict.Diagram.Archives
                 ElementList = (ObservableCollection<ElementModel>)param["data"];
             }
 
-            List<PersonElementTypeDto> typeList = ((IElement)RelationshipServiceProxy.Instance).GetPersonElementTypeList();
+            List<PersonElementTypeDto> typeList = RelationshipServiceProxy.Instance.GetPersonElementTypeList();
             PersonElementTypeList = new List<PersonElementTypeModel>();
             foreach (PersonElementTypeDto i in typeList)
             {

@@ -211,7 +211,7 @@ namespace RelationshipDepict.Diagram.Archives
                 var proxy = Miverio.IA.Client.Windows.Proxy.ProxyFactory.CreateAsyncProxy<List<PersonDto>>();
                 proxy.BeginInvoke(() =>
                 {
-                    return ((IPerson)RelationshipServiceProxy.Instance).GetPersonList(this.TaskId);
+                    return RelationshipServiceProxy.Instance.GetPersonList(this.TaskId);
                 }, GetPersonComplated);
             }
         }

@@ -31,7 +31,7 @@ namespace RelationshipDepict.Diagram
             {
                 BusyIndicator.SetBusyContent("获取图表数据");
                 GetCurrentTaskElements();
-                RelationshipChartDto info = ((IChart)RelationshipServiceProxy.Instance).GetRSChart(id);
+                RelationshipChartDto info = RelationshipServiceProxy.Instance.GetRSChart(id);
             
                 Name = info.Name;
                 if (!string.IsNullOrEmpty(info.DiagramData))

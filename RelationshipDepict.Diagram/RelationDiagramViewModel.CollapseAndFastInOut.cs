@@ -275,7 +275,7 @@ namespace RelationshipDepict.Diagram
 
         private void FastInOutAnalysis(AccountFastInOutFilterViewModel pam, List<string> accountNumbers)
         {
-            var result = ((IAnalysis)RelationshipServiceProxy.Instance).GetBankBillFastInOutAnalysis(TaskId, accountNumbers, pam.InOutblance, pam.InOutTimeSpan, pam.LowFilterMoney);
+            var result = RelationshipServiceProxy.Instance.GetBankBillFastInOutAnalysis(TaskId, accountNumbers, pam.InOutblance, pam.InOutTimeSpan, pam.LowFilterMoney);
             if (result == null)
             {
                 return;

@@ -67,7 +67,7 @@ namespace RelationshipDepict.Diagram
                     }
                 }
                 // A null result means no stored person with this name exists in the task.
-                var isExist = ((IPerson)RelationshipServiceProxy.Instance).GetPersonExist(newperson.Id, TaskId, newpersonName, null);//先查询库中有无 人名字 如果有拿到ID ，拿不到就用当前人的老的人ID
+                var isExist = RelationshipServiceProxy.Instance.GetPersonExist(newperson.Id, TaskId, newpersonName, null);//先查询库中有无 人名字 如果有拿到ID ，拿不到就用当前人的老的人ID
                
                 var listids = GetDelete(DeleteCacheItems.ToList()).Where(T => T != null).Select(T => T.Id).ToList();//拿到删除的人的列表
                 // A stored person with the same name only counts as a clash if it is neither one

@@ -176,8 +176,7 @@ namespace RelationshipDepict.Business
         /// <param name="data"></param>
         private List<BaseStationCodeDataDto> ValidData(List<BaseStationCodeDataDto> invalidData, List<BaseStationCodeDataDto> data)
         {
-            var respData = data;
-            return respData;
+            return data;
         }
 
         private t_rs_jzm MapToBaseStationCodeInfo(BaseStationCodeDataDto dto)

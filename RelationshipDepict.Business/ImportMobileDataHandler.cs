@@ -121,8 +121,7 @@ namespace RelationshipDepict.Business
         /// <returns></returns>
         private List<MobileDataDto> ValidData(List<MobileDataDto> invalidData, List<MobileDataDto> data)
         {
-            var respData = data;
-            return respData;
+            return data;
         }
 
         public void InsertToTable(List<ImportBase> data)

@@ -265,7 +265,7 @@ namespace RelationshipDepict.Business
             // Download rows with status 1 count as finished. When none exist, the baseline comes
             // from the newest shared template already imported, so the cloud sends only newer
             // versions.
-            if (templateDownloadDtos.Count(T => T.Download_statue == 1) == 0)
+            if (templateDownloadDtos.Count(T => T.Download_statue == (byte)TemplateImport.下载完成) == 0)
             {
                 string maxCloudVersionSql = "select MAX(t.CLOUDVERSIONTIME) from t_rs_importdatatemplate t where t.SOURCE='云端共享' and t.TEMPLATETYPE=@TemplateType";
 
@@ -280,12 +280,12 @@ namespace RelationshipDepict.Business
             }
             else
             {
-                maxCloudVersionTime = templateDownloadDtos.Where(T => T.Download_statue == 1).Max(T => T.Cloud_version_time);
+                maxCloudVersionTime = templateDownloadDtos.Where(T => T.Download_statue == (byte)TemplateImport.下载完成).Max(T => T.Cloud_version_time);
             }
 
             // Rows with status 0 or 2 have not completed, so their ids go back to the cloud to be
             // re-requested together with the time baseline.
-            List<string> ids = templateDownloadDtos.Where(T => T.Download_statue == 2 || T.Download_statue == 0).Select(T => T.Id).ToList();
+            List<string> ids = templateDownloadDtos.Where(T => T.Download_statue == (byte)TemplateImport.下载失败 || T.Download_statue == (byte)TemplateImport.未下载).Select(T => T.Id).ToList();
 
             return new RequestTemplateDto()
             {

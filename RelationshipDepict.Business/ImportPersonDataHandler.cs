@@ -103,7 +103,7 @@ namespace RelationshipDepict.Business
                         Pkey = t.Name,
                         Occupation = t.Duty,
                         ElementList = new List<ElementDto>(),
-                        OperationType = 1,
+                        OperationType = (int)OperationType.Add,
                         DisplayIconList = t.DisplayIconList,
                         Photo = t.DisplayIconList != null && t.DisplayIconList.Count > 0 ? t.DisplayIconList.First().FileID : "",
                     };
@@ -153,7 +153,7 @@ namespace RelationshipDepict.Business
                     item.Id = personDto.Id;
                     item.IsFollow = personDto.IsFollow;
                     ids.Add(personDto.Id);
-                    item.OperationType = 3;
+                    item.OperationType = (int)OperationType.Update;
                 }
                 //添加其他信息
                 item.ElementList.AddRange(elements.Where(t => t.PersonID == item.Id));

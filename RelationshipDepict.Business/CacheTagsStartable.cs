@@ -3,6 +3,7 @@ using Dapper;
 using Miverio.IA.Infrastructure.Core;
 using RelationshipDepict.Data;
 using RelationshipDepict.Dto;
+using RelationshipDepict.Dto.Enum;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -56,11 +57,11 @@ namespace RelationshipDepict.Business
 
             switch (type)
             {
-                case 1:
+                case (int)CacheTagModel.BILL:
                     ConcurrentDictionary<string, TagTitleAplyDto> dicValue = new ConcurrentDictionary<string, TagTitleAplyDto>();
                     // Values already tagged for this task are skipped, so rerunning the same task
                     // adds no duplicates.
-                    Dictionary<string, string> sysDic = _tagManager.GetBusTagValues(taskId, 1, 3).ToDictionary(T => T, V => V);
+                    Dictionary<string, string> sysDic = _tagManager.GetBusTagValues(taskId, 1, (int)ObjectTypes.银行账号).ToDictionary(T => T, V => V);
                     var dictonarySysValue = new ConcurrentDictionary<string, string>(sysDic);
 
                     Parallel.ForEach(dto, item =>
@@ -75,7 +76,7 @@ namespace RelationshipDepict.Business
                         model.Creater = creator;
                         model.Id = ConvertName(item.Value?.AccountName);
                         model.TitleType = 1;
-                        model.ObjectType = 3;
+                        model.ObjectType = (int)ObjectTypes.银行账号;
                         model.TaskId = taskId;
                         model.TagValue = item.Key;
                         dicValue.AddOrUpdate(item.Key, model, (k, o) => { return model; });
@@ -92,7 +93,7 @@ namespace RelationshipDepict.Business
                         model.Creater = creator;
                         model.Id = ConvertName(item.Value?.OtherAccountName);
                         model.TitleType = 1;
-                        model.ObjectType = 3;
+                        model.ObjectType = (int)ObjectTypes.银行账号;
                         model.TaskId = taskId;
                         model.TagValue = item.Key;
                         dicValue.AddOrUpdate(item.Key, model, (k, o) => { return model; });

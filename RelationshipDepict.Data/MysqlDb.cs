@@ -138,7 +138,7 @@ namespace RelationshipDepict.Data
                     msbl.EscapeCharacter = '\"';
                     // Rows end at this string rather than at a newline, so line breaks inside
                     // field values stay within one row.
-                    msbl.LineTerminator = "&miverio&miverio";
+                    msbl.LineTerminator = FileHelper.CsvLineTerminator;
                     msbl.FileName = csvPath;
                     // Skips the header row.
                     msbl.NumberOfLinesToSkip = 1;

@@ -196,8 +196,7 @@ namespace RelationshipDepict.Dto
         /// </summary>
         public object Clone()
         {
-            PhoneDetailsDto p = (PhoneDetailsDto)this.MemberwiseClone();
-            return p;
+            return this.MemberwiseClone();
         }
 
     }

@@ -1172,13 +1172,13 @@ from t_rs_phoneuserinfo a where name <>''group by phone) t4 on
             // rows only through Objectid equal to the target's Id.
             List<t_rs_followsort> sortes = DBContext.FindAll<t_rs_followsort>();
 
-            List<PersonDto> password = personManager.GetPersonList(taskid).Where(T => T.IsFollow == 1).ToList();
+            List<PersonDto> personList = personManager.GetPersonList(taskid).Where(T => T.IsFollow == 1).ToList();
             // This is a left outer join of the targets with their sort rows, ordered by Sort from
             // high to low. Targets with no sort row get a null Sort, which orders below any value
             // in a descending sort, so they come last. OrderByDescending is stable, so they keep
             // the order of the source list. A target with more than one matching sort row appears
             // once per row.
-            result.Persons = password.GroupJoin(sortes, p => p.Id, s => s.Objectid,
+            result.Persons = personList.GroupJoin(sortes, p => p.Id, s => s.Objectid,
                 (p, tmp) => new { p, tmp })
       .SelectMany((a) => a.tmp.DefaultIfEmpty(), (a, t) => new { a.p, t })
                 .OrderByDescending(tmp2 => tmp2.t?.Sort).Select(tmp2 => tmp2.p)

@@ -289,7 +289,7 @@ namespace RelationshipDepict.Business
             var bankList = Container.Resolve<IBankDataManager>().GetTaskBankCardList(taskId);
             // Only cards with IsFollow == 1 take part; cards sharing an AccountNumber keep the
             // first entry.
-            var masterBankCardListTemp = bankList.Where(a => a.IsFollow == 1).GroupBy(T => T.AccountNumber).ToDictionary(K => K.Key, V => V.FirstOrDefault());
+            var masterBankCardListTemp = bankList.Where(a => a.IsFollow == (int)IsFollow.Follow).GroupBy(T => T.AccountNumber).ToDictionary(K => K.Key, V => V.FirstOrDefault());
 
             var bankData = analysisManager.GetAllBankData(taskId, masterBankCardListTemp, 1, pageSize);
             if (bankData != null && bankData.Count > 0)

@@ -383,7 +383,7 @@ namespace RelationshipDepict.Business
                     dto = new PersonDto();
                     dto.Id = Guid.NewGuid().ToString();
                     dto.TaskId = TaskId;
-                    dto.IsFollow = 1;
+                    dto.IsFollow = (int)IsFollow.Follow;
                     dto.FollowTime = DateTime.Now;
                     dto.Gender = (int)GenderEnum.NotKnown;
                     dto.Name = checkname;
@@ -493,7 +493,7 @@ namespace RelationshipDepict.Business
                             {
                                 dto = new PersonDto();
                                 dto.Id = Guid.NewGuid().ToString();
-                                dto.IsFollow = 1;
+                                dto.IsFollow = (int)IsFollow.Follow;
                                 dto.FollowTime = DateTime.Now;
                                 dto.TaskId = taskId;
                                 dto.Gender = (int)GenderEnum.NotKnown;

@@ -1172,7 +1172,7 @@ from t_rs_phoneuserinfo a where name <>''group by phone) t4 on
             // rows only through Objectid equal to the target's Id.
             List<t_rs_followsort> sortes = DBContext.FindAll<t_rs_followsort>();
 
-            List<PersonDto> personList = personManager.GetPersonList(taskid).Where(T => T.IsFollow == 1).ToList();
+            List<PersonDto> personList = personManager.GetPersonList(taskid).Where(T => T.IsFollow == (int)IsFollow.Follow).ToList();
             // This is a left outer join of the targets with their sort rows, ordered by Sort from
             // high to low. Targets with no sort row get a null Sort, which orders below any value
             // in a descending sort, so they come last. OrderByDescending is stable, so they keep
@@ -1185,7 +1185,7 @@ from t_rs_phoneuserinfo a where name <>''group by phone) t4 on
                 .ToList();
             result.PersonCount = result.Persons.Count;
 
-            var companyList = companyManager.GetCompanyList(taskid).Where(T => T.IsFollow == 1).ToList();
+            var companyList = companyManager.GetCompanyList(taskid).Where(T => T.IsFollow == (int)IsFollow.Follow).ToList();
             result.Companys = companyList.GroupJoin(sortes, p => p.Id, s => s.Objectid,
                 (p, tmp) => new { p, tmp })
      .SelectMany((a) => a.tmp.DefaultIfEmpty(), (a, t) => new { a.p, t })

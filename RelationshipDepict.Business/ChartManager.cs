@@ -5,6 +5,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RelationshipDepict.Data;
 using RelationshipDepict.Dto;
+using RelationshipDepict.Dto.Enum;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -383,7 +384,7 @@ namespace RelationshipDepict.Business
                     Objectone = diagramDto.DiagramId,
                     Objecttwo = item,
                     Taskid = diagramDto.TaskId,
-                    Relationtype = 0
+                    Relationtype = (int)RelationTypes.画布与对象
                 };
                 this.DBContext.Add(model);
             }

@@ -24,13 +24,13 @@ namespace Miverio.IA.Client.Cache
                 SystemCache.Set(key, value.Keys.ToList(), "HashKeys");
             }
         }
-        public static T Get<T>(string key1,string id) where T : class
+        public static T Get<T>(string key,string id) where T : class
         {
-            return SystemCache.GetValue(id, key1) as T;
+            return SystemCache.GetValue(id, key) as T;
         }
-        public static object Get(string key1, string id) 
+        public static object Get(string key, string id) 
         {
-            return SystemCache.GetValue(id, key1);
+            return SystemCache.GetValue(id, key);
         }
         public static List<T> GetValueList<T>(string key) where T : class
         {

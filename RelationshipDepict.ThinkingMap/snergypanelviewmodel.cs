@@ -231,8 +231,8 @@ namespace RelationshipDepict.ThinkingMap
                 {
                     // Both service calls run off the UI thread. Any failure reaches the catch and
                     // is shown on the UI thread.
-                    var sources = (ThinkingMapServiceProxy.Instance as IRelease).GetMapReleases(MasterChartId);
-                    var synergyRole = (ThinkingMapServiceProxy.Instance as ISynergy).GetSynergyRole(MasterChartId);
+                    var sources = ThinkingMapServiceProxy.Instance.GetMapReleases(MasterChartId);
+                    var synergyRole = ThinkingMapServiceProxy.Instance.GetSynergyRole(MasterChartId);
                     SnergyModel model;
                     SyncSnergyModel sync;
                     var sourceRelease = new ObservableCollection<SnergyModel>();
@@ -342,7 +342,7 @@ namespace RelationshipDepict.ThinkingMap
                                 try
                                 {
                                     model.VersionName = str;
-                                    (ThinkingMapServiceProxy.Instance as IRelease).RemaneReleaseThinkingChart(model.Id, str);
+                                    ThinkingMapServiceProxy.Instance.RemaneReleaseThinkingChart(model.Id, str);
                                     // Reloads the lists so the new name shows. LoadData also
                                     // clears IsBusy when it finishes.
                                     this.LoadData();
@@ -373,7 +373,7 @@ namespace RelationshipDepict.ThinkingMap
                     var result = TORTAVIOMessageBox.ShowConfirm("确定要删除" + model.VersionName + "吗？", DialogInfoTypes.Warning);
                     if (result.HasValue && result.Value)
                     {
-                        var id = (ThinkingMapServiceProxy.Instance as IRelease).DeleteRelease(model.Id);
+                        var id = ThinkingMapServiceProxy.Instance.DeleteRelease(model.Id);
                         DraftSource.Remove(model);
                         // Other listeners receive the id returned by the service, not the model.
                         MessageEventBus.Instance.Publish(MessageTokens.DeleteDiagramComplete, args: new MessageEventArgs { Argument = id });
@@ -422,7 +422,7 @@ namespace RelationshipDepict.ThinkingMap
                 var result = TORTAVIOMessageBox.ShowConfirm("确定要删除" + model.Versions, DialogInfoTypes.Warning);
                 if (result.HasValue && result.Value)
                 {
-                    (ThinkingMapServiceProxy.Instance as IRelease).DeleteRelease(model.Id);
+                    ThinkingMapServiceProxy.Instance.DeleteRelease(model.Id);
                 }
             }
         }

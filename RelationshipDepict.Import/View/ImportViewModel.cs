@@ -823,7 +823,7 @@ namespace RelationshipDepict.Import.View
             // Only files that finished importing are passed for server-side cleanup; failed or
             // cancelled files are left out.
             var importNos = files.Where(a => a.FileState == FileStateTypes.导入完成).ToList().Select(a => a.ImportNo)?.ToList();
-            var state = ((IImport)ServiceProxy.ImportDataServiceProxy.Instance).HandleAfterImportCompleted(importNos);
+            var state = ServiceProxy.ImportDataServiceProxy.Instance.HandleAfterImportCompleted(importNos);
             if (state.ListName != null)
             {
                 TargetList.AddRange(state.ListName);
@@ -939,7 +939,7 @@ namespace RelationshipDepict.Import.View
                 file.FileState = FileStateTypes.导入出错;
                 msgBuilder.AppendLine(ex.Message);
 
-                ((IImport)ServiceProxy.ImportDataServiceProxy.Instance).ImportRollback(importNo);
+                ServiceProxy.ImportDataServiceProxy.Instance.ImportRollback(importNo);
             }
             finally
             {
@@ -981,7 +981,7 @@ namespace RelationshipDepict.Import.View
                         SheetName = file.Sheet,
                         ImportNo = importNo
                     };
-                    var impfilerecord= ((IImportFileRecord)ServiceProxy.ImportDataServiceProxy.Instance);
+                    var impfilerecord= ServiceProxy.ImportDataServiceProxy.Instance;
                     impfilerecord.AddImportFileRecord(TaskId,new List<ImportFileRecordDto> { importFile });
                 }
                 catch(Exception ex)
@@ -1414,7 +1414,7 @@ namespace RelationshipDepict.Import.View
         private List<MapTemplate> GetAllMapTemplateByTemplateType(TemplateTypes templateType)
         {
             List<MapTemplate> MapTemplates = new List<MapTemplate>();
-            var tempSessions = ((ITemplate)ServiceProxy.ImportTemplateServiceProxy.Instance).GetAllTemplates(templateType);
+            var tempSessions = ServiceProxy.ImportTemplateServiceProxy.Instance.GetAllTemplates(templateType);
 
             if (tempSessions.Count > 0)
             {
@@ -1525,7 +1525,7 @@ namespace RelationshipDepict.Import.View
         /// </summary>
         private void GetSeparators()
         {
-            var sysSetting = ((ISetting)ServiceProxy.ImportDataServiceProxy.Instance).GetSetting("CSVSeparator");
+            var sysSetting = ServiceProxy.ImportDataServiceProxy.Instance.GetSetting("CSVSeparator");
             if (sysSetting != null && !string.IsNullOrEmpty(sysSetting.Value))
             {
                 List<string> separatorList = new List<string>();
@@ -1551,7 +1551,7 @@ namespace RelationshipDepict.Import.View
                 }
             }
 
-            var sysSettingTxt = ((ISetting)ServiceProxy.ImportDataServiceProxy.Instance).GetSetting("TXTSeparator");
+            var sysSettingTxt = ServiceProxy.ImportDataServiceProxy.Instance.GetSetting("TXTSeparator");
             if (sysSettingTxt != null && !string.IsNullOrEmpty(sysSettingTxt.Value))
             {
                 List<string> separatorList = new List<string>();
@@ -1892,7 +1892,7 @@ namespace RelationshipDepict.Import.View
                 try
                 {
                     List<MapTemplate> maps = new List<MapTemplate>();
-                    var tempSessions = ((ITemplate)ServiceProxy.ImportTemplateServiceProxy.Instance).GetAllTemplates(dataType);
+                    var tempSessions = ServiceProxy.ImportTemplateServiceProxy.Instance.GetAllTemplates(dataType);
 
                     if (tempSessions.Count > 0)
                     {

@@ -469,10 +469,10 @@ namespace RelationshipDepict.Import
                         var index = colIndex - colDx;
                         picInfo.position.DataTableRowIndex = picInfo.position.RowIndex - rowDx;
                         picInfo.position.DataTableColIndex = colIndex;
-                        // A picture is written into an empty column only when that column, minus
-                        // the index column, falls inside its anchor columns and its row lies
-                        // within the result.
-                        if (picInfo.MinCol <= index && picInfo.MaxCol >= index
+                        // A picture is written into an empty column only when that column is in
+                        // the result and, minus the index column, falls inside its anchor columns,
+                        // and its row lies within the result.
+                        if (picInfo.MinCol <= index && picInfo.MaxCol >= index && colIndex < dt.Columns.Count
                            && picInfo.PictureData != null && picInfo.PictureData.Length > 0
                            && picInfo.position.DataTableRowIndex > -1 && picInfo.position.DataTableRowIndex < dt.Rows.Count)
                         {

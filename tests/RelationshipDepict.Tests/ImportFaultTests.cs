@@ -2,7 +2,13 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using Miverio.IA.Client.Common;
+using Miverio.IA.Client.Windows.Proxy;
+using Miverio.IA.Infrastructure.Core.Ioc;
+using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
 using RelationshipDepict.Import;
+using RelationshipDepict.Interface;
 using Xunit;
 
 namespace RelationshipDepict.Tests
@@ -253,6 +259,69 @@ namespace RelationshipDepict.Tests
         public void NegativeAmountInScientificNotationKeepsItsValue()
         {
             Assert.Equal("-1500", ScientificHelp.ValueScientificNotationConvert("-1.5E3"));
+        }
+
+        /// <summary>A 1x1 PNG, as a picture in a cell.</summary>
+        private static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
+
+        /// <summary>Writes an .xlsx: each sheet is a header 姓名/照片 and one row with the name, and a picture in row 1 at the given column (none when negative).</summary>
+        private static string PictureWorkbook(params (string name, int pictureColumn)[] sheets)
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx");
+            var book = new XSSFWorkbook();
+            int picture = book.AddPicture(Png, PictureType.PNG);
+            foreach (var (name, pictureColumn) in sheets)
+            {
+                var sheet = book.CreateSheet(name);
+                var header = sheet.CreateRow(0);
+                header.CreateCell(0).SetCellValue("姓名");
+                header.CreateCell(1).SetCellValue("照片");
+                sheet.CreateRow(1).CreateCell(0).SetCellValue(name);
+                if (pictureColumn >= 0)
+                {
+                    var drawing = sheet.CreateDrawingPatriarch();
+                    drawing.CreatePicture(new XSSFClientAnchor(0, 0, 0, 0, pictureColumn, 1, pictureColumn + 1, 2), picture);
+                }
+            }
+            using (var stream = File.Create(path))
+            {
+                book.Write(stream);
+            }
+            return path;
+        }
+
+        /// <summary>The NPOI reader's rules read their default maps through the service, as on the import screen.</summary>
+        private static void ScreenService()
+        {
+            EntryAssembly.Ensure();
+            if (Container.Current == null)
+            {
+                Container.Init(typeof(IRelationshipDepict).Assembly);
+            }
+            SystemContext.ProxyFactory = new ProxyFactory();
+        }
+
+        /// <summary>Workbook with a picture in the column right of the last data column: the sheet reads, the picture stays out.</summary>
+        [Fact]
+        public void PictureRightOfTheLastColumnIsLeftOut()
+        {
+            ScreenService();
+            var path = PictureWorkbook(("张三", 2));
+            try
+            {
+                using (var reader = new NPOIExcelReader(path))
+                {
+                    var table = reader.GetDataTable("张三");
+
+                    var row = Assert.Single(table.Rows.Cast<DataRow>());
+                    Assert.Equal("张三", row["姓名"]);
+                    Assert.IsNotType<PictureInfoModel>(row["照片"]);
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
         }
     }
 }

@@ -469,10 +469,11 @@ namespace RelationshipDepict.Import
                         var index = colIndex - colDx;
                         picInfo.position.DataTableRowIndex = picInfo.position.RowIndex - rowDx;
                         picInfo.position.DataTableColIndex = colIndex;
-                        // A picture is written into an empty column only when that column is in
-                        // the result and, minus the index column, falls inside its anchor columns,
-                        // and its row lies within the result.
-                        if (picInfo.MinCol <= index && picInfo.MaxCol >= index && colIndex < dt.Columns.Count
+                        // A picture is written into an empty column only when it lies on the
+                        // table's sheet, that column is in the result and, minus the index column,
+                        // falls inside its anchor columns, and its row lies within the result.
+                        if (picInfo.position.SheetIndex == contents.Tables.IndexOf(dt.TableName)
+                           && picInfo.MinCol <= index && picInfo.MaxCol >= index && colIndex < dt.Columns.Count
                            && picInfo.PictureData != null && picInfo.PictureData.Length > 0
                            && picInfo.position.DataTableRowIndex > -1 && picInfo.position.DataTableRowIndex < dt.Rows.Count)
                         {

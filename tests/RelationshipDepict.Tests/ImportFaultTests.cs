@@ -323,5 +323,25 @@ namespace RelationshipDepict.Tests
                 File.Delete(path);
             }
         }
+
+        /// <summary>Workbook with a picture on its second sheet only: the first sheet's rows get none, the second sheet's row gets it.</summary>
+        [Fact]
+        public void PictureStaysOnItsOwnSheet()
+        {
+            ScreenService();
+            var path = PictureWorkbook(("张三", -1), ("李四", 1));
+            try
+            {
+                using (var reader = new NPOIExcelReader(path))
+                {
+                    Assert.IsNotType<PictureInfoModel>(reader.GetDataTable("张三").Rows[0]["照片"]);
+                    Assert.IsType<PictureInfoModel>(reader.GetDataTable("李四").Rows[0]["照片"]);
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
     }
 }

@@ -78,7 +78,8 @@ namespace RelationshipDepict.Import
                     acountTypeCol = dr[int.Parse(acountTypeCol)]?.ToString() ?? "";
                 
                     IstRow = false;
-
+                    // The values row is no transaction.
+                    continue;
                 }
                 if (UserRule.All(T => dr.ItemArray.Contains(T)))
                 {
@@ -101,20 +102,19 @@ namespace RelationshipDepict.Import
                         headerIndexes = Enumerable.Range(0, dr.ItemArray.Length).Where(hc => dr[hc].ToString() != "").ToList();
                         flowTable.Columns.AddRange(dr.ItemArray.Where(T=>T.ToString()!="").Select
                             (T => new DataColumn(T.ToString())).ToArray());
-                      
+                        // Each row carries the details of the holder block above it.
+                        flowTable.Columns.Add(new DataColumn("账户名称"));
+                        flowTable.Columns.Add(new DataColumn("证件类型"));
+                        flowTable.Columns.Add(new DataColumn("证件号码"));
                     }
                 }
+                // A later holder block's header row is no transaction.
                 else if (dr.ItemArray.Any(T => T.ToString() != "")
-                    && flowTable.Columns.Count > 0)
+                    && flowTable.Columns.Count > 0 && !IstRow)
                 {
-                    flowTable.Rows.Add(headerIndexes.Select(hc => dr[hc]).ToArray());
+                    flowTable.Rows.Add(headerIndexes.Select(hc => dr[hc]).Concat(new object[] { acountNameCol, acountTypeCol, acountCodeNoCol }).ToArray());
                 }
             }
-            // Holder details go on every row as column defaults. The last holder block found
-            // applies to the whole table.
-            flowTable.Columns.Add(new DataColumn("账户名称") { DefaultValue = acountNameCol });
-            flowTable.Columns.Add(new DataColumn("证件类型") { DefaultValue = acountTypeCol });
-            flowTable.Columns.Add(new DataColumn("证件号码") { DefaultValue = acountCodeNoCol });
 
             return flowTable;
         }

@@ -254,6 +254,29 @@ namespace RelationshipDepict.Tests
             Assert.Equal("李四", rows["20240302"]["账户名称"]);
         }
 
+        /// <summary>CQABC workbook with two holder blocks: only transactions are rows, each with the holder of its own block.</summary>
+        [Fact]
+        public void CqabcTransactionsCarryTheHolderOfTheirBlock()
+        {
+            var holderHeader = new[] { "户名", "账号", "卡号", "开户证件名称", "证件号码" };
+            var flowHeader = new[] { "账号", "交易日期", "收方发生额", "付方发生额", "交易对手帐号", "交易对手名称" };
+            var sheet = Sheet(flowHeader.Length,
+                holderHeader,
+                new[] { "张三", "6228001", "6228001", "身份证", "110101199001011234" },
+                flowHeader,
+                new[] { "6228001", "20240301", "100", "0", "6228009", "王五" },
+                holderHeader,
+                new[] { "李四", "6228002", "6228002", "身份证", "110101199202021234" },
+                flowHeader,
+                new[] { "6228002", "20240302", "50", "0", "6228009", "王五" });
+
+            var flow = new CQABCExcelRule().GetFlowData(sheet);
+
+            Assert.Equal(new[] { "20240301", "20240302" }, flow.Rows.Cast<DataRow>().Select(r => r["交易日期"].ToString()));
+            Assert.Equal(new[] { "张三", "李四" }, flow.Rows.Cast<DataRow>().Select(r => r["账户名称"].ToString()));
+            Assert.Equal("110101199001011234", flow.Rows[0]["证件号码"]);
+        }
+
         /// <summary>A negative amount written in scientific notation keeps its value.</summary>
         [Fact]
         public void NegativeAmountInScientificNotationKeepsItsValue()

@@ -201,10 +201,15 @@ namespace RelationshipDepict.Import
                         row = temp.Replace(" ", "").Split(new char[] { '│' }
                            , StringSplitOptions.None).ToList();
 
-                        if (dtFlow.Rows.Count>0)
+                        // Column 5 of the row above is its balance; it must parse as a decimal
+                        // or this throws. That row is still held back unless a continuation
+                        // line has stored it.
+                        if (prerow.Count > 0)
                         {
-                            // Column 5 of the last stored row is its balance; it must parse as a
-                            // decimal or this throws.
+                            preBalance = decimal.Parse(prerow[5]);
+                        }
+                        else if (dtFlow.Rows.Count>0)
+                        {
                             preBalance = decimal.Parse(dtFlow.Rows[dtFlow.Rows.Count-1][5].ToString());
                         }
                         direction = "贷";

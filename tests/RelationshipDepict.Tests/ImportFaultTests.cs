@@ -277,6 +277,26 @@ namespace RelationshipDepict.Tests
             Assert.Equal("110101199001011234", flow.Rows[0]["证件号码"]);
         }
 
+        /// <summary>PSBC box-drawn text statement: a row whose summary names no outgoing kind is 借 when the balance of the row above falls by its amount.</summary>
+        [Fact]
+        public void PsbcTextRowDirectionFollowsTheBalanceOfTheRowAbove()
+        {
+            var lines = new[]
+            {
+                "账号:6210001 户名:张三",
+                "│序号│交易日期│交易渠道│摘要│交易金额│账户余额│对方账号/卡号/汇票号│交易机构名称│其他│",
+                "├──┼────┼──┼──┼───┼───┼───┼───┼──┤",
+                "│1│20240301│柜面│存入│100.00│100.00││││",
+                "│2│20240302│柜面│代付│30.00│70.00││││",
+                "└──┴────┴──┴──┴───┴───┴───┴───┴──┘",
+            };
+            var data = lines.Select((line, i) => (line, i)).ToDictionary(x => x.i, x => x.line);
+
+            var flow = new PSBCCsvRule().GetFlowData(data);
+
+            Assert.Equal(new[] { "贷", "借" }, flow.Rows.Cast<DataRow>().Select(r => (string)r["出入账标识"]));
+        }
+
         /// <summary>A negative amount written in scientific notation keeps its value.</summary>
         [Fact]
         public void NegativeAmountInScientificNotationKeepsItsValue()

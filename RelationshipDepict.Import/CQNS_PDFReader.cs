@@ -120,7 +120,7 @@ namespace RelationshipDepict.Import
             private List<string> strLine = new List<string>();
             //姓名
             static string name = string.Empty;
-            private string nameRule = "客户名称:(?<账户名称>.*)";
+            private string nameRule = "客户名称:(?<账户名称>.*?)(?=卡/折/账号|$)";
             //卡号
             static string account = string.Empty;
             /// <summary>
@@ -222,13 +222,13 @@ namespace RelationshipDepict.Import
 
                 rowTxt = rowTxt.Replace(",", "");
 
-                // The name is checked first; only when it does not match is the account pattern
-                // tried on the same row text.
+                // Both are tried on the same row text; the name stops where the account label
+                // starts.
                 if (Regex.IsMatch(rowTxt, nameRule))
                 {
                     name = Regex.Match(rowTxt, nameRule).Groups["账户名称"]?.Value?.Trim();
                 }
-                else if (Regex.IsMatch(rowTxt, accountRule))
+                if (Regex.IsMatch(rowTxt, accountRule))
                 {
                     account = Regex.Match(rowTxt, accountRule).Groups["账号"]?.Value?.Trim();
                 }

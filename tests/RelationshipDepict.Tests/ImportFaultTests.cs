@@ -2,6 +2,8 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using iText.Kernel.Pdf.Canvas.Parser.Data;
 using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Windows.Proxy;
 using Miverio.IA.Infrastructure.Core.Ioc;
@@ -295,6 +297,30 @@ namespace RelationshipDepict.Tests
             var flow = new PSBCCsvRule().GetFlowData(data);
 
             Assert.Equal(new[] { "贷", "借" }, flow.Rows.Cast<DataRow>().Select(r => (string)r["出入账标识"]));
+        }
+
+        /// <summary>CQNS PDF statement with the customer name and account number on one line: each is read on its own.</summary>
+        [Fact]
+        public void CqnsPdfNameAndAccountOnOneLineAreBothRead()
+        {
+            var strategy = new CQNS_PDFReader.PDFExtractionStategy();
+            foreach (var (text, x) in new[] { ("客户名称:", 50f), ("张三", 110f), ("卡/折/账号:", 200f), ("6217001", 280f) })
+            {
+                strategy.RenderText(PdfText(text, x, 700f));
+            }
+
+            Assert.Equal("6217001,张三", strategy.GetResultantText().Trim());
+        }
+
+        /// <summary>A text chunk as the PDF stand-in (stubs/iText) hands it to a strategy, 10 points a character.</summary>
+        private static TextRenderInfo PdfText(string text, float x, float y)
+        {
+            var chunk = Activator.CreateInstance(typeof(TextRenderInfo).Assembly.GetType("iText.PdfPigBridge.TextChunk"), true);
+            foreach (var (field, value) in new (string, object)[] { ("Text", text), ("StartX", x), ("EndX", x + 10f * text.Length), ("BaselineY", y) })
+            {
+                chunk.GetType().GetField(field).SetValue(chunk, value);
+            }
+            return (TextRenderInfo)Activator.CreateInstance(typeof(TextRenderInfo), BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { chunk }, null);
         }
 
         /// <summary>A negative amount written in scientific notation keeps its value.</summary>

@@ -227,18 +227,20 @@ namespace RelationshipDepict.Import.View
                 }
                 //增加计算列
                 Dictionary<string, KeyValuePair<string, string>> headerMaps;
-                // Re-adding the stored constant columns relies on the cached File.DataTable not
-                // already holding them; DataColumnCollection.Add throws on a duplicate name, which
-                // lands in the catch below and leaves Data unset.
+                // A reopened preview reuses the cached File.DataTable, which already holds the
+                // stored constant columns, so only the ones it lacks are added.
                 if (AddColums.TryGetValue(File.Id, out headerMaps))
                 {
                     foreach (var item in headerMaps)
                     {
-                        File.DataTable.Columns.Add(new DataColumn()
+                        if (!File.DataTable.Columns.Contains(item.Key))
                         {
-                            ColumnName = item.Key,
-                            DefaultValue = item.Value.Value
-                        });
+                            File.DataTable.Columns.Add(new DataColumn()
+                            {
+                                ColumnName = item.Key,
+                                DefaultValue = item.Value.Value
+                            });
+                        }
                     }
                 }
                 // Trim removes any of the characters r,o,w,n,u,m,b,e from both ends of the current

@@ -367,6 +367,57 @@ namespace RelationshipDepict.Tests
             Assert.Equal(new[] { "导入开户信息数据文件", "导入手机资料数据文件" }, titles);
         }
 
+        /// <summary>
+        /// A constant column added in the preview (AddMapCellViewModel, kept in AddColums and added
+        /// to the file's table), the preview closed and opened again for the same file: the cached
+        /// table is shown again with that column, once.
+        /// </summary>
+        [Fact]
+        public void PreviewOpenedAgainAfterAConstantColumnShowsTheFile()
+        {
+            var file = PreviewFile(".csv", new List<string> { "账号,户名,开户日期,开户方式", "6210001,王五,2019-04-05,柜面" });
+            var first = OpenPreview(file);
+            Assert.NotNull(first.Data);
+            first.Data.Columns.Add(new System.Data.DataColumn { ColumnName = "开户行", DefaultValue = "工行" });
+            FilePreviewViewModel.AddColums[file.Id] = new Dictionary<string, KeyValuePair<string, string>> { { "开户行", new KeyValuePair<string, string>("Bank", "工行") } };
+            try
+            {
+                var again = OpenPreview(file);
+                Assert.NotNull(again.Data);
+                Assert.Single(again.Data.Columns.Cast<System.Data.DataColumn>(), c => c.ColumnName == "开户行");
+                Assert.Equal("工行", again.Data.Rows[0]["开户行"]);
+            }
+            finally
+            {
+                FilePreviewViewModel.AddColums.Remove(file.Id);
+            }
+        }
+
+        /// <summary>A text file as ImportViewModel.CreateFile enters it (reader, header, row count).</summary>
+        private ImportFileViewModel PreviewFile(string extension, List<string> lines)
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + extension);
+            File.WriteAllLines(path, lines, Encoding.UTF8);
+            files.Add(path);
+            var reader = FileReaderFactory.CreatFileReader(path, false);
+            var header = reader.GetTableHeader(new TableHeaderExtractRule { Rule = "(账号)|(户名)", MatchCount = 2 }).Single();
+            return new ImportFileViewModel { FilePath = path, FileName = Path.GetFileName(path), ComFileReader = reader, HeaderIndex = header, Sheet = header.SheetName, DataRows = reader.LinesCount(header.SheetName), TemplateType = (int)TemplateTypes.开户信息模板 };
+        }
+
+        /// <summary>
+        /// Opens the preview with what FilePreviewCommandExecute hands it and waits for its read.
+        /// Its set-up ends at TableMapComboBoxBehavior, which reads WPF resources; what runs before stays.
+        /// </summary>
+        private static FilePreviewViewModel OpenPreview(ImportFileViewModel file)
+        {
+            var preview = new FilePreviewViewModel();
+            preview.InitParm(new Dictionary<string, object> { { "data", new Dictionary<string, object> { { "TemplateType", TemplateTypes.开户信息模板 }, { "DefaultMapTemplate", new MapTemplate { Id = Guid.NewGuid().ToString(), TemplateType = (int)TemplateTypes.开户信息模板 } }, { "File", file } } } });
+            Assert.Same(file, preview.File);
+            preview.Initialized();
+            Assert.True(SpinWait.SpinUntil(() => !preview.IsBusy, 10000));
+            return preview;
+        }
+
         private void DeleteAccount(string account)
         {
             var opened = service.GetBankAccountInfoByAccount(account);

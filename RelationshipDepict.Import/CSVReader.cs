@@ -221,8 +221,8 @@ namespace RelationshipDepict.Import
         }
         /// <summary>
         /// Falls back to a plain table when no rule matches. The record at heardIndex becomes the
-        /// header row with the record number as its first column, and the record at startIdx is
-        /// skipped.
+        /// header row with the record number as its first column, and that header record is
+        /// skipped where the read takes it in.
         /// </summary>
         public DataTable GetDataTable(string sheet, int heardIndex = 0, int startIdx = 1, int count = -1)
         {
@@ -237,8 +237,8 @@ namespace RelationshipDepict.Import
             }
             else
             {
-                // When startIdx is at or before the header, it moves to the header index, so the
-                // header line is not repeated as data.
+                // When startIdx is at or before the header, it moves to the header index; only the
+                // header record is skipped, so a page read from below it keeps its first record.
                 startIdx = startIdx <= heardIndex ? heardIndex : startIdx;
                 var firstline = ReadCsv(heardIndex, 1).ElementAt(0);
                 var columns = ArrangeContent(firstline.Value.Split(Separators, StringSplitOptions.None));
@@ -251,7 +251,7 @@ namespace RelationshipDepict.Import
                 });
                 foreach (var text in records)
                 {
-                    if (text.Key == startIdx) { continue; }
+                    if (text.Key == heardIndex) { continue; }
                     SetDataRow(ref htable, text.Key, text.Value);
                 }
 

@@ -574,17 +574,17 @@ namespace RelationshipDepict.Import.View
         {
             try
             {
-                // The index moves forward before the bound check, so a file whose row count is
-                // exactly a multiple of the page size still gets its final page; only a step past
-                // DataRows stops.
-                crruntIndex += SystemConfig.ImportDataLoadSize;
-                if (crruntIndex > File.DataRows)
+                // The next page starts where the rows already asked for end (header row plus
+                // crruntIndex), and the index moves forward only after it; a table given whole (a
+                // web-page file has no reader) has nothing more to read.
+                if (crruntIndex >= File.DataRows || File.FileReader == null)
                 {
                     IsAllLoaded = true;
                     ToolDialog.ShowConfirm($"已经全部加载完了！", DialogInfoTypes.Warning);
                     return;
                 }
-                var tmptable = File.FileReader.GetDataTable(File.Sheet, File.HeaderIndex.RowIndex, crruntIndex, SystemConfig.ImportDataLoadSize);
+                var tmptable = File.FileReader.GetDataTable(File.Sheet, File.HeaderIndex.RowIndex, File.HeaderIndex.RowIndex + crruntIndex, SystemConfig.ImportDataLoadSize);
+                crruntIndex += SystemConfig.ImportDataLoadSize;
                 // Merge combines by primary key when the table has one, otherwise it appends; the
                 // first column is the renamed row-number column, so appended pages keep their
                 // numbering.
@@ -621,8 +621,8 @@ namespace RelationshipDepict.Import.View
         private DataTable data;
         /// <summary>
         /// Starts at one page so the first read fills one page and LoadMore begins at the second.
-        /// Example: with a page size of 100, the first read takes 100 rows and LoadMore asks for
-        /// rows from 200.
+        /// Example: with a page size of 100 and the header in row 0, the first read takes the rows
+        /// up to 100 and LoadMore asks for rows from 100.
         /// </summary>
         private int crruntIndex = SystemConfig.ImportDataLoadSize;
 

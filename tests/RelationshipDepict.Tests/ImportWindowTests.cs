@@ -368,6 +368,27 @@ namespace RelationshipDepict.Tests
         }
 
         /// <summary>
+        /// The import window's 调整模板 on a text file (header and 150 rows): the preview opens as
+        /// FilePreviewCommandExecute opens it, showing the first page, and 加载更多 brings the rest,
+        /// each row once. The view's grid can't be made here, so its refresh after the rows are
+        /// merged into Data stops at the missing grid.
+        /// </summary>
+        [Fact]
+        public void PreviewLoadMoreBringsTheRowsAfterTheFirstPage()
+        {
+            var lines = new List<string> { "账号,户名,交易日期,交易金额" };
+            lines.AddRange(Enumerable.Range(1, 150).Select(i => $"62{i:D6},王{i},2024-05-01,{i}"));
+            var file = PreviewFile(".csv", lines);
+
+            var preview = OpenPreview(file);
+            Assert.Equal(99, preview.Data.Rows.Count);
+            preview.LoadMoreCommand.Execute(null);
+
+            var accounts = preview.Data.Rows.Cast<System.Data.DataRow>().Select(r => r["账号"].ToString()).ToList();
+            Assert.Equal(Enumerable.Range(1, 150).Select(i => $"62{i:D6}"), accounts);
+        }
+
+        /// <summary>
         /// A constant column added in the preview (AddMapCellViewModel, kept in AddColums and added
         /// to the file's table), the preview closed and opened again for the same file: the cached
         /// table is shown again with that column, once.

@@ -24,7 +24,12 @@ namespace Miverio.IA.Client.Controls
 
         public void Stop()
         {
-            _timer.Change(System.Threading.Timeout.Infinite, DelayMillionSeconds);
+            // The queued action is dropped with the timer, so the next add starts it again.
+            lock (_executes)
+            {
+                _executes.Clear();
+                _timer.Change(System.Threading.Timeout.Infinite, DelayMillionSeconds);
+            }
         }
 
         public void AddExecute(Action execute)
@@ -56,8 +61,9 @@ namespace Miverio.IA.Client.Controls
                 // keystrokes run only the third.
                 DoAction = _executes.LastOrDefault();
                 _executes.Clear();
+                // Stopped inside the lock, so an action added right after restarts the timer.
+                _timer.Change(System.Threading.Timeout.Infinite, DelayMillionSeconds);
             }
-            _timer.Change(System.Threading.Timeout.Infinite, DelayMillionSeconds);
             Telerik.Windows.Controls.ViewModelBase.InvokeOnUIThread(() =>
             {
                 DoAction.Invoke();

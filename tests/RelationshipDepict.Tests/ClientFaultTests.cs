@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using Miverio.IA.Client.Common;
+using Miverio.IA.Client.Controls;
 using Miverio.IA.Client.Controls.Attachment;
 using Xunit;
 
@@ -53,6 +54,24 @@ namespace RelationshipDepict.Tests
 
             Assert.Equal(Guid.Empty, task.Result);
             Assert.True(failed.Wait(TimeSpan.FromSeconds(10)));
+        }
+
+        [Fact]
+        public void DelayHelperRunsActionsAddedWhileItsTimerFiresOrAfterStop()
+        {
+            var helper = new UIDelayHelper(1);
+            var end = DateTime.Now.AddSeconds(2);
+            while (DateTime.Now < end) helper.AddExecute(() => { });
+            var done = new System.Threading.ManualResetEventSlim();
+            helper.AddExecute(done.Set);
+            Assert.True(done.Wait(TimeSpan.FromSeconds(5)));
+
+            var stopped = new UIDelayHelper(200);
+            stopped.AddExecute(() => { });
+            stopped.Stop();
+            var after = new System.Threading.ManualResetEventSlim();
+            stopped.AddExecute(after.Set);
+            Assert.True(after.Wait(TimeSpan.FromSeconds(5)));
         }
     }
 }

@@ -49,12 +49,12 @@ namespace Miverio.IA.Client.Navigation
             set
             {
                 // Clearing global busy also clears local busy, so a page does not stay busy after
-                // the global overlay ends.
+                // the global overlay ends. The flag is set first, so IsBusy takes its local branch.
+                _IsGlobalBusy = value;
                 if (value == false)
                 {
                     this.IsBusy = false;
                 }
-                _IsGlobalBusy = value;
             }
         }
 

@@ -120,5 +120,16 @@ namespace RelationshipDepict.Tests
             Assert.Equal(1, page.InitializedCount);
             Assert.False(new NavigationService(Guid.NewGuid().ToString()).Navigate(new Uri("tortavio://tests/navigation/unknown")));
         }
+
+        [Fact]
+        public void EndingGlobalBusyClearsThePagesOwnBusy()
+        {
+            var page = new NavigationSampleViewModel();
+            page.IsBusy = true;
+            page.IsGlobalBusy = true;
+            page.IsGlobalBusy = false;
+
+            Assert.False(page.IsBusy);
+        }
     }
 }

@@ -567,7 +567,8 @@ DependencyProperty.Register("Multiple", typeof(bool), typeof(HCombobox),
             var temp = sender as RadAutoCompleteBox;
             // Setting SearchText to "" below raises this event again. This return stops that
             // second call before it unchecks anything, so the item just picked stays checked.
-            if (temp != null && temp.SearchText == "") return;
+            // A cleared selection (text edited after a pick) adds no item and picks nothing.
+            if ((temp != null && temp.SearchText == "") || e.AddedItems.Count == 0) return;
             (DataContext as ComboxboxDataList).DownListData.ToList().ForEach(T => {
                 T.IsChecked = false;
             });

@@ -115,14 +115,15 @@ namespace Miverio.IA.Client.Controls
     public static class TextBlockHighLight
     {
         /// <summary>
-        /// Keywords are matched as literal text, ignoring case.
+        /// Keywords are matched as literal text, ignoring case; empty keywords are skipped, as they
+        /// would match everywhere.
         /// </summary>
         public static List<object> HightLight(this TextBlock textBlock, List<string> keyWords)
         {
             var text = textBlock.Text;
             List<object> runs = new List<object>();
             StringBuilder sb = new StringBuilder();
-            foreach (var keyword in keyWords)
+            foreach (var keyword in keyWords.Where(T => !string.IsNullOrEmpty(T)))
             {
                 sb.AppendFormat("({0})|", System.Text.RegularExpressions.Regex.Escape(keyword));
             }
@@ -135,7 +136,7 @@ namespace Miverio.IA.Client.Controls
             textBlock.Inlines.Clear();
             foreach (var str in array)
             {
-                // With an empty keyword list the pattern is empty, and this check keeps every
+                // With no non-empty keyword the pattern is empty, and this check keeps every
                 // piece as plain text.
                 if (!string.IsNullOrEmpty(regex.ToString()) && regex.Match(str).Success)
                 {
@@ -161,7 +162,7 @@ namespace Miverio.IA.Client.Controls
         {
             List<Tuple<string, bool>> runs = new List<Tuple<string, bool>>();
             StringBuilder sb = new StringBuilder();
-            foreach (var keyword in keyWords)
+            foreach (var keyword in keyWords.Where(T => !string.IsNullOrEmpty(T)))
             {
                 sb.AppendFormat("({0})|", System.Text.RegularExpressions.Regex.Escape(keyword));
             }

@@ -73,5 +73,14 @@ namespace RelationshipDepict.Tests
             stopped.AddExecute(after.Set);
             Assert.True(after.Wait(TimeSpan.FromSeconds(5)));
         }
+
+        [Fact]
+        public void HighlightMarksOnlyTheKeywordsWhenTheKeywordListHoldsAnEmptyEntry()
+        {
+            var runs = "a[b]c".HightLight2(new System.Collections.Generic.List<string> { "[b]", "" });
+
+            Assert.Equal("a[b]c", string.Concat(runs.Select(r => r.Item1)));
+            Assert.Equal(new[] { false, true, true, true, false }, runs.Select(r => r.Item2).ToArray());
+        }
     }
 }

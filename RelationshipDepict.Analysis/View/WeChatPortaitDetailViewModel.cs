@@ -273,7 +273,7 @@ namespace RelationshipDepict.Analysis.View
                         };
 
                         List<WXBillDto> result1 = RelationshipServiceProxy.Instance.GetWXBillListByFilter(searchDto);
-                        WXBText.AddRange(result1);
+                        WXBText.AddRange(FilterByDirection(result1, p0));
                     }
 
                     if (Type == 2)
@@ -295,7 +295,7 @@ namespace RelationshipDepict.Analysis.View
                         };
 
                         List<WXBillDto> result2 = RelationshipServiceProxy.Instance.GetWXBillListByFilter(searchDto);
-                        WXBText.AddRange(result2);
+                        WXBText.AddRange(FilterByDirection(result2, p0));
                     }
 
                     if (Type == 3)
@@ -316,7 +316,7 @@ namespace RelationshipDepict.Analysis.View
                         };
 
                         List<WXBillDto> result3 = RelationshipServiceProxy.Instance.GetWXBillListByFilter(searchDto);
-                        WXBText.AddRange(result3);
+                        WXBText.AddRange(FilterByDirection(result3, p0));
                     }
                 }
 
@@ -337,6 +337,20 @@ namespace RelationshipDepict.Analysis.View
                 this.IsBusy = false;
                 ExceptionHelper.Show(ex);
             }
+        }
+
+        /// <summary>
+        /// Direction 1 keeps the records in which the accounts of p0 pay, direction 0 those in
+        /// which they receive; the service matches either side, so both cases are checked. No
+        /// direction, or any other value, keeps every record.
+        /// </summary>
+        private List<WXBillDto> FilterByDirection(List<WXBillDto> list, List<string> p0)
+        {
+            if (Direction == 1)
+                return list.Where(t => (t.TradeDirection && p0.Contains(t.AccountNumber)) || (!t.TradeDirection && p0.Contains(t.OtherAccountNumber))).ToList();
+            if (Direction == 0)
+                return list.Where(t => (!t.TradeDirection && p0.Contains(t.AccountNumber)) || (t.TradeDirection && p0.Contains(t.OtherAccountNumber))).ToList();
+            return list;
         }
     }
 }

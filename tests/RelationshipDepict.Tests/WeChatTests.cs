@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Miverio.IA.Client.Common;
+using Miverio.IA.Client.Windows.Proxy;
 using Miverio.IA.Infrastructure.Core.Ioc;
 using Miverio.IA.Infrastructure.Core.Serializer;
+using RelationshipDepict.Analysis.View;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Interface;
 using Xunit;
@@ -87,6 +90,46 @@ namespace RelationshipDepict.Tests
 
                 service.DeleteWXBillsByNumber(taskId, new List<string> { WxC });
                 Assert.Equal(2, service.GetWXBillsCount(taskId, WxA));
+            }
+            finally
+            {
+                service.DeleteSurveyArchive(taskId);
+            }
+        }
+
+        /// <summary>
+        /// The WeChat detail page opened on two accounts with a direction lists only the bills in
+        /// which the first account pays (1) or receives (0), whichever account recorded them.
+        /// </summary>
+        [Fact]
+        public void WeChatDetailPageKeepsTheDirectionItIsOpenedWith()
+        {
+            if (Container.Current == null)
+            {
+                Container.Init(typeof(IRelationshipDepict).Assembly);
+            }
+            SystemContext.ProxyFactory = new ProxyFactory();
+            EntryAssembly.Ensure();
+            var service = Container.Resolve<IRelationshipDepict>();
+            var taskId = service.SaveSurveyArchive(new SurveyArchiveDto { Name = "微信 " + Guid.NewGuid().ToString("N"), Code = "W-2" });
+            try
+            {
+                var importNo = Guid.NewGuid().ToString();
+                var rows = new List<ImportBase> { Bill(WxA, WxB, 100, false, "转账", 0, 81), Bill(WxA, WxB, 30, true, "转账", 1, 82), Bill(WxB, WxA, 7, false, "转账", 2, 83) };
+                rows.ForEach(t => { t.Id = Guid.NewGuid().ToString(); t.ImportNo = importNo; t.TaskId = taskId; });
+                service.Import(importNo, SerializeHelp.ProtobufSerializer(rows));
+                service.ImportCommit(importNo);
+
+                List<double> Opened(int direction)
+                {
+                    var page = new WeChatPortaitDetailViewModel();
+                    page.InitParm(new Dictionary<string, object> { { "type", "3" }, { "taskid", taskId }, { "bankcard0", WxA }, { "bankcard1", WxB }, { "direction", direction } });
+                    page.Initialized();
+                    return page.WXBillList.Select(t => t.TradeMoney).ToList();
+                }
+                Assert.Equal(new[] { 100d }, Opened(1));
+                Assert.Equal(new[] { 30d, 7d }, Opened(0));
+                Assert.Equal(new[] { 100d, 30d, 7d }, Opened(-1));
             }
             finally
             {

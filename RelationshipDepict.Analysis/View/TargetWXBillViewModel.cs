@@ -614,10 +614,12 @@ namespace RelationshipDepict.Analysis.View
         }
 
         /// <summary>
-        /// The collections are cleared before base disposal.
+        /// The data-change subscription is dropped and the collections are cleared before base
+        /// disposal.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
+            MessageEventBus.Instance.UnSubscribe(MessageTokens.RefreshurFromDataChanged, DataDetailChanged);
             WXBillList.Clear();
             AllWXBills.Clear();
             WXTargetList.Clear();

@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
 using Miverio.IA.Client.Common;
+using Miverio.IA.Client.Navigation;
+using Miverio.IA.Client.Windows;
 using Miverio.IA.Client.Windows.Proxy;
 using Miverio.IA.Infrastructure.Core.Ioc;
 using Miverio.IA.Infrastructure.Core.Serializer;
@@ -135,6 +139,27 @@ namespace RelationshipDepict.Tests
             {
                 service.DeleteSurveyArchive(taskId);
             }
+        }
+
+        /// <summary>
+        /// The WeChat bill page, once disposed, no longer answers the data-change message: it
+        /// starts no reload of its account tree.
+        /// </summary>
+        [Fact]
+        public async Task DisposedWeChatBillPageIgnoresDataChanges()
+        {
+            if (Container.Current == null)
+            {
+                Container.Init(typeof(IRelationshipDepict).Assembly);
+            }
+            SystemContext.ProxyFactory = new ProxyFactory();
+            var page = new TargetWXBillViewModel(Guid.NewGuid().ToString());
+            var load = typeof(TargetWXBillViewModel).GetField("InitTargetWXAccountTask", BindingFlags.NonPublic | BindingFlags.Instance);
+            await (Task)load.GetValue(page);
+            page.Dispose();
+            var before = load.GetValue(page);
+            MessageEventBus.Instance.Publish(MessageTokens.RefreshurFromDataChanged, this, new MessageEventArgs { Argument = new DiagramSaveArg() });
+            Assert.Same(before, load.GetValue(page));
         }
     }
 }

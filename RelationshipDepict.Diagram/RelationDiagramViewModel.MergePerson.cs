@@ -38,19 +38,6 @@ namespace RelationshipDepict.Diagram
                     return L != null && (tartetIds.Any(a => a == L.SourceId) || tartetIds.Any(a => a == L.TargetId));
                 }).ToList();
 
-                // Old links are removed before the people are deleted and re-added as new links
-                // pointing at the merged node.
-                foreach (var line in links)
-                {
-                    DiagramSource.RemoveLink(line);
-                }
-                // Links whose both ends are merged people would become self-links on the new
-                // person, so they are dropped here and never recreated.
-                links.RemoveAll(t =>
-                {
-                    var L = t.Content as ManualRelationLink;
-                    return L != null && personModelList.Any(p => L.SourceId == p.Id) && personModelList.Any(p => L.TargetId == p.Id);
-                });
                 //合并后的人物名字或绰号及任务ID查找TaskXXX是否存在，如果存在就给与提示
                 var newpersonName = string.IsNullOrWhiteSpace(newperson.Name) ? newperson.Nickname : newperson.Name;
           
@@ -83,6 +70,19 @@ namespace RelationshipDepict.Diagram
                     }
                 }
                 
+                // Old links are removed before the people are deleted and re-added as new links
+                // pointing at the merged node.
+                foreach (var line in links)
+                {
+                    DiagramSource.RemoveLink(line);
+                }
+                // Links whose both ends are merged people would become self-links on the new
+                // person, so they are dropped here and never recreated.
+                links.RemoveAll(t =>
+                {
+                    var L = t.Content as ManualRelationLink;
+                    return L != null && personModelList.Any(p => L.SourceId == p.Id) && personModelList.Any(p => L.TargetId == p.Id);
+                });
                 // Captured once so the closures do not depend on later changes to the person.
                 bool isTarget = newperson.IsFollow == 1;
                 var addCom = new UndoableDelegateCommand(AddTargets, redo =>

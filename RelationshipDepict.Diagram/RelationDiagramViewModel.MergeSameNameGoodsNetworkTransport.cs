@@ -64,6 +64,7 @@ namespace RelationshipDepict.Diagram
                             DiagramSource.AddNodeItem(m);
                         }
                     }
+                    MergeIntoNode(m, plist.Select(b => b.Id).ToList());
                 }
 
                 // Except removes every grouped model, so only incoming models with a name of their
@@ -124,6 +125,7 @@ namespace RelationshipDepict.Diagram
                             DiagramSource.AddNodeItem(m);
                         }
                     }
+                    MergeIntoNode(m, plist.Select(b => b.Id).ToList());
                 }
 
                 foreach (var model in incomingModels.Except(sameNameGroups.SelectMany(a => a.ToList())))
@@ -180,6 +182,7 @@ namespace RelationshipDepict.Diagram
                             DiagramSource.AddNodeItem(m);
                         }
                     }
+                    MergeIntoNode(m, plist.Select(b => b.Id).ToList());
                 }
 
                 foreach (var model in incomingModels.Except(sameNameGroups.SelectMany(a => a.ToList())))

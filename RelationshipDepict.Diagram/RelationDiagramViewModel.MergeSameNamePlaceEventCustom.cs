@@ -54,8 +54,8 @@ namespace RelationshipDepict.Diagram
                     }
                     else
                     {
-                        // Only one matching node receives the merged content; nodes holding the
-                        // other group members keep their old content.
+                        // One matching node receives the merged content; the nodes holding the
+                        // other group members are folded into it below.
                         var nd = nodes.Values.FirstOrDefault(a => members.Any(b => b.Id == a.Id));
                         if (nd != null)
                         {
@@ -68,6 +68,7 @@ namespace RelationshipDepict.Diagram
                             DiagramSource.AddNodeItem(vm);
                         }
                     }
+                    MergeIntoNode(vm, members.Select(b => b.Id).ToList());
                 }
                 // Incoming items whose name matched nothing are added, or replace the content of
                 // the node that already has their Id.
@@ -83,6 +84,32 @@ namespace RelationshipDepict.Diagram
                         node.Content = model;
                         node.Id = model.Id;
                     }
+                }
+            }
+        }
+
+        /// <summary>
+        /// 同名合并后，其余成员的节点并入合并节点：连线改接到合并节点，再删去这些节点
+        /// </summary>
+        private void MergeIntoNode(object merged, List<string> memberIds)
+        {
+            var node = DiagramSource.InternalItems.FirstOrDefault(T => T.Content == merged);
+            foreach (var other in DiagramSource.InternalItems.Where(T => T != node && memberIds.Contains(T.Id)).ToList())
+            {
+                var links = DiagramSource.InternalLinks.Where(T => T.Source == other || T.Target == other).ToList();
+                DiagramSource.Delete(other);
+                foreach (var link in links)
+                {
+                    var source = link.Source == other ? node : link.Source;
+                    var target = link.Target == other ? node : link.Target;
+                    if (source == target)
+                        continue;
+                    if (link.Content is RelationLinkBase content)
+                    {
+                        content.SourceId = source.Id;
+                        content.TargetId = target.Id;
+                    }
+                    DiagramSource.AddLinkItem(link.Content, source, target);
                 }
             }
         }
@@ -195,6 +222,7 @@ namespace RelationshipDepict.Diagram
                             DiagramSource.AddNodeItem(vm);
                         }
                     }
+                    MergeIntoNode(vm, members.Select(b => b.Id).ToList());
                 }
                 // Custom items not in any same-name group are added or replace existing content by
                 // Id.

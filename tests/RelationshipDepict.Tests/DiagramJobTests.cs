@@ -400,5 +400,23 @@ namespace RelationshipDepict.Tests
                 service.DeleteSurveyArchive(task);
             }
         }
+
+        [Fact]
+        public void A_place_merged_by_name_folds_every_same_name_node_into_one_with_their_links()
+        {
+            var model = new RelationDiagramViewModel();
+            var person = Person(model, "张三");
+            var places = new[] { "一", "二" }.Select(r => model.DiagramSource.AddNodeItem(new PlaceInfoModel { Id = Guid.NewGuid().ToString(), Name = "仓库", Remark = r })).ToList();
+            model.DiagramSource.AddLinkItem(new RelationshipLink(person, places[1]) { Content = new ManualRelationLink { SourceId = person.Id, TargetId = places[1].Id } });
+
+            typeof(RelationDiagramViewModel).GetMethod("MergeSameNamePlaceInfoModel", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(model, new object[] { new List<PlaceInfoModel> { new PlaceInfoModel { Id = Guid.NewGuid().ToString(), Name = "仓库", Remark = "三" } } });
+
+            var place = Assert.Single(model.DiagramSource.InternalItems, T => T.Content is PlaceInfoModel);
+            Assert.Equal("一;二;三", ((PlaceInfoModel)place.Content).Remark);
+            var link = Assert.Single(model.DiagramSource.InternalLinks);
+            Assert.Same(place, link.Target);
+            Assert.Equal(place.Id, ((ManualRelationLink)link.Content).TargetId);
+        }
     }
 }

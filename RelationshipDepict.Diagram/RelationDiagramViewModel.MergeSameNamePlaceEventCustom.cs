@@ -159,6 +159,7 @@ namespace RelationshipDepict.Diagram
                             DiagramSource.AddNodeItem(vm);
                         }
                     }
+                    MergeIntoNode(vm, members.Select(b => b.Id).ToList());
                 }
                 // Events not in any same-name group are added or replace existing content by Id.
                 foreach (var model in incomingModels.Except(sameNameGroups.SelectMany(a => a.ToList())))

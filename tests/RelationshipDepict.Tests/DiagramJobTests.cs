@@ -402,7 +402,7 @@ namespace RelationshipDepict.Tests
         }
 
         [Fact]
-        public void A_place_merged_by_name_folds_every_same_name_node_into_one_with_their_links()
+        public void A_place_or_event_merged_by_name_folds_every_same_name_node_into_one_with_their_links()
         {
             var model = new RelationDiagramViewModel();
             var person = Person(model, "张三");
@@ -417,6 +417,13 @@ namespace RelationshipDepict.Tests
             var link = Assert.Single(model.DiagramSource.InternalLinks);
             Assert.Same(place, link.Target);
             Assert.Equal(place.Id, ((ManualRelationLink)link.Content).TargetId);
+
+            // events alike
+            var events = new[] { "一", "二" }.Select(r => model.DiagramSource.AddNodeItem(new EventInfoModel { Id = Guid.NewGuid().ToString(), Name = "会面", Remark = r })).ToList();
+            typeof(RelationDiagramViewModel).GetMethod("MergeSameNameEventInfoModel", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(model, new object[] { new List<EventInfoModel> { new EventInfoModel { Id = Guid.NewGuid().ToString(), Name = "会面", Remark = "三" } } });
+            var meeting = Assert.Single(model.DiagramSource.InternalItems, T => T.Content is EventInfoModel);
+            Assert.Equal("一;二;三", ((EventInfoModel)meeting.Content).Remark);
         }
     }
 }

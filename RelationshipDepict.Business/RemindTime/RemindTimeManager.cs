@@ -226,9 +226,9 @@ namespace RelationshipDepict.Business.RemindTime
         public List<RemindTimeDto> GetRemindTimeDataByNode(string userId, string machineCode, string masterDiagramId, string diagramId)
         {
             List<string> userIds = GetUserIds(userId, machineCode);
-            // The SQL uses @objectType, but the parameter object does not supply it.
+            // A node's reminders are those of its schedule, the one object type reminders have.
             string sql = @"SELECT * FROM t_rs_remindtime t WHERE t.UserId in @userIds and t.MasterDiagramId=@masterDiagramId and t.DiagramId=@diagramId and t.ObjectType=@objectType and t.IsDeleted=0;";
-            return DBContext.SqlDapper.GetModelList<RemindTimeDto>(sql, new { userIds, masterDiagramId, diagramId });
+            return DBContext.SqlDapper.GetModelList<RemindTimeDto>(sql, new { userIds, masterDiagramId, diagramId, objectType = (sbyte)EvroNix.Schedules.Model.RemindObjectType.Schedule });
         }
 
 

@@ -339,8 +339,8 @@ namespace RelationshipDepict.Business
             //删除连线为图表关系的
             this.DBContext.SqlDapper.ExecuteCommand(@" DELETE t from t_rs_manualrelationship t
                             left JOIN t_rs_object_relation r
-                            on t.Id = r.Objectone
-                           where r.Objectone<>@DiagramId and r.id is NULL  and t.Id in @Id", new { DiagramId = diagramDto.DiagramId, Id = diagramDto.DeleteObjectIds });
+                            on t.Id = r.Objecttwo and r.Objectone<>@DiagramId
+                           where r.id is NULL  and t.Id in @Id", new { DiagramId = diagramDto.DiagramId, Id = diagramDto.DeleteObjectIds });
             //强制删除连线为当前图表关系
             this.DBContext.SqlDapper.ExecuteCommand(@" DELETE t from t_rs_manualrelationship t
                             left JOIN t_rs_object_relation r

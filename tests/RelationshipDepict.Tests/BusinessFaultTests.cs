@@ -381,5 +381,39 @@ namespace RelationshipDepict.Tests
                 service.DeleteSurveyArchive(task);
             }
         }
+
+        [Fact]
+        public void ManualRelationshipDeletedFromAChartIsRemovedUnlessAnotherChartHoldsIt()
+        {
+            var service = Service();
+            var db = Container.Resolve<Data.IMysqlDb>();
+            var task = service.SaveSurveyArchive(new SurveyArchiveDto { Name = "档案 " + Guid.NewGuid().ToString("N"), Code = "C-10" });
+            var chart = service.AddRelationshipChart(new RelationshipChartDto { TaskId = task, Name = "关系图", DiagramData = "{\"Nodes\":[]}" });
+            var other = service.AddRelationshipChart(new RelationshipChartDto { TaskId = task, Name = "关系图二", DiagramData = "{\"Nodes\":[]}" });
+            Func<ManualRelationshipDto> link = () => new ManualRelationshipDto { Id = Guid.NewGuid().ToString(), TaskId = task, Type = "手工", CreateTime = DateTime.Now, ModifyTime = DateTime.Now };
+            var unlinked = link();
+            var shared = link();
+            Func<string, List<RelationshipDtoBase>, List<string>, List<string>, UpdateDiagramDto> update = (id, updates, ids, deletes) => new UpdateDiagramDto
+            {
+                TaskId = task, DiagramId = id, DiagramData = "{\"Nodes\":[]}", UpdateObject = updates, ObjectIds = ids, DeleteObjectIds = deletes
+            };
+            try
+            {
+                // one link no chart relates to, one that the other chart holds
+                db.Add(new Data.t_rs_manualrelationship { Id = unlinked.Id, Taskid = task, Type = "手工", Createtime = DateTime.Now, Modifytime = DateTime.Now });
+                service.UpdateRSChartDiagram(update(other, new List<RelationshipDtoBase> { shared }, new List<string> { shared.Id }, new List<string>()));
+                service.UpdateRSChartDiagram(update(chart, new List<RelationshipDtoBase>(), new List<string>(), new List<string> { unlinked.Id, shared.Id }));
+                var left = db.SqlDapper.GetModelList<Data.t_rs_manualrelationship>("select * from t_rs_manualrelationship where Taskid=@Task", new { Task = task });
+                Assert.Equal(shared.Id, Assert.Single(left).Id);
+            }
+            finally
+            {
+                db.SqlDapper.ExecuteCommand("delete from t_rs_manualrelationship where Taskid=@Task", new { Task = task });
+                db.SqlDapper.ExecuteCommand("delete from t_rs_object_relation where Objectone in (@Chart, @Other)", new { Chart = chart, Other = other });
+                service.DeleteRSChart(chart);
+                service.DeleteRSChart(other);
+                service.DeleteSurveyArchive(task);
+            }
+        }
     }
 }

@@ -289,7 +289,7 @@ namespace RelationshipDepict.ThinkingMap
                                         txt.CreatorId = SystemContext.User.UserID;
                                         txt.IsSendByMe = true;
                                         txt.Operator = (SyncUserModel)SynchManage.Instance.FindBySyncId(txt.CreatorId);
-                                        var schedulOperateEnum = ScheduleOperateEnum.DeleteSchedule;
+                                        var schedulOperateEnum = ScheduleOperateEnum.Add;
                                         txt.ScheduleState = EvroNix.Schedules.ScheduleStates.None;
                                         txt.Participants = new System.Collections.ObjectModel.ObservableCollection<SyncScheduleParticipant>();
                                         txt.RemindTimeModels = new List<RemindTimeModel>();
@@ -305,7 +305,7 @@ namespace RelationshipDepict.ThinkingMap
                                             redo =>
                                             {
                                                 // The first redo runs inside ExecuteCommand and
-                                                // pushes a DeleteSchedule operation. Later redos
+                                                // pushes an Add operation. Later redos
                                                 // after an undo set isAdd and restore the node as
                                                 // reverted from deleted.
                                                 if (isAdd)

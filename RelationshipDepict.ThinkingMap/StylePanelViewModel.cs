@@ -207,6 +207,8 @@ namespace RelationshipDepict.ThinkingMap
             // the inserted default model.
             SetPersonDefault();
             pEndIndex = endIndex;
+            // The default inserted above may be a system style, which no page counts.
+            ShowLoadMore(PersonStyleList.Where(t => !t.IsSystemPreinstall), DataEnum.人员, endIndex);
         }
 
         public void TextStyleListLoadMore()
@@ -239,8 +241,7 @@ namespace RelationshipDepict.ThinkingMap
         }
 
         /// <summary>
-        /// Replaces the collection rather than clearing it, so bindings pick up the new instance;
-        /// it does not touch IsPersonLoadMoreShow.
+        /// Replaces the collection rather than clearing it, so bindings pick up the new instance.
         /// </summary>
         private void PersonStyleListFresh(int startIndex, int endIndex)
         {
@@ -252,6 +253,7 @@ namespace RelationshipDepict.ThinkingMap
             }
             SetPersonDefault();
             pEndIndex = endIndex;
+            ShowLoadMore(PersonStyleList, DataEnum.人员, endIndex);
         }
 
         private void TextStyleListFresh(int startIndex, int endIndex)

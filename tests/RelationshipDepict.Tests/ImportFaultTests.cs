@@ -2,7 +2,15 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using iText.Kernel.Pdf.Canvas.Parser.Data;
+using Miverio.IA.Client.Common;
+using Miverio.IA.Client.Windows.Proxy;
+using Miverio.IA.Infrastructure.Core.Ioc;
+using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
 using RelationshipDepict.Import;
+using RelationshipDepict.Interface;
 using Xunit;
 
 namespace RelationshipDepict.Tests
@@ -248,11 +256,161 @@ namespace RelationshipDepict.Tests
             Assert.Equal("李四", rows["20240302"]["账户名称"]);
         }
 
+        /// <summary>CQABC workbook with two holder blocks: only transactions are rows, each with the holder of its own block.</summary>
+        [Fact]
+        public void CqabcTransactionsCarryTheHolderOfTheirBlock()
+        {
+            var holderHeader = new[] { "户名", "账号", "卡号", "开户证件名称", "证件号码" };
+            var flowHeader = new[] { "账号", "交易日期", "收方发生额", "付方发生额", "交易对手帐号", "交易对手名称" };
+            var sheet = Sheet(flowHeader.Length,
+                holderHeader,
+                new[] { "张三", "6228001", "6228001", "身份证", "110101199001011234" },
+                flowHeader,
+                new[] { "6228001", "20240301", "100", "0", "6228009", "王五" },
+                holderHeader,
+                new[] { "李四", "6228002", "6228002", "身份证", "110101199202021234" },
+                flowHeader,
+                new[] { "6228002", "20240302", "50", "0", "6228009", "王五" });
+
+            var flow = new CQABCExcelRule().GetFlowData(sheet);
+
+            Assert.Equal(new[] { "20240301", "20240302" }, flow.Rows.Cast<DataRow>().Select(r => r["交易日期"].ToString()));
+            Assert.Equal(new[] { "张三", "李四" }, flow.Rows.Cast<DataRow>().Select(r => r["账户名称"].ToString()));
+            Assert.Equal("110101199001011234", flow.Rows[0]["证件号码"]);
+        }
+
+        /// <summary>PSBC box-drawn text statement: a row whose summary names no outgoing kind is 借 when the balance of the row above falls by its amount.</summary>
+        [Fact]
+        public void PsbcTextRowDirectionFollowsTheBalanceOfTheRowAbove()
+        {
+            var lines = new[]
+            {
+                "账号:6210001 户名:张三",
+                "│序号│交易日期│交易渠道│摘要│交易金额│账户余额│对方账号/卡号/汇票号│交易机构名称│其他│",
+                "├──┼────┼──┼──┼───┼───┼───┼───┼──┤",
+                "│1│20240301│柜面│存入│100.00│100.00││││",
+                "│2│20240302│柜面│代付│30.00│70.00││││",
+                "└──┴────┴──┴──┴───┴───┴───┴───┴──┘",
+            };
+            var data = lines.Select((line, i) => (line, i)).ToDictionary(x => x.i, x => x.line);
+
+            var flow = new PSBCCsvRule().GetFlowData(data);
+
+            Assert.Equal(new[] { "贷", "借" }, flow.Rows.Cast<DataRow>().Select(r => (string)r["出入账标识"]));
+        }
+
+        /// <summary>CQNS PDF statement with the customer name and account number on one line: each is read on its own.</summary>
+        [Fact]
+        public void CqnsPdfNameAndAccountOnOneLineAreBothRead()
+        {
+            var strategy = new CQNS_PDFReader.PDFExtractionStategy();
+            foreach (var (text, x) in new[] { ("客户名称:", 50f), ("张三", 110f), ("卡/折/账号:", 200f), ("6217001", 280f) })
+            {
+                strategy.RenderText(PdfText(text, x, 700f));
+            }
+
+            Assert.Equal("6217001,张三", strategy.GetResultantText().Trim());
+        }
+
+        /// <summary>A text chunk as the PDF stand-in (stubs/iText) hands it to a strategy, 10 points a character.</summary>
+        private static TextRenderInfo PdfText(string text, float x, float y)
+        {
+            var chunk = Activator.CreateInstance(typeof(TextRenderInfo).Assembly.GetType("iText.PdfPigBridge.TextChunk"), true);
+            foreach (var (field, value) in new (string, object)[] { ("Text", text), ("StartX", x), ("EndX", x + 10f * text.Length), ("BaselineY", y) })
+            {
+                chunk.GetType().GetField(field).SetValue(chunk, value);
+            }
+            return (TextRenderInfo)Activator.CreateInstance(typeof(TextRenderInfo), BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { chunk }, null);
+        }
+
         /// <summary>A negative amount written in scientific notation keeps its value.</summary>
         [Fact]
         public void NegativeAmountInScientificNotationKeepsItsValue()
         {
             Assert.Equal("-1500", ScientificHelp.ValueScientificNotationConvert("-1.5E3"));
+        }
+
+        /// <summary>A 1x1 PNG, as a picture in a cell.</summary>
+        private static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
+
+        /// <summary>Writes an .xlsx: each sheet is a header 姓名/照片 and one row with the name, and a picture in row 1 at the given column (none when negative).</summary>
+        private static string PictureWorkbook(params (string name, int pictureColumn)[] sheets)
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx");
+            var book = new XSSFWorkbook();
+            int picture = book.AddPicture(Png, PictureType.PNG);
+            foreach (var (name, pictureColumn) in sheets)
+            {
+                var sheet = book.CreateSheet(name);
+                var header = sheet.CreateRow(0);
+                header.CreateCell(0).SetCellValue("姓名");
+                header.CreateCell(1).SetCellValue("照片");
+                sheet.CreateRow(1).CreateCell(0).SetCellValue(name);
+                if (pictureColumn >= 0)
+                {
+                    var drawing = sheet.CreateDrawingPatriarch();
+                    drawing.CreatePicture(new XSSFClientAnchor(0, 0, 0, 0, pictureColumn, 1, pictureColumn + 1, 2), picture);
+                }
+            }
+            using (var stream = File.Create(path))
+            {
+                book.Write(stream);
+            }
+            return path;
+        }
+
+        /// <summary>The NPOI reader's rules read their default maps through the service, as on the import screen.</summary>
+        private static void ScreenService()
+        {
+            EntryAssembly.Ensure();
+            if (Container.Current == null)
+            {
+                Container.Init(typeof(IRelationshipDepict).Assembly);
+            }
+            SystemContext.ProxyFactory = new ProxyFactory();
+        }
+
+        /// <summary>Workbook with a picture in the column right of the last data column: the sheet reads, the picture stays out.</summary>
+        [Fact]
+        public void PictureRightOfTheLastColumnIsLeftOut()
+        {
+            ScreenService();
+            var path = PictureWorkbook(("张三", 2));
+            try
+            {
+                using (var reader = new NPOIExcelReader(path))
+                {
+                    var table = reader.GetDataTable("张三");
+
+                    var row = Assert.Single(table.Rows.Cast<DataRow>());
+                    Assert.Equal("张三", row["姓名"]);
+                    Assert.IsNotType<PictureInfoModel>(row["照片"]);
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        /// <summary>Workbook with a picture on its second sheet only: the first sheet's rows get none, the second sheet's row gets it.</summary>
+        [Fact]
+        public void PictureStaysOnItsOwnSheet()
+        {
+            ScreenService();
+            var path = PictureWorkbook(("张三", -1), ("李四", 1));
+            try
+            {
+                using (var reader = new NPOIExcelReader(path))
+                {
+                    Assert.IsNotType<PictureInfoModel>(reader.GetDataTable("张三").Rows[0]["照片"]);
+                    Assert.IsType<PictureInfoModel>(reader.GetDataTable("李四").Rows[0]["照片"]);
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
         }
     }
 }

@@ -266,12 +266,20 @@ namespace RelationshipDepict.Diagram
             }
             if (personNode == null || personNode == node)
                 return;
+            FoldNodeInto(node, personNode);
+        }
+
+        /// <summary>
+        /// 节点的连线改接到 into 节点（两端相同的连线不再保留），再删去该节点
+        /// </summary>
+        private void FoldNodeInto(RelationshipNode node, RelationshipNode into)
+        {
             var links = DiagramSource.InternalLinks.Where(T => T.Source == node || T.Target == node).ToList();
             DiagramSource.Delete(node);
             foreach (var link in links)
             {
-                var source = link.Source == node ? personNode : link.Source;
-                var target = link.Target == node ? personNode : link.Target;
+                var source = link.Source == node ? into : link.Source;
+                var target = link.Target == node ? into : link.Target;
                 if (source == target)
                     continue;
                 if (link.Content is RelationLinkBase content)

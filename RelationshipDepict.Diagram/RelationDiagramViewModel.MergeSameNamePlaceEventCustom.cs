@@ -96,21 +96,7 @@ namespace RelationshipDepict.Diagram
             var node = DiagramSource.InternalItems.FirstOrDefault(T => T.Content == merged);
             foreach (var other in DiagramSource.InternalItems.Where(T => T != node && memberIds.Contains(T.Id)).ToList())
             {
-                var links = DiagramSource.InternalLinks.Where(T => T.Source == other || T.Target == other).ToList();
-                DiagramSource.Delete(other);
-                foreach (var link in links)
-                {
-                    var source = link.Source == other ? node : link.Source;
-                    var target = link.Target == other ? node : link.Target;
-                    if (source == target)
-                        continue;
-                    if (link.Content is RelationLinkBase content)
-                    {
-                        content.SourceId = source.Id;
-                        content.TargetId = target.Id;
-                    }
-                    DiagramSource.AddLinkItem(link.Content, source, target);
-                }
+                FoldNodeInto(other, node);
             }
         }
 

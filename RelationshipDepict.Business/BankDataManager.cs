@@ -385,9 +385,8 @@ namespace RelationshipDepict.Business
         /// <returns></returns>
         public List<BankCardDto> GetBankCardList(List<string> list)
         {
-            // Persons are linked here through 'BANKCARD' elements, while the other queries use
-            // 'ACCOUNT'. The holder join has no name filter, so a card matching several holder
-            // rows appears once per row.
+            // Each card gets the persons linked to it through 'ACCOUNT' elements. The holder join
+            // has no name filter, so a card matching several holder rows appears once per row.
             return DBContext.SqlDapper.GetModelList<BankCardDto>(@"select 
                                     t.Id,
                                     t.TaskId,
@@ -395,16 +394,16 @@ namespace RelationshipDepict.Business
                                     t.ISFOLLOW,                       
                                     t.IsManual,
                                     t.Remark,
-									(select  GROUP_CONCAT(person.id )  from t_rs_bankcard t
-                                    left join t_rs_person_element element on element.elementtype='BANKCARD' and t.id=element.elementid 
+									(select  GROUP_CONCAT(person.id )  from t_rs_bankcard t2
+                                    left join t_rs_person_element element on element.elementtype='ACCOUNT' and t2.id=element.elementid 
                                     left join t_rs_person person on element.personid=person.id
-                                            where t.id in @ids) PersonID,
+                                            where t2.id=t.id) PersonID,
                                     bankcarduser.BANKNAME,
 									bankcarduser.ACCOUNTNAME,										 
-									(select  GROUP_CONCAT(person.pkey )  from t_rs_bankcard t
-									left join t_rs_person_element element on element.elementtype='BANKCARD' and t.id=element.elementid 
+									(select  GROUP_CONCAT(person.pkey )  from t_rs_bankcard t2
+									left join t_rs_person_element element on element.elementtype='ACCOUNT' and t2.id=element.elementid 
                                     left join t_rs_person person on element.personid=person.id
-										where t.id in @ids) BankCardUser
+										where t2.id=t.id) BankCardUser
                                     from t_rs_bankcard t
 									LEFT JOIN t_rs_bankcarduserinfo bankcarduser on bankcarduser.ACCOUNT=t.ACCOUNTNUMBER or bankcarduser.BANKCARDNUMBER=t.ACCOUNTNUMBER 
                                             where t.id in @ids", new { ids = list.ToArray() });

@@ -1056,19 +1056,19 @@ namespace RelationshipDepict.Business
                                     t.Id,
                                     t.TaskId,
                                     t.ISFOLLOW,
-                                    (select  GROUP_CONCAT(p.id )  from t_rs_phone t
-                                    left join t_rs_person_element b on b.elementtype='PHONE' and t.id=b.elementid 
+                                    (select  GROUP_CONCAT(p.id )  from t_rs_phone t2
+                                    left join t_rs_person_element b on b.elementtype='PHONE' and t2.id=b.elementid 
                                     left join t_rs_person p on b.personid=p.id
-                                    where t.id IN @ids and t.taskid=@taskid) PersonID,
+                                    where t2.id=t.id and t2.taskid=@taskid) PersonID,
                                     t.IsManual,
                                     t.Remark,
                                     t.HM as PhoneNO,
                                     GETOWNERSHIPPLACE(t.HM) as OwnershipPlace,
                                     -- ifnull(t2.Name,t2.nickname) as PhoneUser,
-                                (select  GROUP_CONCAT(p.pkey )  from t_rs_phone t
-                                left join t_rs_person_element b on b.elementtype='PHONE' and t.id=b.elementid 
+                                (select  GROUP_CONCAT(p.pkey )  from t_rs_phone t2
+                                left join t_rs_person_element b on b.elementtype='PHONE' and t2.id=b.elementid 
                                 left join t_rs_person p on b.personid=p.id
-                                where t.id IN @ids  and t.taskid=@taskid) PhoneUser,
+                                where t2.id=t.id and t2.taskid=@taskid) PhoneUser,
                                         t.Icon
                                         from t_rs_phone t
                                         where t.taskid=@taskid and t.id IN @ids",
@@ -1098,18 +1098,18 @@ namespace RelationshipDepict.Business
                                     t.Id,
                                     t.TaskId,
                                     t.ISFOLLOW,
-                                    (select  GROUP_CONCAT(p.id )  from t_rs_phone t
-                                    left join t_rs_person_element b on b.elementtype='PHONE' and t.id=b.elementid 
+                                    (select  GROUP_CONCAT(p.id )  from t_rs_phone t2
+                                    left join t_rs_person_element b on b.elementtype='PHONE' and t2.id=b.elementid 
                                     left join t_rs_person p on b.personid=p.id
-                                    where t.HM IN @ids and t.taskid=@taskid) PersonID,
+                                    where t2.HM=t.HM and t2.taskid=@taskid) PersonID,
                                     t.IsManual,
                                     t.Remark,
                                     t.HM as PhoneNO,
                                     -- ifnull(t2.Name,t2.nickname) as PhoneUser,
-                                (select  GROUP_CONCAT(p.pkey )  from t_rs_phone t
-                                left join t_rs_person_element b on b.elementtype='PHONE' and t.id=b.elementid 
+                                (select  GROUP_CONCAT(p.pkey )  from t_rs_phone t2
+                                left join t_rs_person_element b on b.elementtype='PHONE' and t2.id=b.elementid 
                                 left join t_rs_person p on b.personid=p.id
-                                where t.HM IN @ids  and t.taskid=@taskid) PhoneUser,
+                                where t2.HM=t.HM and t2.taskid=@taskid) PhoneUser,
                                         t.Icon
                                         from t_rs_phone t
                                         where t.taskid=@taskid and t.HM IN @ids",

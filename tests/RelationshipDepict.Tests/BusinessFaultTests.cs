@@ -415,5 +415,39 @@ namespace RelationshipDepict.Tests
                 service.DeleteSurveyArchive(task);
             }
         }
+
+        [Fact]
+        public void PhoneAndCardListsGiveEachNumberOnlyItsOwnPersons()
+        {
+            var service = Service();
+            var db = Container.Resolve<Data.IMysqlDb>();
+            var task = Guid.NewGuid().ToString();
+            Func<string, string, string, string> number = (table, hm, pkey) =>
+            {
+                var id = Guid.NewGuid().ToString();
+                var column = table == "t_rs_phone" ? "Hm" : "Accountnumber";
+                db.SqlDapper.ExecuteCommand("insert into " + table + " (Id, Taskid, Isfollow, " + column + ") values (@Id, @Task, 1, @Hm); insert into t_rs_person (Id, Taskid, Pkey) values (@Person, @Task, @Pkey);"
+                    + "insert into t_rs_person_element (Id, Taskid, Personid, Elementtype, Elementid) values (@Element, @Task, @Person, @Type, @Id)",
+                    new { Id = id, Task = task, Hm = hm, Person = Guid.NewGuid().ToString(), Pkey = pkey, Element = Guid.NewGuid().ToString(), Type = table == "t_rs_phone" ? "PHONE" : "ACCOUNT" });
+                return id;
+            };
+            try
+            {
+                var ids = new List<string> { number("t_rs_phone", "13800000071", "张三"), number("t_rs_phone", "13800000072", "李四") };
+                number("t_rs_bankcard", "6222000011110071", "张三");
+                number("t_rs_bankcard", "6222000011110072", "李四");
+                Assert.Equal(new[] { "13800000071 张三", "13800000072 李四" }, service.GetPhoneList(task, ids).Select(p => p.PhoneNo + " " + p.PhoneUser).OrderBy(p => p));
+                Assert.Equal(new[] { "13800000071 张三", "13800000072 李四" },
+                    service.GetPhoneListByPhons(task, new List<string> { "13800000071", "13800000072" }).Select(p => p.PhoneNo + " " + p.PhoneUser).OrderBy(p => p));
+                Assert.Equal(new[] { "6222000011110071 张三", "6222000011110072 李四" }, service.GetTargetObject(task).BankCards.Select(c => c.AccountNumber + " " + c.BankCardUser).OrderBy(c => c));
+            }
+            finally
+            {
+                foreach (var table in new[] { "t_rs_phone", "t_rs_bankcard", "t_rs_person", "t_rs_person_element" })
+                {
+                    db.SqlDapper.ExecuteCommand("delete from " + table + " where Taskid=@Task", new { Task = task });
+                }
+            }
+        }
     }
 }

@@ -544,7 +544,7 @@ left join ( select * from t_rs_bankcarduserinfo where id in (
                 throw new Exception("号码已存在");
             }
             // The entity is rebuilt entirely from the dto, so an update overwrites every mapped
-            // column with the dto's values.
+            // column with the dto's values; only the stored creation time is kept.
             model = AutoMapperHelper.MapTo<t_rs_bankcardattribution>(dto);
 
             if (!isUpdate)
@@ -556,6 +556,7 @@ left join ( select * from t_rs_bankcarduserinfo where id in (
             }
             else
             {
+                model.CreateTime = (DBContext.FindByID<t_rs_bankcardattribution>(model.Id) ?? model).CreateTime;
                 model.ModifyTime = DateTime.Now;
 
 

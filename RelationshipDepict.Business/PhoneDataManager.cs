@@ -566,10 +566,10 @@ namespace RelationshipDepict.Business
                 }
             }
 
-            // A fresh entity carrying only the Id is filled from the dto. Every mapped column is
-            // written from the dto values.
+            // An edit fills the stored row from the dto, keeping its creation time, creator and
+            // other columns; a new record starts as a fresh entity carrying only the Id.
             if (info == null)
-                info = new t_rs_tfh()
+                info = DBContext.FindByID<t_rs_tfh>(Id) ?? new t_rs_tfh()
                 {
                     Id = Id,
                 };
@@ -637,7 +637,7 @@ namespace RelationshipDepict.Business
             }
 
             if (info == null)
-                info = new t_rs_ctqh()
+                info = DBContext.FindByID<t_rs_ctqh>(Id) ?? new t_rs_ctqh()
                 {
                     Id = Id,
                 };
@@ -703,7 +703,7 @@ namespace RelationshipDepict.Business
                 throw new Exception("基站码已存在");
             }
             if (info == null)
-                info = new t_rs_jzm()
+                info = DBContext.FindByID<t_rs_jzm>(Id) ?? new t_rs_jzm()
                 {
                     Id = Id,
                 };
@@ -778,6 +778,9 @@ namespace RelationshipDepict.Business
             }
             else
             {
+                var stored = DBContext.FindByID<t_rs_sjzt>(zt.Id) ?? zt;
+                zt.Createtime = stored.Createtime;
+                zt.Creator = stored.Creator;
                 zt.Modifytime = DateTime.Now;
                 zt.Modifier = "";
                 DBContext.Update<t_rs_sjzt>(zt);

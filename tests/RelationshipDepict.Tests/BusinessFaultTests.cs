@@ -449,5 +449,39 @@ namespace RelationshipDepict.Tests
                 }
             }
         }
+
+        [Fact]
+        public void BaseDataEditsKeepTheStoredCreationTime()
+        {
+            var service = Service();
+            var db = Container.Resolve<Data.IMysqlDb>();
+            var code = "9" + new Random().Next(100000, 999999);
+            var saves = new Dictionary<string, Func<string, string>>
+            {
+                { "t_rs_tfh", id => service.SaveTeFuHaoInfo(new TeFuHaoInfoDto { Id = id, Number = code, CompanyName = "测试公司" }) },
+                { "t_rs_ctqh", id => service.SaveAreaCodeInfo(new AreaCodeDto { Id = id, AreaCode = code, AreaName = "测试市", CodeType = 1 }) },
+                { "t_rs_jzm", id => service.SaveBaseStationCode(new JZMDto { Id = id, Code = code, Name = "测试基站" }) },
+                { "t_rs_sjzt", id => service.SaveCallAttribution(new CallAttributionDto { Id = id, ZT = code, SM = "移动" }) },
+                { "t_rs_bankcardattribution", id => service.SaveBankAttribution(new BankAttributionDto { Id = id, Attribution = code, BankName = "测试银行" }) }
+            };
+            var ids = saves.ToDictionary(s => s.Key, s => s.Value(null));
+            try
+            {
+                var created = new DateTime(2020, 1, 2, 3, 4, 5);
+                foreach (var row in ids)
+                {
+                    db.SqlDapper.ExecuteCommand("update " + row.Key + " set Createtime=@Created where Id=@Id", new { Created = created, Id = row.Value });
+                    saves[row.Key](row.Value);
+                }
+                Assert.All(ids, row => Assert.Equal(created, db.SqlDapper.GetValue<DateTime>("select Createtime from " + row.Key + " where Id=@Id", new { Id = row.Value })));
+            }
+            finally
+            {
+                foreach (var row in ids)
+                {
+                    db.SqlDapper.ExecuteCommand("delete from " + row.Key + " where Id=@Id", new { Id = row.Value });
+                }
+            }
+        }
     }
 }

@@ -385,8 +385,8 @@ namespace RelationshipDepict.Business
         /// <returns></returns>
         public List<BankCardDto> GetBankCardList(List<string> list)
         {
-            // Each card gets the persons linked to it through 'ACCOUNT' elements. The holder join
-            // has no name filter, so a card matching several holder rows appears once per row.
+            // Each card gets the persons linked to it through 'ACCOUNT' elements. Of the holder
+            // rows matching a card, one is joined: a named one first, then the latest modified.
             return DBContext.SqlDapper.GetModelList<BankCardDto>(@"select 
                                     t.Id,
                                     t.TaskId,
@@ -405,7 +405,7 @@ namespace RelationshipDepict.Business
                                     left join t_rs_person person on element.personid=person.id
 										where t2.id=t.id) BankCardUser
                                     from t_rs_bankcard t
-									LEFT JOIN t_rs_bankcarduserinfo bankcarduser on bankcarduser.ACCOUNT=t.ACCOUNTNUMBER or bankcarduser.BANKCARDNUMBER=t.ACCOUNTNUMBER 
+									LEFT JOIN t_rs_bankcarduserinfo bankcarduser on bankcarduser.Id=(select u.Id from t_rs_bankcarduserinfo u where u.ACCOUNT=t.ACCOUNTNUMBER or u.BANKCARDNUMBER=t.ACCOUNTNUMBER order by u.ACCOUNTNAME<>'' desc, u.MODIFYTIME desc limit 1)
                                             where t.id in @ids", new { ids = list.ToArray() });
         }
 

@@ -483,5 +483,25 @@ namespace RelationshipDepict.Tests
                 }
             }
         }
+
+        [Fact]
+        public void FollowedCardIsListedOnceWithItsNamedHolder()
+        {
+            var service = Service();
+            var db = Container.Resolve<Data.IMysqlDb>();
+            var task = Guid.NewGuid().ToString();
+            var account = "ACC" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            db.SqlDapper.ExecuteCommand("insert into t_rs_bankcard (Id, Taskid, Isfollow, Accountnumber) values (@Id, @Task, 1, @Acc);"
+                + "insert into t_rs_bankcarduserinfo (Id, Account, Bankcardnumber, Accountname) values (@Named, @Acc, '', '张三'), (@Other, @Acc, 'CARD', null)",
+                new { Id = Guid.NewGuid().ToString(), Task = task, Acc = account, Named = Guid.NewGuid().ToString(), Other = Guid.NewGuid().ToString() });
+            try
+            {
+                Assert.Equal("张三", Assert.Single(service.GetTargetObject(task).BankCards).AccountName);
+            }
+            finally
+            {
+                db.SqlDapper.ExecuteCommand("delete from t_rs_bankcard where Taskid=@Task; delete from t_rs_bankcarduserinfo where Account=@Acc", new { Task = task, Acc = account });
+            }
+        }
     }
 }

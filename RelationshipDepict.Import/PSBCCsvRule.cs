@@ -185,7 +185,7 @@ namespace RelationshipDepict.Import
                         FlowListIndex = i + 2;
                     }
                     // A bottom-border line ends the current table; the next header restarts it.
-                    if (temp.Contains("└") && i > FlowListIndex)
+                    if (temp.Contains("└") && i >= FlowListIndex)
                     {
                         FlowListIndex = 0;
                     }

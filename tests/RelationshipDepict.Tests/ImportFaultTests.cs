@@ -299,6 +299,29 @@ namespace RelationshipDepict.Tests
             Assert.Equal(new[] { "贷", "借" }, flow.Rows.Cast<DataRow>().Select(r => (string)r["出入账标识"]));
         }
 
+        /// <summary>PSBC box-drawn text statement: an account table with no transactions ends at its border, and the next account's transactions are read.</summary>
+        [Fact]
+        public void PsbcTextAccountWithoutTransactionsEndsAtItsBorder()
+        {
+            var lines = new[]
+            {
+                "账号:6210001 户名:张三",
+                "│序号│交易日期│交易渠道│摘要│交易金额│账户余额│对方账号/卡号/汇票号│交易机构名称│其他│",
+                "├──┼────┼──┼──┼───┼───┼───┼───┼──┤",
+                "└──┴────┴──┴──┴───┴───┴───┴───┴──┘",
+                "账号:6210002 户名:李四",
+                "│序号│交易日期│交易渠道│摘要│交易金额│账户余额│对方账号/卡号/汇票号│交易机构名称│其他│",
+                "├──┼────┼──┼──┼───┼───┼───┼───┼──┤",
+                "│1│20240301│柜面│存入│100.00│100.00││││",
+                "└──┴────┴──┴──┴───┴───┴───┴───┴──┘",
+            };
+            var data = lines.Select((line, i) => (line, i)).ToDictionary(x => x.i, x => x.line);
+
+            var flow = new PSBCCsvRule().GetFlowData(data);
+
+            Assert.Equal("6210002", Assert.Single(flow.Rows.Cast<DataRow>())["账号"]);
+        }
+
         /// <summary>CQNS PDF statement with the customer name and account number on one line: each is read on its own.</summary>
         [Fact]
         public void CqnsPdfNameAndAccountOnOneLineAreBothRead()

@@ -112,7 +112,7 @@ namespace RelationshipDepict.Import
                         // This pattern has only the named group, so it is Groups[1].
                         curr = Regex.Match(temp, @"币      种:(?<币种>\w*)").Groups[1].Value;
                     }
-                    if (FlowRule.All(T => rowdata.Contains(T)) && !string.IsNullOrEmpty(ACCT_NO))
+                    if (FlowRule.All(T => temp.Replace(" ", "").Contains(T)) && !string.IsNullOrEmpty(ACCT_NO))
                     {
                         Index++;
                         var newrow = new List<object>();
@@ -164,7 +164,7 @@ namespace RelationshipDepict.Import
                     {
                         GetHeaderData(temp, ref curr, ref direction);
                     }
-                    if (FlowRule.All(T => temp.Contains(T)))
+                    if (FlowRule.All(T => temp.Replace(" ", "").Contains(T)))
                     {
                         preBalance = 0;
                         var dataArray = temp.Replace(" ", "").Split(new char[] { '│' }

@@ -322,6 +322,26 @@ namespace RelationshipDepict.Tests
             Assert.Equal("6210002", Assert.Single(flow.Rows.Cast<DataRow>())["账号"]);
         }
 
+        /// <summary>PSBC box-drawn text statement whose header writes 帐 and spaces its labels: the account and its transactions are read, as Check takes the file.</summary>
+        [Fact]
+        public void PsbcTextHeaderWithSpacedLabelsGivesAccountAndTransactions()
+        {
+            var lines = new[]
+            {
+                "账号:6210001 户名:张三",
+                "│序  号│交易日期│交易渠道│摘  要│交易金额│账户余额│对方帐号/卡号/汇票号│交易机构名称│其  他│",
+                "├──┼────┼──┼──┼───┼───┼───┼───┼──┤",
+                "│1│20240301│柜面│存入│100.00│100.00││││",
+                "└──┴────┴──┴──┴───┴───┴───┴───┴──┘",
+            };
+            var data = lines.Select((line, i) => (line, i)).ToDictionary(x => x.i, x => x.line);
+            var rule = new PSBCCsvRule();
+
+            Assert.True(rule.Check(data));
+            Assert.Equal("6210001", Assert.Single(rule.GetAccountData(data).Rows.Cast<DataRow>())["账号"]);
+            Assert.Equal("存入", Assert.Single(rule.GetFlowData(data).Rows.Cast<DataRow>())["摘要"]);
+        }
+
         /// <summary>CQNS PDF statement with the customer name and account number on one line: each is read on its own.</summary>
         [Fact]
         public void CqnsPdfNameAndAccountOnOneLineAreBothRead()

@@ -202,6 +202,8 @@ namespace RelationshipDepict.Import
         public override DataTable GetFlowData(DataTable dataTable)
         {
             var result = new DataTable();
+            // How many columns each header cell expands to; a data cell is split into as many.
+            var cellColumns = new List<int>();
             foreach (DataRow dr in dataTable.Rows)
             {
                 if (FlowRule.All(T =>
@@ -215,16 +217,19 @@ namespace RelationshipDepict.Import
                         // be larger than the sheet's cell count.
                         foreach (var item in dr.ItemArray)
                         {
-                            result.Columns.AddRange(ChangeHeader(item.ToString()).Select(T => new DataColumn(T.ToString())).ToArray());
+                            var headers = ChangeHeader(item.ToString());
+                            cellColumns.Add(headers.Count);
+                            result.Columns.AddRange(headers.Select(T => new DataColumn(T.ToString())).ToArray());
                         }
                     }
                 }
                 else if (dr.ItemArray.Any(T => T.ToString() != "") && dr.ItemArray[0].ToString() != "#" && result.Columns.Count > 0)
                 {
                     List<string> st = new List<string>();
-                    foreach (var item in dr.ItemArray)
+                    for (int j = 0; j < dr.ItemArray.Length; j++)
                     {
-                        st.AddRange(ChangeHeader(item.ToString()));
+                        // Commas past the cell's last column stay in its last value; spaces inside a value are kept.
+                        st.AddRange(dr.ItemArray[j].ToString().Split(new char[] { ',' }, cellColumns[j]).Select(T => T.Trim(' ')));
                     }
                     result.Rows.Add(st.ToArray());
                 }
@@ -242,8 +247,7 @@ namespace RelationshipDepict.Import
 
         /// <summary>
         /// Trims the outer spaces, splits on commas and removes all inner spaces: " 机 构 , 流水号 "
-        /// gives ["机构", "流水号"]. A value with a comma also splits, which changes how many cells a
-        /// data row has.
+        /// gives ["机构", "流水号"].
         /// </summary>
         private List<string> ChangeHeader(string orgheader)
         {

@@ -45,6 +45,25 @@ namespace RelationshipDepict.Tests
             Assert.Equal("13800000000", row["电话号码"]);
         }
 
+        /// <summary>GDRCB statement: a transaction cell is split only into the columns its header cell names, and keeps its inner spaces.</summary>
+        [Fact]
+        public void GdrcbFlowCellKeepsItsCommasAndSpacesWithinItsColumns()
+        {
+            var flowHeader = new[] { "序号", "    账      号    ", "子户", " 日  期  时间 , 主机日 ", " 机          构      , 流水号          ", "渠道交易", " 摘  要 ", " 发  生  额 ", "币种", "      余     额  ", "        对方帐号, 对方户名, 代理人, 对方金融机构, 备注 " };
+            var sheet = new DataTable();
+            foreach (var _ in flowHeader)
+            {
+                sheet.Columns.Add();
+            }
+            sheet.Rows.Add(flowHeader);
+            sheet.Rows.Add("1", "6200001", "1", "20240301 101010, 20240301", "0101, 000123", "柜面", "工资,奖金", "100.00", "CNY", "100.00", "6200002, ZHANG SAN, , 某行, ");
+
+            var row = Assert.Single(new GDRCBExcelRule().GetFlowData(sheet).Rows.Cast<DataRow>());
+
+            Assert.Equal("工资,奖金", row["摘要"]);
+            Assert.Equal("ZHANG SAN", row["对方户名"]);
+        }
+
         /// <summary>An html statement: each transaction line gets the account's value from the summary table, found by the account.</summary>
         [Fact]
         public void HtmlFlowLinesCarryTheValueListedForTheirAccount()

@@ -286,11 +286,11 @@ namespace RelationshipDepict.CustomImport
                                     string str = RetriveValueBySingleRule(singleRule, lstHeader, row)?.ToString();
 
                                     // Single-column values build up across rows: the new value
-                                    // comes first, then the old one, joined by a space. For
-                                    // example, rows "a" then "b" give "b a".
+                                    // comes first, then the old one, one per line. For example,
+                                    // rows "a" then "b" give "b\na"; a date keeps the last line.
                                     if (backInfo.GetValue(obj) != null)
                                     {
-                                        str = string.Format("{0} {1}", str, backInfo.GetValue(obj));
+                                        str = string.Format("{0}{1}{2}", str, Environment.NewLine, backInfo.GetValue(obj));
                                     }
                                     object v = ConvertToRightType(backInfo, str);
                                     backInfo?.SetValue(obj, v);

@@ -11,6 +11,7 @@ using Newtonsoft.Json.Linq;
 using RelationshipDepict.Community.Utils;
 using RelationshipDepict.CustomImport;
 using RelationshipDepict.Diagram;
+using RelationshipDepict.Diagram.Object;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Import;
 using Xunit;
@@ -67,6 +68,28 @@ namespace RelationshipDepict.Tests
             Assert.Equal(new[] { "右" }, dir.DirectionDict[CapDirection.SourceToTarget]);
             // A file is taken for the template when one of its rows reads as its titles.
             Assert.Equal(back.HeaderTitleList, CustomImportFileReader.GetHeaderListFromDataRow(dt.Rows[0]));
+        }
+
+        [Fact]
+        public void EventOfAFixedNameTakesItsTimeFromSeveralRows()
+        {
+            var dt = new DataTable();
+            dt.Columns.Add("时间");
+            dt.Rows.Add("2024-03-01");
+            dt.Rows.Add("2024-03-02");
+            var template = new CustomImportTemplate
+            {
+                HeaderTitleList = new List<string> { "时间" },
+                TitleIndex = -1,
+                ModelType = CustomModelType.Entity,
+                RuleDict = new Dictionary<string, List<CustomImportRuleBase>>
+                {
+                    ["Single"] = new List<CustomImportRuleBase> { new FixedValueRule { PropertyName = "Icon", FixedValue = "event" }, new DynamicMapRule { PropertyName = "Name", IsFixedValue = true, FixedValue = "会议" }, new SingleColumnFieldRule { PropertyName = "EventTime", ColumnName = "时间" } },
+                },
+            };
+
+            var node = Assert.IsType<EventInfoModel>(CustomImportTemplateConverter.Convert(dt, template).Item1.Single());
+            Assert.Equal(new DateTime(2024, 3, 1), node.EventTime);
         }
 
         [Fact]

@@ -1013,10 +1013,10 @@ namespace RelationshipDepict.CustomImport
             }
             TypeConverter converter = TypeDescriptor.GetConverter(info.PropertyType);
             // Merged values can hold several newline-separated lines. A nullable DateTime keeps
-            // only the last line so that the converter gets a single value.
+            // only the last non-empty line so that the converter gets a single value.
             if (info.PropertyType == typeof(DateTime?))
             {
-                value = value?.Split(new string[] { Environment.NewLine }, StringSplitOptions.None).LastOrDefault();
+                value = value?.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).LastOrDefault();
             }
             return converter.ConvertFromString(value);
         }

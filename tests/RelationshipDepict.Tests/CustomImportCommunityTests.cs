@@ -93,6 +93,29 @@ namespace RelationshipDepict.Tests
         }
 
         [Fact]
+        public void EventTimeIsKeptWhenALaterRowOfTheSameNameHasNone()
+        {
+            var dt = new DataTable();
+            dt.Columns.Add("名称");
+            dt.Columns.Add("时间");
+            dt.Rows.Add("会议", "2024-03-01");
+            dt.Rows.Add("会议", "");
+            var template = new CustomImportTemplate
+            {
+                HeaderTitleList = new List<string> { "名称", "时间" },
+                TitleIndex = -1,
+                ModelType = CustomModelType.Entity,
+                RuleDict = new Dictionary<string, List<CustomImportRuleBase>>
+                {
+                    ["Single"] = new List<CustomImportRuleBase> { new FixedValueRule { PropertyName = "Icon", FixedValue = "event" }, new DynamicMapRule { PropertyName = "Name", ColumnName = "名称" }, new SingleColumnFieldRule { PropertyName = "EventTime", ColumnName = "时间" } },
+                },
+            };
+
+            var node = Assert.IsType<EventInfoModel>(CustomImportTemplateConverter.Convert(dt, template).Item1.Single());
+            Assert.Equal(new DateTime(2024, 3, 1), node.EventTime);
+        }
+
+        [Fact]
         public void TitlesOfBlankCellsAndRepeatsBecomeUnique()
         {
             var dt = new DataTable();

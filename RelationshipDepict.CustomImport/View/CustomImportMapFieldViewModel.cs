@@ -1365,9 +1365,9 @@ namespace RelationshipDepict.CustomImport.View
         private void BuildLinkDirectionRule(CustomImportProperty ppt, object obj)
         {
             // With no dialog model the direction is reset to a fixed None. In dynamic mode each
-            // direction's value list is merged with the new entries, never replaced, so values
-            // removed in the dialog remain on the rule. For example, an existing Left list of "a"
-            // plus the input "b，a" gives "a", "b".
+            // direction's value list is replaced by the dialog's entries, so values removed or
+            // moved in the dialog leave their old direction. For example, the input "b，a" gives
+            // "b", "a", and an empty input an empty list.
             if (ppt.MapType == PropertyMapType.LinkDirection)
             {
                 LinkDirectionRule linkDirectionRule ;
@@ -1402,30 +1402,26 @@ namespace RelationshipDepict.CustomImport.View
                         if (!string.IsNullOrEmpty(vm.NullValue))
                         {
                             li.AddRange(vm.NullValue.Split(new char[] { ',', '，' }, StringSplitOptions.RemoveEmptyEntries));
-                            linkDirectionRule.DirectionDict[CapDirection.None] =
-                                linkDirectionRule.DirectionDict[CapDirection.None].Union(li).Distinct().ToList();
                         }
+                        linkDirectionRule.DirectionDict[CapDirection.None] = li.Distinct().ToList();
                         li = new List<string>();
                         if (!string.IsNullOrEmpty(vm.LeftValue))
                         {
                             li.AddRange(vm.LeftValue.Split(new char[] { ',', '，' }, StringSplitOptions.RemoveEmptyEntries));
-                            linkDirectionRule.DirectionDict[CapDirection.TargetToSource] =
-                                linkDirectionRule.DirectionDict[CapDirection.TargetToSource].Union(li).Distinct().ToList();
                         }
+                        linkDirectionRule.DirectionDict[CapDirection.TargetToSource] = li.Distinct().ToList();
                         li = new List<string>();
                         if (!string.IsNullOrEmpty(vm.RightValue))
                         {
                             li.AddRange(vm.RightValue.Split(new char[] { ',', '，' }, StringSplitOptions.RemoveEmptyEntries));
-                            linkDirectionRule.DirectionDict[CapDirection.SourceToTarget] =
-                                linkDirectionRule.DirectionDict[CapDirection.SourceToTarget].Union(li).Distinct().ToList();
                         }
+                        linkDirectionRule.DirectionDict[CapDirection.SourceToTarget] = li.Distinct().ToList();
                         li = new List<string>();
                         if (!string.IsNullOrEmpty(vm.TwoWayValue))
                         {
                             li.AddRange(vm.TwoWayValue.Split(new char[] { ',', '，' }, StringSplitOptions.RemoveEmptyEntries));
-                            linkDirectionRule.DirectionDict[CapDirection.Both] =
-                                linkDirectionRule.DirectionDict[CapDirection.Both].Union(li).Distinct().ToList();
                         }
+                        linkDirectionRule.DirectionDict[CapDirection.Both] = li.Distinct().ToList();
 
                     }
                 }

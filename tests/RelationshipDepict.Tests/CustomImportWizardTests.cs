@@ -11,6 +11,7 @@ using Miverio.IA.Infrastructure.Core.Serializer;
 using NPOI.XSSF.UserModel;
 using RelationshipDepict.CustomImport;
 using RelationshipDepict.CustomImport.View;
+using RelationshipDepict.CustomImport.View.Dialogs;
 using RelationshipDepict.Diagram;
 using RelationshipDepict.Diagram.Object;
 using RelationshipDepict.Dto;
@@ -176,6 +177,34 @@ namespace RelationshipDepict.Tests
                 service.DeleteSurveyArchive(task);
                 File.Delete(path);
             }
+        }
+
+        /// <summary>The mapping step on a table of the columns, for the model type.</summary>
+        private static CustomImportMapFieldViewModel MapStep(CustomModelType type, params string[] columns)
+        {
+            var table = new System.Data.DataTable();
+            foreach (var column in columns) table.Columns.Add(column);
+            var map = new CustomImportMapFieldViewModel();
+            map.InitParm(new Dictionary<string, object> { { "data", new CustomImportSelectModelViewModel { DataTable = table, SelectedModel = new MapModel { ModelType = type } } } });
+            return map;
+        }
+
+        [Fact]
+        public void Direction_dialog_reopened_replaces_each_directions_values()
+        {
+            var map = MapStep(CustomModelType.OneToOne, "姓名", "单位", "方向");
+            map.SelectedDiagramItem = map.DiagramSource.InternalLinks.Single();
+            var direction = map.PropertyList.Single(p => p.DisplayName == "方向");
+            // what the direction dialog's 确定 hands on (the dialog is a window): 左 moved to the right, then cleared
+            var build = typeof(CustomImportMapFieldViewModel).GetMethod("BuildLinkRule", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            foreach (var (left, right) in new[] { ("左", "右"), ("", "右，左") })
+            {
+                build.Invoke(map, new object[] { direction, new SetLineDirectionDialogViewModel { DirectionType = "动态连线方向", SelectedColumn = "方向", LeftValue = left, RightValue = right } });
+            }
+
+            var rule = map.RuleDict["Link"].OfType<LinkDirectionRule>().Single();
+            Assert.Empty(rule.DirectionDict[CapDirection.TargetToSource]);
+            Assert.Equal(new[] { "右", "左" }, rule.DirectionDict[CapDirection.SourceToTarget]);
         }
 
         /// <summary>Links as "source>target arrow colour width", as their line style draws them.</summary>

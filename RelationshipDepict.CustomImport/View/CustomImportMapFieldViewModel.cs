@@ -960,7 +960,7 @@ namespace RelationshipDepict.CustomImport.View
         /// <summary>
         /// Resolves the rule key from the selected item. When nothing is selected the key stays
         /// empty and the RuleDict lookup throws. Clearing a value removes that property's rule.
-        /// Setting a value does not add or update a rule here, only the highlight.
+        /// Setting a value adds or updates a node's rule; for a link it updates only the highlight.
         /// </summary>
         private void OnSinglePropertyValueChangedCommandExecute(object obj)
         {
@@ -982,6 +982,10 @@ namespace RelationshipDepict.CustomImport.View
                     {
                         this.RuleDict[ruleKey].Remove(rul);
                     }
+                }
+                else if (this.SelectedDiagramItem is NodeX)
+                {
+                    this.BuildNodeRule(ruleKey, ppt);
                 }
                 UpdateSingleHeaderCell(ruleKey,ppt);
             }

@@ -207,6 +207,24 @@ namespace RelationshipDepict.Tests
             Assert.Equal(new[] { "右", "左" }, rule.DirectionDict[CapDirection.SourceToTarget]);
         }
 
+        [Fact]
+        public void Event_time_column_applied_in_the_property_list_is_imported_from_it()
+        {
+            var map = MapStep(CustomModelType.Entity, "名称", "时间", "日期");
+            var node = (NodeX)map.DiagramSource.InternalItems.Single();
+            node.IconKey = "event";
+            CustomImportPropertyFactory.BuildNodePropertyList(node);
+            map.SelectedDiagramItem = node;
+            var time = map.PropertyList.Single(p => p.Name == "EventTime");
+            foreach (var column in new[] { "时间", "日期" })
+            {
+                time.Value = column;
+                map.SinglePropertyValueChangedCommand.Execute(time);
+            }
+
+            Assert.Equal("日期", map.RuleDict["Single"].OfType<SingleColumnFieldRule>().Single(r => r.PropertyName == "EventTime").ColumnName);
+        }
+
         /// <summary>Links as "source>target arrow colour width", as their line style draws them.</summary>
         private static string[] LinkStyles(IEnumerable<(ManualRelationLink Link, LineStyles Style)> links)
         {

@@ -436,8 +436,8 @@ namespace RelationshipDepict.CustomImport.View
                                     }
                                     // The direction property is not tied to a header highlight, so
                                     // it skips UpdateSingleHeaderCell. BuildLinkRule is still
-                                    // called, and with no dialog model it resets the direction to
-                                    // a fixed None.
+                                    // called, and with no dialog model it reads the direction from
+                                    // the dropped column.
                                     if(ppt.MapType != PropertyMapType.LinkDirection)
                                     {
                                         UpdateSingleHeaderCell(link.RuleKey, ppt);
@@ -1368,10 +1368,11 @@ namespace RelationshipDepict.CustomImport.View
         /// <param name="obj"></param>
         private void BuildLinkDirectionRule(CustomImportProperty ppt, object obj)
         {
-            // With no dialog model the direction is reset to a fixed None. In dynamic mode each
-            // direction's value list is replaced by the dialog's entries, so values removed or
-            // moved in the dialog leave their old direction. For example, the input "b，a" gives
-            // "b", "a", and an empty input an empty list.
+            // With no dialog model (a column dropped on the row) the direction is read from the
+            // column in Value, its value lists kept. In dynamic mode each direction's value list
+            // is replaced by the dialog's entries, so values removed or moved in the dialog leave
+            // their old direction. For example, the input "b，a" gives "b", "a", and an empty
+            // input an empty list.
             if (ppt.MapType == PropertyMapType.LinkDirection)
             {
                 LinkDirectionRule linkDirectionRule ;
@@ -1388,8 +1389,8 @@ namespace RelationshipDepict.CustomImport.View
                 linkDirectionRule.PropertyName = ppt.Name;
                 if (obj == null)
                 {
-                    linkDirectionRule.IsFixedDirection = true;
-                    linkDirectionRule.FixedDirection = CapDirection.None;
+                    linkDirectionRule.IsFixedDirection = false;
+                    linkDirectionRule.ColumnName = ppt.Value?.ToString();
                 }
                 else if (obj is SetLineDirectionDialogViewModel vm)
                 {

@@ -208,6 +208,23 @@ namespace RelationshipDepict.Tests
         }
 
         [Fact]
+        public void Column_dropped_on_the_direction_row_gives_the_direction_with_its_values_kept()
+        {
+            var map = MapStep(CustomModelType.OneToOne, "姓名", "单位", "方向");
+            map.SelectedDiagramItem = map.DiagramSource.InternalLinks.Single();
+            var rule = map.RuleDict["Link"].OfType<LinkDirectionRule>().Single();
+            rule.DirectionDict[CapDirection.SourceToTarget].Add("右");
+            // what a drop of the 方向 header on the row does (a drag can't be made under Mono)
+            var direction = map.PropertyList.Single(p => p.DisplayName == "方向");
+            direction.Value = "方向";
+            typeof(CustomImportMapFieldViewModel).GetMethod("BuildLinkRule", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(map, new object[] { direction, null });
+
+            Assert.False(rule.IsFixedDirection);
+            Assert.Equal("方向", rule.ColumnName);
+            Assert.Equal(new[] { "右" }, rule.DirectionDict[CapDirection.SourceToTarget]);
+        }
+
+        [Fact]
         public void Event_time_column_applied_in_the_property_list_is_imported_from_it()
         {
             var map = MapStep(CustomModelType.Entity, "名称", "时间", "日期");

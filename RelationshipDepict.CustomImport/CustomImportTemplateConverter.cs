@@ -653,10 +653,9 @@ namespace RelationshipDepict.CustomImport
                             foreach (var kv in tmp)
                             {
                                 //方向再写一个方法处理方向计算
-                                var tmpDir = kv.Value.Select(t => t.CapDir).Distinct();
-                                // The merged direction combines every distinct direction in the
-                                // group with bitwise OR.
-                                kv.Value.First().CapDir = MergeCapDirection(tmpDir);
+                                // The merged direction combines the group's directions with
+                                // bitwise OR, those of the reversed pair turned round.
+                                kv.Value.First().CapDir = MergeCapDirection(kv.Value);
                                 retlst.Add(kv.Value.First());
                             }
                             return retlst;
@@ -976,12 +975,15 @@ namespace RelationshipDepict.CustomImport
         }
 
         /// <summary>
-        /// Combines the directions of the links with bitwise OR, starting from None.
+        /// Combines the directions of the links with bitwise OR, starting from None. The merged
+        /// line runs from the first link's source, so a link of the reversed pair counts with its
+        /// direction turned round (SourceToTarget and TargetToSource swap bits).
         /// </summary>
         private static CapDirection MergeCapDirection(IEnumerable<ManualRelationLink> lst)
         {
             CapDirection capDir = CapDirection.None;
-            foreach (var dir in lst.Select(t => t.CapDir))
+            var first = lst.FirstOrDefault()?.SourceName;
+            foreach (var dir in lst.Select(t => t.SourceName == first ? t.CapDir : (CapDirection)((((int)t.CapDir & 1) << 1) | (((int)t.CapDir & 2) >> 1))))
             {
                 capDir |= dir;
             }
@@ -989,7 +991,7 @@ namespace RelationshipDepict.CustomImport
         }
 
         /// <summary>
-        /// Does the same OR-combination as the overload above, over a list of directions.
+        /// Combines a list of directions with bitwise OR, each as it is given.
         /// </summary>
         private static CapDirection MergeCapDirection(IEnumerable<CapDirection> lstDir)
         {

@@ -116,6 +116,34 @@ namespace RelationshipDepict.Tests
         }
 
         [Fact]
+        public void RowsOfAPairInBothOrdersGiveOneLinkWithBothDirections()
+        {
+            var dt = new DataTable();
+            foreach (var title in new[] { "甲方", "乙方", "方向" })
+            {
+                dt.Columns.Add(title);
+            }
+            dt.Rows.Add("张三", "李四", "右");
+            dt.Rows.Add("李四", "张三", "右");
+            var direction = new LinkDirectionRule { PropertyName = "CapDirection", IsFixedDirection = false, ColumnName = "方向" };
+            direction.DirectionDict[CapDirection.SourceToTarget].Add("右");
+            var template = new CustomImportTemplate
+            {
+                HeaderTitleList = new List<string> { "甲方", "乙方", "方向" },
+                TitleIndex = -1,
+                ModelType = CustomModelType.OneToOne,
+                RuleDict = new Dictionary<string, List<CustomImportRuleBase>>
+                {
+                    ["Source"] = new List<CustomImportRuleBase> { new FixedValueRule { PropertyName = "Icon", FixedValue = "person" }, new DynamicMapRule { PropertyName = "Name", ColumnName = "甲方" } },
+                    ["Target"] = new List<CustomImportRuleBase> { new FixedValueRule { PropertyName = "Icon", FixedValue = "person" }, new DynamicMapRule { PropertyName = "Name", ColumnName = "乙方" } },
+                    ["Link"] = new List<CustomImportRuleBase> { new LinkRemarkRule { PropertyName = "Content", LinkRemarkType = LinkRemarkType.Empty }, new FixedValueRule { PropertyName = "ConnectionMode", FixedValue = "单一的" }, direction },
+                },
+            };
+
+            Assert.Equal(CapDirection.Both, CustomImportTemplateConverter.Convert(dt, template).Item2.Single().CapDir);
+        }
+
+        [Fact]
         public void TitlesOfBlankCellsAndRepeatsBecomeUnique()
         {
             var dt = new DataTable();

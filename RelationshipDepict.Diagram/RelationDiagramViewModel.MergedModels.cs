@@ -67,16 +67,19 @@ namespace RelationshipDepict.Diagram
             var personList=companyModelList.SelectMany(T=>T.PersonList).GroupBy(T=>T.Name).Select(T=>T.FirstOrDefault());
             virMergeCompanyModel.PersonList = new ObservableCollection<PersonInfoModel>(personList);
             // Distinct uses the chart type's default equality, so the same chart referenced by
-            // several companies counts only once; null charts are kept as entries too.
-            var orgDtos = companyModelList.Select(t => t.OrganizationChart).Distinct();
-            virMergeCompanyModel.OrganizationChart = orgDtos.FirstOrDefault();
-            if (virMergeCompanyModel.OrganizationChart != null)
+            // several companies counts only once; companies without a chart are skipped.
+            var orgDtos = companyModelList.Select(t => t.OrganizationChart).Where(t => t != null).Distinct();
+            if (orgDtos.Any())
             {
-                // Overwrites the first chart's DiagramData with every distinct chart's data in
-                // input order. A null chart becomes an empty segment, e.g. charts "a", null gives
-                // "a;".
-                virMergeCompanyModel.OrganizationChart.DiagramData = String.Join(";",
-                    orgDtos.Select(t => t?.DiagramData));
+                // The merged company gets a chart of its own, under its own Id, holding every
+                // distinct chart's data in input order; the source companies' charts stay as
+                // they are.
+                virMergeCompanyModel.OrganizationChart = new Dto.OrganizationChartDto()
+                {
+                    Id = virMergeCompanyModel.Id,
+                    TaskId = this.TaskId,
+                    DiagramData = String.Join(";", orgDtos.Select(t => t.DiagramData))
+                };
             }
 
             // Type follows the same first-item rule as State, so list order decides both.

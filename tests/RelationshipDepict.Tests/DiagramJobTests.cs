@@ -425,5 +425,20 @@ namespace RelationshipDepict.Tests
             var meeting = Assert.Single(model.DiagramSource.InternalItems, T => T.Content is EventInfoModel);
             Assert.Equal("一;二;三", ((EventInfoModel)meeting.Content).Remark);
         }
+
+        [Fact]
+        public void Merged_companies_get_a_chart_of_their_own_holding_every_source_chart()
+        {
+            var model = new RelationDiagramViewModel();
+            Func<string, CompanyInfoModel> company = d => { var c = new CompanyInfoModel(); c.Initial(); c.OrganizationChart = d == null ? null : new OrganizationChartDto { Id = Guid.NewGuid().ToString(), DiagramData = d }; return c; };
+            var merge = typeof(RelationDiagramViewModel).GetMethod("GetMergeCompany", BindingFlags.NonPublic | BindingFlags.Instance);
+            Func<CompanyInfoModel[], CompanyInfoModel> merged = cs => (CompanyInfoModel)merge.Invoke(model, new object[] { cs.ToList() });
+
+            Assert.Equal("a", merged(new[] { company(null), company("a") }).OrganizationChart?.DiagramData);
+            var first = company("a");
+            var both = merged(new[] { first, company("b") });
+            Assert.Equal("a;b", both.OrganizationChart.DiagramData);
+            Assert.Equal("a", first.OrganizationChart.DiagramData);
+        }
     }
 }

@@ -214,10 +214,12 @@ namespace RelationshipDepict.Diagram
             // Execute.
             e.Source = GetCommandParameter(AssociatedObject);
             var command = GetCommand(this.AssociatedObject);
-            // The frame is shown only if the command accepts the drag. When it refuses, the visual
-            // state and Effects are left as they were.
+            // The frame is shown only if the command accepts the drag, and Effects is given back
+            // the allowed effects that a nested panel of another format set to None. When it
+            // refuses, the visual state and Effects are left as they were.
             if (command != null && command.CanExecute(e))
             {
+                e.Effects = e.AllowedEffects;
                 VisualStateManager.GoToElementState(this.AssociatedObject, "DragOver", true);
             }
         }
@@ -229,9 +231,8 @@ namespace RelationshipDepict.Diagram
             var commandParameter = GetCommandParameter(AssociatedObject);
             if (format != data?.Format)
             {
-                // A drop with a different format is marked handled, so handlers on ancestors that
-                // skip handled events do not see it.
-                e.Handled = true;
+                // A drop with a different format is left unhandled, so an ancestor panel of that
+                // format still receives it.
                 return;
             }
             // The frame is hidden before the command runs, so it clears even when the command

@@ -195,10 +195,12 @@ namespace RelationshipDepict.ThinkingMap
             // The command receives the DragEventArgs, with Source set to the CommandParameter.
             e.Source = GetCommandParameter(AssociatedObject);
             ICommand com = GetCommand(AssociatedObject);
-            // The frame shows only when CanExecute accepts this drag; otherwise the state stays
-            // unchanged.
+            // The frame shows only when CanExecute accepts this drag, and Effects is given back
+            // the allowed effects that a nested panel of another format set to None; otherwise
+            // the state stays unchanged.
             if (com != null && com.CanExecute(e))
             {
+                e.Effects = e.AllowedEffects;
                 VisualStateManager.GoToElementState(AssociatedObject, "DragOver", true);
             }
         }
@@ -208,10 +210,10 @@ namespace RelationshipDepict.ThinkingMap
             string format = GetFormat(AssociatedObject);
             DropData dropDataFromEvent = DropData.GetData(e.Data);
             object param = GetCommandParameter(AssociatedObject);
-            // A drop of another format is marked handled so it goes no further.
+            // A drop of another format is left unhandled, so an ancestor panel of that format
+            // still receives it.
             if (format != dropDataFromEvent?.Format)
             {
-                e.Handled = true;
                 return;
             }
             // The frame is hidden before the command runs, so it is cleared even if the command

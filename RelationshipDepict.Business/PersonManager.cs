@@ -74,10 +74,10 @@ namespace RelationshipDepict.Business
         /// <param name="personId"></param>
         /// <returns></returns>
         public bool GetPersoneCanDelete(string taskId, string personId) {
-           // The query selects 1 for any matching row, so the result is true when the person
+           // The query selects 1 for any matching row, so the result is false when the person
            // belongs to a company in this task.
            var num = DBContext.SqlDapper.GetValue<int>("SELECT  1 from t_rs_company_organize t where t.TASKID =@TaskId and t.PERSONID = @PersonId", new { TaskId = taskId, PersonId = personId });
-            return num>0;
+            return num==0;
         }
         /// <summary>
         /// 判断人员是否存在

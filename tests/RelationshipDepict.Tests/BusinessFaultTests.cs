@@ -318,6 +318,25 @@ namespace RelationshipDepict.Tests
         }
 
         [Fact]
+        public void PersonInACompanysOrganisationCannotBeDeleted()
+        {
+            var service = Service();
+            var db = Container.Resolve<Data.IMysqlDb>();
+            string task = Guid.NewGuid().ToString(), member = Guid.NewGuid().ToString();
+            db.SqlDapper.ExecuteCommand("insert into t_rs_company_organize (Id, Taskid, Companyid, Personid) values (@Id, @Task, @Company, @Person)",
+                new { Id = Guid.NewGuid().ToString(), Task = task, Company = Guid.NewGuid().ToString(), Person = member });
+            try
+            {
+                Assert.False(service.GetPersoneCanDelete(task, member));
+                Assert.True(service.GetPersoneCanDelete(task, Guid.NewGuid().ToString()));
+            }
+            finally
+            {
+                db.SqlDapper.ExecuteCommand("delete from t_rs_company_organize where Taskid=@Task", new { Task = task });
+            }
+        }
+
+        [Fact]
         public void ArchiveSavedUnderAnUnstoredIdIsAddedAndHasNoPasswordToMatch()
         {
             var service = Service();

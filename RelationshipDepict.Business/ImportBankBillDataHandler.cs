@@ -14,7 +14,7 @@ using System.Threading.Tasks;
 
 namespace RelationshipDepict.Business
 {
-    [IocRegister(typeof(IImportBankBillDataHandler), IocComponentType.ClassInterfaces, Miverio.IA.Infrastructure.Core.Ioc.LifeStyle.Singleton)]
+    [IocRegister(typeof(IImportBankBillDataHandler), IocComponentType.ClassInterfaces)]
     public class ImportBankBillDataHandler : IImportBankBillDataHandler
     {
         /// <summary>
@@ -71,8 +71,8 @@ namespace RelationshipDepict.Business
 
         public ImportState Commit(ConcurrentDictionary<string, List<ImportBase>> dataCache)
         {
-            // The shared lock keeps one commit at a time, because the temp table is read and then
-            // truncated as a whole.
+            // The shared lock keeps one commit at a time, because the detail table is checked for
+            // repeats and then written.
             lock (ImportProcessFactory.LockObj)
             {
                 var datas = GetData(dataCache, this.ImportNo);//当前数据集合
@@ -100,10 +100,10 @@ group by tall.EqualHash;";
                     var rows = DBContext.BulkInsert<t_rs_bankcarddetails>(list, tbname);
                     state.InsertCount += rows;
                 }
-                // TRUNCATE clears the whole temp table, including rows other imports staged but
-                // had not committed yet.
-                var tsql = @"TRUNCATE TABLE t_rs_bankcarddetails_temp;   ";
-                DBContext.SqlDapper.ExecuteCommand(tsql);
+                // Only this import's rows leave the temp table; rows other imports staged but
+                // had not committed yet stay for their own commit.
+                var tsql = @"DELETE FROM t_rs_bankcarddetails_temp WHERE ImportNo = @ImportNo;   ";
+                DBContext.SqlDapper.ExecuteCommand(tsql, new { ImportNo = ImportNo });
                 #endregion
                 // Everything cached for this ImportNo that was not inserted counts as repeated,
                 // e.g. 120 cached and 100 inserted gives 20.

@@ -93,6 +93,31 @@ namespace RelationshipDepict.Tests
             }
         }
 
+        [Fact]
+        public void BankImportsStagedTogetherEachCommitTheirOwnRows()
+        {
+            var service = Service();
+            var task = service.SaveSurveyArchive(new SurveyArchiveDto { Name = "档案 " + Guid.NewGuid().ToString("N"), Code = "C-11" });
+            string first = Guid.NewGuid().ToString(), second = Guid.NewGuid().ToString();
+            Action<string, int[]> stage = (importNo, hashes) => service.Import(importNo, SerializeHelp.ProtobufSerializer(hashes.Select(hash => (ImportBase)new BankBillDataDto
+            {
+                Id = Guid.NewGuid().ToString(), ImportNo = importNo, TaskId = task, AccountNumber = "6222000011117777", BankCardNumber = "6222000011117777", MasterAccount = "6222000011117777",
+                OtherAccountNumber = "6222000033337777", TradeMoney = hash, MoneyCNY = hash, InIdentifying = "进", TradeDate = new DateTime(2024, 5, 1, 9, 0, 0), EqualHash = hash, NoTimeEqualHash = hash, Currency = "CNY"
+            }).ToList()));
+            try
+            {
+                stage(first, new[] { 41, 42 });
+                stage(second, new[] { 43 });
+                Assert.Equal(2, service.ImportCommit(first).InsertCount);
+                Assert.Equal(1, service.ImportCommit(second).InsertCount);
+                service.HandleAfterImportCompleted(new List<string> { first, second });
+            }
+            finally
+            {
+                service.DeleteSurveyArchive(task);
+            }
+        }
+
         private static BankCardDetailsDto Bill(string master, string other, int direction, DateTime date)
         {
             return new BankCardDetailsDto

@@ -110,9 +110,9 @@ namespace RelationshipDepict.Business
         public static void CancelImport(string importNo)
         {
             List<ImportBase> datas;
-            // Only the cached data is dropped; the handler stays in Handlers, so a later Commit
-            // for this importNo still finds it.
+            // The cached data and the handler are dropped; the import ends here.
             DataCache.TryRemove(importNo, out datas);
+            Handlers.TryRemove(importNo, out _);
             if (datas != null)
             {
                 datas.Clear();
@@ -157,6 +157,8 @@ namespace RelationshipDepict.Business
                 IDataHandler handler = default(IDataHandler);
                 if (Handlers.TryGetValue(key, out handler))
                 {
+                    // The imports end here, so their handlers are released.
+                    importNos.ForEach(no => Handlers.TryRemove(no, out _));
                     return handler.HandleAfterImportCompleted(importNos);
                 }
             }

@@ -118,6 +118,33 @@ namespace RelationshipDepict.Tests
             }
         }
 
+        [Fact]
+        public void ImportHandlerIsReleasedWhenItsImportIsCancelledOrFinished()
+        {
+            var service = Service();
+            var handlers = (System.Collections.IDictionary)typeof(Business.ImportProcessFactory).GetField("Handlers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            var task = service.SaveSurveyArchive(new SurveyArchiveDto { Name = "档案 " + Guid.NewGuid().ToString("N"), Code = "C-12" });
+            Func<BankBillDataDto> bill = () => new BankBillDataDto { AccountNumber = "6222000011116666", BankCardNumber = "6222000011116666", MasterAccount = "6222000011116666",
+                OtherAccountNumber = "6222000033336666", TradeMoney = 100, MoneyCNY = 100, InIdentifying = "进", TradeDate = new DateTime(2024, 5, 1, 9, 0, 0), EqualHash = 51, NoTimeEqualHash = 51, Currency = "CNY" };
+            var finished = bill();
+            var cancelled = bill();
+            cancelled.Id = Guid.NewGuid().ToString();
+            cancelled.ImportNo = Guid.NewGuid().ToString();
+            cancelled.TaskId = task;
+            try
+            {
+                ImportRows(service, task, new List<ImportBase> { finished });
+                Assert.False(handlers.Contains(finished.ImportNo));
+                service.Import(cancelled.ImportNo, SerializeHelp.ProtobufSerializer(new List<ImportBase> { cancelled }));
+                service.ImportRollback(cancelled.ImportNo);
+                Assert.False(handlers.Contains(cancelled.ImportNo));
+            }
+            finally
+            {
+                service.DeleteSurveyArchive(task);
+            }
+        }
+
         private static BankCardDetailsDto Bill(string master, string other, int direction, DateTime date)
         {
             return new BankCardDetailsDto

@@ -703,8 +703,8 @@ namespace RelationshipDepict.Business
             //判断人员是否存在手机的要素表中
             if (!string.IsNullOrWhiteSpace(personId))
             {
-                // New numbers built above get no Id here, so links are only made for numbers that
-                // are already stored in t_rs_phone.
+                // New numbers built above carry the Id their constructor (BaseInfo) gives them, so
+                // they are linked as stored numbers are.
                 if (!string.IsNullOrWhiteSpace(editphone.Id))
                 {
                     // The key check keeps a second visit of the same person and number from

@@ -895,6 +895,20 @@ namespace RelationshipDepict.Analysis.View
                             }
                         }
                         break;
+                    case TagFlagType.出入账:
+                        {
+                            // "出账" is 1 and "入账" is 0, the codes the bank-card details take as direction.
+                            int inOutType = tagFlag.Name == "出账" ? 1 : 0;
+                            if (tagFlag.IsChecked && !this.fileter_InOutAccountTypeList.Contains(inOutType))
+                            {
+                                this.fileter_InOutAccountTypeList.Add(inOutType);
+                            }
+                            else
+                            {
+                                this.fileter_InOutAccountTypeList.Remove(inOutType);
+                            }
+                        }
+                        break;
                     default:
                         break;
                 }

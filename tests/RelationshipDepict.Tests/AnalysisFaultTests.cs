@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Miverio.IA.Client.Common;
 using Miverio.IA.Client.Controls;
+using Miverio.IA.Client.Navigation;
 using Miverio.IA.Client.Windows.Proxy;
 using Miverio.IA.Infrastructure.Core.Ioc;
 using Miverio.IA.Infrastructure.Core.Serializer;
+using RelationshipDepict.Analysis;
+using RelationshipDepict.Analysis.View;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Interface;
 using Xunit;
@@ -143,6 +147,31 @@ namespace RelationshipDepict.Tests
             var applied = service.GetTitleApliesByTagValue(taskId, new List<string> { record }).Single();
             Assert.Equal(title, service.GetTagTitleList(0, new List<string> { applied.Titleid }).Single().Title);
             service.DelTagAndGetApply(new List<string> { applied.Titleid });
+        }
+
+        /// <summary>
+        /// On the phone portrait's counterpart tab, the 出账 chip ticked, the bank-card details
+        /// open on outgoing trades (direction 1).
+        /// </summary>
+        [Fact]
+        public void PhoneCounterpartsOutChipGivesTheDetailsItsDirection()
+        {
+            Service();
+            SystemContext.ProxyFactory = new ProxyFactory();
+            NavigationService.RegisterModel("ShowBankCardDetailsViewModel", typeof(BankCardDetailsProbe));
+            BankCardDetailsProbe.Opened = null;
+            try
+            {
+                var rival = new PhoneportaitRivalViewModel { TaskID = Guid.NewGuid().ToString() };
+                rival.TagFlagTypeSelectedCommand.Execute(new TagFlag { IsChecked = true, Name = "出账", TypeName = TagFlagType.出入账 });
+                rival.ShowBankCardDetailsCommand.Execute(null);
+                var direction = typeof(ShowBankCardDetailsViewModel).GetProperty("Direction", BindingFlags.NonPublic | BindingFlags.Instance);
+                Assert.Equal(1, direction.GetValue(BankCardDetailsProbe.Opened));
+            }
+            finally
+            {
+                NavigationService.RegisterModel("ShowBankCardDetailsViewModel", typeof(ShowBankCardDetailsViewModel));
+            }
         }
     }
 }

@@ -385,9 +385,8 @@ namespace RelationshipDepict.Business
         /// <returns></returns>
         public List<BankCardDto> GetBankCardList(List<string> list)
         {
-            // Persons are linked here through 'BANKCARD' elements, while the other queries use
-            // 'ACCOUNT'. The holder join has no name filter, so a card matching several holder
-            // rows appears once per row.
+            // Each card gets the persons linked to it through 'ACCOUNT' elements. Of the holder
+            // rows matching a card, one is joined: a named one first, then the latest modified.
             return DBContext.SqlDapper.GetModelList<BankCardDto>(@"select 
                                     t.Id,
                                     t.TaskId,
@@ -395,18 +394,18 @@ namespace RelationshipDepict.Business
                                     t.ISFOLLOW,                       
                                     t.IsManual,
                                     t.Remark,
-									(select  GROUP_CONCAT(person.id )  from t_rs_bankcard t
-                                    left join t_rs_person_element element on element.elementtype='BANKCARD' and t.id=element.elementid 
+									(select  GROUP_CONCAT(person.id )  from t_rs_bankcard t2
+                                    left join t_rs_person_element element on element.elementtype='ACCOUNT' and t2.id=element.elementid 
                                     left join t_rs_person person on element.personid=person.id
-                                            where t.id in @ids) PersonID,
+                                            where t2.id=t.id) PersonID,
                                     bankcarduser.BANKNAME,
 									bankcarduser.ACCOUNTNAME,										 
-									(select  GROUP_CONCAT(person.pkey )  from t_rs_bankcard t
-									left join t_rs_person_element element on element.elementtype='BANKCARD' and t.id=element.elementid 
+									(select  GROUP_CONCAT(person.pkey )  from t_rs_bankcard t2
+									left join t_rs_person_element element on element.elementtype='ACCOUNT' and t2.id=element.elementid 
                                     left join t_rs_person person on element.personid=person.id
-										where t.id in @ids) BankCardUser
+										where t2.id=t.id) BankCardUser
                                     from t_rs_bankcard t
-									LEFT JOIN t_rs_bankcarduserinfo bankcarduser on bankcarduser.ACCOUNT=t.ACCOUNTNUMBER or bankcarduser.BANKCARDNUMBER=t.ACCOUNTNUMBER 
+									LEFT JOIN t_rs_bankcarduserinfo bankcarduser on bankcarduser.Id=(select u.Id from t_rs_bankcarduserinfo u where u.ACCOUNT=t.ACCOUNTNUMBER or u.BANKCARDNUMBER=t.ACCOUNTNUMBER order by u.ACCOUNTNAME<>'' desc, u.MODIFYTIME desc limit 1)
                                             where t.id in @ids", new { ids = list.ToArray() });
         }
 
@@ -545,7 +544,7 @@ left join ( select * from t_rs_bankcarduserinfo where id in (
                 throw new Exception("号码已存在");
             }
             // The entity is rebuilt entirely from the dto, so an update overwrites every mapped
-            // column with the dto's values.
+            // column with the dto's values; only the stored creation time is kept.
             model = AutoMapperHelper.MapTo<t_rs_bankcardattribution>(dto);
 
             if (!isUpdate)
@@ -557,6 +556,7 @@ left join ( select * from t_rs_bankcarduserinfo where id in (
             }
             else
             {
+                model.CreateTime = (DBContext.FindByID<t_rs_bankcardattribution>(model.Id) ?? model).CreateTime;
                 model.ModifyTime = DateTime.Now;
 
 

@@ -566,10 +566,10 @@ namespace RelationshipDepict.Business
                 }
             }
 
-            // A fresh entity carrying only the Id is filled from the dto. Every mapped column is
-            // written from the dto values.
+            // An edit fills the stored row from the dto, keeping its creation time, creator and
+            // other columns; a new record starts as a fresh entity carrying only the Id.
             if (info == null)
-                info = new t_rs_tfh()
+                info = DBContext.FindByID<t_rs_tfh>(Id) ?? new t_rs_tfh()
                 {
                     Id = Id,
                 };
@@ -637,7 +637,7 @@ namespace RelationshipDepict.Business
             }
 
             if (info == null)
-                info = new t_rs_ctqh()
+                info = DBContext.FindByID<t_rs_ctqh>(Id) ?? new t_rs_ctqh()
                 {
                     Id = Id,
                 };
@@ -703,7 +703,7 @@ namespace RelationshipDepict.Business
                 throw new Exception("基站码已存在");
             }
             if (info == null)
-                info = new t_rs_jzm()
+                info = DBContext.FindByID<t_rs_jzm>(Id) ?? new t_rs_jzm()
                 {
                     Id = Id,
                 };
@@ -778,6 +778,9 @@ namespace RelationshipDepict.Business
             }
             else
             {
+                var stored = DBContext.FindByID<t_rs_sjzt>(zt.Id) ?? zt;
+                zt.Createtime = stored.Createtime;
+                zt.Creator = stored.Creator;
                 zt.Modifytime = DateTime.Now;
                 zt.Modifier = "";
                 DBContext.Update<t_rs_sjzt>(zt);
@@ -1056,19 +1059,19 @@ namespace RelationshipDepict.Business
                                     t.Id,
                                     t.TaskId,
                                     t.ISFOLLOW,
-                                    (select  GROUP_CONCAT(p.id )  from t_rs_phone t
-                                    left join t_rs_person_element b on b.elementtype='PHONE' and t.id=b.elementid 
+                                    (select  GROUP_CONCAT(p.id )  from t_rs_phone t2
+                                    left join t_rs_person_element b on b.elementtype='PHONE' and t2.id=b.elementid 
                                     left join t_rs_person p on b.personid=p.id
-                                    where t.id IN @ids and t.taskid=@taskid) PersonID,
+                                    where t2.id=t.id and t2.taskid=@taskid) PersonID,
                                     t.IsManual,
                                     t.Remark,
                                     t.HM as PhoneNO,
                                     GETOWNERSHIPPLACE(t.HM) as OwnershipPlace,
                                     -- ifnull(t2.Name,t2.nickname) as PhoneUser,
-                                (select  GROUP_CONCAT(p.pkey )  from t_rs_phone t
-                                left join t_rs_person_element b on b.elementtype='PHONE' and t.id=b.elementid 
+                                (select  GROUP_CONCAT(p.pkey )  from t_rs_phone t2
+                                left join t_rs_person_element b on b.elementtype='PHONE' and t2.id=b.elementid 
                                 left join t_rs_person p on b.personid=p.id
-                                where t.id IN @ids  and t.taskid=@taskid) PhoneUser,
+                                where t2.id=t.id and t2.taskid=@taskid) PhoneUser,
                                         t.Icon
                                         from t_rs_phone t
                                         where t.taskid=@taskid and t.id IN @ids",
@@ -1098,18 +1101,18 @@ namespace RelationshipDepict.Business
                                     t.Id,
                                     t.TaskId,
                                     t.ISFOLLOW,
-                                    (select  GROUP_CONCAT(p.id )  from t_rs_phone t
-                                    left join t_rs_person_element b on b.elementtype='PHONE' and t.id=b.elementid 
+                                    (select  GROUP_CONCAT(p.id )  from t_rs_phone t2
+                                    left join t_rs_person_element b on b.elementtype='PHONE' and t2.id=b.elementid 
                                     left join t_rs_person p on b.personid=p.id
-                                    where t.HM IN @ids and t.taskid=@taskid) PersonID,
+                                    where t2.HM=t.HM and t2.taskid=@taskid) PersonID,
                                     t.IsManual,
                                     t.Remark,
                                     t.HM as PhoneNO,
                                     -- ifnull(t2.Name,t2.nickname) as PhoneUser,
-                                (select  GROUP_CONCAT(p.pkey )  from t_rs_phone t
-                                left join t_rs_person_element b on b.elementtype='PHONE' and t.id=b.elementid 
+                                (select  GROUP_CONCAT(p.pkey )  from t_rs_phone t2
+                                left join t_rs_person_element b on b.elementtype='PHONE' and t2.id=b.elementid 
                                 left join t_rs_person p on b.personid=p.id
-                                where t.HM IN @ids  and t.taskid=@taskid) PhoneUser,
+                                where t2.HM=t.HM and t2.taskid=@taskid) PhoneUser,
                                         t.Icon
                                         from t_rs_phone t
                                         where t.taskid=@taskid and t.HM IN @ids",

@@ -286,11 +286,11 @@ namespace RelationshipDepict.CustomImport
                                     string str = RetriveValueBySingleRule(singleRule, lstHeader, row)?.ToString();
 
                                     // Single-column values build up across rows: the new value
-                                    // comes first, then the old one, joined by a space. For
-                                    // example, rows "a" then "b" give "b a".
+                                    // comes first, then the old one, one per line. For example,
+                                    // rows "a" then "b" give "b\na"; a date keeps the last line.
                                     if (backInfo.GetValue(obj) != null)
                                     {
-                                        str = string.Format("{0} {1}", str, backInfo.GetValue(obj));
+                                        str = string.Format("{0}{1}{2}", str, Environment.NewLine, backInfo.GetValue(obj));
                                     }
                                     object v = ConvertToRightType(backInfo, str);
                                     backInfo?.SetValue(obj, v);
@@ -653,10 +653,9 @@ namespace RelationshipDepict.CustomImport
                             foreach (var kv in tmp)
                             {
                                 //方向再写一个方法处理方向计算
-                                var tmpDir = kv.Value.Select(t => t.CapDir).Distinct();
-                                // The merged direction combines every distinct direction in the
-                                // group with bitwise OR.
-                                kv.Value.First().CapDir = MergeCapDirection(tmpDir);
+                                // The merged direction combines the group's directions with
+                                // bitwise OR, those of the reversed pair turned round.
+                                kv.Value.First().CapDir = MergeCapDirection(kv.Value);
                                 retlst.Add(kv.Value.First());
                             }
                             return retlst;
@@ -976,12 +975,15 @@ namespace RelationshipDepict.CustomImport
         }
 
         /// <summary>
-        /// Combines the directions of the links with bitwise OR, starting from None.
+        /// Combines the directions of the links with bitwise OR, starting from None. The merged
+        /// line runs from the first link's source, so a link of the reversed pair counts with its
+        /// direction turned round (SourceToTarget and TargetToSource swap bits).
         /// </summary>
         private static CapDirection MergeCapDirection(IEnumerable<ManualRelationLink> lst)
         {
             CapDirection capDir = CapDirection.None;
-            foreach (var dir in lst.Select(t => t.CapDir))
+            var first = lst.FirstOrDefault()?.SourceName;
+            foreach (var dir in lst.Select(t => t.SourceName == first ? t.CapDir : (CapDirection)((((int)t.CapDir & 1) << 1) | (((int)t.CapDir & 2) >> 1))))
             {
                 capDir |= dir;
             }
@@ -989,7 +991,7 @@ namespace RelationshipDepict.CustomImport
         }
 
         /// <summary>
-        /// Does the same OR-combination as the overload above, over a list of directions.
+        /// Combines a list of directions with bitwise OR, each as it is given.
         /// </summary>
         private static CapDirection MergeCapDirection(IEnumerable<CapDirection> lstDir)
         {
@@ -1013,10 +1015,10 @@ namespace RelationshipDepict.CustomImport
             }
             TypeConverter converter = TypeDescriptor.GetConverter(info.PropertyType);
             // Merged values can hold several newline-separated lines. A nullable DateTime keeps
-            // only the last line so that the converter gets a single value.
+            // only the last non-empty line so that the converter gets a single value.
             if (info.PropertyType == typeof(DateTime?))
             {
-                value = value?.Split(new string[] { Environment.NewLine }, StringSplitOptions.None).LastOrDefault();
+                value = value?.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).LastOrDefault();
             }
             return converter.ConvertFromString(value);
         }

@@ -436,8 +436,8 @@ namespace RelationshipDepict.CustomImport.View
                                     }
                                     // The direction property is not tied to a header highlight, so
                                     // it skips UpdateSingleHeaderCell. BuildLinkRule is still
-                                    // called, and with no dialog model it resets the direction to
-                                    // a fixed None.
+                                    // called, and with no dialog model it reads the direction from
+                                    // the dropped column.
                                     if(ppt.MapType != PropertyMapType.LinkDirection)
                                     {
                                         UpdateSingleHeaderCell(link.RuleKey, ppt);
@@ -960,7 +960,7 @@ namespace RelationshipDepict.CustomImport.View
         /// <summary>
         /// Resolves the rule key from the selected item. When nothing is selected the key stays
         /// empty and the RuleDict lookup throws. Clearing a value removes that property's rule.
-        /// Setting a value does not add or update a rule here, only the highlight.
+        /// Setting a value adds or updates a node's rule; for a link it updates only the highlight.
         /// </summary>
         private void OnSinglePropertyValueChangedCommandExecute(object obj)
         {
@@ -982,6 +982,10 @@ namespace RelationshipDepict.CustomImport.View
                     {
                         this.RuleDict[ruleKey].Remove(rul);
                     }
+                }
+                else if (this.SelectedDiagramItem is NodeX)
+                {
+                    this.BuildNodeRule(ruleKey, ppt);
                 }
                 UpdateSingleHeaderCell(ruleKey,ppt);
             }
@@ -1364,10 +1368,11 @@ namespace RelationshipDepict.CustomImport.View
         /// <param name="obj"></param>
         private void BuildLinkDirectionRule(CustomImportProperty ppt, object obj)
         {
-            // With no dialog model the direction is reset to a fixed None. In dynamic mode each
-            // direction's value list is merged with the new entries, never replaced, so values
-            // removed in the dialog remain on the rule. For example, an existing Left list of "a"
-            // plus the input "b，a" gives "a", "b".
+            // With no dialog model (a column dropped on the row) the direction is read from the
+            // column in Value, its value lists kept. In dynamic mode each direction's value list
+            // is replaced by the dialog's entries, so values removed or moved in the dialog leave
+            // their old direction. For example, the input "b，a" gives "b", "a", and an empty
+            // input an empty list.
             if (ppt.MapType == PropertyMapType.LinkDirection)
             {
                 LinkDirectionRule linkDirectionRule ;
@@ -1384,8 +1389,8 @@ namespace RelationshipDepict.CustomImport.View
                 linkDirectionRule.PropertyName = ppt.Name;
                 if (obj == null)
                 {
-                    linkDirectionRule.IsFixedDirection = true;
-                    linkDirectionRule.FixedDirection = CapDirection.None;
+                    linkDirectionRule.IsFixedDirection = false;
+                    linkDirectionRule.ColumnName = ppt.Value?.ToString();
                 }
                 else if (obj is SetLineDirectionDialogViewModel vm)
                 {
@@ -1402,30 +1407,26 @@ namespace RelationshipDepict.CustomImport.View
                         if (!string.IsNullOrEmpty(vm.NullValue))
                         {
                             li.AddRange(vm.NullValue.Split(new char[] { ',', '，' }, StringSplitOptions.RemoveEmptyEntries));
-                            linkDirectionRule.DirectionDict[CapDirection.None] =
-                                linkDirectionRule.DirectionDict[CapDirection.None].Union(li).Distinct().ToList();
                         }
+                        linkDirectionRule.DirectionDict[CapDirection.None] = li.Distinct().ToList();
                         li = new List<string>();
                         if (!string.IsNullOrEmpty(vm.LeftValue))
                         {
                             li.AddRange(vm.LeftValue.Split(new char[] { ',', '，' }, StringSplitOptions.RemoveEmptyEntries));
-                            linkDirectionRule.DirectionDict[CapDirection.TargetToSource] =
-                                linkDirectionRule.DirectionDict[CapDirection.TargetToSource].Union(li).Distinct().ToList();
                         }
+                        linkDirectionRule.DirectionDict[CapDirection.TargetToSource] = li.Distinct().ToList();
                         li = new List<string>();
                         if (!string.IsNullOrEmpty(vm.RightValue))
                         {
                             li.AddRange(vm.RightValue.Split(new char[] { ',', '，' }, StringSplitOptions.RemoveEmptyEntries));
-                            linkDirectionRule.DirectionDict[CapDirection.SourceToTarget] =
-                                linkDirectionRule.DirectionDict[CapDirection.SourceToTarget].Union(li).Distinct().ToList();
                         }
+                        linkDirectionRule.DirectionDict[CapDirection.SourceToTarget] = li.Distinct().ToList();
                         li = new List<string>();
                         if (!string.IsNullOrEmpty(vm.TwoWayValue))
                         {
                             li.AddRange(vm.TwoWayValue.Split(new char[] { ',', '，' }, StringSplitOptions.RemoveEmptyEntries));
-                            linkDirectionRule.DirectionDict[CapDirection.Both] =
-                                linkDirectionRule.DirectionDict[CapDirection.Both].Union(li).Distinct().ToList();
                         }
+                        linkDirectionRule.DirectionDict[CapDirection.Both] = li.Distinct().ToList();
 
                     }
                 }

@@ -93,6 +93,58 @@ namespace RelationshipDepict.Tests
             }
         }
 
+        [Fact]
+        public void BankImportsStagedTogetherEachCommitTheirOwnRows()
+        {
+            var service = Service();
+            var task = service.SaveSurveyArchive(new SurveyArchiveDto { Name = "档案 " + Guid.NewGuid().ToString("N"), Code = "C-11" });
+            string first = Guid.NewGuid().ToString(), second = Guid.NewGuid().ToString();
+            Action<string, int[]> stage = (importNo, hashes) => service.Import(importNo, SerializeHelp.ProtobufSerializer(hashes.Select(hash => (ImportBase)new BankBillDataDto
+            {
+                Id = Guid.NewGuid().ToString(), ImportNo = importNo, TaskId = task, AccountNumber = "6222000011117777", BankCardNumber = "6222000011117777", MasterAccount = "6222000011117777",
+                OtherAccountNumber = "6222000033337777", TradeMoney = hash, MoneyCNY = hash, InIdentifying = "进", TradeDate = new DateTime(2024, 5, 1, 9, 0, 0), EqualHash = hash, NoTimeEqualHash = hash, Currency = "CNY"
+            }).ToList()));
+            try
+            {
+                stage(first, new[] { 41, 42 });
+                stage(second, new[] { 43 });
+                Assert.Equal(2, service.ImportCommit(first).InsertCount);
+                Assert.Equal(1, service.ImportCommit(second).InsertCount);
+                service.HandleAfterImportCompleted(new List<string> { first, second });
+            }
+            finally
+            {
+                service.DeleteSurveyArchive(task);
+            }
+        }
+
+        [Fact]
+        public void ImportHandlerIsReleasedWhenItsImportIsCancelledOrFinished()
+        {
+            var service = Service();
+            var handlers = (System.Collections.IDictionary)typeof(Business.ImportProcessFactory).GetField("Handlers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            var task = service.SaveSurveyArchive(new SurveyArchiveDto { Name = "档案 " + Guid.NewGuid().ToString("N"), Code = "C-12" });
+            Func<BankBillDataDto> bill = () => new BankBillDataDto { AccountNumber = "6222000011116666", BankCardNumber = "6222000011116666", MasterAccount = "6222000011116666",
+                OtherAccountNumber = "6222000033336666", TradeMoney = 100, MoneyCNY = 100, InIdentifying = "进", TradeDate = new DateTime(2024, 5, 1, 9, 0, 0), EqualHash = 51, NoTimeEqualHash = 51, Currency = "CNY" };
+            var finished = bill();
+            var cancelled = bill();
+            cancelled.Id = Guid.NewGuid().ToString();
+            cancelled.ImportNo = Guid.NewGuid().ToString();
+            cancelled.TaskId = task;
+            try
+            {
+                ImportRows(service, task, new List<ImportBase> { finished });
+                Assert.False(handlers.Contains(finished.ImportNo));
+                service.Import(cancelled.ImportNo, SerializeHelp.ProtobufSerializer(new List<ImportBase> { cancelled }));
+                service.ImportRollback(cancelled.ImportNo);
+                Assert.False(handlers.Contains(cancelled.ImportNo));
+            }
+            finally
+            {
+                service.DeleteSurveyArchive(task);
+            }
+        }
+
         private static BankCardDetailsDto Bill(string master, string other, int direction, DateTime date)
         {
             return new BankCardDetailsDto
@@ -318,6 +370,25 @@ namespace RelationshipDepict.Tests
         }
 
         [Fact]
+        public void PersonInACompanysOrganisationCannotBeDeleted()
+        {
+            var service = Service();
+            var db = Container.Resolve<Data.IMysqlDb>();
+            string task = Guid.NewGuid().ToString(), member = Guid.NewGuid().ToString();
+            db.SqlDapper.ExecuteCommand("insert into t_rs_company_organize (Id, Taskid, Companyid, Personid) values (@Id, @Task, @Company, @Person)",
+                new { Id = Guid.NewGuid().ToString(), Task = task, Company = Guid.NewGuid().ToString(), Person = member });
+            try
+            {
+                Assert.False(service.GetPersoneCanDelete(task, member));
+                Assert.True(service.GetPersoneCanDelete(task, Guid.NewGuid().ToString()));
+            }
+            finally
+            {
+                db.SqlDapper.ExecuteCommand("delete from t_rs_company_organize where Taskid=@Task", new { Task = task });
+            }
+        }
+
+        [Fact]
         public void ArchiveSavedUnderAnUnstoredIdIsAddedAndHasNoPasswordToMatch()
         {
             var service = Service();
@@ -413,6 +484,94 @@ namespace RelationshipDepict.Tests
                 service.DeleteRSChart(chart);
                 service.DeleteRSChart(other);
                 service.DeleteSurveyArchive(task);
+            }
+        }
+
+        [Fact]
+        public void PhoneAndCardListsGiveEachNumberOnlyItsOwnPersons()
+        {
+            var service = Service();
+            var db = Container.Resolve<Data.IMysqlDb>();
+            var task = Guid.NewGuid().ToString();
+            Func<string, string, string, string> number = (table, hm, pkey) =>
+            {
+                var id = Guid.NewGuid().ToString();
+                var column = table == "t_rs_phone" ? "Hm" : "Accountnumber";
+                db.SqlDapper.ExecuteCommand("insert into " + table + " (Id, Taskid, Isfollow, " + column + ") values (@Id, @Task, 1, @Hm); insert into t_rs_person (Id, Taskid, Pkey) values (@Person, @Task, @Pkey);"
+                    + "insert into t_rs_person_element (Id, Taskid, Personid, Elementtype, Elementid) values (@Element, @Task, @Person, @Type, @Id)",
+                    new { Id = id, Task = task, Hm = hm, Person = Guid.NewGuid().ToString(), Pkey = pkey, Element = Guid.NewGuid().ToString(), Type = table == "t_rs_phone" ? "PHONE" : "ACCOUNT" });
+                return id;
+            };
+            try
+            {
+                var ids = new List<string> { number("t_rs_phone", "13800000071", "张三"), number("t_rs_phone", "13800000072", "李四") };
+                number("t_rs_bankcard", "6222000011110071", "张三");
+                number("t_rs_bankcard", "6222000011110072", "李四");
+                Assert.Equal(new[] { "13800000071 张三", "13800000072 李四" }, service.GetPhoneList(task, ids).Select(p => p.PhoneNo + " " + p.PhoneUser).OrderBy(p => p));
+                Assert.Equal(new[] { "13800000071 张三", "13800000072 李四" },
+                    service.GetPhoneListByPhons(task, new List<string> { "13800000071", "13800000072" }).Select(p => p.PhoneNo + " " + p.PhoneUser).OrderBy(p => p));
+                Assert.Equal(new[] { "6222000011110071 张三", "6222000011110072 李四" }, service.GetTargetObject(task).BankCards.Select(c => c.AccountNumber + " " + c.BankCardUser).OrderBy(c => c));
+            }
+            finally
+            {
+                foreach (var table in new[] { "t_rs_phone", "t_rs_bankcard", "t_rs_person", "t_rs_person_element" })
+                {
+                    db.SqlDapper.ExecuteCommand("delete from " + table + " where Taskid=@Task", new { Task = task });
+                }
+            }
+        }
+
+        [Fact]
+        public void BaseDataEditsKeepTheStoredCreationTime()
+        {
+            var service = Service();
+            var db = Container.Resolve<Data.IMysqlDb>();
+            var code = "9" + new Random().Next(100000, 999999);
+            var saves = new Dictionary<string, Func<string, string>>
+            {
+                { "t_rs_tfh", id => service.SaveTeFuHaoInfo(new TeFuHaoInfoDto { Id = id, Number = code, CompanyName = "测试公司" }) },
+                { "t_rs_ctqh", id => service.SaveAreaCodeInfo(new AreaCodeDto { Id = id, AreaCode = code, AreaName = "测试市", CodeType = 1 }) },
+                { "t_rs_jzm", id => service.SaveBaseStationCode(new JZMDto { Id = id, Code = code, Name = "测试基站" }) },
+                { "t_rs_sjzt", id => service.SaveCallAttribution(new CallAttributionDto { Id = id, ZT = code, SM = "移动" }) },
+                { "t_rs_bankcardattribution", id => service.SaveBankAttribution(new BankAttributionDto { Id = id, Attribution = code, BankName = "测试银行" }) }
+            };
+            var ids = saves.ToDictionary(s => s.Key, s => s.Value(null));
+            try
+            {
+                var created = new DateTime(2020, 1, 2, 3, 4, 5);
+                foreach (var row in ids)
+                {
+                    db.SqlDapper.ExecuteCommand("update " + row.Key + " set Createtime=@Created where Id=@Id", new { Created = created, Id = row.Value });
+                    saves[row.Key](row.Value);
+                }
+                Assert.All(ids, row => Assert.Equal(created, db.SqlDapper.GetValue<DateTime>("select Createtime from " + row.Key + " where Id=@Id", new { Id = row.Value })));
+            }
+            finally
+            {
+                foreach (var row in ids)
+                {
+                    db.SqlDapper.ExecuteCommand("delete from " + row.Key + " where Id=@Id", new { Id = row.Value });
+                }
+            }
+        }
+
+        [Fact]
+        public void FollowedCardIsListedOnceWithItsNamedHolder()
+        {
+            var service = Service();
+            var db = Container.Resolve<Data.IMysqlDb>();
+            var task = Guid.NewGuid().ToString();
+            var account = "ACC" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            db.SqlDapper.ExecuteCommand("insert into t_rs_bankcard (Id, Taskid, Isfollow, Accountnumber) values (@Id, @Task, 1, @Acc);"
+                + "insert into t_rs_bankcarduserinfo (Id, Account, Bankcardnumber, Accountname) values (@Named, @Acc, '', '张三'), (@Other, @Acc, 'CARD', null)",
+                new { Id = Guid.NewGuid().ToString(), Task = task, Acc = account, Named = Guid.NewGuid().ToString(), Other = Guid.NewGuid().ToString() });
+            try
+            {
+                Assert.Equal("张三", Assert.Single(service.GetTargetObject(task).BankCards).AccountName);
+            }
+            finally
+            {
+                db.SqlDapper.ExecuteCommand("delete from t_rs_bankcard where Taskid=@Task; delete from t_rs_bankcarduserinfo where Account=@Acc", new { Task = task, Acc = account });
             }
         }
     }

@@ -11,6 +11,7 @@ using Newtonsoft.Json.Linq;
 using RelationshipDepict.Community.Utils;
 using RelationshipDepict.CustomImport;
 using RelationshipDepict.Diagram;
+using RelationshipDepict.Diagram.Object;
 using RelationshipDepict.Dto;
 using RelationshipDepict.Import;
 using Xunit;
@@ -67,6 +68,79 @@ namespace RelationshipDepict.Tests
             Assert.Equal(new[] { "右" }, dir.DirectionDict[CapDirection.SourceToTarget]);
             // A file is taken for the template when one of its rows reads as its titles.
             Assert.Equal(back.HeaderTitleList, CustomImportFileReader.GetHeaderListFromDataRow(dt.Rows[0]));
+        }
+
+        [Fact]
+        public void EventOfAFixedNameTakesItsTimeFromSeveralRows()
+        {
+            var dt = new DataTable();
+            dt.Columns.Add("时间");
+            dt.Rows.Add("2024-03-01");
+            dt.Rows.Add("2024-03-02");
+            var template = new CustomImportTemplate
+            {
+                HeaderTitleList = new List<string> { "时间" },
+                TitleIndex = -1,
+                ModelType = CustomModelType.Entity,
+                RuleDict = new Dictionary<string, List<CustomImportRuleBase>>
+                {
+                    ["Single"] = new List<CustomImportRuleBase> { new FixedValueRule { PropertyName = "Icon", FixedValue = "event" }, new DynamicMapRule { PropertyName = "Name", IsFixedValue = true, FixedValue = "会议" }, new SingleColumnFieldRule { PropertyName = "EventTime", ColumnName = "时间" } },
+                },
+            };
+
+            var node = Assert.IsType<EventInfoModel>(CustomImportTemplateConverter.Convert(dt, template).Item1.Single());
+            Assert.Equal(new DateTime(2024, 3, 1), node.EventTime);
+        }
+
+        [Fact]
+        public void EventTimeIsKeptWhenALaterRowOfTheSameNameHasNone()
+        {
+            var dt = new DataTable();
+            dt.Columns.Add("名称");
+            dt.Columns.Add("时间");
+            dt.Rows.Add("会议", "2024-03-01");
+            dt.Rows.Add("会议", "");
+            var template = new CustomImportTemplate
+            {
+                HeaderTitleList = new List<string> { "名称", "时间" },
+                TitleIndex = -1,
+                ModelType = CustomModelType.Entity,
+                RuleDict = new Dictionary<string, List<CustomImportRuleBase>>
+                {
+                    ["Single"] = new List<CustomImportRuleBase> { new FixedValueRule { PropertyName = "Icon", FixedValue = "event" }, new DynamicMapRule { PropertyName = "Name", ColumnName = "名称" }, new SingleColumnFieldRule { PropertyName = "EventTime", ColumnName = "时间" } },
+                },
+            };
+
+            var node = Assert.IsType<EventInfoModel>(CustomImportTemplateConverter.Convert(dt, template).Item1.Single());
+            Assert.Equal(new DateTime(2024, 3, 1), node.EventTime);
+        }
+
+        [Fact]
+        public void RowsOfAPairInBothOrdersGiveOneLinkWithBothDirections()
+        {
+            var dt = new DataTable();
+            foreach (var title in new[] { "甲方", "乙方", "方向" })
+            {
+                dt.Columns.Add(title);
+            }
+            dt.Rows.Add("张三", "李四", "右");
+            dt.Rows.Add("李四", "张三", "右");
+            var direction = new LinkDirectionRule { PropertyName = "CapDirection", IsFixedDirection = false, ColumnName = "方向" };
+            direction.DirectionDict[CapDirection.SourceToTarget].Add("右");
+            var template = new CustomImportTemplate
+            {
+                HeaderTitleList = new List<string> { "甲方", "乙方", "方向" },
+                TitleIndex = -1,
+                ModelType = CustomModelType.OneToOne,
+                RuleDict = new Dictionary<string, List<CustomImportRuleBase>>
+                {
+                    ["Source"] = new List<CustomImportRuleBase> { new FixedValueRule { PropertyName = "Icon", FixedValue = "person" }, new DynamicMapRule { PropertyName = "Name", ColumnName = "甲方" } },
+                    ["Target"] = new List<CustomImportRuleBase> { new FixedValueRule { PropertyName = "Icon", FixedValue = "person" }, new DynamicMapRule { PropertyName = "Name", ColumnName = "乙方" } },
+                    ["Link"] = new List<CustomImportRuleBase> { new LinkRemarkRule { PropertyName = "Content", LinkRemarkType = LinkRemarkType.Empty }, new FixedValueRule { PropertyName = "ConnectionMode", FixedValue = "单一的" }, direction },
+                },
+            };
+
+            Assert.Equal(CapDirection.Both, CustomImportTemplateConverter.Convert(dt, template).Item2.Single().CapDir);
         }
 
         [Fact]

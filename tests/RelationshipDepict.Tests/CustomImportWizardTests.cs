@@ -11,6 +11,7 @@ using Miverio.IA.Infrastructure.Core.Serializer;
 using NPOI.XSSF.UserModel;
 using RelationshipDepict.CustomImport;
 using RelationshipDepict.CustomImport.View;
+using RelationshipDepict.CustomImport.View.Dialogs;
 using RelationshipDepict.Diagram;
 using RelationshipDepict.Diagram.Object;
 using RelationshipDepict.Dto;
@@ -176,6 +177,69 @@ namespace RelationshipDepict.Tests
                 service.DeleteSurveyArchive(task);
                 File.Delete(path);
             }
+        }
+
+        /// <summary>The mapping step on a table of the columns, for the model type.</summary>
+        private static CustomImportMapFieldViewModel MapStep(CustomModelType type, params string[] columns)
+        {
+            var table = new System.Data.DataTable();
+            foreach (var column in columns) table.Columns.Add(column);
+            var map = new CustomImportMapFieldViewModel();
+            map.InitParm(new Dictionary<string, object> { { "data", new CustomImportSelectModelViewModel { DataTable = table, SelectedModel = new MapModel { ModelType = type } } } });
+            return map;
+        }
+
+        [Fact]
+        public void Direction_dialog_reopened_replaces_each_directions_values()
+        {
+            var map = MapStep(CustomModelType.OneToOne, "姓名", "单位", "方向");
+            map.SelectedDiagramItem = map.DiagramSource.InternalLinks.Single();
+            var direction = map.PropertyList.Single(p => p.DisplayName == "方向");
+            // what the direction dialog's 确定 hands on (the dialog is a window): 左 moved to the right, then cleared
+            var build = typeof(CustomImportMapFieldViewModel).GetMethod("BuildLinkRule", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            foreach (var (left, right) in new[] { ("左", "右"), ("", "右，左") })
+            {
+                build.Invoke(map, new object[] { direction, new SetLineDirectionDialogViewModel { DirectionType = "动态连线方向", SelectedColumn = "方向", LeftValue = left, RightValue = right } });
+            }
+
+            var rule = map.RuleDict["Link"].OfType<LinkDirectionRule>().Single();
+            Assert.Empty(rule.DirectionDict[CapDirection.TargetToSource]);
+            Assert.Equal(new[] { "右", "左" }, rule.DirectionDict[CapDirection.SourceToTarget]);
+        }
+
+        [Fact]
+        public void Column_dropped_on_the_direction_row_gives_the_direction_with_its_values_kept()
+        {
+            var map = MapStep(CustomModelType.OneToOne, "姓名", "单位", "方向");
+            map.SelectedDiagramItem = map.DiagramSource.InternalLinks.Single();
+            var rule = map.RuleDict["Link"].OfType<LinkDirectionRule>().Single();
+            rule.DirectionDict[CapDirection.SourceToTarget].Add("右");
+            // what a drop of the 方向 header on the row does (a drag can't be made under Mono)
+            var direction = map.PropertyList.Single(p => p.DisplayName == "方向");
+            direction.Value = "方向";
+            typeof(CustomImportMapFieldViewModel).GetMethod("BuildLinkRule", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(map, new object[] { direction, null });
+
+            Assert.False(rule.IsFixedDirection);
+            Assert.Equal("方向", rule.ColumnName);
+            Assert.Equal(new[] { "右" }, rule.DirectionDict[CapDirection.SourceToTarget]);
+        }
+
+        [Fact]
+        public void Event_time_column_applied_in_the_property_list_is_imported_from_it()
+        {
+            var map = MapStep(CustomModelType.Entity, "名称", "时间", "日期");
+            var node = (NodeX)map.DiagramSource.InternalItems.Single();
+            node.IconKey = "event";
+            CustomImportPropertyFactory.BuildNodePropertyList(node);
+            map.SelectedDiagramItem = node;
+            var time = map.PropertyList.Single(p => p.Name == "EventTime");
+            foreach (var column in new[] { "时间", "日期" })
+            {
+                time.Value = column;
+                map.SinglePropertyValueChangedCommand.Execute(time);
+            }
+
+            Assert.Equal("日期", map.RuleDict["Single"].OfType<SingleColumnFieldRule>().Single(r => r.PropertyName == "EventTime").ColumnName);
         }
 
         /// <summary>Links as "source>target arrow colour width", as their line style draws them.</summary>

@@ -45,6 +45,25 @@ namespace RelationshipDepict.Tests
             Assert.Equal("13800000000", row["电话号码"]);
         }
 
+        /// <summary>GDRCB statement: a transaction cell is split only into the columns its header cell names, and keeps its inner spaces.</summary>
+        [Fact]
+        public void GdrcbFlowCellKeepsItsCommasAndSpacesWithinItsColumns()
+        {
+            var flowHeader = new[] { "序号", "    账      号    ", "子户", " 日  期  时间 , 主机日 ", " 机          构      , 流水号          ", "渠道交易", " 摘  要 ", " 发  生  额 ", "币种", "      余     额  ", "        对方帐号, 对方户名, 代理人, 对方金融机构, 备注 " };
+            var sheet = new DataTable();
+            foreach (var _ in flowHeader)
+            {
+                sheet.Columns.Add();
+            }
+            sheet.Rows.Add(flowHeader);
+            sheet.Rows.Add("1", "6200001", "1", "20240301 101010, 20240301", "0101, 000123", "柜面", "工资,奖金", "100.00", "CNY", "100.00", "6200002, ZHANG SAN, , 某行, ");
+
+            var row = Assert.Single(new GDRCBExcelRule().GetFlowData(sheet).Rows.Cast<DataRow>());
+
+            Assert.Equal("工资,奖金", row["摘要"]);
+            Assert.Equal("ZHANG SAN", row["对方户名"]);
+        }
+
         /// <summary>An html statement: each transaction line gets the account's value from the summary table, found by the account.</summary>
         [Fact]
         public void HtmlFlowLinesCarryTheValueListedForTheirAccount()
@@ -297,6 +316,49 @@ namespace RelationshipDepict.Tests
             var flow = new PSBCCsvRule().GetFlowData(data);
 
             Assert.Equal(new[] { "贷", "借" }, flow.Rows.Cast<DataRow>().Select(r => (string)r["出入账标识"]));
+        }
+
+        /// <summary>PSBC box-drawn text statement: an account table with no transactions ends at its border, and the next account's transactions are read.</summary>
+        [Fact]
+        public void PsbcTextAccountWithoutTransactionsEndsAtItsBorder()
+        {
+            var lines = new[]
+            {
+                "账号:6210001 户名:张三",
+                "│序号│交易日期│交易渠道│摘要│交易金额│账户余额│对方账号/卡号/汇票号│交易机构名称│其他│",
+                "├──┼────┼──┼──┼───┼───┼───┼───┼──┤",
+                "└──┴────┴──┴──┴───┴───┴───┴───┴──┘",
+                "账号:6210002 户名:李四",
+                "│序号│交易日期│交易渠道│摘要│交易金额│账户余额│对方账号/卡号/汇票号│交易机构名称│其他│",
+                "├──┼────┼──┼──┼───┼───┼───┼───┼──┤",
+                "│1│20240301│柜面│存入│100.00│100.00││││",
+                "└──┴────┴──┴──┴───┴───┴───┴───┴──┘",
+            };
+            var data = lines.Select((line, i) => (line, i)).ToDictionary(x => x.i, x => x.line);
+
+            var flow = new PSBCCsvRule().GetFlowData(data);
+
+            Assert.Equal("6210002", Assert.Single(flow.Rows.Cast<DataRow>())["账号"]);
+        }
+
+        /// <summary>PSBC box-drawn text statement whose header writes 帐 and spaces its labels: the account and its transactions are read, as Check takes the file.</summary>
+        [Fact]
+        public void PsbcTextHeaderWithSpacedLabelsGivesAccountAndTransactions()
+        {
+            var lines = new[]
+            {
+                "账号:6210001 户名:张三",
+                "│序  号│交易日期│交易渠道│摘  要│交易金额│账户余额│对方帐号/卡号/汇票号│交易机构名称│其  他│",
+                "├──┼────┼──┼──┼───┼───┼───┼───┼──┤",
+                "│1│20240301│柜面│存入│100.00│100.00││││",
+                "└──┴────┴──┴──┴───┴───┴───┴───┴──┘",
+            };
+            var data = lines.Select((line, i) => (line, i)).ToDictionary(x => x.i, x => x.line);
+            var rule = new PSBCCsvRule();
+
+            Assert.True(rule.Check(data));
+            Assert.Equal("6210001", Assert.Single(rule.GetAccountData(data).Rows.Cast<DataRow>())["账号"]);
+            Assert.Equal("存入", Assert.Single(rule.GetFlowData(data).Rows.Cast<DataRow>())["摘要"]);
         }
 
         /// <summary>CQNS PDF statement with the customer name and account number on one line: each is read on its own.</summary>
